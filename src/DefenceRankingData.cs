@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Parses nothing and is always valid.
+/// </summary>
+public class DefenceRankingData : AbstractData {
+
+    public DefenceRankingData() {
+
+    }
+
+    public void Json2Data(JSONObject jsonObject) {
+    }
+
+    public void PrintData() {
+        Debug.Log(string.Empty);
+    }
+
+    public override bool validateData() {
+        return true;
+    }
+
+}

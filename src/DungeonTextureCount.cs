@@ -1,0 +1,6 @@
+public class DungeonTextureCount
+{
+	public int index;
+	public int retrievedCount;
+	public DungeonTextureCount(){}
+}

@@ -1,0 +1,7 @@
+using System;
+using System.Security.Cryptography;
+
+public class ResponseChecksumException : Exception {
+	public ResponseChecksumException() : base() {}
+	public ResponseChecksumException(string msg) : base(msg) {}
+}
