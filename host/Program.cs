@@ -1,0 +1,8 @@
+// The start (see README). Filled by its own issue.
+static class Program
+{
+	static int Main(string[] args)
+	{
+		return 0;
+	}
+}
