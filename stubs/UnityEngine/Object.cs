@@ -150,7 +150,7 @@ namespace UnityEngine
 			for (int i = 0; i < s_pending.Count; )
 			{
 				Pending p = s_pending[i];
-				if (p.due > Time.time) { i++; continue; }
+				if (p.due > Time.time + 1e-4f) { i++; continue; }
 				s_pending.RemoveAt(i);
 				DestroyNow(p.obj);
 				i = 0;

@@ -34,7 +34,7 @@ namespace UnityEngine
 		public static int Range(int min, int max)
 		{
 			if (max <= min) return min;
-			return min + (int)(Next() % (uint)(max - min));
+			return (int)(min + (long)(Next() % (ulong)((long)max - min)));
 		}
 	}
 }
