@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.SystemLanguage: the languages the game names.
+namespace UnityEngine
+{
+	public enum SystemLanguage
+	{
+		Chinese,
+		English,
+		Japanese,
+		Korean
+	}
+}
