@@ -15,17 +15,14 @@ namespace UnityEngine
 		static Dictionary<string, object> s_Prefs;
 		static string s_LoadedFrom;
 
-		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
-
 		static Dictionary<string, object> Prefs
 		{
 			get
 			{
-				string path = FilePath;
-				if (s_Prefs == null || s_LoadedFrom != path)
+				if (s_Prefs == null || s_LoadedFrom != EngineHost.DataPath)
 				{
-					s_Prefs = Read(path);
-					s_LoadedFrom = path;
+					s_LoadedFrom = EngineHost.DataPath;
+					s_Prefs = Read(Path.Combine(s_LoadedFrom, "PlayerPrefs.txt"));
 				}
 				return s_Prefs;
 			}
@@ -53,7 +50,7 @@ namespace UnityEngine
 				string shown = value is float ? ((float)value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
 				text.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(shown)).Append('\n');
 			}
-			File.WriteAllText(FilePath, text.ToString(), Encoding.UTF8);
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"), text.ToString(), Encoding.UTF8);
 		}
 
 		static T Get<T>(string key, T defaultValue)
