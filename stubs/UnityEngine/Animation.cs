@@ -33,9 +33,6 @@ namespace UnityEngine
 		internal bool m_Playing;
 		float m_Time;
 
-		public string name { get { return m_Clip.name; } }
-		public float length { get { return m_Clip.length; } }
-
 		public float time
 		{
 			get { return m_Time; }
@@ -55,12 +52,14 @@ namespace UnityEngine
 				foreach (AnimationClip.Event e in m_Clip.events)
 					if (m_Playing && (e.time > from || (from == 0f && e.time == 0f)) && e.time <= end)
 						target.SendMessage(e.function, e.parameter, SendMessageOptions.RequireReceiver);
+				// an event may have stopped the state, or played another clip
+				if (!m_Playing) return;
 				if (to < length)
 				{
 					m_Time = to;
 					return;
 				}
-				if (!m_Clip.loop || length <= 0f || !m_Playing)
+				if (!m_Clip.loop || length <= 0f)
 				{
 					m_Playing = false;
 					m_Time = 0f;
