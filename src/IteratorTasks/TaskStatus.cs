@@ -1,0 +1,14 @@
+namespace IteratorTasks
+{
+	/// <summary>
+	/// タスクの状態。
+	/// </summary>
+	public enum TaskStatus
+	{
+		Created,
+		Running,
+		RanToCompletion,
+		Faulted,
+		Canceled,
+	}
+}
