@@ -1,4 +1,4 @@
-using ExitGames.Client.Photon;
+//using ExitGames.Client.Photon;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using UnityEngine;
 using ex2D;
-using MiniJSON;
+//using MiniJSON;
 
 /// <summary>
 /// ネットワークリクエスト管理クラス
