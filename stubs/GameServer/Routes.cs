@@ -1,0 +1,1035 @@
+// Stand-in of the game's server: the routes the client calls and the replies its parsers read.
+// Replies carry the result code under "result" (and a detail code under "result2"), and the keys each
+// data class of the client reads. Cards, decks and enemies use the short key set when the client's
+// version (ver, dots removed) is 109 or more, as CardData, UserDeckData and EnemyData read them.
+// The data files keep the long names; nothing here applies game rules.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+class Routes
+{
+	const string R = "result";
+	const string R2 = "result2";
+
+	// Long card, deck and enemy keys → the short ones (CardData.changeVariableName,
+	// UserDeckData.changeVariableNameForUserDeck, EnemyData.changeVariableNameForEnemyData).
+	static readonly Dictionary<string, string> ShortKeys = new Dictionary<string, string> {
+		{ "id", "a" }, { "cardId", "ag" }, { "name", "b" }, { "rarity", "c" }, { "attr", "d" }, { "genre", "e" },
+		{ "race", "f" }, { "maxAttack", "g" }, { "attackLine", "h" }, { "maxHealth", "i" }, { "healthLine", "j" },
+		{ "cost", "k" }, { "price", "l" }, { "compoExp", "m" }, { "nextEvoCardId", "p" }, { "nextEvoMoney", "q" },
+		{ "text", "aa" }, { "smallImg", "ab" }, { "middleImg", "ac" }, { "middleImg2", "ad" }, { "bigImg", "ae" },
+		{ "baseId", "af" }, { "compoCostRatio", "am" },
+		{ "level", "ah" }, { "experience", "ai" }, { "attack", "aj" }, { "health", "ak" }, { "status", "al" },
+		{ "deckOrder", "at" }, { "nextExp", "aq" }, { "maxLv", "ar" }, { "nowLvExp", "as" }, { "compoExpRatio", "an" },
+		{ "final_compoExp", "ao" }, { "final_attributeExp", "ap" },
+	};
+	static readonly string[,] ShortPrefixes = {
+		{ "requiredCardId", "ri" }, { "requiredCardImg", "rm" }, { "requiredCardAttr", "rt" }, { "requiredCardRarelity", "rr" },
+	};
+
+	readonly string key;
+	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop;
+	readonly Dictionary<string, Func<Request, JObject>> table;
+	bool shortKeys;
+	int lastStepId;
+	readonly Dictionary<int, JObject> questOfStep = new Dictionary<int, JObject>();
+	int gachaDraws;
+
+	public Routes(string dataDir, string key)
+	{
+		this.key = key;
+		cards = Load(dataDir, "cards");
+		enemies = Load(dataDir, "enemies");
+		quizzes = Load(dataDir, "quizzes");
+		player = Load(dataDir, "player");
+		world = Load(dataDir, "world");
+		gacha = Load(dataDir, "gacha");
+		friends = Load(dataDir, "friends");
+		guild = Load(dataDir, "guild");
+		bonus = Load(dataDir, "bonus");
+		shop = Load(dataDir, "shop");
+		table = new Dictionary<string, Func<Request, JObject>> {
+			// registration and accounts
+			{ "/register/checkregister", CheckRegister },
+			{ "/register/create", CreateUser },
+			{ "/register/creategoogleaccount", r => Ok() },
+			{ "/register/authgoogle", r => Login() },
+			{ "/register/authgoogleforios", r => Login() },
+			{ "/register/requestnewnhash", r => new JObject { { R, "1" }, { "nHash", key } } },
+			{ "/register/createquizaccount", CreateQuizAccount },
+			{ "/register/authquiz", AuthQuizAccount },
+			{ "/advanced/changepassword", ChangeQuizPassword },
+			{ "/advanced/changesecretquestion", ChangeQuizQuestion },
+			{ "/advanced/setgooglepassword", r => Ok() },
+			{ "/notification/register", r => Ok() },
+			{ "/client/post", r => Ok() },
+			// the player
+			{ "/dataresponse", DataResponse },
+			{ "/user/checkuserage", CheckUserAge },
+			{ "/user/setuserage", SetUserAge },
+			{ "/user/updatecomment", r => { Status()["appealComment"] = r.Get("comment"); return Ok(); } },
+			{ "/user/setoptionsettings", SetFlags },
+			{ "/user/setstopperflag", SetFlags },
+			{ "/parentalpassword/setflag", SetFlags },
+			{ "/parentalpassword/setpassword", SetParentalPassword },
+			{ "/parentalpassword/checkpassword", CheckParentalPassword },
+			{ "/tutorial/step", r => { Status()["tutorialStep"] = r.Int("t"); return Ok(); } },
+			{ "/tutorial/cardinfo", TutorialCards },
+			{ "/tutorial/battle", TutorialBattle },
+			// quests and battles
+			{ "/dataresponse/dungeonlist", r => Ok("dungeon", world["dungeons"]) },
+			{ "/dungeon/list", DungeonQuests },
+			{ "/quest/list", QuestList },
+			{ "/quest/step", QuestStep },
+			{ "/dungeon/getstepdeck", QuestStep },
+			{ "/battlelog", BattleLog },
+			{ "/battlelog/dungeon", BattleLog },
+			{ "/battlelog/pvnlose", PvnLog },
+			{ "/battlelog/pvn", PvnLog },
+			{ "/battlelog/additionalgoodgenrequiz", r => Ok("Quiz", quizzes["quizzes"]) },
+			{ "/battlelog/additionalquiz", r => Ok("Quiz", quizzes["quizzes"]) },
+			{ "/item/continue", r => Ok("UserStatus", StatusReply()) },
+			{ "/item/usecrystal", r => Ok("UserStatus", StatusReply()) },
+			// guild and tournament
+			{ "/guild/info", GuildInfo },
+			{ "/pvn/matching", PvnMatching },
+			{ "/pvn/step", QuestStep },
+			{ "/pvneventranking/getranking", PvnRanking },
+			{ "/pvneventranking/gethistory", PvnHistory },
+			// cards
+			{ "/card/list", r => Ok("UserCard", new JArray(OwnedCards().Select(OwnedCard))) },
+			{ "/card/deckchange", DeckChange },
+			{ "/card/compo", CardCompo },
+			{ "/card/evolution", CardEvolve },
+			{ "/card/sell", CardSell },
+			{ "/card/newupdate", CardNewUpdate },
+			{ "/cardcollect/usercardcollectlist", PictBook },
+			{ "/cardcollect/usercompleterewardlist", r => Ok("CollectionRewards", cards["collectionRewards"]) },
+			// gacha, shop, presents, serial codes, daily bonuses
+			{ "/gacha/list", GachaList },
+			{ "/gacha/exe", GachaExe },
+			{ "/gacha/gacharetrydone", r => Ok() },
+			{ "/item/checkpurchaselimit", r => Ok("PurchaseStatus", shop["purchaseStatus"]) },
+			{ "/item/purchaseitemlist", r => Ok("ItemShp", shop["items"]) },
+			{ "/present/list", PresentList },
+			{ "/present/accept", PresentAccept },
+			{ "/serial/list", SerialList },
+			{ "/serial/input", SerialInput },
+			{ "/stamp/get", StampGet },
+			{ "/loginquiz/get", LoginQuiz },
+			{ "/loginquiz/result", LoginQuizResult },
+			{ "/loginquiz/rewardlist", LoginQuizRewards },
+			// friends and messages
+			{ "/friend/friendtop", r => Ok("FriendTopData", FriendTop()) },
+			{ "/friend/friendlist", FriendList },
+			{ "/friend/frienddetails", FriendDetail },
+			{ "/friend/friendselectlist", r => Candidates(null) },
+			{ "/friend/friendselectlistfromname", r => Candidates(r.Get("name")) },
+			{ "/friend/setfollow", Follow },
+			{ "/friend/deletefollow", Unfollow },
+			{ "/friend/greeting", Greeting },
+			{ "/Userboard/getusermessagelist", MessageTargets },
+			{ "/Userboard/getusermessagefromfriend", Messages },
+			{ "/Userboard/sendmessage", r => Ok() },
+			// social networks
+			{ "/sns/twfbevent", r => Ok() },
+			{ "/facebook/connect", r => Ok("facebookAccount", r.Get("facebookAccount")) },
+			{ "/facebook/disconnect", r => Ok() },
+			{ "/facebook/invite-check", r => Ok("facebookAccounts", string.Empty) },
+			{ "/facebook/invite", r => Ok("facebookAccounts", r.Get("facebookAccounts") ?? string.Empty) },
+		};
+	}
+
+	static JObject Load(string dataDir, string name)
+	{
+		return JObject.Parse(File.ReadAllText(Path.Combine(dataDir, name + ".json")));
+	}
+
+	/// <summary>The route for a path, or null. The client's version picks the key set of its reply.</summary>
+	public Func<Request, JObject> Find(string path)
+	{
+		Func<Request, JObject> route;
+		if (!table.TryGetValue(path, out route))
+		{
+			return null;
+		}
+		return request => {
+			int version;
+			shortKeys = int.TryParse(request.Version.Replace(".", string.Empty), out version) && version >= 109;
+			return route(request);
+		};
+	}
+
+	static JObject Ok(params object[] pairs)
+	{
+		JObject reply = new JObject { { R, 1 } };
+		for (int i = 0; i < pairs.Length; i += 2)
+		{
+			reply[(string)pairs[i]] = pairs[i + 1] as JToken ?? (pairs[i + 1] == null ? JValue.CreateNull() : JToken.FromObject(pairs[i + 1]));
+		}
+		return reply;
+	}
+
+	static JObject Error(int result, int result2)
+	{
+		return new JObject { { R, result }, { R2, result2 } };
+	}
+
+	static JToken FindBy(JToken list, string field, int value)
+	{
+		return list.FirstOrDefault(item => (int?)item[field] == value);
+	}
+
+	// ---- the player ----
+
+	JObject Status()
+	{
+		return (JObject)player["status"];
+	}
+
+	int UserId()
+	{
+		return (int)Status()["userId"];
+	}
+
+	/// <summary>UserStatus as sent: the stored one with the clock and the counts of this moment.</summary>
+	JObject StatusReply()
+	{
+		JObject status = (JObject)Status().DeepClone();
+		JObject now = new JObject { { "date", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } };
+		status["nowTime"] = now;
+		status["refreshedActionAt"] = now.DeepClone();
+		status["nowCard"] = OwnedCards().Count();
+		status["presentNum"] = player["presents"].Count();
+		status["followerNum"] = Users().Count(u => (bool)u["isFollower"]);
+		return status;
+	}
+
+	JObject Login()
+	{
+		return Ok("token", (string)player["token"], "userId", UserId(), "nHash", key);
+	}
+
+	/// <summary>Without a token the client is not registered (-2); with any token it is the player.</summary>
+	JObject CheckRegister(Request r)
+	{
+		if (r.Token.Length == 0)
+		{
+			return Error(-1, -2);
+		}
+		JObject reply = Ok("userId", UserId());
+		if (player["quizAccount"] != null)
+		{
+			reply["QuizUser"] = QuizUser();
+		}
+		return reply;
+	}
+
+	JObject CreateUser(Request r)
+	{
+		Status()["name"] = r.Get("name");
+		if (r.Get("birthday") != null)
+		{
+			Status()["birthday"] = new JObject { { "date", r.Get("birthday") + "-01 00:00:00" } };
+		}
+		int chosen = r.Int("chosenCardId");
+		if (chosen > 0)
+		{
+			((JArray)player["decks"][0]).Insert(0, AddCard(chosen));
+		}
+		return Login();
+	}
+
+	JObject QuizUser()
+	{
+		JObject account = (JObject)player["quizAccount"];
+		return new JObject {
+			{ "email", account["email"] }, { "secretQuestionType", account["secretQuestionType"] },
+			{ "secretQuestionAnswer", account["secretQuestionAnswer"] }, { "userId", UserId() }, { "guestId", UserId() },
+		};
+	}
+
+	JObject CreateQuizAccount(Request r)
+	{
+		player["quizAccount"] = new JObject {
+			{ "email", r.Get("email") }, { "password", r.Get("password") },
+			{ "secretQuestionType", r.Int("secretQuestionType") }, { "secretQuestionAnswer", r.Get("secretQuestionAnswer") },
+		};
+		return Ok();
+	}
+
+	JObject AuthQuizAccount(Request r)
+	{
+		JToken account = player["quizAccount"];
+		if (account == null || (string)account["email"] != r.Get("email") || (string)account["password"] != r.Get("password"))
+		{
+			return Error(-1, -1);
+		}
+		JObject reply = Login();
+		reply["QuizUser"] = QuizUser();
+		return reply;
+	}
+
+	JObject ChangeQuizPassword(Request r)
+	{
+		if (player["quizAccount"] != null)
+		{
+			player["quizAccount"]["password"] = Uri.UnescapeDataString(r.Get("newPassword") ?? string.Empty);
+		}
+		return Ok();
+	}
+
+	JObject ChangeQuizQuestion(Request r)
+	{
+		if (player["quizAccount"] != null)
+		{
+			player["quizAccount"]["secretQuestionType"] = r.Int("secretQuestionType");
+			player["quizAccount"]["secretQuestionAnswer"] = r.Get("secretQuestionAnswer");
+		}
+		return Ok();
+	}
+
+	JObject CheckUserAge(Request r)
+	{
+		if (Status()["birthday"].Type == JTokenType.Null)
+		{
+			return Ok();
+		}
+		return new JObject { { R, 3 }, { "AgeLimit", player["ageLimit"] } };
+	}
+
+	JObject SetUserAge(Request r)
+	{
+		Status()["birthday"] = new JObject { { "date", string.Format("{0:D4}-{1:D2}-01 00:00:00", r.Int("year"), r.Int("month")) } };
+		return Ok();
+	}
+
+	JObject SetFlags(Request r)
+	{
+		if (r.Get("parentPassFlag") != null)
+		{
+			Status()["isParentPassSet"] = Flag(r.Get("parentPassFlag"));
+		}
+		if (r.Get("stopperFlag") != null)
+		{
+			Status()["isStopperSet"] = Flag(r.Get("stopperFlag"));
+		}
+		return Ok();
+	}
+
+	static int Flag(string posted)
+	{
+		return posted == "1" || posted.ToLowerInvariant() == "true" ? 1 : 0;
+	}
+
+	JObject SetParentalPassword(Request r)
+	{
+		player["parentalPassword"] = string.IsNullOrEmpty(r.Get("newPassword")) ? r.Get("password") : r.Get("newPassword");
+		Status()["hasPPss"] = 1;
+		SetFlags(r);
+		return Ok("UserStatus", StatusReply());
+	}
+
+	JObject CheckParentalPassword(Request r)
+	{
+		if ((string)player["parentalPassword"] != r.Get("password"))
+		{
+			return Error(-1, -1);
+		}
+		return Ok("UserStatus", StatusReply());
+	}
+
+	/// <summary>/dataresponse?rt=…: one table per digit of rt (see DataRequestAction).</summary>
+	JObject DataResponse(Request r)
+	{
+		string rt = r.Get("rt") ?? string.Empty;
+		JObject reply = Ok();
+		if (rt.Contains("1"))
+		{
+			reply["BattleEnemies"] = new JArray { new JArray(enemies["enemies"].Select(e => Enemy((JObject)e))) };
+		}
+		if (rt.Contains("2"))
+		{
+			reply["Quiz"] = quizzes["quizzes"];
+		}
+		if (rt.Contains("3"))
+		{
+			reply["UserDeck"] = Deck((int)player["mainDeckNo"]);
+		}
+		if (rt.Contains("4"))
+		{
+			reply["World"] = world["worlds"];
+		}
+		if (rt.Contains("5"))
+		{
+			int worldId = r.Int("w");
+			reply["Area"] = new JArray(world["areas"].Where(a => worldId == 0 || (int)a["worldId"] == worldId));
+			reply["dungeon"] = world["dungeons"];
+			reply["banner"] = world["banners"];
+		}
+		if (rt.Contains("6"))
+		{
+			int areaId = r.Int("a");
+			reply["Stage"] = new JArray(world["stages"].Where(s => areaId == 0 || (int)s["areaId"] == areaId));
+			reply["CatMsgs"] = world["catMessages"];
+		}
+		if (rt.Contains("7"))
+		{
+			reply["CatMsgs"] = world["catMessages"];
+		}
+		if (rt.Contains("8"))
+		{
+			reply["UserStatus"] = StatusReply();
+		}
+		if (rt.Contains("9"))
+		{
+			reply["UserDecks"] = new JArray(Enumerable.Range(1, player["decks"].Count()).Select(Deck));
+			reply["mainDeckNo"] = player["mainDeckNo"];
+		}
+		return reply;
+	}
+
+	JObject TutorialCards(Request r)
+	{
+		int id = 0;
+		return Ok("UserCard", new JArray(world["tutorialCards"].Select(c => Keys(CardOf(new JObject { { "id", ++id }, { "cardId", c } })))));
+	}
+
+	JObject TutorialBattle(Request r)
+	{
+		return Ok("UserCard", Deck((int)player["mainDeckNo"]), "Enemies", new JArray(world["tutorialEnemies"].Select(id => Enemy(EnemyData((int)id)))));
+	}
+
+	// ---- cards ----
+
+	IEnumerable<JObject> OwnedCards()
+	{
+		return player["cards"].Cast<JObject>();
+	}
+
+	JObject Owned(int id)
+	{
+		return (JObject)FindBy(player["cards"], "id", id);
+	}
+
+	/// <summary>Adds a card of the given master card to the player and returns its id.</summary>
+	int AddCard(int cardId)
+	{
+		int id = OwnedCards().Max(c => (int)c["id"]) + 1;
+		JObject master = Master(cardId);
+		player["cards"].Last.AddAfterSelf(new JObject {
+			{ "id", id }, { "cardId", cardId }, { "level", 1 }, { "experience", 0 }, { "status", 0 },
+			{ "attack", master["minAttack"] }, { "health", master["minHealth"] }, { "maxLv", master["maxLv"] },
+		});
+		return id;
+	}
+
+	void RemoveCards(IEnumerable<int> ids)
+	{
+		foreach (int id in ids)
+		{
+			JToken card = Owned(id);
+			if (card != null)
+			{
+				card.Remove();
+			}
+			foreach (JArray deck in player["decks"])
+			{
+				deck.Where(c => (int)c == id).ToList().ForEach(c => c.Remove());
+			}
+		}
+	}
+
+	JObject Master(int cardId)
+	{
+		return (JObject)FindBy(cards["cards"], "cardId", cardId).DeepClone();
+	}
+
+	/// <summary>A master card as CardData.json2CardDataWithId reads it: the id is the card id.</summary>
+	JObject MasterCard(int cardId)
+	{
+		JObject card = Master(cardId);
+		card["id"] = cardId;
+		return Keys(card);
+	}
+
+	/// <summary>An owned card (the player's or a friend's) as UserDeckData reads it: the master card and its own values, the id as text.</summary>
+	JObject CardOf(JObject owned)
+	{
+		JObject card = Master((int)owned["cardId"]);
+		card.Merge(owned);
+		card["id"] = ((int)owned["id"]).ToString();
+		return card;
+	}
+
+	/// <summary>One of the player's cards, with its place in the main deck (0 when not in it).</summary>
+	JObject OwnedCard(JObject owned)
+	{
+		JObject card = CardOf(owned);
+		JArray main = (JArray)player["decks"][(int)player["mainDeckNo"] - 1];
+		card["deckOrder"] = main.Select(c => (int)c).ToList().IndexOf((int)owned["id"]) + 1;
+		return Keys(card);
+	}
+
+	JArray Deck(int deckNo)
+	{
+		return new JArray(player["decks"][deckNo - 1].Select(id => OwnedCard(Owned((int)id))));
+	}
+
+	JObject EnemyData(int id)
+	{
+		return (JObject)FindBy(enemies["enemies"], "id", id);
+	}
+
+	/// <summary>An enemy as EnemyData reads it: the master card of its look, and its own values.</summary>
+	JObject Enemy(JObject enemy)
+	{
+		JObject card = Master((int)enemy["cardId"]);
+		card.Merge(enemy);
+		return Keys(card);
+	}
+
+	/// <summary>The short key set for card, deck and enemy objects, when the client reads it.</summary>
+	JObject Keys(JObject card)
+	{
+		if (!shortKeys)
+		{
+			return card;
+		}
+		JObject renamed = new JObject();
+		foreach (JProperty property in card.Properties())
+		{
+			string name;
+			if (!ShortKeys.TryGetValue(property.Name, out name))
+			{
+				name = property.Name;
+				for (int i = 0; i < ShortPrefixes.GetLength(0); i++)
+				{
+					if (name.StartsWith(ShortPrefixes[i, 0]))
+					{
+						name = ShortPrefixes[i, 1] + name.Substring(ShortPrefixes[i, 0].Length);
+					}
+				}
+			}
+			renamed[name] = property.Value;
+		}
+		return renamed;
+	}
+
+	JObject DeckChange(Request r)
+	{
+		int deckNo = r.Int("deck");
+		player["decks"][deckNo - 1] = new JArray(r.Ids("udc"));
+		return Ok("decks", player["decks"], "mainDeckNo", player["mainDeckNo"]);
+	}
+
+	JObject CardCompo(Request r)
+	{
+		RemoveCards(r.Ids("usercardid"));
+		JObject card = OwnedCard(Owned(r.Int("baseusercardid")));
+		return Ok("money", Status()["money"], "CardCompo", new JArray(card), "UserCard", new JArray(card.DeepClone()), "LvUp", new JArray());
+	}
+
+	JObject CardEvolve(Request r)
+	{
+		RemoveCards(r.Ids("usercardid"));
+		JObject owned = Owned(r.Int("baseusercardid"));
+		int next = (int)Master((int)owned["cardId"])["nextEvoCardId"];
+		if (next > 0)
+		{
+			owned["cardId"] = next;
+		}
+		JObject card = OwnedCard(owned);
+		return Ok("money", Status()["money"], "CardEvolve", new JArray(card), "UserCard", new JArray(card.DeepClone()));
+	}
+
+	JObject CardSell(Request r)
+	{
+		List<int> ids = r.Ids("usercardid");
+		int sales = ids.Where(id => Owned(id) != null).Sum(id => (int)Master((int)Owned(id)["cardId"])["price"]);
+		RemoveCards(ids);
+		Status()["money"] = (int)Status()["money"] + sales;
+		return Ok("CardSell", new JArray(new JObject { { "sales", sales }, { "money", Status()["money"] } }));
+	}
+
+	/// <summary>Stores each card's posted status (protinfo); without it, flips the card's favourite mark.</summary>
+	JObject CardNewUpdate(Request r)
+	{
+		List<int> ids = r.Ids("usercardid");
+		List<int> statuses = r.Ids("protinfo");
+		JObject changed = new JObject();
+		for (int i = 0; i < ids.Count; i++)
+		{
+			JObject owned = Owned(ids[i]);
+			if (owned == null)
+			{
+				continue;
+			}
+			owned["status"] = i < statuses.Count ? statuses[i] : (int)owned["status"] ^ 2;
+			changed[ids[i].ToString()] = ((int)owned["status"]).ToString();
+		}
+		return Ok("UserCardStatus", changed);
+	}
+
+	JObject PictBook(Request r)
+	{
+		HashSet<int> owned = new HashSet<int>(OwnedCards().Select(c => (int)c["cardId"]));
+		JArray list = new JArray();
+		foreach (JObject master in cards["cards"])
+		{
+			int cardId = (int)master["cardId"];
+			JObject card = MasterCard(cardId);
+			card["maxLv"] = master["maxLv"];
+			card["cardCollectionId"] = cardId;
+			card["collectStatus"] = owned.Contains(cardId) ? 1 : 0;
+			list.Add(card);
+		}
+		return Ok("collectedCnt", owned.Count, "cardCollection", list, "recievedReward", new JArray());
+	}
+
+	// ---- quests and battles ----
+
+	JObject DungeonQuests(Request r)
+	{
+		int dungeonId = r.Int("evid");
+		return Ok("Quest", new JArray(world["dungeonQuests"].Where(q => (int)q["dungeonId"] == dungeonId)), "helpinfo", Helpers());
+	}
+
+	JObject QuestList(Request r)
+	{
+		int stageId = r.Int("Stage");
+		return Ok("Quest", new JArray(world["quests"].Where(q => (int)q["stageId"] == stageId)), "helpinfo", Helpers());
+	}
+
+	/// <summary>The friends who may help in a quest, as JsonManager reads "helpinfo".</summary>
+	JObject Helpers()
+	{
+		return new JObject { { "ver", "1" }, { "list", new JArray(Users().Select(u => new JObject { { "status", FriendData(u) }, { "card", FriendLeader(u) } })) } };
+	}
+
+	/// <summary>
+	/// The steps of a quest (story quest, event dungeon or tournament), as QuestStepData reads them: each step
+	/// with its quiz (a treasure's quiz, or an empty one for a battle) and a battle's enemies.
+	/// </summary>
+	JObject QuestStep(Request r)
+	{
+		JToken quest = r.Get("qdi") != null ? FindBy(world["dungeonQuests"], "qdi", r.Int("qdi"))
+			: r.Get("qsi") != null ? FindBy(world["quests"], "qsi", r.Int("qsi")) : guild["quest"];
+		JArray steps = new JArray();
+		foreach (JObject step in quest["steps"])
+		{
+			JObject sent = new JObject { { "type", step["type"] }, { "value", (int?)step["value"] ?? 0 }, { "dropenemyid", 0 } };
+			if (step["quiz"] != null)
+			{
+				sent["Quiz"] = new JArray(FindBy(quizzes["treasureQuizzes"], "id", (int)step["quiz"]));
+			}
+			else
+			{
+				sent["Quiz"] = new JArray(new JObject { { "id", 0 } });
+				sent["BattleEnemies"] = new JArray { new JArray(step["enemies"].Select(id => Enemy(EnemyData((int)id)))) };
+			}
+			steps.Add(sent);
+		}
+		// The deck the quest is played with becomes the main deck, as the client takes it.
+		if (r.Int("deck") > 0)
+		{
+			player["mainDeckNo"] = r.Int("deck");
+		}
+		int deckNo = (int)player["mainDeckNo"];
+		questOfStep[++lastStepId] = (JObject)quest;
+		JObject reply = Ok("stid", lastStepId, "QuestStep", steps, "UserDeck", Deck(deckNo), "Quiz", quizzes["quizzes"],
+			"UserStatus", StatusReply());
+		JToken helper = FindBy(friends["users"], "userId", r.Int("huid"));
+		if (helper != null)
+		{
+			reply["Helper"] = FriendLeader(helper);
+			reply["HelperStatus"] = UserStatusOf(helper);
+			reply["isHelperFollow"] = Following(r.Int("huid"));
+			reply["isHelperFollower"] = helper["isFollower"];
+		}
+		return reply;
+	}
+
+	JObject BattleLog(Request r)
+	{
+		JObject quest;
+		questOfStep.TryGetValue(r.Int("stid"), out quest);
+		JToken reward = quest != null && r.Get("questfinished") == "true" ? quest["reward"] : null;
+		JObject questReward = new JObject { { "exp", 0 }, { "money", 0 } };
+		if (reward != null)
+		{
+			questReward = (JObject)reward.DeepClone();
+			questReward["card"] = new JArray((reward["card"] ?? new JArray()).Select(id => MasterCard((int)id)));
+		}
+		return Ok("BattleResult", new JObject { { "QuestReward", questReward }, { "UserStatus", StatusReply() }, { "LvUp", new JArray() } });
+	}
+
+	JObject PvnLog(Request r)
+	{
+		JObject pvn = new JObject { { "user", guild["result"] }, { "matchUsers", new JArray(guild["opponents"].Select(PvnOpponentResult)) } };
+		pvn["user"]["pvninfo"] = guild["pvn"];
+		return Ok("BattleResult", new JObject {
+			{ "QuestReward", new JObject { { "exp", 0 }, { "money", 0 } } }, { "UserStatus", StatusReply() }, { "Pvn", pvn },
+			{ "LvUp", new JArray() },
+		});
+	}
+
+	JObject PvnOpponentResult(JToken opponent)
+	{
+		return new JObject {
+			{ "id", opponent["id"] }, { "pvnRank", opponent["pvnRank"] }, { "userId", opponent["userId"] },
+			{ "quizResult", string.Empty }, { "quizTime", string.Empty }, { "qScore", 0 }, { "tScore", 0 }, { "rank", opponent["id"] },
+		};
+	}
+
+	JObject GuildInfo(Request r)
+	{
+		JObject reply = Ok("Pvn", guild["pvn"], "UserStatus", StatusReply());
+		reply.Merge(guild["guildMaster"]);
+		return reply;
+	}
+
+	JObject PvnMatching(Request r)
+	{
+		JArray users = new JArray();
+		foreach (JObject opponent in guild["opponents"])
+		{
+			JObject user = (JObject)opponent.DeepClone();
+			JToken friend = FindBy(friends["users"], "userId", (int)opponent["userId"]);
+			user["leaderCard"] = FriendLeader(friend);
+			users.Add(user);
+		}
+		return Ok("rankUpComment", string.Empty, "matchUsers", users, "UserStatus", StatusReply());
+	}
+
+	JObject PvnRanking(Request r)
+	{
+		return Ok("eventInfo", guild["eventInfo"], "userRank", guild["userRank"], "rankings", guild["ranking"]);
+	}
+
+	JObject PvnHistory(Request r)
+	{
+		return Ok("totalRecords", guild["history"].Count(), "history", guild["history"]);
+	}
+
+	// ---- gacha, presents, serial codes, daily bonuses ----
+
+	JObject GachaList(Request r)
+	{
+		JArray list = new JArray(gacha["gachas"].Select(g => {
+			JObject sent = (JObject)g.DeepClone();
+			sent.Remove("cards");
+			return sent;
+		}));
+		return Ok("free", false, "Gacha", list, "Banner", gacha["banners"], "UserStatus", StatusReply(),
+			"GachaInfo", gacha["info"], "AdsCard", new JArray(gacha["adsCards"].Select(id => MasterCard((int)id))));
+	}
+
+	/// <summary>Gives the gacha's num cards, taken in turn from its list of cards.</summary>
+	JObject GachaExe(Request r)
+	{
+		JToken chosen = FindBy(gacha["gachas"], "id", r.Int("gachaid"));
+		if (chosen == null)
+		{
+			return new JObject { { R, -3 } };
+		}
+		JArray pool = (JArray)chosen["cards"];
+		JArray given = new JArray();
+		for (int i = 0; i < Math.Max(1, (int)chosen["num"]); i++)
+		{
+			JObject card = OwnedCard(Owned(AddCard((int)pool[gachaDraws++ % pool.Count])));
+			card["present"] = 0;
+			given.Add(card);
+		}
+		return Ok("GachaUserCard", given, "UserStatus", StatusReply(), "retryId", 0);
+	}
+
+	JObject PresentList(Request r)
+	{
+		JArray list = new JArray(player["presents"].Select(p => {
+			JObject sent = (JObject)p.DeepClone();
+			sent["userId"] = UserId();
+			if (p["card"] != null)
+			{
+				sent["card"] = MasterCard((int)p["card"]);
+			}
+			return sent;
+		}));
+		return Ok("Present", list, "pagemax", 1, "total", list.Count);
+	}
+
+	/// <summary>Takes the presents: each one leaves the box and its card, money, crystals or points go to the player.</summary>
+	JObject PresentAccept(Request r)
+	{
+		string[] counters = { null, "money", "crystal", "friendPoint" };
+		JArray states = new JArray();
+		foreach (int id in r.Ids("presentid"))
+		{
+			JToken present = FindBy(player["presents"], "id", id);
+			if (present == null)
+			{
+				continue;
+			}
+			int type = (int)present["type"];
+			if (type == 4)
+			{
+				AddCard((int)present["card"]);
+			}
+			else if (type > 0 && type < counters.Length)
+			{
+				Status()[counters[type]] = (int)Status()[counters[type]] + int.Parse((string)present["typeValue"]);
+			}
+			present.Remove();
+			states.Add(new JObject { { "status", 1 }, { "presentid", id } });
+		}
+		return Ok("State", states);
+	}
+
+	JObject SerialList(Request r)
+	{
+		return Ok("Serial", new JArray(bonus["serials"].Select(s => {
+			JObject sent = (JObject)s.DeepClone();
+			sent.Remove("code");
+			sent.Remove("present");
+			return sent;
+		})));
+	}
+
+	/// <summary>A right code puts its present in the box once; a used one answers -3, a wrong one -6.</summary>
+	JObject SerialInput(Request r)
+	{
+		JToken serial = FindBy(bonus["serials"], "id", r.Int("id"));
+		string code = Uri.UnescapeDataString(r.Get("code") ?? string.Empty);
+		if (serial == null || !string.Equals((string)serial["code"], code, StringComparison.OrdinalIgnoreCase))
+		{
+			return new JObject { { R, -6 } };
+		}
+		if (serial["used"] != null)
+		{
+			return new JObject { { R, -3 } };
+		}
+		serial["used"] = true;
+		JObject present = (JObject)serial["present"].DeepClone();
+		present["id"] = player["presents"].Select(p => (int)p["id"]).DefaultIfEmpty(0).Max() + 1;
+		((JArray)player["presents"]).Add(present);
+		return Ok();
+	}
+
+	/// <summary>The login stamp is given on the run's first ask; later asks answer stamp 0 (nothing today).</summary>
+	JObject StampGet(Request r)
+	{
+		JObject stamp = (JObject)bonus["stamp"];
+		if (bonus["stampGiven"] != null)
+		{
+			return Ok("stampOrder", 0);
+		}
+		bonus["stampGiven"] = true;
+		return Ok("stampOrder", stamp["stampOrder"], "stampDay", stamp["stampDay"], "stampGoAround", stamp["goAround"],
+			"stampPresent", new JArray(stamp["presents"].Select(p => {
+				JObject sent = (JObject)p.DeepClone();
+				if (p["cardMaster"] != null)
+				{
+					sent["cardMaster"] = MasterCard((int)p["cardMaster"]);
+				}
+				return sent;
+			})), "stampItemList", stamp["items"]);
+	}
+
+	JObject LoginQuiz(Request r)
+	{
+		JObject quiz = (JObject)bonus["loginQuiz"].DeepClone();
+		quiz["state"] = bonus["loginQuizAnswered"] != null ? 2 : 1;
+		return Ok("loginQuiz", quiz);
+	}
+
+	/// <summary>Keeps the answer: the quiz counts as answered, and a right answer adds to the total.</summary>
+	JObject LoginQuizResult(Request r)
+	{
+		bonus["loginQuizAnswered"] = true;
+		if ((r.Get("correct") ?? string.Empty).ToLowerInvariant() == "true")
+		{
+			bonus["correctAnswerTotal"] = (int)bonus["correctAnswerTotal"] + 1;
+		}
+		JObject reply = Ok("state", 2);
+		reply["loginQuizResult"] = new JObject { { "correctAnswerTotal", bonus["correctAnswerTotal"] } };
+		return reply;
+	}
+
+	JObject LoginQuizRewards(Request r)
+	{
+		return Ok("loginQuizRewards", bonus["loginQuizRewards"], "correctAnswerTotal", bonus["correctAnswerTotal"]);
+	}
+
+	// ---- friends ----
+
+	IEnumerable<JToken> Users()
+	{
+		return friends["users"];
+	}
+
+	bool Following(int userId)
+	{
+		return player["following"].Any(id => (int)id == userId);
+	}
+
+	/// <summary>A friend's leader card, as UserDeckData reads it.</summary>
+	JObject FriendLeader(JToken user)
+	{
+		return Keys(CardOf((JObject)user["leader"]));
+	}
+
+	/// <summary>A user as FriendData reads it.</summary>
+	JObject FriendData(JToken user)
+	{
+		JObject leader = Master((int)user["leader"]["cardId"]);
+		int userId = (int)user["userId"];
+		return new JObject {
+			{ "userId", userId }, { "level", user["level"] }, { "name", user["name"] }, { "appealComment", user["appealComment"] },
+			{ "greetingFlag", user["greetingFlag"] }, { "leaderCardImg", leader["smallImg"] }, { "leaderCardAttr", leader["attr"] },
+			{ "leaderCardRarity", leader["rarity"] }, { "isFollowing", Following(userId) }, { "isFollower", user["isFollower"] },
+			{ "noReadNum", friends["messages"].Count(m => (int)m["fromUserId"] == userId) }, { "status", user["status"] },
+		};
+	}
+
+	/// <summary>A user as UserStatusData reads it (another player's profile).</summary>
+	JObject UserStatusOf(JToken user)
+	{
+		return new JObject {
+			{ "userId", user["userId"] }, { "level", user["level"] }, { "experience", 0 }, { "name", user["name"] },
+			{ "appealComment", user["appealComment"] }, { "status", user["status"] }, { "birthday", null },
+		};
+	}
+
+	JObject FriendTop()
+	{
+		return new JObject {
+			{ "followNum", player["following"].Count() }, { "followMaxNum", friends["followMax"] },
+			{ "followerNum", Users().Count(u => (bool)u["isFollower"]) }, { "followerMaxNum", friends["followMax"] },
+			{ "messagePossibility", true },
+		};
+	}
+
+	/// <summary>?type=0 the users the player follows, ?type=1 the users who follow the player.</summary>
+	JObject FriendList(Request r)
+	{
+		bool followers = r.Int("type") == 1;
+		JArray list = new JArray(Users().Where(u => followers ? (bool)u["isFollower"] : Following((int)u["userId"])).Select(FriendData));
+		if (list.Count == 0)
+		{
+			return Error(1, -1);
+		}
+		return Ok(followers ? "Follower" : "Following", list, "maxPage", 1, "FriendTopData", FriendTop());
+	}
+
+	JObject FriendDetail(Request r)
+	{
+		int userId = r.Int("friendId");
+		JToken user = FindBy(friends["users"], "userId", userId);
+		JObject userData;
+		JObject status;
+		if (user == null)
+		{
+			JObject leader = Master((int)Owned((int)player["decks"][(int)player["mainDeckNo"] - 1][0])["cardId"]);
+			status = StatusReply();
+			userData = new JObject {
+				{ "id", UserId() }, { "status", status["status"] }, { "name", status["name"] }, { "appealComment", status["appealComment"] },
+				{ "leaderCardImg", leader["smallImg"] }, { "leaderCardAttr", leader["attr"] }, { "leaderCardRarity", leader["rarity"] },
+			};
+		}
+		else
+		{
+			JObject friend = FriendData(user);
+			status = UserStatusOf(user);
+			userData = new JObject {
+				{ "id", userId }, { "status", user["status"] }, { "name", user["name"] }, { "appealComment", user["appealComment"] },
+				{ "leaderCardImg", friend["leaderCardImg"] }, { "leaderCardAttr", friend["leaderCardAttr"] },
+				{ "leaderCardRarity", friend["leaderCardRarity"] }, { "greetingFlag", user["greetingFlag"] },
+			};
+		}
+		return Ok("User", userData, "UserStatus", status, "QuizRecord", new JArray(),
+			"BattleRecord", new JObject { { "userId", userId }, { "battleCount", 0 }, { "winCount", 0 } },
+			"PvnRecord", new JArray(), "userFollowingNum", player["following"].Count(), "following", Following(userId),
+			"followering", user != null && (bool)user["isFollower"], "messagePossibility", true,
+			"greetingFlag", user != null && (bool)user["greetingFlag"]);
+	}
+
+	/// <summary>Users to follow: those not followed yet, with the posted name in theirs when one is given.</summary>
+	JObject Candidates(string name)
+	{
+		JArray list = new JArray(Users().Where(u => !Following((int)u["userId"])
+			&& (name == null || ((string)u["name"]).IndexOf(Uri.UnescapeDataString(name), StringComparison.OrdinalIgnoreCase) >= 0))
+			.Select(FriendData));
+		return Ok("FriendSelectData", list, "pageMax", 1);
+	}
+
+	JObject Follow(Request r)
+	{
+		JArray options = new JArray();
+		foreach (int id in r.Ids("friendId"))
+		{
+			JToken user = FindBy(friends["users"], "userId", id);
+			if (user == null)
+			{
+				return Error(-1, -5);
+			}
+			if (!Following(id))
+			{
+				((JArray)player["following"]).Add(id);
+			}
+			options.Add(new JObject { { "friendId", id.ToString() }, { "isFollowing", true }, { "isFollower", user["isFollower"] }, { "isGreeting", user["greetingFlag"] } });
+		}
+		return Ok("UserStatus", StatusReply(), "FriendTopData", FriendTop(), "FriendOptionData", options);
+	}
+
+	JObject Unfollow(Request r)
+	{
+		foreach (int id in r.Ids("friendId"))
+		{
+			player["following"].Where(f => (int)f == id).ToList().ForEach(f => f.Remove());
+		}
+		return Ok("UserStatus", StatusReply(), "FriendTopData", FriendTop());
+	}
+
+	/// <summary>Cheers the listed friends: each is marked as cheered, and the points of the cheer are told.</summary>
+	JObject Greeting(Request r)
+	{
+		int cheered = 0;
+		foreach (int id in r.Ids("friendIdList"))
+		{
+			JToken user = FindBy(friends["users"], "userId", id);
+			if (user != null)
+			{
+				user["greetingFlag"] = true;
+				cheered++;
+			}
+		}
+		return Ok("pointTotal", cheered * (int)friends["cheerPoint"]);
+	}
+
+	JObject MessageTargets(Request r)
+	{
+		return Ok("UserMessageTargetList", new JArray(Users().Where(u => Following((int)u["userId"])).Select(FriendData)), "pageMax", 1);
+	}
+
+	JObject Messages(Request r)
+	{
+		int userId = r.Int("friendId");
+		JToken user = FindBy(friends["users"], "userId", userId);
+		JArray list = new JArray();
+		foreach (JObject message in friends["messages"].Where(m => (int)m["fromUserId"] == userId))
+		{
+			JObject friend = FriendData(user);
+			JObject sent = (JObject)message.DeepClone();
+			sent["fromName"] = user["name"];
+			sent["fromLevel"] = user["level"];
+			sent["leaderCardImg"] = friend["leaderCardImg"];
+			sent["leaderCardAttr"] = friend["leaderCardAttr"];
+			sent["leaderCardRarity"] = friend["leaderCardRarity"];
+			list.Add(sent);
+		}
+		return Ok("UserMessage", list, "pageMax", 1);
+	}
+}
