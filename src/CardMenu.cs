@@ -191,7 +191,7 @@ public class CardMenu : MonoBehaviour {
 		}else{
 			// The full tutorial unlocks deck building from CARDINTRODUCTION onward, inclusive; the
 			// simple card tutorial unlocks it at once.
-			if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>=EL_Singleton<PlayersStatus>.TUTORIAL_ID.CARDINTRODUCTION)
+			if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>=Consts.TUTORIAL_ID.CARDINTRODUCTION)
 				resultCheck = true;
 		}
 		return resultCheck;
@@ -202,7 +202,7 @@ public class CardMenu : MonoBehaviour {
 		if(EL_Singleton<PlayersStatus>.GetInstance().IsSimpleCardTutorial){
 			resultCheck = true;
 		}else{
-			if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>=EL_Singleton<PlayersStatus>.TUTORIAL_ID.DECHECK)
+			if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>=Consts.TUTORIAL_ID.DECHECK)
 				resultCheck = true;
 		}
 		return resultCheck;
@@ -211,14 +211,14 @@ public class CardMenu : MonoBehaviour {
 	private bool IsEvolOpen(){
 		bool resultCheck = false;
 		// Evolve and the album open strictly after TRIALEND and ignore the simple tutorial flag.
-		if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>EL_Singleton<PlayersStatus>.TUTORIAL_ID.TRIALEND)
+		if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>Consts.TUTORIAL_ID.TRIALEND)
 			resultCheck = true;
 		return resultCheck;
 	}
 
 	private bool IsPictBookOpen(){
 		bool resultCheck = false;
-		if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>EL_Singleton<PlayersStatus>.TUTORIAL_ID.TRIALEND)
+		if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>Consts.TUTORIAL_ID.TRIALEND)
 			resultCheck = true;
 		return resultCheck;
 	}
@@ -228,7 +228,7 @@ public class CardMenu : MonoBehaviour {
 		if(EL_Singleton<PlayersStatus>.GetInstance().IsSimpleCardTutorial){
 			resultCheck = true;
 		}else{
-			if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>=EL_Singleton<PlayersStatus>.TUTORIAL_ID.CRYSTALGET)
+			if(EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId ()>=Consts.TUTORIAL_ID.CRYSTALGET)
 				resultCheck = true;
 		}
 		return resultCheck;

@@ -170,7 +170,7 @@ public class GuildMenu : MonoBehaviour
 			
 			m_message.Text	= msg2;
 			
-			PvnTotalPresent	ptData = pvnEvData.totalData;
+			PvnEvData.TotalScore	ptData = pvnEvData.totalData;
 			if(ptData != null)
 			{
 				m_nextRewardText.text		= ptData.rewardText;

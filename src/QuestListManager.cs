@@ -364,7 +364,7 @@ public class QuestListManager : MonoBehaviour {
 
 	// ------------------- 内部クラス
 
-	private class QuestListCtrl {
+	public class QuestListCtrl {
 
 		public State state {
 			get {

@@ -713,8 +713,8 @@ public class QuizManager : EL_Singleton<QuizManager> {
 					return;
 				}
 			}
-			if(question != null && question.GetCorrectState () != Quiz.CorrectState.Wait)
-				OnAnswerReaction(question.GetCorrectState () == Quiz.CorrectState.Correct);
+			if(question != null && question.GetCorrectState () != Quiz.Answers.CorrectState.Unsettled)
+				OnAnswerReaction(question.GetCorrectState () == Quiz.Answers.CorrectState.Correct);
 			break;
 		case State.Correct:
 			isAnswered = true;

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// シングルトン基底クラス
+/// The live component of T in the scene. It registers itself when it wakes, so a caller that
+/// instantiates a view can call GetInstance() in the same frame; GetInstance() is null while there
+/// is none, or once it has been destroyed.
+/// </summary>
+public class EL_Singleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	private static T s_instance;
+
+	public static T GetInstance()
+	{
+		return (s_instance == null) ? null : s_instance;
+	}
+
+	protected void Awake()
+	{
+		s_instance = this as T;
+		Initialize();
+	}
+
+	/// <summary>
+	/// 初期化（Singletonクラス用）
+	/// インスタンス作成後、１回だけ呼ばれる
+	/// </summary>
+	protected virtual void Initialize()
+	{
+	}
+}
