@@ -83,7 +83,7 @@ public class GoogleAccountAuthAction : AbstractNetworkAction
         // The Google user stays null when the response has no such field, even on success.
         if(jsonObject.HasField("GoogleUser")) {
             googleUser = new AdvancedUserData();
-            googleUser.type = (int)AccountTypes.TYPE_GOOGLE;
+            googleUser.type = AdvancedUserData.ADVANCEDUSER_GOOGLE;
             googleUser.json2Data(jsonObject.GetField("GoogleUser"));
         }
 

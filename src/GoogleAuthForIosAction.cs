@@ -89,7 +89,7 @@ public class GoogleAuthForIosAction : AbstractNetworkAction
         if (jsonObject.HasField("GoogleUser"))
         {
             googleUser = new AdvancedUserData();
-            googleUser.type = (int)AccountTypes.TYPE_GOOGLE;
+            googleUser.type = AdvancedUserData.ADVANCEDUSER_GOOGLE;
             googleUser.json2Data(jsonObject.GetField("GoogleUser"));
         }
 

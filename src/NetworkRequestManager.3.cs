@@ -506,6 +506,14 @@ public partial class NetworkRequestManager
         gameObject.StartCoroutine(responseWaitTask);
     }
 
+    /// <summary>
+    /// Posts hash 0, as the card edit screen does.
+    /// </summary>
+    public void requestUserCardList(int userId, UserCardListDelegate _userCardListDelegate)
+    {
+        requestUserCardList(userId, 0, _userCardListDelegate);
+    }
+
     public void recieveUserCardList(int result, ArrayList userCardList)
     {
         if(this.userCardListDelegate != null)

@@ -387,6 +387,10 @@ public partial class NetworkRequestManager {
 		requestImagesByPath(imagePathArray.ToArray(), recievedAllTextures, reqRetryCnt);
 	}
 
+	public void requestImagesByPath(List<string> imagePathArray, RecievedAllTextures recievedAllTextures, REQUEST_CONNECTION_CONDITION condition) {
+		requestImagesByPath(imagePathArray.ToArray(), recievedAllTextures);
+	}
+
 	/// <summary>
 	/// Like requestImageData, but collects the textures into an array by index. After the per-image
 	/// retries run out, a slot gets the dummy texture instead. An empty array reports -20000 with a
@@ -622,6 +626,10 @@ public partial class NetworkRequestManager {
 		} else { //<-キャッシュがすでにあった場合
 			onFinished(2);
 		}
+	}
+
+	public void requestCacheImagesByPath(string[] imagePathArray, ImageCacheFinished onFinished, REQUEST_CONNECTION_CONDITION condition) {
+		requestCacheImagesByPath(imagePathArray, onFinished);
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class NetworkRequestManager
+public partial class NetworkRequestManager
 {
     public delegate void WorldDataDelegate(int result, ArrayList worldDataList);
     public delegate void StageDataListDelegate(int result, ArrayList stageDataList);

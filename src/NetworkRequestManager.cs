@@ -32,6 +32,21 @@ public partial class NetworkRequestManager {
 	public const int NETWORKREQUESTSTATUS_DECRYPTIONERROR = -80000;
 	public const int NETWORKREQUESTSTATUS_NULL_EXCEPTION = -50001;
 	public const int NETWORKREQUESTSTATUS_CHECKSUMERROR_EXCEPTION = -80001;
+
+	/// <summary>
+	/// Step and crystal replies that the callers answer with a dialog of their own.
+	/// </summary>
+	public enum NETWORK_REQ_RESPONSE {
+		ERROR_NO_CRYSTAL = -1,
+		ERROR_DECK_COST = -2,
+	}
+
+	/// <summary>
+	/// How a batch of images is loaded. FAST starts every download at once.
+	/// </summary>
+	public enum REQUEST_CONNECTION_CONDITION {
+		FAST,
+	}
 	
 	/// <summary>
 	/// NetworkRequestManagerのインスタンス
