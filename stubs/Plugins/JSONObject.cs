@@ -84,9 +84,7 @@ public class JSONObject
 	}
 
 	public void AddField(string name, int val) { AddField(name, Number(val)); }
-	public void AddField(string name, long val) { AddField(name, Number(val)); }
 	public void AddField(string name, float val) { AddField(name, Number(val)); }
-	public void AddField(string name, double val) { AddField(name, Number(val)); }
 
 	public void AddField(string name, bool val)
 	{
