@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Type = Cards.Type;
-using Mix = Cards.Mix;
-using Miracle = Cards.Miracle;
+//using Type = Cards.Type;
+//using Mix = Cards.Mix;
+//using Miracle = Cards.Miracle;
 
 public partial class CardManager : EL_Singleton<CardManager>
 {

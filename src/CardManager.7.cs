@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Text;
 
 using UnityEngine;
-using SoundManager;
-using MacroSpace;
+//using SoundManager;
+//using MacroSpace;
 
 public partial class CardManager : EL_Singleton<CardManager>
 {

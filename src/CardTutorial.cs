@@ -1,5 +1,5 @@
 using UnityEngine;
-using Consts;
+using static Consts;
 
 /// <summary>
 /// Singleton that steps the card-screen tutorial. Update polls the power-up sub-steps, and
