@@ -1,8 +1,141 @@
-// The start (see README). Filled by its own issue.
-static class Program
+// The start: plays the engine's part for the game, as Unity did, and no more (see README, "Start").
+//
+//   Host.exe [--data DIR] SERVER_URL [COMMANDS_FILE]
+//
+// It sets the engine stand-in's folders (Resources beside the program; the data folder DIR, default Data
+// beside the program, where the saved settings are kept), points the game at the game server
+// (Game.SaveData HOST_URL and IMAGE_HOST_URL = SERVER_URL), loads the start view (the scene: GameManager
+// and the other scene objects) and runs frames. Then it reads typed commands, one a line, from the file or
+// from standard input:
+//   tap NAME       a touch on the active object of that name ("Parent/Child" tells them apart), or a click
+//                  on the OnGUI control with that label
+//   type TEXT      types the text into the on-screen keyboard and confirms it
+//   back           the back key
+//   wait SECONDS   runs the game for that long
+//   screen         prints what the screen shows
+//   quit           ends the game (OnApplicationQuit)
+// The end of the input is a quit too; the commands of a file are echoed ("> tap Next"). The game's log goes
+// to standard error, the screen to standard output.
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public class Host
 {
+	// The start view: the scene that Unity loaded first.
+	public const string StartView = "Scenes/Main";
+
+	// How long a tap, a typed text or the back key runs the game: the touch begins in one frame and ends in
+	// the next, and what it starts (a fade, a dialog opening) is seen after that.
+	const float CommandTime = 0.1f;
+
+	readonly string m_Server;
+	readonly TextWriter m_Out;
+
+	public Host(string server, string dataPath, TextWriter output)
+	{
+		m_Server = server.TrimEnd('/');
+		m_Out = output;
+		EngineHost.ResourcesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
+		EngineHost.DataPath = dataPath;
+	}
+
+	// Points the game at the server, loads the start view and runs its first frame.
+	public void Start()
+	{
+		// Game.SaveData keeps its keys in CryptoPrefs under the names of Game.SaveData.Key.
+		CryptoPrefs.SetString("HOST_URL", m_Server);
+		CryptoPrefs.SetString("IMAGE_HOST_URL", m_Server);
+		CryptoPrefs.Save();
+		UnityEngine.Object.Instantiate(Resources.Load(StartView));
+		EngineLoop.Step();
+	}
+
+	// Runs one command; false once the game has ended.
+	public bool Command(string line)
+	{
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#")) return true;
+		int space = line.IndexOf(' ');
+		string verb = space < 0 ? line : line.Substring(0, space);
+		string rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+		switch (verb)
+		{
+		case "tap":
+			if (!EngineHost.Tap(rest)) m_Out.WriteLine("nothing to tap: " + rest);
+			EngineLoop.Run(CommandTime);
+			break;
+		case "type":
+			if (!EngineHost.Type(rest)) m_Out.WriteLine("no keyboard open");
+			EngineLoop.Run(CommandTime);
+			break;
+		case "back":
+			EngineHost.Back();
+			EngineLoop.Run(CommandTime);
+			break;
+		case "wait":
+			float seconds;
+			if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) EngineLoop.Run(seconds);
+			else m_Out.WriteLine("wait SECONDS");
+			break;
+		case "screen":
+			m_Out.Write(EngineHost.ScreenText());
+			m_Out.WriteLine("--");
+			break;
+		case "quit":
+			Quit();
+			return false;
+		default:
+			m_Out.WriteLine("commands: tap NAME, type TEXT, back, wait SECONDS, screen, quit");
+			break;
+		}
+		m_Out.Flush();
+		return true;
+	}
+
+	// Runs the commands of the input to its end or to quit; echo prints each command before what it shows.
+	public void Run(TextReader input, bool echo)
+	{
+		string line;
+		while ((line = input.ReadLine()) != null)
+		{
+			if (echo && line.Trim().Length > 0) m_Out.WriteLine("> " + line.Trim());
+			if (!Command(line)) return;
+		}
+		Quit();
+	}
+
+	public void Quit()
+	{
+		EngineLoop.Quit();
+		PlayerPrefs.Save();
+	}
+
 	static int Main(string[] args)
 	{
+		string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+		int at = 0;
+		if (args.Length >= 2 && args[0] == "--data")
+		{
+			data = Path.GetFullPath(args[1]);
+			at = 2;
+		}
+		if (args.Length - at < 1 || args.Length - at > 2)
+		{
+			Console.Error.WriteLine("usage: Host.exe [--data DIR] SERVER_URL [COMMANDS_FILE]");
+			return 2;
+		}
+		Host host = new Host(args[at], data, Console.Out);
+		host.Start();
+		if (args.Length - at == 2)
+		{
+			using (TextReader commands = File.OpenText(args[at + 1])) host.Run(commands, true);
+		}
+		else
+		{
+			host.Run(Console.In, false);
+		}
 		return 0;
 	}
 }
