@@ -1,0 +1,23 @@
+#!/usr/bin/env bash
+# The start (see README, "Start"): builds what is out of date, starts the game server stand-in on a free port of
+# 127.0.0.1, and the host pointed at it. The host reads the typed commands from standard input, or from the
+# file given; the game's data folder (its saved settings, so the registered player) is host/bin/Data, or the
+# folder in $DATA. The server stops when the host has quit: its standard input closes.
+#   host/start.sh [COMMANDS_FILE]
+set -e
+cd "$(dirname "$0")/.."
+HOST=host/bin/Debug/net48/Host.exe
+SERVER=stubs/GameServer/bin/Debug/net48/GameServer.exe
+if [ ! -f "$HOST" ] || [ ! -f "$SERVER" ] || [ -n "$(find src host stubs -newer "$HOST" -type f ! -path '*/bin/*' ! -path '*/obj/*' -print -quit)" ]; then
+	dotnet build host/Host.csproj -nologo -v:q -clp:NoSummary >&2
+	dotnet build stubs/GameServer/GameServer.csproj -nologo -v:q -clp:NoSummary >&2
+	touch "$HOST"
+fi
+PORT=${PORT:-8080}
+while (echo >"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null; do PORT=$((PORT + 1)); done
+coproc SERVER_PROC { exec mono "$SERVER" "$PORT" src/Resources/Settings/Network.json; }
+read -r LISTENING <&"${SERVER_PROC[0]}"
+echo "$LISTENING" >&2
+mono "$HOST" --data "${DATA:-host/bin/Data}" "http://127.0.0.1:$PORT" "$@"
+exec {SERVER_PROC[1]}>&-
+wait
