@@ -107,8 +107,7 @@ public class LoginBonusCtrl : MonoBehaviour {
 				m_stampGoAround = stampGoAround;
 				m_isItemPresent = true;
 
-				// bootLoginBonus is a plain void method, not an IEnumerator.
-				StartCoroutine("bootLoginBonus");
+				bootLoginBonus();
 
 			}else{
 				// A zero stamp order means no bonus today, so the screen closes at once without
