@@ -631,16 +631,6 @@ public partial class Card :  Character {
 		_attackNum = 1;
 	}
 
-	public enum AttackType
-	{
-		Single,
-		All,
-		Rush,
-		AttributeCritical,
-		AttributeCriticalRush,
-		BreedCritical,
-	}
-
 	public void SetupAnswerSkill()
 	{
 		_isValidAnswerSkill = true;

@@ -819,16 +819,6 @@ public partial class Card: Character
 
 	private partial class SpecialSkill_PartyHPReduceAttack : SpecialSkill_Base
 	{
-		private enum AttackState
-		{
-			None,
-			Attack,
-			AttackWait,
-			Damage,
-			DamageWait,
-			Finished,
-		}
-
 		private GameObject smoke = null;
 		private float attackCounter = 0.5f;
 		private AttackState attackState = AttackState.None;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ex2D;
+//using ex2D;
 using System;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Consts;
+using static Consts;
 
 /// <summary>
 /// Singleton that drives the card-editing tutorial: scripted talks gated on the player's tutorial

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Linq;
-using Consts;
+using static Consts;
 
 public class EditDeckScene : EL_Singleton<EditDeckScene>
 {

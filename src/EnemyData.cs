@@ -1,5 +1,5 @@
 using UnityEngine;
-using ex2D;
+//using ex2D;
 using System;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using Consts;
+using static Consts;
 
 public class GachaMenu : MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Consts;
+using static Consts;
 
 /// <summary>
 /// 各カードに付随するランキング処理のコールプログラム

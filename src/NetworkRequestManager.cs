@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using UnityEngine;
-using ex2D;
+//using ex2D;
 //using MiniJSON;
 
 /// <summary>

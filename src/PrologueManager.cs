@@ -1,5 +1,5 @@
 using UnityEngine;
-using CommonDialog;
+//using CommonDialog;
 
 /// <summary>
 /// Runs the opening: story, then the prologue talk with name, agreement and starter-card steps,

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.IO;
-using TalkManager_Status;
+//using TalkManager_Status;
 
 public class TalkEventCheck : MonoBehaviour {
 	private string m_FileName;

@@ -220,7 +220,7 @@ public class TalkManager : EL_Singleton< TalkManager >
         OpenWindow();
 
         // Swipe input is turned off for the length of the conversation and turned back on in Exit.
-        ex2d.EX2D_SwipeController.SetEnable(false, gameObject);
+        EX2D_SwipeController.SetEnable(false, gameObject);
     }
 
     public void OpenWindow()
@@ -288,7 +288,7 @@ public class TalkManager : EL_Singleton< TalkManager >
 					}
 					
 					GameObject.Destroy( gameObject );
-                    ex2d.EX2D_SwipeController.SetEnable(true, gameObject);
+                    EX2D_SwipeController.SetEnable(true, gameObject);
 				} );
 			}
 			else
@@ -298,7 +298,7 @@ public class TalkManager : EL_Singleton< TalkManager >
 					onCloseCompleteDelegte();
 				}
 				GameObject.Destroy( gameObject );
-                ex2d.EX2D_SwipeController.SetEnable(true, gameObject);
+                EX2D_SwipeController.SetEnable(true, gameObject);
 			}
 		}
         CloseWindow();
@@ -959,7 +959,7 @@ public class TalkManager : EL_Singleton< TalkManager >
     }
 
     //失敗したらイベント次に行ってた処理
-    void OnPressed(ex2d.EX2D_Button button)
+    void OnPressed(EX2D_Button button)
     {
         // A real tap while fast mode is on only switches back to normal speed. It neither skips
         // nor advances the text.
@@ -984,7 +984,7 @@ public class TalkManager : EL_Singleton< TalkManager >
 
 
     //スキップボタン押されたとき　記入
-    void OnSkipPressed_us(ex2d.EX2D_Button button)
+    void OnSkipPressed_us(EX2D_Button button)
     {
         if (isAutoTextSkip)
         {

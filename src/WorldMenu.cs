@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Game.World.Event;
+using static Game.World.Event;
 
 public class WorldMenu : MonoBehaviour
 {

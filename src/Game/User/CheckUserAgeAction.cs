@@ -1,5 +1,5 @@
 using System;
-using Game.UI;
+//using Game.UI;
 
 namespace Game.User {
 		public class Info
