@@ -72,7 +72,7 @@ public class AdvancedInputGoogle : MonoBehaviour
 		{
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			string	dialogText	= Utils.MakeAccountEmptyErrorText_us(true);
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)Dialog.DIALOG_BUTTON.OK, null, dialogText);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, null, dialogText);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 				(int result) =>
@@ -85,7 +85,7 @@ public class AdvancedInputGoogle : MonoBehaviour
 			// The chosen account is kept for the request callback and the success save.
 			this.m_GoogleAccount = this.m_GoogleAccounts[this.m_GoogleAccountSelect.SelectedIndex];
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)Dialog.DIALOG_BUTTON.OK_CANCEL, null,  string.Format(GameString.GetString("ADVANCED_GOOGLE_RG_CONFIRM"), this.m_GoogleAccount.name));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_YESNO, null,  string.Format(GameString.GetString("ADVANCED_GOOGLE_RG_CONFIRM"), this.m_GoogleAccount.name));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 				(int result) =>
@@ -115,7 +115,7 @@ public class AdvancedInputGoogle : MonoBehaviour
 			EL_Singleton<PlayersStatus>.GetInstance().SetAdvancedUserInfo(data);
 
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)Dialog.DIALOG_BUTTON.OK,
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK,
 					null,
 					GameString.GetString("ADVANCED_GOOGLE_RG_SUCCESS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -128,7 +128,7 @@ public class AdvancedInputGoogle : MonoBehaviour
 		else
 		{
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)Dialog.DIALOG_BUTTON.OK,
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK,
 					null,
 					GameString.GetString("ADVANCED_GOOGLE_RG_FAILED"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);

@@ -120,7 +120,7 @@ public class AdvancedInputGooglePassword : MonoBehaviour
             // asterisk stands for one character.
             if(m_TextPassword.Text.Length < 6) {
                 Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
                     ChangeState(STATE.MAIN);
@@ -131,7 +131,7 @@ public class AdvancedInputGooglePassword : MonoBehaviour
             // パスワードとパスワード再入力が等しくない場合、
             if(m_Password.CompareTo(m_Password2) != 0) {
                 Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
                     ChangeState(STATE.MAIN);
@@ -157,7 +157,7 @@ public class AdvancedInputGooglePassword : MonoBehaviour
         // positive counts as success.
         if(result < 0) {
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_PASSWORD_GOOGLE_FAILED"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_PASSWORD_GOOGLE_FAILED"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) => {
                 ChangeState(STATE.MAIN);
@@ -173,7 +173,7 @@ public class AdvancedInputGooglePassword : MonoBehaviour
 
             // 完了ダイアログ表示
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_PASSWORD_GOOGLE_SUCCESS"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_PASSWORD_GOOGLE_SUCCESS"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) => {
                 // アダブレMenu画面へ戻る

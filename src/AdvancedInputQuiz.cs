@@ -167,7 +167,7 @@ public class AdvancedInputQuiz : MonoBehaviour
             if(m_TextMail.Text.Length <= 0) {
                 Instantiate(Resources.Load("Prefabs/System/Dialog"));
                 string msg_text = Utils.MakeAccountEmptyErrorText_us( ! m_IsChild );
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, msg_text);
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, msg_text);
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
                     ChangeState(STATE.MAIN);
@@ -179,7 +179,7 @@ public class AdvancedInputQuiz : MonoBehaviour
                 Instantiate(Resources.Load("Prefabs/System/Dialog"));
                 string msg_text = string.Empty;
                 msg_text = MakeErrorText_us(GameString.GetString("ADVANCED_ERROR_MAIL_MIN"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, msg_text);
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, msg_text);
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
                     ChangeState(STATE.MAIN);
@@ -190,7 +190,7 @@ public class AdvancedInputQuiz : MonoBehaviour
 
             if(m_TextPassword.Text.Length < 6) {
                 Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD"));
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
                     ChangeState(STATE.MAIN);
@@ -201,7 +201,7 @@ public class AdvancedInputQuiz : MonoBehaviour
             // パスワードとパスワード再入力が等しくない場合、
             if(m_Password.CompareTo(m_Password2) != 0) {
                 Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
                     ChangeState(STATE.MAIN);
@@ -212,7 +212,7 @@ public class AdvancedInputQuiz : MonoBehaviour
             // 質問未入力チェック
             if(m_SecretQuestion.SelectedIndex == -1) {
                 Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_SECRET_Q"));
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_SECRET_Q"));
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
                     ChangeState(STATE.MAIN);
@@ -223,7 +223,7 @@ public class AdvancedInputQuiz : MonoBehaviour
             // 回答入力チェック
             if(m_TextSecretAnswer.Text.Length == 0) {
                 Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_SECRET_A"));
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_SECRET_A"));
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
                     ChangeState(STATE.MAIN);
@@ -247,7 +247,7 @@ public class AdvancedInputQuiz : MonoBehaviour
     {
         if(result == 2) {   // 登録済みの場合は2が返る。
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_ALREADY"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_ALREADY"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) => {
                 ChangeState(STATE.MAIN);
@@ -256,7 +256,7 @@ public class AdvancedInputQuiz : MonoBehaviour
         else if(result == -4) {
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
             string msg_text = MakeErrorText_us(GameString.GetString("ADVANCED_ERROR_INVALID_MAIL"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, msg_text);
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, msg_text);
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) => {
                 ChangeState(STATE.MAIN);
@@ -264,7 +264,7 @@ public class AdvancedInputQuiz : MonoBehaviour
         }
         else if(result == -5) {
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR_INVALID_PASSWORD"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR_INVALID_PASSWORD"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) => {
                 ChangeState(STATE.MAIN);
@@ -273,7 +273,7 @@ public class AdvancedInputQuiz : MonoBehaviour
         else if(result == -7) {
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
             string msg_text = MakeErrorText_us(GameString.GetString("ADVANCED_ERROR_ALREADY_MAIL"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, msg_text);
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, msg_text);
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) => {
                 ChangeState(STATE.MAIN);
@@ -281,7 +281,7 @@ public class AdvancedInputQuiz : MonoBehaviour
         }
         else if(result < 0) {
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_ERROR"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_ERROR"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) => {
                 ChangeState(STATE.MAIN);
@@ -295,7 +295,7 @@ public class AdvancedInputQuiz : MonoBehaviour
 
             // 完了ダイアログ表示
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK, null, GameString.GetString("ADVANCED_OK"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("ADVANCED_OK"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((_result) => {
                 // アダブレMenu画面へ戻る

@@ -170,7 +170,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_ERROR_PASSWORD"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -182,7 +182,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_ERROR_PASSWORD"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -194,7 +194,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -225,7 +225,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour
 			// 처리 오류
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_PASSWORD_CHANGE_FAILED"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -238,7 +238,7 @@ public class AdvancedPasswordChangeGoogle : MonoBehaviour
 			// 처리 성공
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_PASSWORD_CHANGE_SUCCESS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);

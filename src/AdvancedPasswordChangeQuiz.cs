@@ -164,7 +164,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_ERROR_PASSWORD"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -176,7 +176,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_ERROR_PASSWORD"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -188,7 +188,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -219,7 +219,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour
 			// 처리 오류
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_PASSWORD_CHANGE_FAILED"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -232,7 +232,7 @@ public class AdvancedPasswordChangeQuiz : MonoBehaviour
 			// 처리 성공
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_PASSWORD_CHANGE_SUCCESS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);

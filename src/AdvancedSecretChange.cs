@@ -98,7 +98,7 @@ public class AdvancedSecretChange : MonoBehaviour
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_ERROR_SECRET_Q"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -111,7 +111,7 @@ public class AdvancedSecretChange : MonoBehaviour
 		{
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_ERROR_SECRET_A"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -140,7 +140,7 @@ public class AdvancedSecretChange : MonoBehaviour
 			// 처리 오류
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_SECRET_Q_CHANGE_FAILED"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -153,7 +153,7 @@ public class AdvancedSecretChange : MonoBehaviour
 			// 처리 성공
 			Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_TYPE.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("ADVANCED_SECRET_Q_CHANGE_SUCCESS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);

@@ -298,7 +298,7 @@ public class ConfigManager : EL_Singleton<ConfigManager>
 			string title = GameString.GetString("STOPPER_TITLE");
 			string message = GameString.GetString("STOPPER_OFF");
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DialogType.ONE_BUTTON, title, message);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, message);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => SetStopperOptionSettingCompleteDelegate_OK(result));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 
@@ -311,7 +311,7 @@ public class ConfigManager : EL_Singleton<ConfigManager>
 			// On failure the button sprites are redrawn from the unchanged flag. Closing the error
 			// dialog still runs the same OK handler, so IsRequest and the back button are released
 			// on both paths.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DialogType.ONE_BUTTON, status, (int result) => SetStopperOptionSettingCompleteDelegate_OK(result));
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, (int result) => SetStopperOptionSettingCompleteDelegate_OK(result));
 			ButtonItemChange();
 		}
 	}
@@ -443,7 +443,7 @@ public class ConfigManager : EL_Singleton<ConfigManager>
 			// same method as the callback. IsRequest stays true and the back button stays disabled
 			// until a call returns status >= 0. The loop keeps retrying for as long as the request
 			// fails.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DialogType.ONE_BUTTON, status, (int result) => {EL_Singleton<PlayersStatus>.GetInstance().NetworkRequest_UserStatusData(new PlayersStatus.OnUserStatusDataCompleteDelegate(this.DelegateUserStatus));});
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, (int result) => {EL_Singleton<PlayersStatus>.GetInstance().NetworkRequest_UserStatusData(new PlayersStatus.OnUserStatusDataCompleteDelegate(this.DelegateUserStatus));});
 		}
 		else
 		{
@@ -471,7 +471,7 @@ public class ConfigManager : EL_Singleton<ConfigManager>
 			string title = GameString.GetString("SAFETY_TITLE");
 			string message = GameString.GetString("STOPPER_DIALOG_INFOMATION");
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DialogType.ONE_BUTTON, title, message);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, message);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onSafetyDelegate_OK);
 		}
@@ -632,7 +632,7 @@ public class ConfigManager : EL_Singleton<ConfigManager>
 	{
 		if(IsRequest) return;
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DialogType.TWO_BUTTON, null, GameString.GetString("SYS_CACHE_CLEAR_WARNING"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("SYS_CACHE_CLEAR_WARNING"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( (int result) => {
 			// Result 1 is the confirm button of the two-button dialog. Any other result leaves the
@@ -644,7 +644,7 @@ public class ConfigManager : EL_Singleton<ConfigManager>
 				// rather than emptied.
 				EL_Singleton<PlayersStatus>.GetInstance().ProductPriceDic = null;
 				Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DialogType.ONE_BUTTON, null, GameString.GetString("SYS_CACHE_CLEAR_COMPLETED"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("SYS_CACHE_CLEAR_COMPLETED"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			}
 		});

@@ -507,13 +507,13 @@ public class EX2D_GUIController : EL_Singleton<EX2D_GUIController>
     {
         // ダイアログ表示
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogInfo.DialogType.BUTTON_YES_NO,
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( (int)DialogManager.TYPE_YESNO,
             GameString.GetString("SYS_SOFTWARE_RESET_TITLE"),
             GameString.GetString("SYS_SOFTWARE_RESET") );
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
             result => {
-                if ( result == (int)DialogButton.YES ) {
+                if ( result == (int)DialogManager.RESULT_YES ) {
                     // Restore the original GUI camera before the scene change so a temporary
                     // camera set through SetGUICamera doesn't carry over.
                     ResetGUICamera();

@@ -301,7 +301,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 	
 	void OnFinishRequestCardInfo( int result , System.Collections.ArrayList list ){
 		if( result < 0 ) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog( dialogParam:2, networkResult:result, onSelectedAny:(_result) => {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog( type:2, errorCode:result, onCompleteHandle:(_result) => {
 				if(_result == 0) {
 					GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				} else {
@@ -380,7 +380,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 	
 	private void CardNewTagUpdateComplete_us(int result, System.Collections.Generic.Dictionary<string, string> userCardStatusList) {
 		if(result < 0) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(dialogParam:2, networkResult:result, onSelectedAny:(_result) => {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(type:2, errorCode:result, onCompleteHandle:(_result) => {
                      if(_result == 0) {
 						 GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                      } else {
@@ -557,7 +557,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 
 	void OnFinishRequestImageSmallTexture(int status, Texture2D[] textures) {
 		if( status < 0 ) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog( dialogParam:2, networkResult:status, onSelectedAny:(_result) => {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog( type:2, errorCode:status, onCompleteHandle:(_result) => {
                     if(_result == 0) {
 						 GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     } else {
@@ -614,7 +614,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 	
 	void OnFinishRequestImageMiddle(int status, Texture2D[] textures) {
 		if( status < 0 ) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog( dialogParam:2, networkResult:status, onSelectedAny:(_result) => {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog( type:2, errorCode:status, onCompleteHandle:(_result) => {
                     if(_result == 0) {
 						 GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                     } else {
@@ -1175,7 +1175,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 		data.isAutoClose = true;
 		
 		dialog.Initialize(data, (_result, _num) => {
-			if(_result == PageChangeDialog.Result.OK && _num != curPage) {
+			if(_result == PageChangeDialog.Result.Ok && _num != curPage) {
 				_onOK(_num);
 			}
 		});

@@ -228,7 +228,7 @@ public class EditCardSortDialog : MonoBehaviour
 		string text = GameString.GetString( "CARD_SOTR_ATTR_DIALOG_WARNING_DESCRIPTION" );
 
 		Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogWindow.DIALOG_TYPE.WARNING, title, text );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, title, text );
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( obj =>
 		{

@@ -266,7 +266,7 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
         string body = GameString.GetString("TUTO_CARD_DIALOG_DECK_BODY");
 
         GameObject gameobj = Instantiate(Resources.Load ("Prefabs/System/Dialog")) as GameObject;
-        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE.BUTTON_1, title, body);
+        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, title, body);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate(
             (result) => { OnFinishSimpleDeck(result); });
         DialogManager.GetInstance().SetAutoDestroy(true);	
@@ -288,7 +288,7 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
         string body = GameString.GetString("TUTO_CARD_DIALOG_POWERUP_BODY");
 
         GameObject gameobj = Instantiate(Resources.Load ("Prefabs/System/Dialog")) as GameObject;
-        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE.BUTTON_1, title, body);
+        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, title, body);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate(
             (result) => { OnFinishSimpleMix(result); });
         DialogManager.GetInstance().SetAutoDestroy(true);	
@@ -311,7 +311,7 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
         string body = GameString.GetString("TUTO_CARD_DIALOG_SELL_BODY");
 
         GameObject gameobj = Instantiate(Resources.Load ("Prefabs/System/Dialog")) as GameObject;
-        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE.BUTTON_1, title, body);
+        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, title, body);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate(
             (result) => { OnFinishSimpleSell(result); });
         DialogManager.GetInstance().SetAutoDestroy(true);	

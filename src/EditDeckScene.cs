@@ -147,7 +147,7 @@ public class EditDeckScene : EL_Singleton<EditDeckScene>
   
   private void ShowFatalDialog (int result, System.Action onCancel)
   {
-    DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.ErrorType.FATAL, result, (_result) =>
+    DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (_result) =>
     {
       // Result 0 goes to the fatal scene; anything else retries.
       if (_result == 0)

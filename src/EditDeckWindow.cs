@@ -352,7 +352,7 @@ public class EditDeckWindow : EditCardWindowBase
         var title = GameString.GetString("CARD_DECKBACK_DIALOG_TITLE");
         var body = GameString.GetString("CARD_DECK_DIALOG_WARNING_COSTOVER");
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_YES, title, body);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, title, body);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onClose);
     }
@@ -362,7 +362,7 @@ public class EditDeckWindow : EditCardWindowBase
         var title = GameString.GetString("CARD_DECK_CHANGE_WARNING_DIALOG_TITLE");
         var body = GameString.GetString("CARD_DECK_CHANGE_WARNING_DIALOG_BODY");
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_NC, title, body);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_YESNO, title, body);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
             result => {
                 if (result == (int)DialogManager.RESULT_YES)
@@ -379,7 +379,7 @@ public class EditDeckWindow : EditCardWindowBase
         var title = GameString.GetString("CARD_DECK_CHANGE_COST_OVER_TITLE");
         var body = GameString.GetString("CARD_DECK_CHANGE_COST_OVER_BODY");
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_YES, title, body);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, title, body);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
             result => {
             }
@@ -402,7 +402,7 @@ public class EditDeckWindow : EditCardWindowBase
         var body = GameString.GetString("CARD_DECKBACK_DIALOG_BODY");
 
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_NC, title, body);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo((int)DialogManager.TYPE_YESNO, title, body);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
             result => confirmUpdateDeckCallback(result == (int)DialogManager.RESULT_YES)
         );

@@ -164,7 +164,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
         // stored base card and callback.
         if (result < 1)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_Y, result,
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_YESNO, result,
                 (int _result) => {
                     if (_result == (int)DialogManager.RESULT_NO)
                     {
@@ -262,7 +262,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
 
     private void OnErrorEvol(int state)
     {
-        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_Y, state,
+        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_YESNO, state,
             (int _result) => {
                 if (_result == (int)DialogManager.RESULT_NO)
                 {
@@ -368,7 +368,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
         // Here errors are negative, unlike the image requests, where anything below 1 fails.
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_Y, result,
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_YESNO, result,
                 (int _result) => {
                     if (_result == (int)DialogManager.RESULT_NO)
                     {
@@ -401,7 +401,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
         if (result < 1)
         {
 
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_Y, result, 
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_YESNO, result, 
                 (int _result) => {
                     if (_result == (int)DialogManager.RESULT_NO)
                     {

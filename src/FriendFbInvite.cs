@@ -183,7 +183,7 @@ public class FriendFbInvite : MonoBehaviour
 		
 		// ダイアログボックスを表示
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-			DialogManager.DIALOG_KIND.OK, null, msg);
+			DialogManager.TYPE_OK, null, msg);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy (true);
 	}
 

@@ -212,7 +212,7 @@ public class FriendFollower : MonoBehaviour
 				// 失敗
 				if (result < 0) {
 					// On failure the current rows are kept and only an error dialog is shown.
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_KIND.OK, result, null);
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null);
 				} else {
 					// 成功
 					BuildPage();
@@ -236,7 +236,7 @@ public class FriendFollower : MonoBehaviour
 				
 				// 失敗
 				if (result < 0) {
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_KIND.OK, result, null);
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null);
 				} else {
 					// 成功
 					BuildPage();
@@ -266,7 +266,7 @@ public class FriendFollower : MonoBehaviour
 					
 					// 失敗
 					if (result < 0) {
-						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DIALOG_KIND.OK, result, null);
+						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null);
 					} else {
 						// 成功
 						BuildPage();
@@ -295,7 +295,7 @@ public class FriendFollower : MonoBehaviour
 		EX2D_SwipeController.SetEnable (false, gameObject);
 		_pageDialog.Initialize(_initData, (PageChangeDialog.Result _result, int _num) => {
 			EX2D_SwipeController.SetEnable (true, gameObject);
-			if (_result == PageChangeDialog.Result.OK) {
+			if (_result == PageChangeDialog.Result.Ok) {
 				// Choosing the page already shown makes no request, and _onOK is cleared after its
 				// first call so it fires at most once.
 				if (_num != now) {

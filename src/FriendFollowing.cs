@@ -169,7 +169,7 @@ public class FriendFollowing : MonoBehaviour {
 	private void OnPressedCollectiveCheer(EX2D_Button button) {
 		if(ProfileManager.isEnable() == true){return;}
 		GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.YES_NO , null , GameString.GetString("FRIEND_ALL_CHEER_CONF"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO , null , GameString.GetString("FRIEND_ALL_CHEER_CONF"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnCollectiveCheerConfComplete);
 	}
@@ -221,11 +221,11 @@ public class FriendFollowing : MonoBehaviour {
 		// A reply with zero points counts as a failure, the same as a negative result.
 		if(_result < 0 || _pointTotal <= 0) {	//失敗
 			GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK , null , GameString.GetString("FRIEND_CHEER_ERROR"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK , null , GameString.GetString("FRIEND_CHEER_ERROR"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		}else{	//成功
 			GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.OK , null , string.Format(GameString.GetString("FRIEND_ALL_CHEER_SUCCESS") , _pointTotal)) ;
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK , null , string.Format(GameString.GetString("FRIEND_ALL_CHEER_SUCCESS") , _pointTotal)) ;
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.GreetingAll, -1); 
 		}
@@ -243,7 +243,7 @@ public class FriendFollowing : MonoBehaviour {
 				//結果が不正だった場合
 				state = STATE.MAIN;
 				if(result < 0) {
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.RESULT_OK, result, null);
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null);
 				}else{
 					BuildPage();
 
@@ -260,7 +260,7 @@ public class FriendFollowing : MonoBehaviour {
 				//結果が不正だった場合
 				state = STATE.MAIN;
 				if(result < 0) {
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.RESULT_OK, result, null);
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null);
 				}else{
 					BuildPage();
 				}
@@ -279,7 +279,7 @@ public class FriendFollowing : MonoBehaviour {
 					state = STATE.MAIN;
 					//結果が不正だった場合
 					if(result < 0) {
-						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.RESULT_OK, result, null);
+						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null);
 					}else{
 						BuildPage();
 					}
@@ -310,7 +310,7 @@ public class FriendFollowing : MonoBehaviour {
 			EX2D_SwipeController.SetEnable(true , gameObject);
 
 			//決定
-			if(_result == PageChangeDialog.Result.OK && _num != now) {
+			if(_result == PageChangeDialog.Result.Ok && _num != now) {
 				if(_onOK != null){
 					_onOK(_num);
 					_onOK = null;

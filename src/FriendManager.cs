@@ -348,7 +348,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 		// gets ERROR_USER_NOT_FOUND. Any other status goes through the normal completion path.
 		if (status == -50000) {
 			Debug.LogError("Fatal error:" + status);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.OK, status, delegate(int _result){
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, status, delegate(int _result){
 				SearchComplete(ERROR_USER_NOT_FOUND);
 			});
 		}
@@ -370,7 +370,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 			Debug.LogError("Fatal error:" + result);
 			// For other negative results the screen is told "not found" once the dialog closes, so
 			// one code covers every failure. The list and textures are left unchanged.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.OK, result, delegate(int _result){
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result){
 				SearchComplete(ERROR_USER_NOT_FOUND);
 			});
 			return;
@@ -491,7 +491,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 
 		if( result < 0 ) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.OK, result, delegate(int _result){
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result){
 				// On failure no profile window opens, and the close handler runs so the caller can
 				// return as if the profile had been closed.
 				if( onProfileCloseCompleteDelegate != null ) onProfileCloseCompleteDelegate();
@@ -666,13 +666,13 @@ public class FriendManager : EL_Singleton<FriendManager>
 		if( result == ERROR_BAN ) {
 			// BAN
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, GameString.GetString("FRIEND_BAN"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_BAN"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 		} else if( result < 0 ) {
 			Debug.LogError("Fatal error:" + result);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, GameString.GetString("FRIEND_CHEER_ERROR"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_CHEER_ERROR"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 		} else {
@@ -770,7 +770,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 		if( result == ERROR_FOLLOWING ) {
 			// フォロー上限エラー
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, GameString.GetString("FRIEND_FOLLOW_ERROR_NUM"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_FOLLOW_ERROR_NUM"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			// In every branch the state stays FOLLOW until the dialog closes. The handler runs
 			// only then, so the caller cannot start another action while the dialog is shown.
@@ -781,7 +781,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 			});
 		} else if( result == ERROR_FOLLOWER ) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, GameString.GetString("FRIEND_FOLLOW_ERROR_OVER"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_FOLLOW_ERROR_OVER"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result){
 				// フレンド登録完了
@@ -791,7 +791,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 		} else if( result == ERROR_BAN ) {
 			// BAN
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, GameString.GetString("FRIEND_BAN"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_BAN"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result){
 				// フレンド登録完了
@@ -800,7 +800,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 			});
 		} else if( result == ERROR_ALREADY || result == ERROR_MYSELF ) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, GameString.GetString("FRIEND_FOLLOW_ERROR"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_FOLLOW_ERROR"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result){
 				// フレンド登録完了
@@ -811,7 +811,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 			Debug.LogError("Fatal error:" + result);
 			// Negative codes not matched above get the generic network error dialog, which shows
 			// the code.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE.OK, result, delegate(int _result){
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result){
 				// フレンド登録完了
 				state = STATE.NONE;
 				if( onProfileFollowOnDelegate != null ) onProfileFollowOnDelegate( result, userStatusData, friendTotalNumData, friendFollowStatusDataList );
@@ -820,7 +820,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 			// フォロー成功
 			string message = string.Format( GameString.GetString("FRIEND_FOLLOW_SUCCESS"), friendName );
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, message );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, message );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result){
 				// フレンド登録完了
@@ -897,7 +897,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 		// removal-failure dialog. The state is cleared only when that dialog closes.
 		if( result < 0 ) {
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, GameString.GetString("FRIEND_FOLLOW_REMOVE_ERROR"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_FOLLOW_REMOVE_ERROR"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result){
 				// フレンド削除完了
@@ -908,7 +908,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 			// フォロー削除成功
 			string message = string.Format( GameString.GetString("FRIEND_FOLLOW_DELETE_SUCCESS"), friendName );
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, null, message );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, message );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result){
 				// フレンド削除完了

@@ -381,7 +381,7 @@ public class FriendMessage : MonoBehaviour {
 						{
 			EX2D_SwipeController.SetEnable( true, gameObject );
 			// OKか
-			if( _result == PageChangeDialog.Result.OK && _num != now ) {
+			if( _result == PageChangeDialog.Result.Ok && _num != now ) {
 				if( _onOK != null ) {
 					_onOK( _num );
 					// Cleared after the first call so a second OK callback cannot request the page

@@ -312,7 +312,7 @@ public class FriendSearch : MonoBehaviour
 		dialog.Initialize(_next, (_result, _num) =>
 		{
 			EX2D_SwipeController.SetEnable(true, gameObject);
-			if (_result == PageChangeDialog.Result.OK && _num != EL_Singleton<FriendManager>.GetInstance().GetFriendInfo().page_now && _onOK != null)
+			if (_result == PageChangeDialog.Result.Ok && _num != EL_Singleton<FriendManager>.GetInstance().GetFriendInfo().page_now && _onOK != null)
 			{
 				_onOK(_num);
 				_onOK = null;

@@ -229,7 +229,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 			}
 			
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_ID.YES_NO,
+				DialogManager.TYPE_YESNO,
 				null,
 				sMessage );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
@@ -260,7 +260,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 			
 			GameObject dialog = (GameObject)UnityEngine.Object.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_ID.YES_NO,
+				DialogManager.TYPE_YESNO,
 				sTitle,
 				sMessage );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
@@ -406,7 +406,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 			// ガチャ開催時間外
 			GameObject dialog = (GameObject)UnityEngine.Object.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_ID.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("GACHA_ERROR_EVENT_DATE") );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
@@ -424,7 +424,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 		{
 			GameObject dialog = (GameObject)UnityEngine.Object.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_ID.YES_NO,
+				DialogManager.TYPE_YESNO,
 				null,
 				GameString.GetString("GACHA_ERROR_CRYSTAL") );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
@@ -434,7 +434,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 		{
 			GameObject dialog = (GameObject)UnityEngine.Object.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				DialogManager.DIALOG_ID.OK,
+				DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("GACHA_ERROR_MATE") );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );

@@ -623,7 +623,7 @@ public class GuildEventQuest : MonoBehaviour
 				if (textureArray == null || textureArray.Length != 1)
 				{
 					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-						(int)DialogManager.TYPE.OK,
+						(int)DialogManager.TYPE_OK,
 						result,
 						(_result) =>
 						{
@@ -757,14 +757,14 @@ public class GuildEventQuest : MonoBehaviour
             EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-                (int)DialogManager.TYPE.YES_NO,
+                (int)DialogManager.TYPE_YESNO,
 				null,
         		GameString.GetString("STAGE_ERROR_CARD_NUM")
 			);
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) =>
             {
-                if (result == (int)DialogManager.SERIAL.OK)
+                if (result == (int)DialogManager.RESULT_YES)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);
                 }
@@ -779,7 +779,7 @@ public class GuildEventQuest : MonoBehaviour
             EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.OK,
+				(int)DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("STAGE_ERROR_MP_MAX")
 			);
@@ -794,7 +794,7 @@ public class GuildEventQuest : MonoBehaviour
             EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
             EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-                (int)DialogManager.TYPE.OK,
+                (int)DialogManager.TYPE_OK,
                 null,
                 GameString.GetString("STAGE_ERROR_RANK")
             );
@@ -806,7 +806,7 @@ public class GuildEventQuest : MonoBehaviour
         }
         else if (errorCode != Game.Error.Code.None)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog((int)DialogManager.TYPE.OK, (int)errorCode,
+            EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog((int)DialogManager.TYPE_OK, (int)errorCode,
                 (int ret) =>
                 {
                     // An integrity failure never returns to this menu. Every answer leads to the
@@ -841,7 +841,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				null,
         		string.Format(GameString.GetString("STAGE_ERROR_MP"), EL_Singleton<PlayersStatus>.GetInstance().Crystal)
 			);
@@ -853,14 +853,14 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				null,
         		GameString.GetString("STAGE_ERROR_DECK_COST")
 			);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) =>
             {
-                if (result == (int)DialogManager.SERIAL.OK)
+                if (result == (int)DialogManager.RESULT_YES)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);
                 }
@@ -874,11 +874,11 @@ public class GuildEventQuest : MonoBehaviour
 		{
             Debug.LogError("Fatal error:" + resultu);    
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				resultu,
 				(_result) =>
 				{
-					if (_result == (int)DialogManager.SERIAL.CANCEL)
+					if (_result == (int)DialogManager.RESULT_NO)
 					{
 						OnQuestConfirmComplete();
 					}
@@ -949,7 +949,7 @@ public class GuildEventQuest : MonoBehaviour
 
 	private void OnStaminaDialogComplete(int result)
 	{
-		if (result == (int)DialogManager.SERIAL.OK)
+		if (result == (int)DialogManager.RESULT_YES)
 		{
 			// Asks the server to spend crystals, using CrystalType.ALL.
 			NetworkRequestManager.GetInstance().requestUsingCrystal(
@@ -969,7 +969,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				null,
 				GameString.GetString("STAGE_NO_CRYSTAL")
 			);
@@ -980,11 +980,11 @@ public class GuildEventQuest : MonoBehaviour
         {
             Debug.LogError("Fatal error:" + result);    
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				result,
 				(_result) =>
 				{
-					if (_result == (int)DialogManager.SERIAL.CANCEL)
+					if (_result == (int)DialogManager.RESULT_NO)
 					{
 						OnQuestConfirmComplete();
 					}
@@ -1004,7 +1004,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData, true);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.OK,
+				(int)DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("STAGE_HEAL_MP")
 			);
@@ -1020,7 +1020,7 @@ public class GuildEventQuest : MonoBehaviour
 
 	private void OnShopDialogComplete(int result)
 	{
-		if (result == (int)DialogManager.SERIAL.OK)
+		if (result == (int)DialogManager.RESULT_YES)
 		{
 			GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/Shop/ShopContainer"));
 			obj.transform.parent = EL_Singleton<GameManager>.GetInstance().GuiManager.transform;

@@ -435,7 +435,7 @@ public class GuildEventRankHistory : MonoBehaviour
 	void delegateLoadHistory(int status, int totalRecords, List<PvnEventHistoryData> historyList)
 	{
 		if(status < 0) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorType.RETRY,
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO,
 			                                                     status,
 			                                                     delegate (int _result) {
 				// フェイタルダイアログ
@@ -480,7 +480,7 @@ public class GuildEventRankHistory : MonoBehaviour
 	{
 		// ロード失敗
 		if(result < 0) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorType.RETRY,
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO,
 			                                                     result,
 			                                                     delegate (int _result) {
 				// フェイタルダイアログ

@@ -306,7 +306,7 @@ public class GuildManager : EL_Singleton<GuildManager> {
 		if(result < 0) {
 			Debug.LogError("Load ranking data error:" + result);
 			// エラー処理
-			DialogManager.GetInstance().InvokeNetworkErrorDialog((int)NetworkErrorDialog.ErrorType.API_COMMON,result,delegate(int _result) {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_YESNO,result,delegate(int _result) {
 				if(_result == 0) {
 					GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				}else {
@@ -376,7 +376,7 @@ public class GuildManager : EL_Singleton<GuildManager> {
 		if(result < 0) {
 			Debug.LogError("Load ranking image error:" + result);
 			// エラー処理
-			DialogManager.GetInstance().InvokeNetworkErrorDialog((int)NetworkErrorDialog.ErrorType.API_COMMON,result,delegate(int _result) {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog((int)DialogManager.TYPE_YESNO,result,delegate(int _result) {
 				if(_result == 0) {
 					GameManager.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 				}else {

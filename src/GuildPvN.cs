@@ -218,10 +218,10 @@ public class GuildPvN : MonoBehaviour {
 		SetState( STATE.REQ );
 
 		Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.DIALOG_TYPE.OK_CANCEL_TYPE, null, GameString.GetString( "STAGE_START_CONF3" ) );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString( "STAGE_START_CONF3" ) );
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result => {
-			if( result == (int)DialogManager.RESULT_TYPE.OK_TYPE ) {
+			if( result == (int)DialogManager.RESULT_YES ) {
 				QuestConfirm_Impl();
 			}
 			else {
@@ -248,11 +248,11 @@ public class GuildPvN : MonoBehaviour {
 			
 			//	ダイアログ生成
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.DIALOG_TYPE.OK_CANCEL_TYPE, null, GameString.GetString( "STAGE_ERROR_CARD_NUM" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString( "STAGE_ERROR_CARD_NUM" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 			//	コールバック登録
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result => {
-				if (result == (int)DialogManager.RESULT_TYPE.OK_TYPE) {
+				if (result == (int)DialogManager.RESULT_YES) {
 					//	カードADへ飛ばす
 					EL_Singleton< GameManager >.GetInstance().ChangeScene( GameManager.SceneState.CARD_MAIN );
 				}
@@ -270,7 +270,7 @@ public class GuildPvN : MonoBehaviour {
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.DIALOG_TYPE.OK_TYPE, null, GameString.GetString( "STAGE_ERROR_MP_MAX" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "STAGE_ERROR_MP_MAX" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result => {
 				OnQuestConfirmComplete();
@@ -297,7 +297,7 @@ public class GuildPvN : MonoBehaviour {
 			
 			//	StepResponse実行
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.DIALOG_TYPE.OK_CANCEL_TYPE, null, string.Format( GameString.GetString( "STAGE_ERROR_MP" ), EL_Singleton<PlayersStatus>.GetInstance().Crystal ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, string.Format( GameString.GetString( "STAGE_ERROR_MP" ), EL_Singleton<PlayersStatus>.GetInstance().Crystal ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( OnStaminaDialogComplete );
 		}
@@ -307,10 +307,10 @@ public class GuildPvN : MonoBehaviour {
 			
 			//	StepResponse実行
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.DIALOG_TYPE.OK_CANCEL_TYPE, null, GameString.GetString( "STAGE_ERROR_DECK_COST" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString( "STAGE_ERROR_DECK_COST" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result => {
-				if( result == (int)DialogManager.RESULT_TYPE.OK_TYPE ) {
+				if( result == (int)DialogManager.RESULT_YES ) {
 					//	カードADへ飛ばす
 					EL_Singleton< GameManager >.GetInstance().ChangeScene( GameManager.SceneState.CARD_MAIN );
 				}
@@ -322,7 +322,7 @@ public class GuildPvN : MonoBehaviour {
 		else if( resultu < 0 ) {
 			Debug.LogError("Fatal error:" + resultu);
 			EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog( 2, resultu, ( int _result ) => {
-				if (_result == (int)DialogManager.RESULT_TYPE.CANCEL_TYPE) {
+				if (_result == (int)DialogManager.RESULT_NO) {
 					OnQuestConfirmComplete();
 				}
 				else {
@@ -365,7 +365,7 @@ public class GuildPvN : MonoBehaviour {
 	}
 
 	private void OnStaminaDialogComplete( int result ) {
-		if( result == (int)DialogManager.RESULT_TYPE.OK_TYPE ) {
+		if( result == (int)DialogManager.RESULT_YES ) {
 			// Spends crystals to restore stamina; on success the step request is sent again from
 			// the start.
 			NetworkRequestManager.GetInstance().requestUsingCrystal( 3, OnUsingCrystalComplete );
@@ -379,7 +379,7 @@ public class GuildPvN : MonoBehaviour {
 		if( result == (int)NetworkRequestManager.NETWORK_REQ_RESPONSE.ERROR_NO_CRYSTAL ) {
 			//	クリスタル不足
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.DIALOG_TYPE.OK_CANCEL_TYPE, null, GameString.GetString( "STAGE_NO_CRYSTAL" ) ); 
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString( "STAGE_NO_CRYSTAL" ) ); 
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( OnShopDialogComplete );
 		}
@@ -387,7 +387,7 @@ public class GuildPvN : MonoBehaviour {
 			//	エラー終了
 			Debug.LogError("Fatal error:" + result);
 			EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog( 2, result, ( int _result ) => {
-				if (_result == (int)DialogManager.RESULT_TYPE.CANCEL_TYPE) {
+				if (_result == (int)DialogManager.RESULT_NO) {
 					OnQuestConfirmComplete();
 				}
 				else {
@@ -401,7 +401,7 @@ public class GuildPvN : MonoBehaviour {
 
 			//  回復した旨のダイアログを表示し, 回復 SE を再生
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.DIALOG_TYPE.OK_TYPE, null, GameString.GetString( "STAGE_HEAL_MP" ) ); 
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "STAGE_HEAL_MP" ) ); 
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( ( int _result ) => {
 				//	最初からやり直し
@@ -415,7 +415,7 @@ public class GuildPvN : MonoBehaviour {
 	/// The shop opens on top of this screen, and the confirm state is released either way.
 	/// </summary>
 	private void OnShopDialogComplete( int result ) {
-		if( result == (int)DialogManager.RESULT_TYPE.OK_TYPE ) {
+		if( result == (int)DialogManager.RESULT_YES ) {
 			//	ショップ読み込み
 			GameObject obj = ( GameObject )Instantiate( Resources.Load( "Prefabs/Shop/ShopContainer" ) );
 			obj.transform.parent = EL_Singleton< GameManager >.GetInstance().GuiManager.transform;

@@ -429,7 +429,7 @@ public class MixCardWindow : EditCardWindowBase
 			string text = GameString.GetString("CARD_MIX_DIALOG_WARNING_RARE");
 			Object obj = (GameObject)Resources.Load("Prefabs/System/Dialog");
 			Object.Instantiate(obj);
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.YES_OR_NO, title, text);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title, text);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 			{
@@ -572,7 +572,7 @@ public class MixCardWindow : EditCardWindowBase
 		string text = GameString.GetString("CARD_MIX_DIALOG_WARNING_MAXLV");
 		Object obj = (GameObject)Resources.Load("Prefabs/System/Dialog");
 		Object.Instantiate(obj);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, title, text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
@@ -587,7 +587,7 @@ public class MixCardWindow : EditCardWindowBase
 		string text = GameString.GetString("CARD_MIX_DIALOG_WARNING_MAXLV_MAXAWAKE");
 		Object obj = (GameObject)Resources.Load("Prefabs/System/Dialog");
 		Object.Instantiate(obj);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, title, text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
@@ -602,7 +602,7 @@ public class MixCardWindow : EditCardWindowBase
 		string text = GameString.GetString("CARD_MIX_DIALOG_WARNING_NOT_AWAKE_CARD");
 		Object obj = (GameObject)Resources.Load("Prefabs/System/Dialog");
 		Object.Instantiate(obj);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, title, text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
@@ -617,7 +617,7 @@ public class MixCardWindow : EditCardWindowBase
 		string text = GameString.GetString("CARD_MIX_DIALOG_WARNING_NOT_SET_AWAKE_CARD_BASE_AWAKE_LEVEL_MAX");
 		Object obj = (GameObject)Resources.Load("Prefabs/System/Dialog");
 		Object.Instantiate(obj);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, title, text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
@@ -632,7 +632,7 @@ public class MixCardWindow : EditCardWindowBase
 		string text = GameString.GetString("CARD_MIX_DIALOG_WARNING_NOT_SET_AWAKE_CARD_LIMIT_AWAKE_LEVEL");
 		Object obj = (GameObject)Resources.Load("Prefabs/System/Dialog");
 		Object.Instantiate(obj);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE.OK, title, text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)

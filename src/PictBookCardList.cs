@@ -449,10 +449,10 @@ public class PictBookCardList : IPictBookScene
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorSet.RETRY, result,
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result,
                 _result =>
                 {
-                    if (_result == (int)DialogManager.NetworkErrorReturn.RETRY)
+                    if (_result == (int)DialogManager.RESULT_YES)
                     {
                         // A retry keeps the same follow-up action; any other choice unlocks the
                         // buttons and gives up.
@@ -561,10 +561,10 @@ public class PictBookCardList : IPictBookScene
     {
         if (result < 0)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorSet.RETRY, result,
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result,
                 _result =>
                 {
-                    if (_result == (int)DialogManager.NetworkErrorReturn.RETRY)
+                    if (_result == (int)DialogManager.RESULT_YES)
                     {
                         loadTopRewardTexture();
                     }
@@ -608,7 +608,7 @@ public class PictBookCardList : IPictBookScene
         string message = string.Format(GameString.GetString("COLLECT_REWARD_MESSAGE"), m_rewardList[m_rewardNo].mainText);
 
         Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(Dialog.ButtonType.OK, title, message);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, message);
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
             (int result) =>
@@ -645,12 +645,12 @@ public class PictBookCardList : IPictBookScene
     // ネットワークだからリトライ処理が必要
     private void networkFatalError(int result, System.Action _retry)
     {
-        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.NetworkErrorSet.RETRY, result,
+        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result,
             _result =>
             {
                 // TOP sends the game to the fatal scene; any other answer reruns the failed
                 // request.
-                if (_result == (int)DialogManager.NetworkErrorReturn.TOP)
+                if (_result == (int)DialogManager.RESULT_NO)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
                 }
@@ -780,7 +780,7 @@ public class PictBookCardList : IPictBookScene
         {
             EX2D_SwipeController.SetEnable(true, gameObject);
 
-            if (_result == PageChangeDialog.Result.OK)
+            if (_result == PageChangeDialog.Result.Ok)
             {
                 // Choosing the current page does nothing, and _onOK is cleared after use so it
                 // runs at most once.

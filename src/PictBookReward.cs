@@ -347,11 +347,11 @@ public class PictBookReward : MonoBehaviour
 			// Retry reloads the same page with the saved continuation; a decline only unlocks the
 			// buttons, leaving the page and list as they were.
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				(int)DialogNetworkError.Kind.NONCLOSE,
+				(int)DialogManager.TYPE_YESNO,
 				result,
 				delegate(int _result)
 				{
-					if (_result == (int)DialogNetworkError.Select.RETRY)
+					if (_result == (int)DialogManager.RESULT_YES)
 					{
 						loadRewardIcon(m_nextPage, m_loadTexAction);
 					}
@@ -495,12 +495,12 @@ public class PictBookReward : MonoBehaviour
 		if (result < 0)
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				(int)DialogNetworkError.Kind.NONCLOSE,
+				(int)DialogManager.TYPE_YESNO,
 				result,
 				delegate(int _result)
 				{
 					// Only a retry is handled here; on other choices m_isButtonLock stays set.
-					if (_result == (int)DialogNetworkError.Select.RETRY)
+					if (_result == (int)DialogManager.RESULT_YES)
 					{
 						loadCardImage();
 					}

@@ -2650,7 +2650,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 		if( result < 0 ) {
 			// On a network error the same step is re-sent after the error dialog, and this repeats
 			// until it succeeds. TutorialId changes only after a non-negative result.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( CommunicationDialog.ACTION_TYPE.NUM_1, result, (int _result ) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK, result, (int _result ) => {
 				NetworkRequestManager.GetInstance().storeFinishedTutorialStep( (int)TutorialId_Temp, OnFinishedTutorialStepComplete );
 			});
 		} else {

@@ -108,7 +108,7 @@ public class PostSns : MonoBehaviour
 		FacebookConnectHelper.PostFeedFacebook(this.msg, GameString.GetString("POST_FEED_IMG"), retMsg => {
 			UnityEngine.Object obj = UnityEngine.Resources.Load("Prefabs/System/Dialog");
 			GameObject go = (GameObject)Instantiate(obj);
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(Consts.DIALOG_TYPE.OK, null, retMsg);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, retMsg);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		});
 	}
@@ -132,9 +132,9 @@ public class PostSns : MonoBehaviour
 		
 		if (resultu < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(Consts.ERROR.POST_EVENT_ERROR, resultu, (_result =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, resultu, (_result =>
 			{
-				if (_result == Consts.NETWORK_SELECT_RETRY)
+				if (_result == DialogManager.RESULT_YES)
 				{
 					NetworkRequestManager.GetInstance().requestTwFbEvent(false, OnTwEventComplete);
 				}

@@ -371,7 +371,7 @@ public class PresentMenu : MonoBehaviour {
 		pageChangeDialog.Initialize(init_data,(PageChangeDialog.Result _result,int _num) => {
 			EX2D_SwipeController.SetEnable(true,gameObject);
 			// Choosing the current page sends no request.
-			if(_result == PageChangeDialog.Result.OK && _num != page_now) {
+			if(_result == PageChangeDialog.Result.Ok && _num != page_now) {
 				PageMove(_num);
 			}
 		});

@@ -206,7 +206,7 @@ public class SellCardWindow : EditCardWindowBase {
 		// to this new dialog.
 		Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
 
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.DialogType.WARNING_2_BUTTON, title, message );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, title, message );
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( onClose );

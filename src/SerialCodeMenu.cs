@@ -106,7 +106,7 @@ public class SerialCodeMenu : MonoBehaviour
 			case ERROR_CODE_ALREADY_OTHER:
 			case ERROR_CODE_ALREADY_MYSELF:
 				Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, null, GameString.GetString("SERIAL_CODE_ERROR_ALREADY"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("SERIAL_CODE_ERROR_ALREADY"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 				{
@@ -115,7 +115,7 @@ public class SerialCodeMenu : MonoBehaviour
 				break;
 			case ERROR_CODE_OVER:
 				Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, null, GameString.GetString("SERIAL_CODE_ERROR_OVER"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("SERIAL_CODE_ERROR_OVER"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 				{
@@ -124,7 +124,7 @@ public class SerialCodeMenu : MonoBehaviour
 				break;
 			case ERROR_CODE_NOTHING:
 				Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, null, GameString.GetString("SERIAL_CODE_ERROR_UNDER"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("SERIAL_CODE_ERROR_UNDER"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 				{
@@ -133,7 +133,7 @@ public class SerialCodeMenu : MonoBehaviour
 				break;
 			case ERROR_CODE_INVALID:
 				Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, null, GameString.GetString("SERIAL_CODE_ERROR_INVALID"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("SERIAL_CODE_ERROR_INVALID"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 				{
@@ -145,7 +145,7 @@ public class SerialCodeMenu : MonoBehaviour
 				{
 					// OK retries the same request with the same arguments; cancel unlocks the
 					// list.
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DTYPE.OK_CANCEL, result, delegate(int _result)
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 					{
 						if(_result == 0/*false*/){
 							SetListEnable(true);
@@ -161,7 +161,7 @@ public class SerialCodeMenu : MonoBehaviour
 					// list unlocks.
 					mSerialCodeList[index].SetCode(string.Empty);
 					Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, null, string.Format(GameString.GetString("SERIAL_CODE_SUCCESS"), 0));
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, string.Format(GameString.GetString("SERIAL_CODE_SUCCESS"), 0));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int _result)
 					{
@@ -178,7 +178,7 @@ public class SerialCodeMenu : MonoBehaviour
 	private void OnUserStatusDataComplete(int result)
 	{
 		if(result < 0){
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DTYPE.OK_CANCEL, result, delegate(int _result){
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result){
 				if(_result == 0/*false*/){
 					SetListEnable(true);
 				}

@@ -87,7 +87,7 @@ public class ShopMain : EL_Singleton<ShopMain>
 
 		//確認ダイアログの生成
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.OK_CANCEL, title, body);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title, body);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int ret){
 			// Only a result of 1 from the dialog (OK) sends the request; cancel does nothing.
@@ -105,7 +105,7 @@ public class ShopMain : EL_Singleton<ShopMain>
 	private void RequestRecover(){
 		//確認ダイアログの生成
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.OK_CANCEL, null,
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null,
 											string.Format(GameString.GetString("SHOP_RECOVER_CHECK"),
 											EL_Singleton<PlayersStatus>.GetInstance().Crystal));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -129,13 +129,13 @@ public class ShopMain : EL_Singleton<ShopMain>
 			EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData, true);
 
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, null, GameString.GetString("STAGE_HEAL_MP"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("STAGE_HEAL_MP"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Recovery);
 		}
 		else if(result == -1){	//少なすぎ
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.OK_CANCEL, null, GameString.GetString("STAGE_NO_CRYSTAL"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_NO_CRYSTAL"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int ret){
 				if(ret == 1 /*True*/){
@@ -145,13 +145,13 @@ public class ShopMain : EL_Singleton<ShopMain>
 		}
 		else if(result == -3){	//もう満タンだよ！
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, null, GameString.GetString("SHOP_RECOVER_MAX_MP"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("SHOP_RECOVER_MAX_MP"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		}
 		else{	//サーバーエラー
 			// Any other failure ends in the FATAL scene however the dialog is closed; there is no
 			// retry.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DTYPE.NORMAL_SMALL, result, delegate(int ret)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int ret)
 			{
 				Debug.LogError("Fatal error:");
 				EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -174,7 +174,7 @@ public class ShopMain : EL_Singleton<ShopMain>
 			
 			//メッセージダイアログ表示
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, dialogTitle, dialogBody);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, dialogTitle, dialogBody);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 
 			//そう数Textの更新
@@ -186,7 +186,7 @@ public class ShopMain : EL_Singleton<ShopMain>
 			
 			//メッセージダイアログ表示
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.OK_CANCEL, dialogTitle, dialogBody);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, dialogTitle, dialogBody);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int ret){
 				if(ret == 1 /*True*/){
@@ -200,12 +200,12 @@ public class ShopMain : EL_Singleton<ShopMain>
 			
 			//メッセージダイアログ表示
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DTYPE.NORMAL_SMALL, dialogTitle, dialogBody);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, dialogTitle, dialogBody);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		}
 		else{				//通信エラー
 			//エラー表示をする
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.DTYPE.NORMAL_SMALL, result, delegate(int ret)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int ret)
 			{
 				Debug.LogError("Fatal error:");
 				EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);

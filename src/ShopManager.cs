@@ -102,7 +102,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
     public void ShowItemListComplete(Dictionary<string, string> priceDic)
     {
 		if(priceDic == null) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.InvokeType.NetworkClose, -99, delegate(int _result) { Close(); });
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, -99, delegate(int _result) { Close(); });
 			return;
 		}
 
@@ -172,7 +172,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
     public void responcePurchaseItemList(int result, List<PurchaseItemData> iPurchaseItemList)
     {
         if( iPurchaseItemList == null ) {
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.InvokeType.NetworkRetryClose, result, delegate(int _result) { 
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result) { 
                 if( _result == 0 ) {
                     Close(); 
                 } else {
@@ -251,7 +251,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
 	{
 		// Any result below 1 counts as a failure and closes the shop.
 		if( result < 1 ) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.InvokeType.NetworkClose, result, delegate(int _result) { 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, delegate(int _result) { 
                         Close(); 
 			});
 			return;
@@ -346,7 +346,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
             // 年齢確認
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.SINGLE_BUTTON, GameString.GetString("SAFETY_TITLE"), GameString.GetString("SAFETY_SHOP_BODY"));
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("SAFETY_TITLE"), GameString.GetString("SAFETY_SHOP_BODY"));
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
             {
                 OnPurchaseComplete();
@@ -354,7 +354,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
         }
         else
         {
-			DialogManager.InvokeType dialogType = DialogManager.InvokeType.NetworkRetryClose;
+			int dialogType = DialogManager.TYPE_YESNO;
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(dialogType, status, delegate(int _result) {
 				if (_result == 0)
 					OnPurchaseComplete();				// 失敗したら終了する
@@ -375,7 +375,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
         Debug.Log("CheckPurchase_CompleteDelegate " + result);
         if (result < 1)
         {
-			DialogManager.InvokeType dialogType = DialogManager.InvokeType.NetworkRetryClose;
+			int dialogType = DialogManager.TYPE_YESNO;
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(dialogType, result, delegate(int _result) {
 				if (_result == 0)
 					OnPurchaseComplete();					// 失敗したら終了する
@@ -401,7 +401,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
                 {
                     // 年齢確認
                     Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                    EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.SINGLE_BUTTON, GameString.GetString("STOPPER_TITLE"), GameString.GetString("STOPPER_SHOP_BODY"));
+                    EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("STOPPER_TITLE"), GameString.GetString("STOPPER_SHOP_BODY"));
                     EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                     EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int results)
                     {
@@ -419,7 +419,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
                 else
                 {
                     Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                    EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.DIALOG_TYPE.SINGLE_BUTTON, GameString.GetString("AGELIMIT_SHOP_TITLE"), GameString.GetString("AGELIMIT_SHOP_BODY"));
+                    EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("AGELIMIT_SHOP_TITLE"), GameString.GetString("AGELIMIT_SHOP_BODY"));
                     EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                     EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int results)
                     {

@@ -540,7 +540,7 @@ public class StageManager : EL_Singleton<StageManager>
             SoundManager.GetInstance().Play( SoundManager.SE.Cancel );
             //ダイアログ生成
             GameObject prefab = (GameObject)GameObject.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE.OK_CANCEL, null, GameString.GetString( "STAGE_ERROR_CARD_NUM" ) );
+            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString( "STAGE_ERROR_CARD_NUM" ) );
             DialogManager.GetInstance().SetAutoDestroy( true );
             DialogManager.GetInstance().SetOnCloseCompleteDelegate( ( result ) =>
              {
@@ -562,7 +562,7 @@ public class StageManager : EL_Singleton<StageManager>
             SoundManager.GetInstance().Play( SoundManager.SE.Cancel );
             //ダイアログ生成
             GameObject prefab = (GameObject)GameObject.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE.OK, null, GameString.GetString( "STAGE_ERROR_MP_MAX" ) );
+            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "STAGE_ERROR_MP_MAX" ) );
             DialogManager.GetInstance().SetAutoDestroy( true );
             DialogManager.GetInstance().SetOnCloseCompleteDelegate( ( result ) => { OnQuestConfirmComplete(); } );
         }
@@ -572,7 +572,7 @@ public class StageManager : EL_Singleton<StageManager>
             SoundManager.GetInstance().Play( SoundManager.SE.Cancel );
             //ダイアログ生成
             GameObject prefab = (GameObject)GameObject.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE.OK, null, GameString.GetString( "STAGE_ERROR_RANK" ) );
+            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "STAGE_ERROR_RANK" ) );
             DialogManager.GetInstance().SetAutoDestroy( true );
             DialogManager.GetInstance().SetOnCloseCompleteDelegate( ( result ) => { OnQuestConfirmComplete(); } );
 
@@ -587,7 +587,7 @@ public class StageManager : EL_Singleton<StageManager>
         else if ( errorCode != Game.Error.Code.NONE )
         {
             // A failed device check has no way back and always leads to the FATAL scene.
-            DialogManager.GetInstance().InvokeCommonErrorDialog( (int)DialogManager.TYPE.OK, (int)errorCode, ret =>
+            DialogManager.GetInstance().InvokeCommonErrorDialog( (int)DialogManager.TYPE_OK, (int)errorCode, ret =>
             {
                 GameManager.GetInstance().ChangeScene( GameManager.SceneState.FATAL );
             } );
@@ -614,7 +614,7 @@ public class StageManager : EL_Singleton<StageManager>
             GameObject prefab = (GameObject)GameObject.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
             // The stamina dialog shows the player's current crystal count through the format
             // string.
-            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE.OK_CANCEL, null, string.Format( GameString.GetString( "STAGE_ERROR_MP" ), EL_Singleton<PlayersStatus>.GetInstance().Crystal ) );
+            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, string.Format( GameString.GetString( "STAGE_ERROR_MP" ), EL_Singleton<PlayersStatus>.GetInstance().Crystal ) );
             DialogManager.GetInstance().SetAutoDestroy( true );
             DialogManager.GetInstance().SetOnCloseCompleteDelegate( OnStaminaDialogComplete );
         }
@@ -622,7 +622,7 @@ public class StageManager : EL_Singleton<StageManager>
         {
             SoundManager.GetInstance().Play( SoundManager.SE.Cancel );
             GameObject prefab = (GameObject)GameObject.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE.OK_CANCEL, null, GameString.GetString( "STAGE_ERROR_DECK_COST" ) );
+            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString( "STAGE_ERROR_DECK_COST" ) );
             DialogManager.GetInstance().SetAutoDestroy( true );
             DialogManager.GetInstance().SetOnCloseCompleteDelegate( ( result ) =>
             {
@@ -641,7 +641,7 @@ public class StageManager : EL_Singleton<StageManager>
         {
             Debug.LogError( "Fatal error:" + resultu );
             //0: Cancel 1: Retry
-            DialogManager.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.TYPE.OK_CANCEL, resultu, ( _result ) =>
+            DialogManager.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.TYPE_YESNO, resultu, ( _result ) =>
             {
                 // 0 is Cancel and unlocks the dialog; any other answer sends the same request
                 // again with true as the last argument.
@@ -747,7 +747,7 @@ public class StageManager : EL_Singleton<StageManager>
         if ( result == ERROR_SHORTAGE_CRYSTAL )
         {
             GameObject prefab = (GameObject)GameObject.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE.OK_CANCEL, null, GameString.GetString( "STAGE_NO_CRYSTAL" ) );
+            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO, null, GameString.GetString( "STAGE_NO_CRYSTAL" ) );
             DialogManager.GetInstance().SetAutoDestroy( true );
             DialogManager.GetInstance().SetOnCloseCompleteDelegate( OnShopDialogComplete );
         }
@@ -755,7 +755,7 @@ public class StageManager : EL_Singleton<StageManager>
         {
             Debug.LogError( "Fatal error:" + result );
             //0: Cancel 1: Retry
-            DialogManager.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.TYPE.OK_CANCEL, result, ( _result ) =>
+            DialogManager.GetInstance().InvokeNetworkErrorDialog( (int)DialogManager.TYPE_YESNO, result, ( _result ) =>
             {
                 if ( _result == 0 )
                 {
@@ -775,7 +775,7 @@ public class StageManager : EL_Singleton<StageManager>
             // is only sent once this dialog closes.
             _playerStatus.SetUserStatusData( userStatusData );
             GameObject prefab = (GameObject)GameObject.Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE.OK, null, GameString.GetString( "STAGE_HEAL_MP" ) );
+            DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "STAGE_HEAL_MP" ) );
             DialogManager.GetInstance().SetAutoDestroy( true );
             DialogManager.GetInstance().SetOnCloseCompleteDelegate( ( _result ) =>
             {

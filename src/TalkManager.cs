@@ -993,11 +993,11 @@ public class TalkManager : EL_Singleton< TalkManager >
         else
         {
             GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-            DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE.OK_NG, null, GameString.GetString("SKIP_TALK"));
+            DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE_YESNO, null, GameString.GetString("SKIP_TALK"));
             DialogManager.GetInstance().SetAutoDestroy(true);
             DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) =>
             {
-                if (result == (int)DialogManager.RESULT.OK)
+                if (result == (int)DialogManager.RESULT_YES)
                 {
                     SetFastTextSpeed_us();
                 }

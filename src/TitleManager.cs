@@ -154,11 +154,11 @@ public class TitleManager : EL_Singleton<TitleManager>
 
 			GameObject dialog = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
 
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogPattern.POPUP_YESNO, null, GameString.GetString("NETWORK_ERROR_VERSION"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("NETWORK_ERROR_VERSION"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result) => {
-				DialogResult dialogResult = (DialogResult)result;
-				if (dialogResult == DialogResult.YES) {
+				int dialogResult = result;
+				if (dialogResult == DialogManager.RESULT_YES) {
 					//マーケットへ飛ばす
 					ChangeState(State.LOGIN);
 					Native.launchMyselfMarket();
@@ -173,7 +173,7 @@ public class TitleManager : EL_Singleton<TitleManager>
 
 			GameObject dialog = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogPattern.POPUP_OK, null, GameString.GetString("MAINTENANCE"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("MAINTENANCE"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result)=>{
 			
@@ -184,7 +184,7 @@ public class TitleManager : EL_Singleton<TitleManager>
 		else if (status < 0)
 		{
 			//ログイン通信失敗
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogPattern.POPUP_OK,status,
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK,status,
 			                                                                   (result)=>{ //エラーの場合もリトライ
 				// Returning to LOGIN resets m_StateSub to 0, so the next Update sends exactly one
 				// new checkRegister request.
@@ -204,7 +204,7 @@ public class TitleManager : EL_Singleton<TitleManager>
 			// ネットワークエラー
 				if (result < 0)
 				{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogPattern.POPUP_OK , result, 
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK , result, 
 				                                                                   (_result) =>
 				{
 					ChangeState( State.LOGIN );
@@ -243,7 +243,7 @@ public class TitleManager : EL_Singleton<TitleManager>
 		if (result < 0 || mainDeckNo < 0 || decks == null || decks.Length <= 0)
 		{
 			Debug.LogError("Fatal error:" + result + " mainDeckNo:" + mainDeckNo + " decks:" + (decks == null));
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogPattern.POPUP_YESNO, result, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, 
 			                      (_result)=>{
 					if (_result == 0)
 					{
@@ -529,13 +529,13 @@ public class TitleManager : EL_Singleton<TitleManager>
 			m_StateSub++;
 			GameObject dialog = (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
 
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogPattern.POPUP_YESNO, null, GameString.GetString("SYS_NEW_VERSION"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("SYS_NEW_VERSION"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((result)=>{
 				
-				DialogResult dialogResult = (DialogResult)result;
+				int dialogResult = result;
 				
-				if (dialogResult == DialogResult.YES) {
+				if (dialogResult == DialogManager.RESULT_YES) {
 					//バージョンアップ有り
 					Native.launchMyselfMarket();
 				} 
