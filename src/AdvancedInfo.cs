@@ -34,11 +34,11 @@ public class AdvancedInfo : MonoBehaviour
 
 	private void OnPressedOK_us(EX2D_Button button)
 	{
-		// A result of NO_AGE closes with OK_13UNDER and a positive result closes with OK. Any
+		// A result of RESULT_AGE_13_UNDER closes with OK_13UNDER and a positive result closes with OK. Any
 		// other value leaves the dialog open.
 		Game.User.Info.CheckAge((int result) =>
 			{
-				if (result == (int)Data.Age.NO_AGE)
+				if (result == CheckUserAgeAction.RESULT_AGE_13_UNDER)
 				{
 					this.Close(RESULT.OK_13UNDER);
 				}

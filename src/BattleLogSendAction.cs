@@ -93,7 +93,7 @@ public class BattleLogSendAction : AbstractNetworkAction
 			GameManager gm = EL_Singleton<GameManager>.GetInstance();
 			// 送信直前に判定。特訓回数は自分だけはチート判定を後でやっているのでここでだけ実行
 			gm.CheckDeckParamMightCheatUser();
-			if(gm.cheatPattern != GameManager.CheatPattern.NONE)
+			if(gm.cheatPattern != GameManager.CheatPattern.None)
 			{
 				// The cheat pattern is a bit flag set, so each flag present appends its own
 				// mismatch log. For example, a pattern with both attack and max HP flags set gives

@@ -366,7 +366,7 @@ public class BottomMenuManager : EL_Singleton<BottomMenuManager>
 		Consts.TUTORIAL_ID id	= EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
 
 		// 解放条件
-		if( Consts.TUTORIAL_ID.TUTORIAL_TOWN_FINALIZE <= id && id <= Consts.TUTORIAL_ID.TUTORIAL_SSA_BATTLE_WIN ){
+		if( Consts.TUTORIAL_ID.CARD_1 <= id && id <= Consts.TUTORIAL_ID.CARD_SALE ){
 			return false;
 		}
 		// 解放条件
@@ -393,11 +393,11 @@ public class BottomMenuManager : EL_Singleton<BottomMenuManager>
 		int	idSub				= EL_Singleton<PlayersStatus>.GetInstance().GetTutorialIdSub();
 
 		// チュートリアルが、トーナメントの前
-		if( id <= Consts.TUTORIAL_ID.DUNGEON_CLEAR ){
+		if( id <= Consts.TUTORIAL_ID.TOURNAMENT_OPEN ){
 			return false;
 		}
 		// 解放条件
-		if( Consts.TUTORIAL_ID.TUTORIAL_TOWN_FINALIZE <= id && id <= Consts.TUTORIAL_ID.TUTORIAL_SSA_BATTLE_WIN ){
+		if( Consts.TUTORIAL_ID.CARD_1 <= id && id <= Consts.TUTORIAL_ID.CARD_SALE ){
 			return false;
 		}
 		// 解放条件
@@ -419,7 +419,7 @@ public class BottomMenuManager : EL_Singleton<BottomMenuManager>
 		Consts.TUTORIAL_ID id	= EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
 
 		// 解放条件
-		if( id <= Consts.TUTORIAL_ID.TUTORIAL_END ){
+		if( id < Consts.TUTORIAL_ID.CARD_OPEN ){
 			return false;
 		}
 		// 解放条件
@@ -437,7 +437,7 @@ public class BottomMenuManager : EL_Singleton<BottomMenuManager>
 		Consts.TUTORIAL_ID id	= EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId();
 
 		// 解放条件
-		if( id <= Consts.TUTORIAL_ID.BATTLE_5 ){
+		if( id <= Consts.TUTORIAL_ID.TOURNAMENT ){
 			return false;
 		}
 		return true;
@@ -454,7 +454,7 @@ public class BottomMenuManager : EL_Singleton<BottomMenuManager>
 			return false;
 		}
 		// 解放条件
-		if( Consts.TUTORIAL_ID.TUTORIAL_TOWN_FINALIZE <= id && id <= Consts.TUTORIAL_ID.TUTORIAL_SSA_BATTLE_WIN ){
+		if( Consts.TUTORIAL_ID.CARD_1 <= id && id <= Consts.TUTORIAL_ID.CARD_SALE ){
 			return false;
 		}
 		return true;

@@ -340,7 +340,7 @@ public partial class Card : Character
         isTargeting = false;
 
 
-        if (EL_Singleton<QuestManager>.GetInstance().state == (int)QuestState.TutorialAlwaysSS)
+        if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TUTORIAL_ALWAYS_SS)
         {
             // The tutorial forces the special skill turn count to 100, so isSSkillActive is true
             // for any skill whose timing is 100 or less.

@@ -546,7 +546,7 @@ public class DeckManager : EL_Singleton<DeckManager>
                 {
                     // Cards are queued only when the answer came in time. The state still changes
                     // to AnswerSkill, and Update returns to Idle at once if nothing was queued.
-                    if (timeState == QuizManager.TimeState.In)
+                    if (timeState < QuizManager.TimeState.Max)
                     {
                         if (c.CanInvokeAnswerSkill(QuestManager.GetInstance().comboNum))
                         {

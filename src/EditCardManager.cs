@@ -765,7 +765,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 
 	public void Sort( SortType type )
 	{
-		if(PlayersStatus.GetInstance().TutorialId <= PlayersStatus.TutorialIds.MIXMATERIALSET) {
+		if(PlayersStatus.GetInstance().TutorialId <= Consts.TUTORIAL_ID.CARD_POWERUP) {
 			m_cardInfoList.Sort( TutorialCompare );
 			AttrFilter();
 			RefreshDeckOrder();

@@ -236,8 +236,9 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
         
         string scriptName = "card_evol_1";
         
-        // Relies on the enum order: any stage at or past CARD_MAIN gets the second script.
-        if (TutorialID >= TUTORIAL_ID.CARD_MAIN)
+        // Relies on the enum order: any stage at or past CARD_2 (the first visit of the card main
+        // screen) gets the second script.
+        if (TutorialID >= TUTORIAL_ID.CARD_2)
         {
             scriptName = "card_evol_2";
         }

@@ -298,7 +298,7 @@ public class Enemy : Character {
 	public void SetupEntry( float delay ) {
 		state = State.Entry;
 
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.Boss) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS) {
 
 			// [硬・豊]ディフェンダーならば出現モーションを調整
 			float add_pos_y = 0f;
@@ -886,7 +886,7 @@ public class Enemy : Character {
 			this.param.currentHp = 0;
 			// On TowerMinus1F the HP floor is 1, so that boss cannot die. At 1 HP its turn counter
 			// is forced to 0 and it always uses the all-target attack.
-			if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.TowerMinus1F) {
+			if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TOWER_MINUS_1F) {
 				//マイナス１階のラスボスは死亡しません
 				this.param.currentHp = 1;
 			}
@@ -1230,7 +1230,7 @@ public class Enemy : Character {
 		}
 
 		// A TowerMinus1F boss at 1 HP always attacks everything, whatever target was asked for.
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.TowerMinus1F && param.currentHp == 1) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TOWER_MINUS_1F && param.currentHp == 1) {
 			//「死闘」全体攻撃
 			SetAttackAll(false);
 		} else {
@@ -1277,7 +1277,7 @@ public class Enemy : Character {
 	
 
 		//「死闘」専用
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.TowerMinus1F && param.currentHp == 1) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TOWER_MINUS_1F && param.currentHp == 1) {
 			//ダメージ計算
 			float rand = UnityEngine.Random.Range(0.9f, 1.1f);
 			// This is the fixed 99999-power strike used only by the 1 HP tower boss.
@@ -1434,7 +1434,7 @@ public class Enemy : Character {
 			break;
 		}
 
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.Boss) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS) {
 			file += "_boss";
 		}
 
@@ -1628,7 +1628,7 @@ public class Enemy : Character {
 	public void RefreshAttackTurnSpr() {
 		param.currentTurn = Mathf.Max(param.currentTurn, 0);
 		
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.TowerMinus1F && param.currentHp == 1) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TOWER_MINUS_1F && param.currentHp == 1) {
 			param.currentTurn = 0;
 		}
 
@@ -1874,7 +1874,7 @@ public class Enemy : Character {
 			break;
 		}
 		
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.Boss) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS) {
 			file += "_boss";
 		}
 		

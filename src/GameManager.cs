@@ -1228,7 +1228,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		var ret = string.Empty;
 		
 		foreach ( var info in m_EventInfoList[areaIndex] ) {
-			if ( info.m_Kind != Game.Story.Info.Kind.NONE ) continue ;
+			if ( info.m_Kind != Game.Story.Info.Kind.AREA ) continue ;
 			
 			if ( info.m_TutorialID != tutorialID ) continue ;
 			
@@ -2746,7 +2746,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		
 		switch( EL_Singleton<GameManager>.GetInstance().GetQuestMode()  ) {
 		case QUEST_MODE.PVN:
-			if (EL_Singleton<QuestManager>.GetInstance().m_questResult == QuestManager.QUEST_RESULT.WIN) {
+			if (EL_Singleton<QuestManager>.GetInstance().m_questResult == QuestManager.QuestResult.Win) {
 				request.requestPvnLogSendResult(true, EL_Singleton<PlayersStatus>.GetInstance().quizLog, EL_Singleton<PlayersStatus>.GetInstance().pvnSendLogCollect, EL_Singleton<PlayersStatus>.GetInstance().pvnSendLogTime, EL_Singleton<QuestManager>.GetInstance().treasureArrayList, DelegatePvnQuestResult);
 			} else {
 				request.requestPvnLoseSendResult(false, EL_Singleton<QuestManager>.GetInstance().m_loseType , EL_Singleton<PlayersStatus>.GetInstance().quizLog, DelegatePvnLoseResult);
@@ -3758,7 +3758,7 @@ public class GameManager : EL_Singleton<GameManager> {
 			case QUEST_CONNECT.RESULT:
 				switch( EL_Singleton<GameManager>.GetInstance().GetQuestMode()  ){
 				case QUEST_MODE.PVN:
-					if (EL_Singleton<QuestManager>.GetInstance().m_questResult == QuestManager.QUEST_RESULT.WIN) {
+					if (EL_Singleton<QuestManager>.GetInstance().m_questResult == QuestManager.QuestResult.Win) {
 						request.requestPvnLogSendResult(true, EL_Singleton<PlayersStatus>.GetInstance().quizLog, EL_Singleton<PlayersStatus>.GetInstance().pvnSendLogCollect, EL_Singleton<PlayersStatus>.GetInstance().pvnSendLogTime, EL_Singleton<QuestManager>.GetInstance().treasureArrayList, DelegatePvnQuestResult);
 					} else {
 						request.requestPvnLoseSendResult(false, EL_Singleton<QuestManager>.GetInstance().m_loseType,  EL_Singleton<PlayersStatus>.GetInstance().quizLog, DelegatePvnLoseResult);

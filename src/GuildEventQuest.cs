@@ -804,7 +804,7 @@ public class GuildEventQuest : MonoBehaviour
                 OnQuestConfirmComplete();
             });
         }
-        else if (errorCode != Game.Error.Code.None)
+        else if (errorCode != Game.Error.Code.NONE)
         {
             EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog((int)DialogManager.TYPE_OK, (int)errorCode,
                 (int ret) =>

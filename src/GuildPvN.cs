@@ -278,7 +278,7 @@ public class GuildPvN : MonoBehaviour {
 			return ;
 		}
 		
-		if (ret != Game.Error.Code.None) {
+		if (ret != Game.Error.Code.NONE) {
 			// A device-check failure always ends in the FATAL scene; there is no retry.
 			EL_Singleton< DialogManager >.GetInstance().InvokeCommonErrorDialog( 1, (int)ret, ( int ret_state ) => {
 				EL_Singleton< GameManager >.GetInstance().ChangeScene( GameManager.SceneState.FATAL );

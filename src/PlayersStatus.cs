@@ -2818,7 +2818,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 
 	public bool IsActiveLoginQuiz {
 		get {
-			return GetTutorialId() >= Consts.TUTORIAL_ID.ANSWER_QUIZ;
+			return GetTutorialId() >= Consts.TUTORIAL_ID.COMPLETE;
 		}
 	}
 

@@ -124,7 +124,7 @@ public class PvnResultFinal : MonoBehaviour {
 
 		//ゲタ表示定義
 		switch(_pvnResult){
-		case QuestManager.QuestResult.WIN:
+		case QuestManager.QuestResult.Win:
 			// The rank icon is only set up here and stays hidden until OnOpenParamHeaderComplete
 			// turns it on.
 			if(pvnUserResultData.order <= 3){
@@ -166,7 +166,7 @@ public class PvnResultFinal : MonoBehaviour {
 		
 		this.reward_type = GuildPvN.CheckRewardData(pvnUserResultData.rewardData);
 		GuildPvN.ApplyRewardData(this.reward_type, pvnUserResultData.rewardData, text_reward, icon_reward_present);
-		if(_pvnResult == QuestManager.QuestResult.WIN){
+		if(_pvnResult == QuestManager.QuestResult.Win){
 			if(pvnUserResultData.order <= 3){
 				icon_reward_rank.gameObject.SetActive(this.reward_type != GuildPvN.REWARD_TYPE.NONE);
 				icon_reward_rank.SetSprite(icon_reward_rank.atlas, icon_reward_rank.atlas.GetIndexByName("logo_juni0" + pvnUserResultData.order.ToString()), false);
@@ -209,7 +209,7 @@ public class PvnResultFinal : MonoBehaviour {
 	}
 	void OnOpenParamHeaderComplete()
 	{
-		if (pvnUserResultData.order <= 3 && pvnResult == QuestManager.QuestResult.WIN) {
+		if (pvnUserResultData.order <= 3 && pvnResult == QuestManager.QuestResult.Win) {
 			icon_order.gameObject.SetActive(true);
 		}
 		this.Open("Param");
@@ -256,7 +256,7 @@ public class PvnResultFinal : MonoBehaviour {
 				this.Open("CloseButton");
 			} else {
 				// 報酬表示
-				if(pvnUserResultData.order <= 3 && pvnResult == QuestManager.QuestResult.WIN){
+				if(pvnUserResultData.order <= 3 && pvnResult == QuestManager.QuestResult.Win){
 					icon_reward_rank.gameObject.SetActive(true);
 					this.Open("RewardOrder");
 				}else{
@@ -265,7 +265,7 @@ public class PvnResultFinal : MonoBehaviour {
 					// sound is skipped.
 					if( rank_move_num <= 0)
 					{
-						bool win = pvnResult == QuestManager.QuestResult.WIN && pvnUserResultData.order <= 3;
+						bool win = pvnResult == QuestManager.QuestResult.Win && pvnUserResultData.order <= 3;
 						EL_Singleton<SoundManager>.GetInstance().Play(win ? SoundManager.SE.RECEIVE_REWARD : SoundManager.SE.RANDOM_A);
 					}
 				}
@@ -316,7 +316,7 @@ public class PvnResultFinal : MonoBehaviour {
 		Open("Reward");
 		if( rank_move_num <= 0)
 		{
-			bool win = pvnResult == QuestManager.QuestResult.WIN && pvnUserResultData.order <= 3;
+			bool win = pvnResult == QuestManager.QuestResult.Win && pvnUserResultData.order <= 3;
 			EL_Singleton<SoundManager>.GetInstance().Play(win ? SoundManager.SE.RECEIVE_REWARD : SoundManager.SE.RANDOM_A);
 		}
 	}

@@ -30,6 +30,8 @@ public class QuestManager : EL_Singleton<QuestManager>
 	public const int STATE_EVENT_BOSS_AFTER		= 18;
 	public const int STATE_RETIRE				= 19;
 	public const int STATE_TALK_BOSS_AFTER		= 20;
+	public const int STATE_TOWER_MINUS_1F		= 21;
+	public const int STATE_TUTORIAL_ALWAYS_SS	= 22;
 	
 	public const int TRESURE_INIT				= 0;
 	public const int TRESURE_EFFECT				= 1;
@@ -131,6 +133,14 @@ public class QuestManager : EL_Singleton<QuestManager>
 	{
 		Win = 0,
 		Lose,
+	};
+
+	// 単色問題のレベル (QuizManager の singleColorStack の値)
+	public enum BattleLevel : int
+	{
+		Lv1 = 0,
+		Lv2,
+		Lv3,
 	};
 	public System.Collections.ArrayList treasureArrayList = null;
 	public QuestManager.QuestResult		m_questResult = QuestResult.Win;
@@ -1199,7 +1209,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 						Debug.Log("Card!");
 						SetTresure();
 						break;
-					case QuestStep.TYPE_CRISTAL:
+					case QuestStep.TYPE_CRYSTAL:
 						SetTresure();
 						Debug.Log("Crystal!");
 						break;
@@ -1209,9 +1219,9 @@ public class QuestManager : EL_Singleton<QuestManager>
 						Debug.Log("Money");
 						break;
 						
-					case QuestStep.TYPE_OX_00:
-					case QuestStep.TYPE_OX_01:
-					case QuestStep.TYPE_OX_100:
+					case QuestStep.TYPE_CARD_OX:
+					case QuestStep.TYPE_CRYSTAL_OX:
+					case QuestStep.TYPE_MONEY_OX:
 						SetTresure();
 						Debug.Log("OX");
 						break;
@@ -1412,9 +1422,9 @@ public class QuestManager : EL_Singleton<QuestManager>
 	{
 		QuestData questData = GameManager.GetInstance().GetCurrentQuestData();
 		if(IsNekoMessage) {
-			// From COLOSSEUM_01 onward, quest messages appear at their set percentages. Earlier
-			// tutorial stages use the progress-driven default talk.
-			if(PlayersStatus.GetInstance().GetTutorialId() >= Consts.TUTORIAL_ID.COLOSSEUM_01) {
+			// From EVENT_WIZ_CAT onward (NekoManager's cat mode), quest messages appear at their set
+			// percentages. Earlier tutorial stages use the progress-driven default talk.
+			if(PlayersStatus.GetInstance().GetTutorialId() >= Consts.TUTORIAL_ID.EVENT_WIZ_CAT) {
 				if(progress == questData.progressMsg1) {
 					PlayersStatus.GetInstance().SetWizMessageDump(questData.msg1);
 					NekoManager.GetInstance().setNekoMessage(questData.msg1,0, 0);
@@ -1731,7 +1741,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 			break;
 			
 		case TRESURE_QUIZ:
-			if(SortQuizManager.GetInstance().state == SortQuizManager.STATE_OUTRO) 
+			if(SortQuizManager.GetInstance().state == SortQuizManager.STATE_FINISH) 
 			{
 				if( SortQuizManager.GetInstance().isCollect ) 
 				{
@@ -2263,7 +2273,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 		GameManager.GetInstance().SetGotoOutGame( true );
 
 		// Tournament retires go to the guild screen. All other retires go home.
-		GameManager.GetInstance().ChangeScene(GameManager.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.GUILD_MAIN : GameManager.SceneState.HOME);
+		GameManager.GetInstance().ChangeScene(GameManager.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.GUILD_MAIN : GameManager.SceneState.AREA);
 		PlayersStatus.GetInstance().SetUserStatusData(_user, true);
 	}
 	

@@ -241,7 +241,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		state						= State.Encount;
 		float rotation_time			= 1.0f;
 		float move_z_delay			= 0.5f;
-		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss ){
+		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS ){
 			EL_Singleton<GameManager>.GetInstance().BattleCamera.transform.position		= new Vector3( 0.0f , -1.35f , -6.4f );
 			EL_Singleton<GameManager>.GetInstance().BattleCamera.transform.rotation		= Quaternion.Euler( 355.0f , 0.0f , 0.0f );
 			rotation_time			= 3.0f;
@@ -334,7 +334,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 	}
 
 	private void OnEncountCameraMove(){
-		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss ){
+		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS ){
 		}else{
 			EL_Singleton<GameManager>.GetInstance().BattleCamera.transform.LookAt(Vector3.zero);
 		}
@@ -393,7 +393,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 	{
 		effectTime = 0;
 
-		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Event ){
+		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_EVENT_BOSS_BATTLE ){
 			state = State.Deffence;
 			return;
 		}
@@ -860,7 +860,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			{
 				effectTime = 0.0F;
 				state      = State.Deffence;
-				if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Event && EL_Singleton<EnemyManager>.GetInstance().GetEventEnemyHp() == 1 )
+				if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_EVENT_BOSS_BATTLE && EL_Singleton<EnemyManager>.GetInstance().GetEventEnemyHp() == 1 )
 				{
 					state = State.Tutorial;
 					GenTalkObject();
@@ -900,7 +900,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			effectTime -= Time.deltaTime;
 			if( effectTime < 0.0F || Input.GetMouseButtonDown( 0 ) )
 			{
-				if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss && 
+				if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS && 
 					EL_Singleton<DeckManager>.GetInstance() != null )
 				{
 					EL_Singleton<DeckManager>.GetInstance().DestroyBuffAll();
@@ -954,7 +954,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 					EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.BGM.PvNBattle );
 				}else{
 					QuestData quest = EL_Singleton<GameManager>.GetInstance().GetCurrentQuestData();
-					if(EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss)
+					if(EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS)
 					{
 						EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.BGM.BossM );
 					}else{
@@ -1046,7 +1046,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			break;
 		case State.PrePreemptiveAttack:
 			float waitTime = 1.5f;
-			if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss ){
+			if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS ){
 				waitTime = 2.2f;
 			}
 			if( effectTime > waitTime ){
@@ -1098,7 +1098,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 	}
 
 	private void ChangeGameOver(){
-		if(EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Event){
+		if(EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_EVENT_BOSS_BATTLE){
 			EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.QUEST);
 			EL_Singleton<GameManager>.GetInstance().RecoverLeaderSmallTexture();
 			state = State.Wait;
@@ -2388,7 +2388,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		));
 
 		EL_Singleton<EnemyManager>.GetInstance().RotateEnemy( 0.0f , time , iTween.EaseType.easeInOutQuad );
-		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Event && EL_Singleton<EnemyManager>.GetInstance().GetEventEnemyHp() == 1 )
+		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_EVENT_BOSS_BATTLE && EL_Singleton<EnemyManager>.GetInstance().GetEventEnemyHp() == 1 )
 		{
 			state = State.Tutorial;
 			GenTalkObject();

@@ -279,7 +279,7 @@ public class SortQuizManager : EL_Singleton<SortQuizManager>
 				
 				EL_Singleton<QuestManager>.GetInstance().DestroyTreasureBox();
 			
-				EL_Singleton<GameManager>.GetInstance ().ChangeScene ( EL_Singleton<GameManager>.GetInstance ().GetQuestMode () == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.PVN_DUNGEON : GameManager.SceneState.OUTGAME);
+				EL_Singleton<GameManager>.GetInstance ().ChangeScene ( EL_Singleton<GameManager>.GetInstance ().GetQuestMode () == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.GUILD_MAIN : GameManager.SceneState.AREA);
 			} else if( resultRetire == 0 ) {
 				state = state_bk;
 				
@@ -586,7 +586,7 @@ public class SortQuizManager : EL_Singleton<SortQuizManager>
 		}
 		
 		EL_Singleton<GameManager>.GetInstance ().SetGotoOutGame (true);
-		EL_Singleton<GameManager>.GetInstance ().ChangeScene ( EL_Singleton<GameManager>.GetInstance ().GetQuestMode () == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.PVN_DUNGEON : GameManager.SceneState.OUTGAME);
+		EL_Singleton<GameManager>.GetInstance ().ChangeScene ( EL_Singleton<GameManager>.GetInstance ().GetQuestMode () == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.GUILD_MAIN : GameManager.SceneState.AREA);
 	}
 	void DelegatePvnRetire(
 		int result,

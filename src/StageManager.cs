@@ -119,7 +119,7 @@ public class StageManager : EL_Singleton<StageManager>
 		Deck.gameObject.SetActive( false );
 
 		//チュートリアル中はデッキ編成チュートリアルが終わるまではデッキを触らせないようにする。
-        if ( PlayersStatus.GetInstance().TutorialId < Consts.TUTORIAL_ID.DECK )
+        if ( PlayersStatus.GetInstance().TutorialId < Consts.TUTORIAL_ID.CARD_DECK )
 		{
 			Deck.lockDeck = true;
 		}

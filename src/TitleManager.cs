@@ -227,7 +227,7 @@ public class TitleManager : EL_Singleton<TitleManager>
 			m_IsRegisterUser = true;
 			// A TutorialId of 33 or more is treated as a finished tutorial here and again in
 			// OnInitComplete.
-			if (p.TutorialId >= 33)
+			if (p.TutorialId >= Consts.TUTORIAL_ID.COMPLETE)
 			{
 				EL_Singleton<AchievementManager>.GetInstance().UnlockTutorialClearAchievement();
 			}
@@ -277,7 +277,7 @@ public class TitleManager : EL_Singleton<TitleManager>
 	{
 		// A player with a finished tutorial who is not yet an advanced user is shown the
 		// advanced-user info before STANDBY.
-		if (!EL_Singleton<PlayersStatus>.GetInstance().IsAdvancedUser() && EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= 33)
+		if (!EL_Singleton<PlayersStatus>.GetInstance().IsAdvancedUser() && EL_Singleton<PlayersStatus>.GetInstance().GetTutorialId() >= Consts.TUTORIAL_ID.COMPLETE)
 		{
 			ChangeState(State.ADVANCED);
 			GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/Advanced/AdvancedInfo0002"));
@@ -296,7 +296,7 @@ public class TitleManager : EL_Singleton<TitleManager>
 
 	private void OpenAdvancedManager_us(AdvancedInfo.RESULT result)
 	{
-		if (result != AdvancedInfo.RESULT.NO)
+		if (result != AdvancedInfo.RESULT.BACK)
 		{
 			GameObject objM = (GameObject)Instantiate(Resources.Load("Prefabs/Advanced/AdvancedManager"));
 			objM.transform.parent = this.gameObject.transform;

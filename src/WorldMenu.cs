@@ -64,9 +64,9 @@ public class WorldMenu : MonoBehaviour
 		
 		// バナー表示
 		activeBannerIndex            = 0;
-		// Banners are only requested once the tutorial has reached BANNER. Before that the list is
+		// Banners are only requested once the tutorial has reached COMPLETE. Before that the list is
 		// null, so the banner stays hidden.
-		List<BannerData> bannerList = ((int)tutorial_id >= (int)Consts.TUTORIAL_ID.BANNER) ? EL_Singleton<GameManager>.GetInstance().GetEventBannerList() : null;
+		List<BannerData> bannerList = ((int)tutorial_id >= (int)Consts.TUTORIAL_ID.COMPLETE) ? EL_Singleton<GameManager>.GetInstance().GetEventBannerList() : null;
 		Texture2D[] bannerTextureList = EL_Singleton<GameManager>.GetInstance().GetEventBannerTexture();
 		// A banner is shown only when there is exactly one texture per banner entry, because
 		// activeBannerIndex indexes both lists.
@@ -190,8 +190,8 @@ public class WorldMenu : MonoBehaviour
 			TopMenu.MENU_MODE top_menu_mode = EL_Singleton<TopMenu>.GetInstance().GetMenuMode();
 			// The banner is drawn only in the normal top menu mode and while no rank result is
 			// shown.
-			renderer_banner_cloth.enabled = (top_menu_mode == TopMenu.MENU_MODE.NORMAL && m_rankResult == null);
-			renderer_banner_frame.enabled = (top_menu_mode == TopMenu.MENU_MODE.NORMAL && m_rankResult == null);
+			renderer_banner_cloth.enabled = (top_menu_mode == TopMenu.MENU_MODE.DISABLE && m_rankResult == null);
+			renderer_banner_frame.enabled = (top_menu_mode == TopMenu.MENU_MODE.DISABLE && m_rankResult == null);
 
 			bool isShopShowing = EL_Singleton<ShopManager>.GetInstance() != null;
 			// This overrides the rule above, so the banner stays hidden while dialogs, the initial
