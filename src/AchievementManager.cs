@@ -44,7 +44,7 @@ public class AchievementManager : EL_Singleton<AchievementManager>
         TextAsset areaAchievementAsset = (TextAsset)Resources.Load("JSON/AreaAchievement.json");
         JSONObject areaAchievementJson = new JSONObject(areaAchievementAsset.text);
         List<AreaAchievement> areaAchievementList = new List<AreaAchievement>();
-        foreach (var achievement in areaAchievementJson.list)
+        foreach (JSONObject achievement in areaAchievementJson.list)
         {
             AreaAchievement areaAchievement = new AreaAchievement();
             areaAchievement.Json2Data(achievement);
@@ -55,7 +55,7 @@ public class AchievementManager : EL_Singleton<AchievementManager>
         TextAsset pictBookAchievementAsset = (TextAsset)Resources.Load("JSON/PictBookAchievement.json");
         JSONObject pictBookAchievementJson = new JSONObject(pictBookAchievementAsset.text);
         List<PictBookAchievement> pictBookAchievementList = new List<PictBookAchievement>();
-        foreach (var achievement in pictBookAchievementJson.list)
+        foreach (JSONObject achievement in pictBookAchievementJson.list)
         {
             PictBookAchievement pictBookAchievement = new PictBookAchievement();
             pictBookAchievement.Json2Data(achievement);

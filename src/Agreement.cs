@@ -65,7 +65,7 @@ public class Agreement : MonoBehaviour
 		// isAgreement.
 		isAgreement = ! isAgreement;
 		obj_ageement_check.SetActive( isAgreement );
-		EL_Singleton<SoundManager>.GetInstance().Play((isAgreement ? SoundManager.SE.MAIN13_YES_NO_BUTTON_02 : SoundManager.SE.MAIN14_YES_NO_BUTTON_03), -1);
+		EL_Singleton<SoundManager>.GetInstance().Play((isAgreement ? SoundManager.SE.Decide : SoundManager.SE.Cancel), -1);
 	}
 	
 	void OnPressedAgreementText( EX2D_Button button )

@@ -279,7 +279,7 @@ public class BottomMenuManager : EL_Singleton<BottomMenuManager>
 		}
 
 		// カードの合成操作時
-		if( EL_Singleton<EditCardManager>.GetInstance() != null && EL_Singleton<EditCardManager>.GetInstance().CurrentCategory == EditCardManager.CATEGORY.CARD ){
+		if( EL_Singleton<EditCardManager>.GetInstance() != null && EL_Singleton<EditCardManager>.GetInstance().CurrentCategory == EditCardManager.Category.MIX ){
 			id = ID.NONE;
 		}
 

@@ -17,7 +17,7 @@ public partial class Card :  Character {
 	{
 		// Heal is capped at max health, so a heal of 500 on a 300-health card revives at 300; a
 		// heal of zero or less leaves the card dead and nothing else runs.
-		param.currentHp = Mathf.Min(param.health.ToInt(), heal_hp);
+		param.currentHp = Mathf.Min(param.health.value, heal_hp);
 		if (param.currentHp > 0)
 		{
 			state = State.Resurrection;
@@ -42,14 +42,14 @@ public partial class Card :  Character {
 	void OnResurrectionUpdate(float _val)
 	{
 		// Scale is the fraction of max health, so 150 of 300 gives 0.5.
-		CardHP.transform.localScale = new Vector3(_val / param.health.ToInt(), 1, 1);
+		CardHP.transform.localScale = new Vector3(_val / param.health.value, 1, 1);
 	}
 
 	void OnResurrectionComplete()
 	{
 		// Dividing by the float health keeps this a fraction; with two ints 150 / 300 would
 		// truncate to 0.
-		CardHP.transform.localScale = new Vector3(param.currentHp.ToInt() / param.health.ToFloat(), 1, 1);
+		CardHP.transform.localScale = new Vector3(param.currentHp.value / (float)param.health.value, 1, 1);
 		// Leaving Resurrection only here means the card stays in that state for the whole tween.
 		state = State.Idle;
 	}
@@ -442,7 +442,7 @@ public partial class Card :  Character {
 
 	public void InitAttack()
 	{
-		baseAttack = param.attack.ToInt();
+		baseAttack = param.attack.value;
 		targetCount = 1;
 		attackUpPercentageAS = 0;
 		attackUpPercentageSS = 0;
@@ -502,7 +502,7 @@ public partial class Card :  Character {
 			else if (poison.valueType == 1)
 			{
 				float buffParam = poison.value / 100f;
-				int bufaccDamage = Mathf.CeilToInt(param.health.ToInt() * buffParam);
+				int bufaccDamage = Mathf.CeilToInt(param.health.value * buffParam);
 				
 				AddDamage(-1, bufaccDamage, true, true);
 			}

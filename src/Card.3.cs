@@ -709,7 +709,7 @@ public partial class Card
                 // This 0.5 s becomes the wait in the Mahoujin state before the summon starts.
                 _counter = 0.5f;
 
-                Utils.DeactivateChildren(pa.CardBody.gameObject);
+                Utils.DeactivateChildren(pa.CardBody.gameObject, false);
 
                 // 属性に対応した魔法陣のエフェクト
                 if (pa.mahoujinEffect != null)
@@ -1046,7 +1046,7 @@ public partial class Card
                 {
                     _counter = 0.5f;
 
-                    Utils.DeactivateChildren(pa.CardBody.gameObject);
+                    Utils.DeactivateChildren(pa.CardBody.gameObject, false);
 
                     // 属性に対応した魔法陣のエフェクト
                     if (pa.mahoujinEffect != null)

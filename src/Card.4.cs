@@ -147,7 +147,7 @@ public partial class Card
 				pa.cardObject.transform.position + new Vector3(0, 200, 0),
 				target.transform.position,
 			};
-			ball.Setup( 4, posList, 0.3f, string.Empty );
+			ball.Setup( 4, posList, 0.3f, string.Empty, null, null );
 			ball.ball.transform.localScale = Vector3.zero;	//_SEとかがついてる場合、これでサイズを0にしてもライン自体は動きをするはず。
 			ball.line.transform.parent = pa.transform;
 			ball.line.gameObject.SetActive(true);
@@ -687,7 +687,7 @@ public partial class Card
 						enemy.EnemyCard.transform.position,
 						pa.CardCharaBig.transform.position,
 					};
-					ball.Setup( 4, posList, 0.3f, string.Empty );
+					ball.Setup( 4, posList, 0.3f, string.Empty, null, null );
 					ball.ball.transform.localScale = Vector3.zero;	//_SEとかがついてる場合、これでサイズを0にしてもライン自体は動きをするはず。
 					ball.line.transform.parent = pa.CardCharaBig.transform;
 					ball.line.gameObject.SetActive(true);

@@ -59,6 +59,14 @@ public partial class Card : Character
         Quick, 			//クイック状態
     };
 
+    /// <summary>
+    /// 毒の属性（属性ビット 0-7 の外）
+    /// </summary>
+    public enum PoisonAttribute
+    {
+        Trap = 8,		//罠
+    }
+
     #region SpecialSkill_PartyHPReduceAttack
 
     private partial class SpecialSkill_PartyHPReduceAttack : Card.SpecialSkill_Base

@@ -48,7 +48,7 @@ public partial class Card : Character
 
     private Vector3 pos_bk;
 
-    private AttackType _attackType = AttackType.Normal;
+    private AttackType _attackType = AttackType.Single;
 
 
     /// <summary>
@@ -1071,7 +1071,7 @@ public partial class Card : Character
             st + (div * 2f) + rot,
             pos
         };
-        _attackBall.Setup(BallType.Lines, target_positions, time, "OnAttackBallHit", target.gameObject, gameObject);
+        _attackBall.Setup(4, target_positions, time, "OnAttackBallHit", target.gameObject, gameObject);
         _attackBall.ball.transform.localScale = new Vector3(0.25f, 0.25f, 1f);
         _attackBall.line.SetWidth(0.55f, 0.55f);
         _attackBall.contructDamage = final_damage;
@@ -1094,7 +1094,7 @@ public partial class Card : Character
             _attackBall.contructDamage = baseAttack / 2;
             _attackBall.contructDamage = _finalDamage * UnityEngine.Random.Range(90, 110) / 100;
         }
-        target.AddDamage(this, _attackBall.contructDamage, _attackBall.damageAttr, _attackType);
+        target.AddDamage(this, _attackBall.contructDamage, _attackBall.damageAttr, _attackType, false, false);
     }
     void SetAllAttackEffect(Vector3[] pos, float time, int[] final_damages, int damageAttr)
     {
@@ -1129,7 +1129,7 @@ public partial class Card : Character
 
             // Each ball passes itself to OnAttackBallsHit, so the hit handler can read that ball's
             // own damage and target.
-            _attackBalls[i].Setup(BallType.Lines, target_position, time, "OnAttackBallsHit", _attackBalls[i], gameObject);
+            _attackBalls[i].Setup(4, target_position, time, "OnAttackBallsHit", _attackBalls[i], gameObject);
             _attackBalls[i].ball.transform.localScale = new Vector3(0.25f, 0.25f, 1f);
             _attackBalls[i].line.SetWidth(0.55f, 0.55f);
             _attackBalls[i].contructDamage = final_damages[i];

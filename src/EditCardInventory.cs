@@ -188,7 +188,7 @@ public class EditCardInventory : MonoBehaviour
 	{
 		EditCardManager.SortType sortType = EditCardManager.GetInstance().GetSortType();
 		string spriteName = string.Empty;
-		if (sortType == EditCardManager.SortType.ID) spriteName = "sort_get_title";
+		if (sortType == EditCardManager.SortType.NONE) spriteName = "sort_get_title";
 		else if (sortType == EditCardManager.SortType.ATK) spriteName = "sort_atack_title";
 		else if (sortType == EditCardManager.SortType.HP) spriteName = "sort_hp_title";
 		else if (sortType == EditCardManager.SortType.COST) spriteName = "sort_cost_title";

@@ -365,7 +365,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 			
 			var cardStatus = (EditCardInfo.CARD_STATUS_US)data.status;
 			if(PlayersStatus.GetInstance().chkFavoriteCard(data.id)) {
-				if(cardStatus == EditCardInfo.CARD_STATUS_US.NONE) {
+				if(cardStatus == EditCardInfo.CARD_STATUS_US.NEW) {
 					cardStatus = EditCardInfo.CARD_STATUS_US.NEW_FAVORITE;
 				} else {
 					cardStatus = EditCardInfo.CARD_STATUS_US.OPEN_FAVORITE;

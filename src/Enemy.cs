@@ -131,6 +131,7 @@ public class Enemy : Character {
 		Dead,
 		Disable,
 		Skill,
+		Guard,
 		Max,
 	}
 
@@ -641,7 +642,7 @@ public class Enemy : Character {
 		// [コンボ増加] 特殊スキルのダメージ表示は左寄りに変更（流れるエフェクトに重ならないように）
 		if (    damage.isSpecialSkill == true
 			&&  damage.specialSkillType == (int)( SkillData.Type.Attack )
-			&&  damage.card.param.rarity >= (int)( RARITY.DE_ )
+			&&  damage.card.param.rarity >= (int)( Consts.RARITY.SS )
 		) {
 			// [コンボ追加] ダメージ数値
 			SetupDamageFont( damage.val, damage.attr, true );
@@ -657,7 +658,7 @@ public class Enemy : Character {
 
 		if (damage.card != null
 			&& damage.card.IsValidAnswerSkill == true
-			&& damage.card.param.answerSkillData.type == (int)(SkillData.Type.HPStealAttack)) {
+			&& damage.card.param.answerSkillData.type == (int)(SkillData.Type.Absorption)) {
 			// HP steal is capped by the HP that was actually left. A 300 hit on 200 HP with a 50%
 			// steal heals the card 100.
 			float value = Mathf.Min(damage.val, current);
@@ -1169,7 +1170,7 @@ public class Enemy : Character {
 
 	public bool IsValidAttack() {
 		// All-target enemies can always attack; single-target ones need a selectable card.
-		if (param.target == ENEMY_TARGET_TYPE.ALL) {
+		if (param.target == EnemyData.TARGET_ALL) {
 			//全体攻撃の場合は別処理
 			return true;
 		}
@@ -1235,7 +1236,7 @@ public class Enemy : Character {
 			SetAttackAll(false);
 		} else {
 			//全体
-			if (target_type == ENEMY_TARGET_TYPE.ALL) {
+			if (target_type == EnemyData.TARGET_ALL) {
 				SetAttackAll(is_resume);
 				return;
 			}
@@ -1389,7 +1390,7 @@ public class Enemy : Character {
 			int valueType = card.param.spSkillData.paramType;
 			int value = card.param.spSkillData.param;
 			int turn = card.param.spSkillData.param3;
-			card.SetupBuff(Card.BuffType.Poison, value, valueType, (int)SkillData.Attr.Trap, turn);//TrapHole
+			card.SetupBuff(Card.BuffType.Poison, value, valueType, (int)Card.PoisonAttribute.Trap, turn);//TrapHole
 		} else {
 			Debug.LogWarning("Counter target has not Poison skill");
 		}

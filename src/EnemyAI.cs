@@ -464,8 +464,8 @@ public class EnemyAI {
 
 	public List<EnemyAction> CreateActionList() {
 		List<Gambit> workingGambitList = this.gambitList;
-		// With toAngryType nazashi the normal rules stay in use even in angry mode.
-		if (this.isAngryMode == true && this.data.toAngryType != (int)EnemyAIData.ToAngryType.nazashi) {
+		// With toAngryType None the normal rules stay in use even in angry mode.
+		if (this.isAngryMode == true && this.data.toAngryType != (int)EnemyAIData.ToAngryType.None) {
 			workingGambitList = this.angryList;
 		}
 		// Every rule in the active list counts up before any run, including rules after the one
@@ -497,7 +497,7 @@ public class EnemyAI {
 
 	public bool CheckAngryModeTiming() {
 		// The switch happens once only; after angry mode is on, this never reports true again.
-		if (this.isAngryMode == true || this.data.toAngryType == (int)EnemyAIData.ToAngryType.nazashi) {
+		if (this.isAngryMode == true || this.data.toAngryType == (int)EnemyAIData.ToAngryType.None) {
 			return false;
 		}
 		switch ((EnemyAIData.ToAngryType)this.data.toAngryType) {

@@ -412,7 +412,7 @@ public class EnemyManager : EL_Singleton<EnemyManager>
 	private IEnumerator _Attack() {
 		//攻撃命令.
 		foreach (var e in _attackEnemy) {
-			e.SetupAction();
+			e.SetupAction(false);
 		}
 		
 		var skillActionEnemys = new List<Enemy>();
@@ -743,7 +743,7 @@ public class EnemyManager : EL_Singleton<EnemyManager>
 		this.PlayEffectSpecialSkill(specialSkillParam.attr, dmgType);
 
 		//属性がある斬撃以外はかならず鳴る
-		if (dmgType != Enemy.Damage.EffectType.Claw && specialSkillParam.attr != (int)EL_BattleCalcUtility.AttributeType.None) {
+		if (dmgType != Enemy.Damage.EffectType.Claw && specialSkillParam.attr != Consts.ATTR_NONE) {
 			PlaySESpecialSkill(specialSkillParam.attr,(int)dmgType);
 		}
 		
@@ -770,7 +770,7 @@ public class EnemyManager : EL_Singleton<EnemyManager>
 		// 大刀の場合のみ.
 		if (type == Enemy.Damage.EffectType.L) {
 			switch (attr) {
-			case (int)EL_BattleCalcUtility.AttributeType.Fire:
+			case Consts.ATTR_F:
 				iTween.ValueTo(gameObject, iTween.Hash(
 					"from", new Color(1, 0.596078431372549f, 0.5f, 1)
 					, "to",GameManager.GetInstance().defaultMulBGColor
@@ -788,7 +788,7 @@ public class EnemyManager : EL_Singleton<EnemyManager>
 					));
 				
 				break;
-			case (int)EL_BattleCalcUtility.AttributeType.Water: {
+			case Consts.ATTR_W: {
 				GameObject obj = (GameObject)Instantiate( Resources.Load("Prefabs/Battle/Effect/ScreenFrost") );
 				obj.transform.parent = GameManager.GetInstance().BattleCamera.transform;
 				obj.transform.localPosition = new Vector3(0f, 0f, 1f);
@@ -812,7 +812,7 @@ public class EnemyManager : EL_Singleton<EnemyManager>
 					));
 			}
 				break;
-			case (int)EL_BattleCalcUtility.AttributeType.Thunder:
+			case Consts.ATTR_T:
 				iTween.ValueTo(gameObject, iTween.Hash(
 					"from", new Color(0, 0, 0, 1)
 					, "to",GameManager.GetInstance().defaultMulBGColor
@@ -898,7 +898,7 @@ public class EnemyManager : EL_Singleton<EnemyManager>
 		//属性がある斬撃以外はかならず鳴る
 		if (dmgType != Enemy.Damage.EffectType.Claw
 		    && dmgType != Enemy.Damage.EffectType.Meteor
-		    && specialSkillParam.attr != (int)EL_BattleCalcUtility.AttributeType.None
+		    && specialSkillParam.attr != Consts.ATTR_NONE
 		    ) {
 			PlaySESpecialSkill(specialSkillParam.attr,(int)dmgType);
 		}
@@ -920,7 +920,7 @@ public class EnemyManager : EL_Singleton<EnemyManager>
 		timeSpawn = 0f;
 		specialSkillParam.card = card;
 		specialSkillParam.type = SkillData.Type.PercentageAttack;
-		specialSkillParam.attr = (int)EL_BattleCalcUtility.AttributeType.None;
+		specialSkillParam.attr = Consts.ATTR_NONE;
 		specialSkillParam.damage = _damage;
 		specialSkillParam.percentageUp = 0f;
 		specialSkillParam.valueUp = 0;

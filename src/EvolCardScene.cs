@@ -353,7 +353,7 @@ public class EvolCardScene : EL_Singleton<EvolCardScene>
                 OnSuccessEvol();
             });
 
-        }, isRimit: true, ignoreTextureIds: cardIdArray);
+        }, force: true, noReleaseCardIds: cardIdArray);
     }
 
     private void OnSuccessEvol()

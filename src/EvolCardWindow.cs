@@ -185,7 +185,7 @@ public class EvolCardWindow : EditCardWindowBase
 		m_labelMoney.SetText(GetMoneyText(), EffectableLabel.Effect.NONE);
 		// CurrentInfo is passed even when the base cell is empty, so IsPayableEvolMoneyCost
 		// receives whatever an empty cell holds.
-		m_labelMoneyRequire.SetText(GetMoneyRequireText(), EvolCardScene.GetInstance().IsPayableEvolMoneyCost(m_baseCell.CurrentInfo) ? EffectableLabel.Effect.NONE : EffectableLabel.Effect.DIFF);
+		m_labelMoneyRequire.SetText(GetMoneyRequireText(), EvolCardScene.GetInstance().IsPayableEvolMoneyCost(m_baseCell.CurrentInfo) ? EffectableLabel.Effect.NONE : EffectableLabel.Effect.ALERT);
 	}
 
 	/// <summary>

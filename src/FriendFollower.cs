@@ -128,7 +128,7 @@ public class FriendFollower : MonoBehaviour
 			// as many entries as data_list.
 			list.Setup(data, info.texture_array[i], data.isFollowing && data.isFollower, false, false);
             // フォロー状態に合わせたボタン.
-			list.SetButtonType(FriendList.BUTTON_TYPE.FOLLOW, data.isFollowing ? FriendList.BUTTON_STATE.FOLLOWING : FriendList.BUTTON_STATE.NOT_FOLLOWING);
+			list.SetButtonType(FriendList.BUTTON_TYPE.FOLLOW, data.isFollowing ? FriendList.BUTTON_STATE.DISABLE : FriendList.BUTTON_STATE.ENABLE);
 		}
 
 		// y:0にしてからセットする.

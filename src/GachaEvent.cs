@@ -96,9 +96,9 @@ public class GachaEvent : MonoBehaviour
 			break;
 		}
 		
-		// Middle light from SR up and high light from UR up, so an UR card turns on both.
-		Utils.DeactivateChildren( obj_light_middle, resultData.cardData.rarity >= (int)Consts.RARITY.SR);
-		Utils.DeactivateChildren( obj_light_high, resultData.cardData.rarity >= (int)Consts.RARITY.UR);
+		// Middle light from S up and high light from SS up, so an SS card turns on both.
+		Utils.DeactivateChildren( obj_light_middle, resultData.cardData.rarity >= (int)Consts.RARITY.S);
+		Utils.DeactivateChildren( obj_light_high, resultData.cardData.rarity >= (int)Consts.RARITY.SS);
 		
 		Texture2D texture_m = EL_Singleton<GachaManager>.GetInstance().GetResultTexture (0, GachaManager.IMG_KIND.MIDDLE);
 		Texture2D texture_s = EL_Singleton<GachaManager>.GetInstance().GetResultTexture (0, GachaManager.IMG_KIND.BIG);

@@ -168,7 +168,7 @@ public class GachaEventCrystal : MonoBehaviour
 		string sCircle = string.Empty;
 		// Floor and wall share the base suffix, but the circle texture uses "_kiiro" for yellow,
 		// so the two suffixes differ only in that case.
-		if (m_gachaMatrix.getTempleType() == GachaMatrix.TempleType.RED) {
+		if (m_gachaMatrix.getTempleType() == GachaMatrix.TempleType.ATTR_FIRE) {
 			sBase   = "_red";
 			sCircle = "_red";
 		} else if (m_gachaMatrix.getTempleType() == GachaMatrix.TempleType.YELLOW) {

@@ -36,8 +36,8 @@ public class GachaSE : MonoBehaviour {
 	 * @param index SE番号
 	 */
 	public void CallSE_crystal(int index) {
-		// index is added to Gacha_Crystal, so it must stay within the SE values that follow it.
-		EL_Singleton<SoundManager>.GetInstance().Play((SoundManager.SE)((int)SoundManager.SE.Gacha_Crystal + index), -1);
+		// index is added to GachaOpen, so it must stay within the SE values that follow it.
+		EL_Singleton<SoundManager>.GetInstance().Play((SoundManager.SE)((int)SoundManager.SE.GachaOpen + index), -1);
 	}
 	
 	/**
@@ -46,7 +46,7 @@ public class GachaSE : MonoBehaviour {
 	 * @param index SE番号
 	 */
 	public void CallSE_10Len(int index) {
-		// index is added to Gacha_10len, so the sum must still be a valid SE value.
-		EL_Singleton<SoundManager>.GetInstance().Play((SoundManager.SE)((int)SoundManager.SE.Gacha_10len + index), -1);
+		// index is added to Gacha10Len_Thunder, so the sum must still be a valid SE value.
+		EL_Singleton<SoundManager>.GetInstance().Play((SoundManager.SE)((int)SoundManager.SE.Gacha10Len_Thunder + index), -1);
 	}
 }

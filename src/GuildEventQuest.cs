@@ -19,6 +19,11 @@ public class GuildEventQuest : MonoBehaviour
 	[SerializeField] private GameObject     	obj_window;
 	[SerializeField] private GameObject     	obj_questListRoot;
 
+    private static class TIME
+    {
+        public const float PAGER_IN_OUT = 0.3f;
+    }
+
     public float list_default_y = 130.0f;
     public float list_line_height = 87.5f;
 
@@ -754,7 +759,7 @@ public class GuildEventQuest : MonoBehaviour
 		// preparation.
 		if (player.UserNowCard > player.UserMaxCard)
 		{
-            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
                 (int)DialogManager.TYPE_YESNO,
@@ -776,7 +781,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		else if (current_quest_data.requiredAction > player.MaxStamina)
 		{
-            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
 				(int)DialogManager.TYPE_OK,
@@ -791,7 +796,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
         else if (current_quest_data.requiredRating > player.GuildRank)
         {
-            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
             EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
                 (int)DialogManager.TYPE_OK,
@@ -838,7 +843,7 @@ public class GuildEventQuest : MonoBehaviour
 		// full crystal refill.
 		if (resultu == -1)
         {
-			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
 				(int)DialogManager.TYPE_YESNO,
@@ -850,7 +855,7 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		else if (resultu == -2)
 		{
-			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
 				(int)DialogManager.TYPE_YESNO,
@@ -951,9 +956,10 @@ public class GuildEventQuest : MonoBehaviour
 	{
 		if (result == (int)DialogManager.RESULT_YES)
 		{
-			// Asks the server to spend crystals, using CrystalType.ALL.
+			// Asks the server to spend crystals on action 3, the stamina recovery, as StageManager
+			// does.
 			NetworkRequestManager.GetInstance().requestUsingCrystal(
-					(int)PlayersStatus.CrystalType.ALL, OnUsingCrystalComplete
+					3, OnUsingCrystalComplete
 			);
 		}
 		else
@@ -991,7 +997,7 @@ public class GuildEventQuest : MonoBehaviour
 					else
 					{
 						NetworkRequestManager.GetInstance().requestUsingCrystal(
-								(int)PlayersStatus.CrystalType.ALL, OnUsingCrystalComplete
+								3, OnUsingCrystalComplete
 						);
 					}
 				}
@@ -1014,7 +1020,7 @@ public class GuildEventQuest : MonoBehaviour
 					NetworkRequestManager.GetInstance().requestEventDungeonStep(current_quest_data, Deck.currentDeckNo, EL_Singleton<GameManager>.GetInstance().GetHelperVersion(), selectedHelperUserId, OnEventDungeonStepComplete, false);
 				}
 			);
-			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Recovery, SoundManager.INVALID_ID);
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Recovery, -1);
 		}
 	}
 

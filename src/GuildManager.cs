@@ -255,7 +255,7 @@ public class GuildManager : EL_Singleton<GuildManager> {
 			scene_obj.transform.localScale = Vector3.one;
 			// Read before cur_scene is overwritten: coming from the ranking screen picks PLAYER,
 			// anything else NORMAL, replacing any value given to setHistoryType.
-			m_historyType = (cur_scene == SCENE.EVENT_RANKING)?GuildEventRankHistory.Type.PLAYER:GuildEventRankHistory.Type.NORMAL;
+			m_historyType = (cur_scene == SCENE.EVENT_RANKING)?GuildEventRankHistory.Type.RANKING:GuildEventRankHistory.Type.MAIN_MENU;
 			((GuildEventRankHistory)scene_obj.GetComponent(typeof(GuildEventRankHistory))).initialize(m_historyType);
 			cur_scene = SCENE.EVENT_HISTORY;
 			next_scene = SCENE.NONE;

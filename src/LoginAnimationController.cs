@@ -56,22 +56,22 @@ public class LoginAnimationController : MonoBehaviour {
 
 	// フェーズの切り替え
 	void phaseChange_ItaIn(){
-		EL_Singleton<LoginBonusManager>.GetInstance().PhaseChange(PHASE.Phase_02);
+		EL_Singleton<LoginBonusManager>.GetInstance().PhaseChange(LoginBonusManager.PHASE_ITA_IN);
 	}
 
 	// フェーズの切り替え
 	void phaseChange_StampIn(){
-		EL_Singleton<LoginBonusManager>.GetInstance().PhaseChange(PHASE.Phase_03);
+		EL_Singleton<LoginBonusManager>.GetInstance().PhaseChange(LoginBonusManager.PHASE_STAMP_IN);
 	}
 
 	// ログイン終了前ポーズへ移行
 	void phaseChange_LoginEndWait(){
-		EL_Singleton<LoginBonusManager>.GetInstance().PhaseChange(PHASE.Phase_98);
+		EL_Singleton<LoginBonusManager>.GetInstance().PhaseChange(LoginBonusManager.PHASE_END_WAIT);
 	}
 
 	// ログイン終了
 	void phaseChange_LoginEnd(){
-		EL_Singleton<LoginBonusManager>.GetInstance().PhaseChange(PHASE.Phase_99);
+		EL_Singleton<LoginBonusManager>.GetInstance().PhaseChange(LoginBonusManager.PHASE_END);
 	}
 	
 	// 日数の取得

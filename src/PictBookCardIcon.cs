@@ -81,7 +81,7 @@ public class PictBookCardIcon : MonoBehaviour
 		setRareTex(rare);
 
         // The effect shows for SSR and any rarity numbered above it.
-        m_ssCardEffect.SetActive((int)rare >= (int)Consts.RARITY.RARITY_TYPE_SSR);
+        m_ssCardEffect.SetActive((int)rare >= (int)Consts.RARITY.SS);
 		m_cardID = cardID;
 		// Shows the list position, not the card ID, padded to four digits: index 7 gives No.0007.
 		m_cardIDText.text = String.Format ("No.{0:D4}", index);

@@ -41,10 +41,10 @@ public class PictBookRewardList : MonoBehaviour
 			// texture.
 			m_iconChara.renderer.material.mainTexture = icon;
 			switch(data.attr) {
-				case (int)Consts.ELEMENT.FIRE:
+				case Consts.ATTR_F:
 					m_iconFrame.SetSprite(m_iconFrame.atlas, m_iconFrame.atlas.GetIndexByName("own_frame3"), false);
 					break;
-				case (int)Consts.ELEMENT.WATER:
+				case Consts.ATTR_W:
 					m_iconFrame.SetSprite(m_iconFrame.atlas, m_iconFrame.atlas.GetIndexByName("own_frame1"), false);
 					break;
 				default:

@@ -478,7 +478,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 
 				// The user's notification settings default to 0 (off). A type whose flag is 0 is
 				// never scheduled.
-				if (userLN.type == UserStatusData.LOCAL_NOTIFICATION_TYPE.ACTION_FULL && notifActionFullFlag == 0) {
+				if (userLN.type == UserStatusData.LOCAL_NOTIFICATION_TYPE.ACTIONFULL && notifActionFullFlag == 0) {
 					Debug.Log ("Action Full LocalNotification is disabled.");
 					continue;
 
@@ -1234,7 +1234,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 
 		try {
 			if (EL_Singleton<DeckManager>.GetInstance() != null) {
-				EL_Singleton<DeckManager>.GetInstance().state = (DeckManager.State)Game.SaveData.GetInt("DECKMANAGER_STATE", (int)DeckManager.State.Start );
+				EL_Singleton<DeckManager>.GetInstance().state = (DeckManager.State)Game.SaveData.GetInt("DECKMANAGER_STATE", (int)DeckManager.State.Idle );
 			}
 			
 			// バトルのステータスを保存
@@ -2539,6 +2539,11 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 	/// </summary>
 	public void SetConfigStatus_BGM( int in_param = 0 ) {
 		Game.SaveData.SetIntNotEncrypt("BGM_ENABLE", in_param);
+	}
+	// BGM/SE 設定値（0 が ON）
+	public static class ConfigSoundFlag {
+		public const int FLAG_ON = 0;
+		public const int FLAG_OFF = 1;
 	}
 	public int GetConfigStatus_BGM() {
 		return Game.SaveData.GetIntNotEncrypt("BGM_ENABLE", 0);

@@ -92,7 +92,7 @@ public class PresentList : MonoBehaviour {
 			/* フレームセット */
 			Cards.ReplaceFrame(icon_frame, (int)present_data.card.attr, (int)present_data.card.rarity);
 			/* レアSS以上の場合にGLOWエフェクト */
-			icon_ss_card_effect.SetActive(present_data.card.rarity >= (int)Consts.RARITY.R_SS);
+			icon_ss_card_effect.SetActive(present_data.card.rarity >= (int)Consts.RARITY.SS);
 			/* レアリティアイコンセット */
 			iconRarity.SetSprite(iconRarity.atlas, iconRarity.atlas.GetIndexByName(Utils.GetRareIconName((int)present_data.card.rarity)), false);
 			break;

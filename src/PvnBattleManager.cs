@@ -116,13 +116,13 @@ public class PvnBattleManager : EL_Singleton<PvnBattleManager> {
         break;
       case STATE_SHOW_CLEAR_PLAYER:
         bool isContinue = false;
-        // Only when every cleared rival has reached STATE_SHOW_CLEAR does the window close; one
+        // Only when every cleared rival has reached STATE_CLEAR_MOVED does the window close; one
         // still animating resets the flag and stops the scan.
         for(int i=0;i<playerNum;i++){
           if(clearQue[i]==-1){
             continue;
           }
-          if(pvnPlayer[clearQue[i]].state == PvnPlayer.STATE_SHOW_CLEAR){
+          if(pvnPlayer[clearQue[i]].state == PvnPlayer.STATE_CLEAR_MOVED){
             isContinue = true;
           }else{
             isContinue = false;
@@ -135,8 +135,8 @@ public class PvnBattleManager : EL_Singleton<PvnBattleManager> {
             {
               continue;
             }
-            if(pvnPlayer[clearQue[i]].state == PvnPlayer.STATE_SHOW_CLEAR){
-              pvnPlayer[clearQue[i]].state = PvnPlayer.STATE_WINDOW_CLOSE;
+            if(pvnPlayer[clearQue[i]].state == PvnPlayer.STATE_CLEAR_MOVED){
+              pvnPlayer[clearQue[i]].state = PvnPlayer.STATE_CLEARED;
             }
           }
           state = STATE_CLOSE_WINDOW;
@@ -208,7 +208,7 @@ public class PvnBattleManager : EL_Singleton<PvnBattleManager> {
     for(int i=0;i<answerQue.Length;i++){
       answerQue[i] = i;
       PvnPlayer playerA = pvnPlayer[answerQue[i]];
-      if(playerA.state == PvnPlayer.STATE_WINDOW_CLOSE){
+      if(playerA.state == PvnPlayer.STATE_CLEARED){
         answerQue[i] = -1;
         continue;
       }
@@ -423,7 +423,7 @@ public class PvnBattleManager : EL_Singleton<PvnBattleManager> {
       if(answerQue[i] == -1){
         continue;
       }
-      pvnPlayer[answerQue[i]].state = PvnPlayer.STATE_ANSWERD;
+      pvnPlayer[answerQue[i]].state = PvnPlayer.STATE_ANSWERED;
     }
   }
 

@@ -266,7 +266,7 @@ public class PvnResultFinal : MonoBehaviour {
 					if( rank_move_num <= 0)
 					{
 						bool win = pvnResult == QuestManager.QuestResult.Win && pvnUserResultData.order <= 3;
-						EL_Singleton<SoundManager>.GetInstance().Play(win ? SoundManager.SE.RECEIVE_REWARD : SoundManager.SE.RANDOM_A);
+						EL_Singleton<SoundManager>.GetInstance().Play(win ? SoundManager.SE.ItemGet3 : SoundManager.SE.ItemGet2);
 					}
 				}
 			}
@@ -317,7 +317,7 @@ public class PvnResultFinal : MonoBehaviour {
 		if( rank_move_num <= 0)
 		{
 			bool win = pvnResult == QuestManager.QuestResult.Win && pvnUserResultData.order <= 3;
-			EL_Singleton<SoundManager>.GetInstance().Play(win ? SoundManager.SE.RECEIVE_REWARD : SoundManager.SE.RANDOM_A);
+			EL_Singleton<SoundManager>.GetInstance().Play(win ? SoundManager.SE.ItemGet3 : SoundManager.SE.ItemGet2);
 		}
 	}
 	

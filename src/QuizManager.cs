@@ -275,7 +275,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		}
 		if(EL_Singleton<GameManager>.GetInstance().IsTournament()){
 			EL_Singleton<PvnBattleManager>.GetInstance().transform.localPosition = Vector3.zero;
-			EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE.TURN_TOP);
+			EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE_NUMBER);
 		}
 		genreStr = new string[]{
 			GameString.GetString("GENRE_GEINOU"),
@@ -683,7 +683,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 				));
 				state = State.Quiz;
 				if(EL_Singleton<GameManager>.GetInstance().IsTournament()){
-					EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE.TURN_QUIZ);
+					EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE_QUIZ);
 				}
 				
 				EL_Singleton<DeckManager>.GetInstance().InitAttack();
@@ -763,7 +763,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 				Panel.animation.Play("Out");
 			}
 			if(EL_Singleton<GameManager>.GetInstance().IsTournament()){
-				EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE.TURN_RESULT);
+				EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE_IDLE);
 			}
 			if( isCorrect )
 			{
@@ -1120,10 +1120,10 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		GameObject gameOverWindow = (GameObject)Instantiate( Resources.Load("Prefabs/Battle/Effect/GameOver") );
 		gameOverWindow.transform.parent			= transform.parent;
 		gameOverWindow.transform.localPosition	= Vector3.zero;
-		// Only GO_OUTGAME sends a result. CONTINUE leaves the state to whatever the game-over
+		// Only GAME_OVER sends a result. CONTINUE leaves the state to whatever the game-over
 		// window does.
 		EL_Singleton<GameOverManager>.GetInstance().Init( delegate(GameOverManager.RESULT _result) {
-			if(_result == GameOverManager.RESULT.GO_OUTGAME){
+			if(_result == GameOverManager.RESULT.GAME_OVER){
 				if(EL_Singleton<GameManager>.GetInstance().IsDefender()){
 
 					EL_Singleton<QuestManager>.GetInstance().RequestLoseResult(QuestManager.LoseType.GameOver);

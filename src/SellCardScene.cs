@@ -99,7 +99,7 @@ public class SellCardScene : EL_Singleton<SellCardScene> {
 		EL_Singleton<EditCardManager>.GetInstance().RequestImageSmallNearCurrentInventoryPage(() =>
 		{
 			EL_Singleton<PlayersStatus>.GetInstance().NetworkRequest_UserStatusData(OnCompleteSell);
-		}, trueForPriorityFalseForComplete: true, dirtyArtworkIDs: removedCardIDs.ToArray());
+		}, force: true, noReleaseCardIds: removedCardIDs.ToArray());
 	}
 
 	private void OnCompleteSell (int result)

@@ -545,13 +545,13 @@ public class Utils
 
         switch (attr)
         {
-            case Consts.ATTRIBUTE_FIRE:
+            case Consts.ATTR_F:
                 frame = "own_frame3";
                 break;
-            case Consts.ATTRIBUTE_WATER:
+            case Consts.ATTR_W:
                 frame = "own_frame1";
                 break;
-            case Consts.ATTRIBUTE_THUNDER:
+            case Consts.ATTR_T:
                 frame = "own_frame2";
                 break;
             default:
@@ -607,11 +607,11 @@ public class Utils
     public static string AttributeToText(int attr)
     {
         switch (attr) {
-        case Consts.ATTRIBUTE_FIRE:
+        case Consts.ATTR_F:
             return GameString.GetString("SYS_FIRE");
-        case Consts.ATTRIBUTE_THUNDER:
+        case Consts.ATTR_T:
             return GameString.GetString("SYS_THUNDER");
-        case Consts.ATTRIBUTE_WATER:
+        case Consts.ATTR_W:
             return GameString.GetString("SYS_WATER");
         default:
             return string.Empty;
@@ -734,13 +734,13 @@ public class Utils
     {
         string path = "Textures/CardStatusView/bg_";
         switch (attr) {
-            case Consts.ATTRIBUTE_FIRE:
+            case Consts.ATTR_F:
                 path += "fire";
                 break;
-            case Consts.ATTRIBUTE_WATER:
+            case Consts.ATTR_W:
                 path += "water";
                 break;
-            case Consts.ATTRIBUTE_THUNDER:
+            case Consts.ATTR_T:
                 path += "thunder";
                 break;
             default:

@@ -50,7 +50,7 @@ public class WorldEvent : MonoBehaviour
 			AreaData area_data = (AreaData)area_list[i];
 			area_obj[i] = (GameObject)Instantiate(Resources.Load("Prefabs/World/WorldArea"));
 			area_obj[i].transform.parent = BG.transform;
-			area_obj[i].GetComponent<WorldArea>().SetInfo(i, area_data);
+			area_obj[i].GetComponent<WorldArea>().SetInfo(i, area_data, null);
 			// Layer 15 must match the layer the event camera culls for 2D, or the areas do not
 			// show in the zoomed view.
 			area_obj[i].GetComponent<WorldArea>().SetLayer(15);	// WorldCameraの2D-Cullingingになっているレイヤーと同じものにしておく

@@ -147,11 +147,11 @@ public class WorldManager : EL_Singleton<WorldManager> {
 			AreaData area_data = areaDataList[ i ] as AreaData;
 			AreaData next_area_data = i + 1 < areaDataList.Count ? areaDataList[i+1] as AreaData : null;
 			
-			// A null entry is treated as state 0, which falls below ENABLE and is skipped.
+			// A null entry is treated as state 0, which falls below NEW and is skipped.
 			Consts.PROGRESS area_st		= (Consts.PROGRESS)(area_data != null ? area_data.state : 0);
 			Consts.PROGRESS next_area_st= (Consts.PROGRESS)(next_area_data != null ? next_area_data.state : 0);
 
-			if( area_st < Consts.PROGRESS.ENABLE ) { continue; }
+			if( area_st < Consts.PROGRESS.NEW ) { continue; }
 			// The next area must not have progressed past NEW, so the notice only shows when the
 			// player is at the frontier of opened areas; for the last area the missing next counts
 			// as state 0.

@@ -313,9 +313,9 @@ public class WorldMenu : MonoBehaviour
 			// なにもしない
 			break;
 		case Consts.PROGRESS.NEW:
-			// A NEW area is set to WAS_CLEARD when pressed, and then entered like any other open
+			// A NEW area is set to NORMAL when pressed, and then entered like any other open
 			// area.
-			_area_data.state = (int)Consts.PROGRESS.WAS_CLEARD;
+			_area_data.state = (int)Consts.PROGRESS.NORMAL;
 			goto default;
 		default:
 			if(obj_banner != null)

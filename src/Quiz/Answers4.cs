@@ -65,13 +65,13 @@ namespace Quiz
 		/// </summary>
 		private void	SetupLayout_us ()
 		{
-			if (GameManager.GetInstance().GetCurrentQuestData().dungeonType == DungeonLogic.TYPE.S_2) {
+			if (GameManager.GetInstance().GetCurrentQuestData().dungeonType == 4) {
 				kAnswerNum			= CHOICES_2;
 				// Fewer panels get taller backgrounds and colliders: 126 for two and 86 for three,
 				// against the default of 70.
 				answerHeightChange	= 126f;
 			}
-			else if (GameManager.GetInstance().GetCurrentQuestData().dungeonType == DungeonLogic.TYPE.S_3) {
+			else if (GameManager.GetInstance().GetCurrentQuestData().dungeonType == 5) {
 				kAnswerNum			= CHOICES_3;
 				answerHeightChange	= 86f;
 			}
