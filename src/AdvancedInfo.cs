@@ -34,8 +34,8 @@ public class AdvancedInfo : MonoBehaviour
 
 	private void OnPressedOK_us(EX2D_Button button)
 	{
-		// A result of RESULT_AGE_13_UNDER closes with OK_13UNDER and a positive result closes with OK. Any
-		// other value leaves the dialog open.
+		// A result of RESULT_AGE_13_UNDER closes with OK_13UNDER and any other positive result
+		// closes with OK. Any other value leaves the dialog open.
 		Game.User.Info.CheckAge((int result) =>
 			{
 				if (result == CheckUserAgeAction.RESULT_AGE_13_UNDER)

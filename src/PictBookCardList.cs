@@ -648,7 +648,7 @@ public class PictBookCardList : IPictBookScene
         EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result,
             _result =>
             {
-                // TOP sends the game to the fatal scene; any other answer reruns the failed
+                // No sends the game to the fatal scene; any other answer reruns the failed
                 // request.
                 if (_result == (int)DialogManager.RESULT_NO)
                 {
