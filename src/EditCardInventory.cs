@@ -86,7 +86,8 @@ public class EditCardInventory : MonoBehaviour
         
 		SlideTo(Page, true); //一度、隠れ状態へ進める
 
-        // The sort button stays hidden until the tutorial has moved past CARD_SALE, the end of the card tutorial.
+        // The sort button stays hidden until the tutorial has moved past CARD_SALE, the end of the
+        // card tutorial.
         if (PlayersStatus.GetInstance().TutorialId <= Consts.TUTORIAL_ID.CARD_SALE) //チュートリアル完了してなければソートボタン消す
         {
             m_sortButton.gameObject.SetActive(false);
