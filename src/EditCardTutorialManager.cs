@@ -1,5 +1,5 @@
 using UnityEngine;
-using Consts;
+using static Consts;
 
 /// <summary>
 /// Singleton that drives the card-editing tutorial: scripted talks gated on the player's tutorial
@@ -236,8 +236,9 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
         
         string scriptName = "card_evol_1";
         
-        // Relies on the enum order: any stage at or past CARD_MAIN gets the second script.
-        if (TutorialID >= TUTORIAL_ID.CARD_MAIN)
+        // Relies on the enum order: any stage at or past CARD_2 (the first visit of the card main
+        // screen) gets the second script.
+        if (TutorialID >= TUTORIAL_ID.CARD_2)
         {
             scriptName = "card_evol_2";
         }
@@ -266,7 +267,7 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
         string body = GameString.GetString("TUTO_CARD_DIALOG_DECK_BODY");
 
         GameObject gameobj = Instantiate(Resources.Load ("Prefabs/System/Dialog")) as GameObject;
-        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE.BUTTON_1, title, body);
+        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, title, body);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate(
             (result) => { OnFinishSimpleDeck(result); });
         DialogManager.GetInstance().SetAutoDestroy(true);	
@@ -288,7 +289,7 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
         string body = GameString.GetString("TUTO_CARD_DIALOG_POWERUP_BODY");
 
         GameObject gameobj = Instantiate(Resources.Load ("Prefabs/System/Dialog")) as GameObject;
-        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE.BUTTON_1, title, body);
+        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, title, body);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate(
             (result) => { OnFinishSimpleMix(result); });
         DialogManager.GetInstance().SetAutoDestroy(true);	
@@ -311,7 +312,7 @@ public class EditCardTutorialManager : EL_Singleton<EditCardTutorialManager>
         string body = GameString.GetString("TUTO_CARD_DIALOG_SELL_BODY");
 
         GameObject gameobj = Instantiate(Resources.Load ("Prefabs/System/Dialog")) as GameObject;
-        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE.BUTTON_1, title, body);
+        DialogManager.GetInstance().SetDialogInfo((int)DialogManager.TYPE_OK, title, body);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate(
             (result) => { OnFinishSimpleSell(result); });
         DialogManager.GetInstance().SetAutoDestroy(true);	

@@ -478,7 +478,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 
 				// The user's notification settings default to 0 (off). A type whose flag is 0 is
 				// never scheduled.
-				if (userLN.type == UserStatusData.LOCAL_NOTIFICATION_TYPE.ACTION_FULL && notifActionFullFlag == 0) {
+				if (userLN.type == UserStatusData.LOCAL_NOTIFICATION_TYPE.ACTIONFULL && notifActionFullFlag == 0) {
 					Debug.Log ("Action Full LocalNotification is disabled.");
 					continue;
 
@@ -1234,7 +1234,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 
 		try {
 			if (EL_Singleton<DeckManager>.GetInstance() != null) {
-				EL_Singleton<DeckManager>.GetInstance().state = (DeckManager.State)Game.SaveData.GetInt("DECKMANAGER_STATE", (int)DeckManager.State.Start );
+				EL_Singleton<DeckManager>.GetInstance().state = (DeckManager.State)Game.SaveData.GetInt("DECKMANAGER_STATE", (int)DeckManager.State.Idle );
 			}
 			
 			// バトルのステータスを保存
@@ -2540,6 +2540,11 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 	public void SetConfigStatus_BGM( int in_param = 0 ) {
 		Game.SaveData.SetIntNotEncrypt("BGM_ENABLE", in_param);
 	}
+	// BGM/SE 設定値（0 が ON）
+	public static class ConfigSoundFlag {
+		public const int FLAG_ON = 0;
+		public const int FLAG_OFF = 1;
+	}
 	public int GetConfigStatus_BGM() {
 		return Game.SaveData.GetIntNotEncrypt("BGM_ENABLE", 0);
 	}
@@ -2650,7 +2655,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 		if( result < 0 ) {
 			// On a network error the same step is re-sent after the error dialog, and this repeats
 			// until it succeeds. TutorialId changes only after a non-negative result.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( CommunicationDialog.ACTION_TYPE.NUM_1, result, (int _result ) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK, result, (int _result ) => {
 				NetworkRequestManager.GetInstance().storeFinishedTutorialStep( (int)TutorialId_Temp, OnFinishedTutorialStepComplete );
 			});
 		} else {
@@ -2818,7 +2823,7 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 
 	public bool IsActiveLoginQuiz {
 		get {
-			return GetTutorialId() >= Consts.TUTORIAL_ID.ANSWER_QUIZ;
+			return GetTutorialId() >= Consts.TUTORIAL_ID.COMPLETE;
 		}
 	}
 
