@@ -86,8 +86,9 @@ public class EditCardInventory : MonoBehaviour
         
 		SlideTo(Page, true); //一度、隠れ状態へ進める
 
-        // The sort button stays hidden until the tutorial has moved past GET_CARD_CHECK_2.
-        if (PlayersStatus.GetInstance().TutorialId <= TutorialPhase.GET_CARD_CHECK_2) //チュートリアル完了してなければソートボタン消す
+        // The sort button stays hidden until the tutorial has moved past CARD_SALE, the end of the
+        // card tutorial.
+        if (PlayersStatus.GetInstance().TutorialId <= Consts.TUTORIAL_ID.CARD_SALE) //チュートリアル完了してなければソートボタン消す
         {
             m_sortButton.gameObject.SetActive(false);
         }
@@ -188,7 +189,7 @@ public class EditCardInventory : MonoBehaviour
 	{
 		EditCardManager.SortType sortType = EditCardManager.GetInstance().GetSortType();
 		string spriteName = string.Empty;
-		if (sortType == EditCardManager.SortType.ID) spriteName = "sort_get_title";
+		if (sortType == EditCardManager.SortType.NONE) spriteName = "sort_get_title";
 		else if (sortType == EditCardManager.SortType.ATK) spriteName = "sort_atack_title";
 		else if (sortType == EditCardManager.SortType.HP) spriteName = "sort_hp_title";
 		else if (sortType == EditCardManager.SortType.COST) spriteName = "sort_cost_title";
