@@ -14,8 +14,9 @@
 //   wait SECONDS   runs the game for that long
 //   screen         prints what the screen shows
 //   quit           ends the game (OnApplicationQuit)
-// The end of the input is a quit too; the commands of a file are echoed ("> tap Next"). The game's log goes
-// to standard error, the screen to standard output.
+// The end of the input is a quit too; the commands of a file are echoed ("> tap Next"). What the engine logs
+// (the exceptions that scripts throw, the engine's messages) goes to standard error, the screen to standard
+// output.
 using System;
 using System.Globalization;
 using System.IO;
@@ -56,7 +57,7 @@ public class Host
 	public bool Command(string line)
 	{
 		line = line.Trim();
-		if (line.Length == 0 || line.StartsWith("#")) return true;
+		if (line.Length == 0) return true;
 		int space = line.IndexOf(' ');
 		string verb = space < 0 ? line : line.Substring(0, space);
 		string rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
