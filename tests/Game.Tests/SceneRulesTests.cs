@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The engine's rules that the game's scripts rest on: a prefab copied into the scene with its own objects, the
+// scripts called frame by frame, messages by name, objects destroyed at the end of a frame.
+[Collection("Engine")]
+public class SceneRulesTests : IDisposable
+{
+	readonly string m_Views = Path.Combine(Path.GetTempPath(), "scene-rules-" + Guid.NewGuid().ToString("N"));
+	readonly string m_OldViews = EngineHost.ResourcesPath;
+
+	public SceneRulesTests()
+	{
+		// an empty scene: what other tests left is gone before the first frame here
+		foreach (GameObject go in Object.FindSceneObjectsOfType(typeof(GameObject))) Object.Destroy(go);
+		EngineLoop.Step();
+		EngineHost.ResourcesPath = m_Views;
+	}
+
+	public void Dispose()
+	{
+		EngineHost.ResourcesPath = m_OldViews;
+		if (Directory.Exists(m_Views)) Directory.Delete(m_Views, true);
+	}
+
+	Object LoadView(string path, string json)
+	{
+		string file = Path.Combine(m_Views, path + ".prefab");
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, json.Replace('\'', '"'));
+		return Resources.Load(path);
+	}
+
+	// CardCharacter's SS attack: the particle copied from its prefab follows its ball; the ball destroyed goes at
+	// the end of the frame, then the particle stops emitting and is destroyed 2 seconds later. The prefab itself
+	// never runs.
+	[Fact]
+	public void SsBallParticleFollowsItsBallThenOutlivesItByTwoSeconds()
+	{
+		Object prefab = LoadView("Prefabs/Battle/Effect/BallSSParticle", "{'components': [{'ParticleSystem': {}}, {'BallSSParticle': {}}]}");
+		GameObject ball = new GameObject("ball");
+		GameObject particle = (GameObject)Object.Instantiate(prefab, ball.transform.position, Quaternion.identity);
+		particle.GetComponent<BallSSParticle>().parent = ball;
+		ball.transform.position = new Vector3(1f, 2f, 3f);
+		EngineLoop.Step();
+		Assert.Equal(new Vector3(1f, 2f, 3f), particle.transform.position);
+
+		Object.Destroy(ball);
+		Assert.True(ball != null);
+		EngineLoop.Step();
+		Assert.True(ball == null);
+		Assert.Equal(0f, particle.particleSystem.emissionRate);
+		EngineLoop.Run(1.9f);
+		Assert.True(particle);
+		EngineLoop.Run(0.2f);
+		Assert.False(particle);
+		Assert.True(prefab);
+	}
+
+	// A drag reaches the swipe's private handlers by name with its point, as EX2D_Button sends them; the view's
+	// MAX_ACC (a private saved field) caps the move, and the momentum left at the release decays each frame.
+	[Fact]
+	public void SwipeTakesTheButtonMessagesAndItsMomentumDecaysEachFrame()
+	{
+		Object prefab = LoadView("Prefabs/Common/Swipe", "{'components': [{'SwipeCtrl': {'MAX_ACC': 10}}]}");
+		GameObject swipe = (GameObject)Object.Instantiate(prefab);
+		swipe.SendMessage("OnPressed", Vector3.zero, SendMessageOptions.DontRequireReceiver);
+		swipe.SendMessage("OnMoved", new Vector3(15f, 4f, 0f), SendMessageOptions.DontRequireReceiver);
+		Assert.Equal(new Vector3(10f, 4f, 0f), swipe.GetComponent<SwipeCtrl>().GetAcc());
+
+		swipe.SendMessage("OnReleased", new Vector3(15f, 4f, 0f), SendMessageOptions.DontRequireReceiver);
+		EngineLoop.Step();
+		Assert.Equal(new Vector3(9f, 3.6f, 0f), swipe.GetComponent<SwipeCtrl>().GetAcc());
+	}
+
+	// Each copy of a view has its own objects: the guides a cover hides are those of its own copy.
+	[Fact]
+	public void EachCopyOfAViewReferencesItsOwnObjects()
+	{
+		Object prefab = LoadView("Prefabs/EditCard/Cover", @"{'components': [{'MaterialFieldCover': {'m_guides': ['Guide1', 'Guide2']}}],
+			'children': [{'name': 'Guide1'}, {'name': 'Guide2'}]}");
+		GameObject first = (GameObject)Object.Instantiate(prefab), second = (GameObject)Object.Instantiate(prefab);
+		first.GetComponent<MaterialFieldCover>().ShowGuides(false);
+		Assert.False(first.transform.Find("Guide2").gameObject.activeSelf);
+		Assert.True(second.transform.Find("Guide2").gameObject.activeSelf);
+		Assert.True(((GameObject)prefab).transform.Find("Guide2").gameObject.activeSelf);
+	}
+
+	// GameOverManager's defence logo: the clip played by the logo's coroutine reports back once it has ended.
+	[Fact]
+	public void DefenceLogoReportsBackWhenItsClipEnds()
+	{
+		Object prefab = LoadView("Prefabs/Event/Defence/Btl_gameover", @"{'components': [
+			{'Animation': {'playAutomatically': false, 'clips': [{'name': 'gameover', 'length': 1.0}]}}, {'OneShotAnim': {}}]}");
+		GameObject logo = (GameObject)Object.Instantiate(prefab);
+		GameObject reported = null;
+		logo.GetComponent<OneShotAnim>().PlayAnim(String.Empty, played => reported = played);
+		EngineLoop.Run(0.9f);
+		Assert.Null(reported);
+		EngineLoop.Run(0.2f);
+		Assert.Same(logo, reported);
+	}
+
+	// A script that throws in Update is logged as an exception and the frames go on: the exception viewer, which
+	// registered for the log in its Awake, shows the errors once there are two.
+	[Fact]
+	public void AScriptsExceptionReachesTheExceptionViewerAndTheFramesGoOn()
+	{
+		new GameObject("Viewer").AddComponent<ExceptionViewer>();
+		new GameObject("Clock").AddComponent<Clock>();
+		try
+		{
+			EngineLoop.Step();
+			Assert.DoesNotContain("NullReferenceException", EngineHost.ScreenText());
+			EngineLoop.Step();
+			Assert.Contains("NullReferenceException", EngineHost.ScreenText());
+		}
+		finally
+		{
+			Application.RegisterLogCallback(null);
+		}
+	}
+}
