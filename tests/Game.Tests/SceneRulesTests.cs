@@ -76,6 +76,42 @@ public class SceneRulesTests : IDisposable
 		Assert.Equal(new Vector3(9f, 3.6f, 0f), swipe.GetComponent<SwipeCtrl>().GetAcc());
 	}
 
+	// A damage number is set up right after it is copied (its Awake has run, no Update yet): on the GUI path it
+	// rises without the world path's squash, fades, and is gone when its last tween's message arrives.
+	[Fact]
+	public void DamageNumberSetUpAfterItsCopyTakesTheGuiPathAndGoesAfterItsFade()
+	{
+		Object prefab = LoadView("Prefabs/Battle/Effect/DamageFont", "{'components': [{'MeshRenderer': {}}, {'exSpriteFont': {}}, {'DamageFont': {}}]}");
+		GameObject damageFont = (GameObject)Object.Instantiate(prefab);
+		damageFont.transform.parent = new GameObject("CardHPBG").transform;
+		damageFont.GetComponent<exSpriteFont>().text = "120";
+		damageFont.GetComponent<DamageFont>().SetGUI();
+		damageFont.transform.localPosition = Vector3.zero;
+		EngineLoop.Run(0.5f);
+		Assert.Equal(Vector3.one, damageFont.transform.localScale);
+		Assert.InRange(damageFont.transform.localPosition.y, 10f, 20f);
+		EngineLoop.Run(0.2f);
+		Assert.InRange(damageFont.GetComponent<exSpriteFont>().topColor.a, 0f, 0.9f);
+		EngineLoop.Run(0.3f);
+		Assert.False(damageFont);
+	}
+
+	// A target line moves to its end, whose message starts the line's wait by name: 0.2 seconds there, then
+	// it is destroyed.
+	[Fact]
+	public void TargetLineStaysAtItsEndForItsWaitThenGoes()
+	{
+		Object prefab = LoadView("Prefabs/Battle/Effect/TargetLineFire", "{'components': [{'TrailRenderer': {}}, {'TargetLine': {}}]}");
+		GameObject line = (GameObject)Object.Instantiate(prefab);
+		line.GetComponent<TargetLine>().Setup(Vector3.zero, new Vector3(10f, 1f, 0f));
+		EngineLoop.Run(1.1f);
+		Assert.Equal(new Vector3(10f, 0f, 0.25f), line.transform.position);
+		EngineLoop.Run(0.05f);
+		Assert.True(line);
+		EngineLoop.Run(0.15f);
+		Assert.False(line);
+	}
+
 	// Each copy of a view has its own objects: the guides a cover hides are those of its own copy.
 	[Fact]
 	public void EachCopyOfAViewReferencesItsOwnObjects()
