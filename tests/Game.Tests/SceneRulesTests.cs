@@ -112,6 +112,22 @@ public class SceneRulesTests : IDisposable
 		Assert.False(line);
 	}
 
+	// SoundManager's jingle: a sound that has played out destroys its object, and the object's OnDestroy hands
+	// the end to the completion callback.
+	[Fact]
+	public void JingleCallsItsCompletionWhenItsObjectIsDestroyed()
+	{
+		Object prefab = LoadView("Prefabs/Sound/Jingle", "{'components': [{'AudioSource': {}}, {'OneShotSE': {}}]}");
+		GameObject jingle = (GameObject)Object.Instantiate(prefab);
+		OneShotSE se = jingle.GetComponent<OneShotSE>();
+		se.SE = (AudioClip)Resources.Load("Sound/Jingle/Win");
+		int completed = 0;
+		se.SetCompleteDelegate(() => completed++);
+		EngineLoop.Step();
+		Assert.False(jingle);
+		Assert.Equal(1, completed);
+	}
+
 	// Each copy of a view has its own objects: the guides a cover hides are those of its own copy.
 	[Fact]
 	public void EachCopyOfAViewReferencesItsOwnObjects()
