@@ -5,7 +5,7 @@
 // Prefab assets: GameObject.CreateAsset(name) makes an object that is an asset, not live: the view loader
 // (Resources.Load) builds a view with it, parents the children (transform.parent, then the local values), adds
 // the components with AddComponent(Type) and sets their fields. An asset object gets no Awake/Start/Update and
-// is not found by Find or FindObjectOfType; Object.Instantiate makes a live copy of it.
+// is not found by Find or FindSceneObjectsOfType; Object.Instantiate makes a live copy of it.
 using System;
 using System.Collections.Generic;
 
@@ -22,8 +22,6 @@ namespace UnityEngine
 		[NonSerialized] internal int m_layer;
 		[NonSerialized] internal string m_tag = "Untagged";
 		[NonSerialized] internal readonly bool m_live;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) : this(name, true) { }
 

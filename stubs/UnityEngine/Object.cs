@@ -115,17 +115,6 @@ namespace UnityEngine
 
 		public static Object[] FindSceneObjectsOfType(Type type) { return FindAll(type, false); }
 
-		// The first live object of the type whose GameObject is active, or null.
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach (Object o in FindAll(type, false))
-			{
-				GameObject go = o as GameObject ?? ((Component)o).m_gameObject;
-				if (go.activeInHierarchy) return o;
-			}
-			return null;
-		}
-
 		// ---- Destroy ----
 
 		struct Pending
