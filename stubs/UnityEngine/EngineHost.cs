@@ -17,7 +17,8 @@
 // indented two spaces a level, keeping only the objects that show a text or can be tapped and the objects
 // above them. A line is the object's name, "[tap]" if it has an enabled collider, and the text its labels show
 // in quotes. A label is a script with a string field or property named "text" or "Text" (exSpriteFont.text,
-// SysFontText.Text); empty texts are left out. Then the OnGUI controls of the last frame ("button: Exit"), and
+// SysFontText.Text); empty texts, and those of a label switched off or on an object whose renderer is off, are
+// left out. Then the OnGUI controls of the last frame ("button: Exit"), and
 // the on-screen keyboard if it is open.
 using System;
 using System.Collections.Generic;
@@ -155,8 +156,10 @@ namespace UnityEngine
 				line.Append(" [tap]");
 				shows = true;
 			}
+			Renderer renderer = go.GetComponent<Renderer>();
 			foreach (Component c in go.m_components)
 			{
+				if ((renderer != null && !renderer.enabled) || (c is Behaviour && !((Behaviour)c).enabled)) continue;
 				string text = Text(c);
 				if (string.IsNullOrEmpty(text)) continue;
 				line.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
