@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine.WWW: a real HTTP request, a GET, or a POST of a WWWForm's fields. It starts at once
-// on a worker thread; reading isDone (or any result) waits for the answer, so a request never seems to time
-// out only because frames run faster than the network. error is null on success, else the HTTP status
-// ("404 Not Found") or the failure's message.
+// Stand-in for UnityEngine.WWW: a real HTTP request, a GET, or a POST of a WWWForm's fields (or a file:// read,
+// as the image cache does). It starts at once on a worker thread; reading isDone (or any result) waits for the
+// answer, so a request never seems to time out only because frames run faster than the network. error is null on
+// success, else the HTTP status ("404 Not Found") or the failure's message.
 using System;
 using System.IO;
 using System.Net;
@@ -20,7 +20,7 @@ namespace UnityEngine
 		byte[] m_Bytes;
 		string m_Error;
 		Texture2D m_Texture;
-		HttpWebRequest m_Request;
+		WebRequest m_Request;
 
 		public WWW(string url) : this(url, null) { }
 
@@ -50,7 +50,7 @@ namespace UnityEngine
 
 		public void Dispose()
 		{
-			HttpWebRequest request = m_Request;
+			WebRequest request = m_Request;
 			if (request != null && !m_Done.WaitOne(0)) request.Abort();
 		}
 
@@ -81,10 +81,14 @@ namespace UnityEngine
 		{
 			try
 			{
-				m_Request = (HttpWebRequest)WebRequest.Create(m_Url);
+				m_Request = WebRequest.Create(m_Url);
 				m_Request.Timeout = TimeoutMilliseconds;
-				m_Request.Proxy = null;
-				m_Request.ServicePoint.Expect100Continue = false;
+				HttpWebRequest http = m_Request as HttpWebRequest;
+				if (http != null)
+				{
+					http.Proxy = null;
+					http.ServicePoint.Expect100Continue = false;
+				}
 				if (body != null)
 				{
 					m_Request.Method = "POST";
@@ -92,7 +96,7 @@ namespace UnityEngine
 					m_Request.ContentLength = body.Length;
 					using (Stream stream = m_Request.GetRequestStream()) stream.Write(body, 0, body.Length);
 				}
-				using (HttpWebResponse response = (HttpWebResponse)m_Request.GetResponse())
+				using (WebResponse response = m_Request.GetResponse())
 					m_Bytes = ReadAll(response);
 			}
 			catch (WebException e)
@@ -121,7 +125,7 @@ namespace UnityEngine
 			}
 		}
 
-		static byte[] ReadAll(HttpWebResponse response)
+		static byte[] ReadAll(WebResponse response)
 		{
 			using (Stream stream = response.GetResponseStream())
 			using (MemoryStream memory = new MemoryStream())
