@@ -131,6 +131,7 @@ public class Enemy : Character {
 		Dead,
 		Disable,
 		Skill,
+		Guard,
 		Max,
 	}
 
@@ -298,7 +299,7 @@ public class Enemy : Character {
 	public void SetupEntry( float delay ) {
 		state = State.Entry;
 
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.Boss) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS) {
 
 			// [硬・豊]ディフェンダーならば出現モーションを調整
 			float add_pos_y = 0f;
@@ -641,7 +642,7 @@ public class Enemy : Character {
 		// [コンボ増加] 特殊スキルのダメージ表示は左寄りに変更（流れるエフェクトに重ならないように）
 		if (    damage.isSpecialSkill == true
 			&&  damage.specialSkillType == (int)( SkillData.Type.Attack )
-			&&  damage.card.param.rarity >= (int)( RARITY.DE_ )
+			&&  damage.card.param.rarity >= (int)( Consts.RARITY.SS )
 		) {
 			// [コンボ追加] ダメージ数値
 			SetupDamageFont( damage.val, damage.attr, true );
@@ -657,7 +658,7 @@ public class Enemy : Character {
 
 		if (damage.card != null
 			&& damage.card.IsValidAnswerSkill == true
-			&& damage.card.param.answerSkillData.type == (int)(SkillData.Type.HPStealAttack)) {
+			&& damage.card.param.answerSkillData.type == (int)(SkillData.Type.Absorption)) {
 			// HP steal is capped by the HP that was actually left. A 300 hit on 200 HP with a 50%
 			// steal heals the card 100.
 			float value = Mathf.Min(damage.val, current);
@@ -886,7 +887,7 @@ public class Enemy : Character {
 			this.param.currentHp = 0;
 			// On TowerMinus1F the HP floor is 1, so that boss cannot die. At 1 HP its turn counter
 			// is forced to 0 and it always uses the all-target attack.
-			if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.TowerMinus1F) {
+			if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TOWER_MINUS_1F) {
 				//マイナス１階のラスボスは死亡しません
 				this.param.currentHp = 1;
 			}
@@ -1169,7 +1170,7 @@ public class Enemy : Character {
 
 	public bool IsValidAttack() {
 		// All-target enemies can always attack; single-target ones need a selectable card.
-		if (param.target == ENEMY_TARGET_TYPE.ALL) {
+		if (param.target == EnemyData.TARGET_ALL) {
 			//全体攻撃の場合は別処理
 			return true;
 		}
@@ -1230,12 +1231,12 @@ public class Enemy : Character {
 		}
 
 		// A TowerMinus1F boss at 1 HP always attacks everything, whatever target was asked for.
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.TowerMinus1F && param.currentHp == 1) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TOWER_MINUS_1F && param.currentHp == 1) {
 			//「死闘」全体攻撃
 			SetAttackAll(false);
 		} else {
 			//全体
-			if (target_type == ENEMY_TARGET_TYPE.ALL) {
+			if (target_type == EnemyData.TARGET_ALL) {
 				SetAttackAll(is_resume);
 				return;
 			}
@@ -1277,7 +1278,7 @@ public class Enemy : Character {
 	
 
 		//「死闘」専用
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.TowerMinus1F && param.currentHp == 1) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TOWER_MINUS_1F && param.currentHp == 1) {
 			//ダメージ計算
 			float rand = UnityEngine.Random.Range(0.9f, 1.1f);
 			// This is the fixed 99999-power strike used only by the 1 HP tower boss.
@@ -1389,7 +1390,7 @@ public class Enemy : Character {
 			int valueType = card.param.spSkillData.paramType;
 			int value = card.param.spSkillData.param;
 			int turn = card.param.spSkillData.param3;
-			card.SetupBuff(Card.BuffType.Poison, value, valueType, (int)SkillData.Attr.Trap, turn);//TrapHole
+			card.SetupBuff(Card.BuffType.Poison, value, valueType, (int)Card.PoisonAttribute.Trap, turn);//TrapHole
 		} else {
 			Debug.LogWarning("Counter target has not Poison skill");
 		}
@@ -1434,7 +1435,7 @@ public class Enemy : Character {
 			break;
 		}
 
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.Boss) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS) {
 			file += "_boss";
 		}
 
@@ -1628,7 +1629,7 @@ public class Enemy : Character {
 	public void RefreshAttackTurnSpr() {
 		param.currentTurn = Mathf.Max(param.currentTurn, 0);
 		
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.TowerMinus1F && param.currentHp == 1) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_TOWER_MINUS_1F && param.currentHp == 1) {
 			param.currentTurn = 0;
 		}
 
@@ -1874,7 +1875,7 @@ public class Enemy : Character {
 			break;
 		}
 		
-		if (EL_Singleton<QuestManager>.GetInstance().state == QuestState.Boss) {
+		if (EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS) {
 			file += "_boss";
 		}
 		

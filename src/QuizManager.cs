@@ -241,7 +241,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		state						= State.Encount;
 		float rotation_time			= 1.0f;
 		float move_z_delay			= 0.5f;
-		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss ){
+		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS ){
 			EL_Singleton<GameManager>.GetInstance().BattleCamera.transform.position		= new Vector3( 0.0f , -1.35f , -6.4f );
 			EL_Singleton<GameManager>.GetInstance().BattleCamera.transform.rotation		= Quaternion.Euler( 355.0f , 0.0f , 0.0f );
 			rotation_time			= 3.0f;
@@ -275,7 +275,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		}
 		if(EL_Singleton<GameManager>.GetInstance().IsTournament()){
 			EL_Singleton<PvnBattleManager>.GetInstance().transform.localPosition = Vector3.zero;
-			EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE.TURN_TOP);
+			EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE_NUMBER);
 		}
 		genreStr = new string[]{
 			GameString.GetString("GENRE_GEINOU"),
@@ -334,7 +334,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 	}
 
 	private void OnEncountCameraMove(){
-		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss ){
+		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS ){
 		}else{
 			EL_Singleton<GameManager>.GetInstance().BattleCamera.transform.LookAt(Vector3.zero);
 		}
@@ -393,7 +393,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 	{
 		effectTime = 0;
 
-		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Event ){
+		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_EVENT_BOSS_BATTLE ){
 			state = State.Deffence;
 			return;
 		}
@@ -683,7 +683,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 				));
 				state = State.Quiz;
 				if(EL_Singleton<GameManager>.GetInstance().IsTournament()){
-					EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE.TURN_QUIZ);
+					EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE_QUIZ);
 				}
 				
 				EL_Singleton<DeckManager>.GetInstance().InitAttack();
@@ -763,7 +763,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 				Panel.animation.Play("Out");
 			}
 			if(EL_Singleton<GameManager>.GetInstance().IsTournament()){
-				EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE.TURN_RESULT);
+				EL_Singleton<PvnBattleManager>.GetInstance().SetState(PvnBattleManager.STATE_IDLE);
 			}
 			if( isCorrect )
 			{
@@ -860,7 +860,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			{
 				effectTime = 0.0F;
 				state      = State.Deffence;
-				if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Event && EL_Singleton<EnemyManager>.GetInstance().GetEventEnemyHp() == 1 )
+				if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_EVENT_BOSS_BATTLE && EL_Singleton<EnemyManager>.GetInstance().GetEventEnemyHp() == 1 )
 				{
 					state = State.Tutorial;
 					GenTalkObject();
@@ -900,7 +900,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			effectTime -= Time.deltaTime;
 			if( effectTime < 0.0F || Input.GetMouseButtonDown( 0 ) )
 			{
-				if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss && 
+				if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS && 
 					EL_Singleton<DeckManager>.GetInstance() != null )
 				{
 					EL_Singleton<DeckManager>.GetInstance().DestroyBuffAll();
@@ -954,7 +954,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 					EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.BGM.PvNBattle );
 				}else{
 					QuestData quest = EL_Singleton<GameManager>.GetInstance().GetCurrentQuestData();
-					if(EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss)
+					if(EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS)
 					{
 						EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.BGM.BossM );
 					}else{
@@ -1046,7 +1046,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			break;
 		case State.PrePreemptiveAttack:
 			float waitTime = 1.5f;
-			if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Boss ){
+			if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_BOSS ){
 				waitTime = 2.2f;
 			}
 			if( effectTime > waitTime ){
@@ -1098,7 +1098,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 	}
 
 	private void ChangeGameOver(){
-		if(EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Event){
+		if(EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_EVENT_BOSS_BATTLE){
 			EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.QUEST);
 			EL_Singleton<GameManager>.GetInstance().RecoverLeaderSmallTexture();
 			state = State.Wait;
@@ -1120,10 +1120,10 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		GameObject gameOverWindow = (GameObject)Instantiate( Resources.Load("Prefabs/Battle/Effect/GameOver") );
 		gameOverWindow.transform.parent			= transform.parent;
 		gameOverWindow.transform.localPosition	= Vector3.zero;
-		// Only GO_OUTGAME sends a result. CONTINUE leaves the state to whatever the game-over
+		// Only GAME_OVER sends a result. CONTINUE leaves the state to whatever the game-over
 		// window does.
 		EL_Singleton<GameOverManager>.GetInstance().Init( delegate(GameOverManager.RESULT _result) {
-			if(_result == GameOverManager.RESULT.GO_OUTGAME){
+			if(_result == GameOverManager.RESULT.GAME_OVER){
 				if(EL_Singleton<GameManager>.GetInstance().IsDefender()){
 
 					EL_Singleton<QuestManager>.GetInstance().RequestLoseResult(QuestManager.LoseType.GameOver);
@@ -2388,7 +2388,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		));
 
 		EL_Singleton<EnemyManager>.GetInstance().RotateEnemy( 0.0f , time , iTween.EaseType.easeInOutQuad );
-		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.State.Event && EL_Singleton<EnemyManager>.GetInstance().GetEventEnemyHp() == 1 )
+		if( EL_Singleton<QuestManager>.GetInstance().state == QuestManager.STATE_EVENT_BOSS_BATTLE && EL_Singleton<EnemyManager>.GetInstance().GetEventEnemyHp() == 1 )
 		{
 			state = State.Tutorial;
 			GenTalkObject();
