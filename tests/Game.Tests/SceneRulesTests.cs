@@ -14,16 +14,22 @@ public class SceneRulesTests : IDisposable
 
 	public SceneRulesTests()
 	{
-		// an empty scene: what other tests left is gone before the first frame here
-		foreach (GameObject go in Object.FindSceneObjectsOfType(typeof(GameObject))) Object.Destroy(go);
-		EngineLoop.Step();
+		ClearScene();
 		EngineHost.ResourcesPath = m_Views;
 	}
 
 	public void Dispose()
 	{
+		ClearScene();
 		EngineHost.ResourcesPath = m_OldViews;
 		if (Directory.Exists(m_Views)) Directory.Delete(m_Views, true);
+	}
+
+	// an empty scene: what a test leaves is gone before the next one's first frame
+	static void ClearScene()
+	{
+		foreach (GameObject go in Object.FindSceneObjectsOfType(typeof(GameObject))) Object.Destroy(go);
+		EngineLoop.Step();
 	}
 
 	Object LoadView(string path, string json)
@@ -154,6 +160,35 @@ public class SceneRulesTests : IDisposable
 		Assert.Null(reported);
 		EngineLoop.Run(0.2f);
 		Assert.Same(logo, reported);
+	}
+
+	// The app sent to the background: PlayersStatus saves as it does on quit, so the next run's PlayersStatus,
+	// loading in its Awake, finds the player's world and area.
+	[Fact]
+	public void GoingToTheBackgroundSavesThePlayersPlaceForTheNextRun()
+	{
+		string data = Path.Combine(m_Views, "Data");
+		string oldData = EngineHost.DataPath;
+		EngineHost.DataPath = data;
+		try
+		{
+			GameObject scene = new GameObject("GameManager");
+			scene.AddComponent<GameManager>();
+			PlayersStatus status = scene.AddComponent<PlayersStatus>();
+			status.currentWorldId = 2;
+			status.currentAreaId = 3;
+			EngineLoop.Pause(true);
+			Object.Destroy(scene);
+			EngineLoop.Step();
+
+			PlayersStatus next = new GameObject("PlayersStatus").AddComponent<PlayersStatus>();
+			Assert.Equal(2, next.currentWorldId);
+			Assert.Equal(3, next.currentAreaId);
+		}
+		finally
+		{
+			EngineHost.DataPath = oldData;
+		}
 	}
 
 	// A script that throws in Update is logged as an exception and the frames go on: the exception viewer, which
