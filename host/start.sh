@@ -9,8 +9,9 @@ cd "$(dirname "$0")/.."
 HOST=host/bin/Debug/net48/Host.exe
 SERVER=stubs/GameServer/bin/Debug/net48/GameServer.exe
 if [ ! -f "$HOST" ] || [ ! -f "$SERVER" ] || [ -n "$(find src host stubs -newer "$HOST" -type f ! -path '*/bin/*' ! -path '*/obj/*' -print -quit)" ]; then
-	dotnet build host/Host.csproj -nologo -v:q -clp:NoSummary >&2
-	dotnet build stubs/GameServer/GameServer.csproj -nologo -v:q -clp:NoSummary >&2
+	for project in host/Host.csproj stubs/GameServer/GameServer.csproj; do
+		if ! built=$(dotnet build "$project" -nologo -v:q 2>&1); then echo "$built" >&2; exit 1; fi
+	done
 	touch "$HOST"
 fi
 PORT=${PORT:-8080}
