@@ -19,6 +19,11 @@ public class GuildEventQuest : MonoBehaviour
 	[SerializeField] private GameObject     	obj_window;
 	[SerializeField] private GameObject     	obj_questListRoot;
 
+    private static class TIME
+    {
+        public const float PAGER_IN_OUT = 0.3f;
+    }
+
     public float list_default_y = 130.0f;
     public float list_line_height = 87.5f;
 
@@ -623,7 +628,7 @@ public class GuildEventQuest : MonoBehaviour
 				if (textureArray == null || textureArray.Length != 1)
 				{
 					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-						(int)DialogManager.TYPE.OK,
+						(int)DialogManager.TYPE_OK,
 						result,
 						(_result) =>
 						{
@@ -754,17 +759,17 @@ public class GuildEventQuest : MonoBehaviour
 		// preparation.
 		if (player.UserNowCard > player.UserMaxCard)
 		{
-            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-                (int)DialogManager.TYPE.YES_NO,
+                (int)DialogManager.TYPE_YESNO,
 				null,
         		GameString.GetString("STAGE_ERROR_CARD_NUM")
 			);
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) =>
             {
-                if (result == (int)DialogManager.SERIAL.OK)
+                if (result == (int)DialogManager.RESULT_YES)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);
                 }
@@ -776,10 +781,10 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		else if (current_quest_data.requiredAction > player.MaxStamina)
 		{
-            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.OK,
+				(int)DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("STAGE_ERROR_MP_MAX")
 			);
@@ -791,10 +796,10 @@ public class GuildEventQuest : MonoBehaviour
 		}
         else if (current_quest_data.requiredRating > player.GuildRank)
         {
-            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+            EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
             EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-                (int)DialogManager.TYPE.OK,
+                (int)DialogManager.TYPE_OK,
                 null,
                 GameString.GetString("STAGE_ERROR_RANK")
             );
@@ -804,9 +809,9 @@ public class GuildEventQuest : MonoBehaviour
                 OnQuestConfirmComplete();
             });
         }
-        else if (errorCode != Game.Error.Code.None)
+        else if (errorCode != Game.Error.Code.NONE)
         {
-            EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog((int)DialogManager.TYPE.OK, (int)errorCode,
+            EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog((int)DialogManager.TYPE_OK, (int)errorCode,
                 (int ret) =>
                 {
                     // An integrity failure never returns to this menu. Every answer leads to the
@@ -838,10 +843,10 @@ public class GuildEventQuest : MonoBehaviour
 		// full crystal refill.
 		if (resultu == -1)
         {
-			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				null,
         		string.Format(GameString.GetString("STAGE_ERROR_MP"), EL_Singleton<PlayersStatus>.GetInstance().Crystal)
 			);
@@ -850,17 +855,17 @@ public class GuildEventQuest : MonoBehaviour
 		}
 		else if (resultu == -2)
 		{
-			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, SoundManager.INVALID_ID);
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel, -1);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				null,
         		GameString.GetString("STAGE_ERROR_DECK_COST")
 			);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) =>
             {
-                if (result == (int)DialogManager.SERIAL.OK)
+                if (result == (int)DialogManager.RESULT_YES)
                 {
                     EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.CARD_MAIN);
                 }
@@ -874,11 +879,11 @@ public class GuildEventQuest : MonoBehaviour
 		{
             Debug.LogError("Fatal error:" + resultu);    
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				resultu,
 				(_result) =>
 				{
-					if (_result == (int)DialogManager.SERIAL.CANCEL)
+					if (_result == (int)DialogManager.RESULT_NO)
 					{
 						OnQuestConfirmComplete();
 					}
@@ -949,11 +954,12 @@ public class GuildEventQuest : MonoBehaviour
 
 	private void OnStaminaDialogComplete(int result)
 	{
-		if (result == (int)DialogManager.SERIAL.OK)
+		if (result == (int)DialogManager.RESULT_YES)
 		{
-			// Asks the server to spend crystals, using CrystalType.ALL.
+			// Asks the server to spend crystals on action 3, the stamina recovery, as StageManager
+			// does.
 			NetworkRequestManager.GetInstance().requestUsingCrystal(
-					(int)PlayersStatus.CrystalType.ALL, OnUsingCrystalComplete
+					3, OnUsingCrystalComplete
 			);
 		}
 		else
@@ -969,7 +975,7 @@ public class GuildEventQuest : MonoBehaviour
 		{
             Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				null,
 				GameString.GetString("STAGE_NO_CRYSTAL")
 			);
@@ -980,18 +986,18 @@ public class GuildEventQuest : MonoBehaviour
         {
             Debug.LogError("Fatal error:" + result);    
             EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				(int)DialogManager.TYPE.YES_NO,
+				(int)DialogManager.TYPE_YESNO,
 				result,
 				(_result) =>
 				{
-					if (_result == (int)DialogManager.SERIAL.CANCEL)
+					if (_result == (int)DialogManager.RESULT_NO)
 					{
 						OnQuestConfirmComplete();
 					}
 					else
 					{
 						NetworkRequestManager.GetInstance().requestUsingCrystal(
-								(int)PlayersStatus.CrystalType.ALL, OnUsingCrystalComplete
+								3, OnUsingCrystalComplete
 						);
 					}
 				}
@@ -1004,7 +1010,7 @@ public class GuildEventQuest : MonoBehaviour
 			EL_Singleton<PlayersStatus>.GetInstance().SetUserStatusData(userStatusData, true);
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-				(int)DialogManager.TYPE.OK,
+				(int)DialogManager.TYPE_OK,
 				null,
 				GameString.GetString("STAGE_HEAL_MP")
 			);
@@ -1014,13 +1020,13 @@ public class GuildEventQuest : MonoBehaviour
 					NetworkRequestManager.GetInstance().requestEventDungeonStep(current_quest_data, Deck.currentDeckNo, EL_Singleton<GameManager>.GetInstance().GetHelperVersion(), selectedHelperUserId, OnEventDungeonStepComplete, false);
 				}
 			);
-			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Recovery, SoundManager.INVALID_ID);
+			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Recovery, -1);
 		}
 	}
 
 	private void OnShopDialogComplete(int result)
 	{
-		if (result == (int)DialogManager.SERIAL.OK)
+		if (result == (int)DialogManager.RESULT_YES)
 		{
 			GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/Shop/ShopContainer"));
 			obj.transform.parent = EL_Singleton<GameManager>.GetInstance().GuiManager.transform;
