@@ -3,7 +3,7 @@ using Xunit;
 
 // The OnGUI debug menus: drawn each frame, clicked by their labels.
 [Collection("Engine")]
-public class DebugMenuTests
+public class DebugMenuTests : EngineTest
 {
 	[Fact]
 	public void GraphicsMenuListsTheLoadedTexturesAndExitClosesIt()
@@ -19,6 +19,5 @@ public class DebugMenuTests
 		EngineLoop.Step();
 		Assert.Null(debug.GetComponent<DebugMenuGraphics>());
 		Assert.DoesNotContain("nextstory", EngineHost.ScreenText());
-		Object.Destroy(debug);
 	}
 }

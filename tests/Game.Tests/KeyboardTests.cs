@@ -3,7 +3,7 @@ using Xunit;
 
 // Text entry: the game opens the phone's keyboard and gets what the player typed when it closes.
 [Collection("Engine")]
-public class KeyboardTests
+public class KeyboardTests : EngineTest
 {
 	[Fact]
 	public void TypedTextComesBackTrimmedAndCutToTheLimit()

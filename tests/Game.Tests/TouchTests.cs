@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -7,49 +5,27 @@ using Object = UnityEngine.Object;
 // Touches reach the game through its GUI controller: a tap on a button calls the handler the button names, the
 // back key the newest button linked to it. Shown here on the terms-of-use screen of the prologue.
 [Collection("Engine")]
-public class TouchTests : IDisposable
+public class TouchTests : EngineTest
 {
-	readonly string m_Resources = Path.Combine(Path.GetTempPath(), "touch-" + Guid.NewGuid().ToString("N"));
-	readonly string m_OldResources = EngineHost.ResourcesPath;
-	readonly GameObject m_Scene;
 	readonly GameObject m_Agreement;
 	int m_Result;
 	bool m_Closed;
 
 	public TouchTests()
 	{
-		EngineHost.ResourcesPath = m_Resources;
-		WriteView("Scene", @"{'children': [
+		Object.Instantiate(View("Scene", @"{'children': [
 			{'name': 'UICamera', 'position': [0, 0, -100], 'components': [{'Camera': {'orthographic': true, 'orthographicSize': 400}}]},
 			{'name': 'GUIController', 'components': [{'EX2D_GUIController': {'GUICamera': 'UICamera', 'GUILayerMask': 256}}]},
-			{'name': 'PT', 'components': [{'ex2dptContainer': {}}]}]}");
-		WriteView("Prefabs/Tutorial/Agreement", @"{'components': [{'Agreement': {'obj_ageement_check': 'Check/Mark'}}],
+			{'name': 'PT', 'components': [{'ex2dptContainer': {}}]}]}"));
+		m_Agreement = (GameObject)Object.Instantiate(View("Prefabs/Tutorial/Agreement", @"{'components': [{'Agreement': {'obj_ageement_check': 'Check/Mark'}}],
 			'children': [
 				{'name': 'Check', 'children': [{'name': 'Mark'}]},
 				{'name': 'OK', 'layer': 8, 'position': [0, -200, 0], 'components': [{'BoxCollider': {'size': [200, 60, 1]}},
 					{'EX2D_Button': {'CallBackClass': '', 'MethodToInvoke': 'OnPressedOK'}}]},
 				{'name': 'Back', 'layer': 8, 'position': [-200, 350, 0], 'components': [{'BoxCollider': {'size': [80, 80, 1]}},
-					{'EX2D_Button': {'CallBackClass': '', 'MethodToInvoke': 'OnBackButton', 'IsLinkedInBackButton': true}}]}]}");
-		m_Scene = (GameObject)Object.Instantiate(Resources.Load("Scene"));
-		m_Agreement = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Tutorial/Agreement"));
+					{'EX2D_Button': {'CallBackClass': '', 'MethodToInvoke': 'OnBackButton', 'IsLinkedInBackButton': true}}]}]}"));
 		m_Agreement.GetComponent<Agreement>().Open((result, agreed) => { m_Result = result; m_Closed = true; });
 		EngineLoop.Step();
-	}
-
-	public void Dispose()
-	{
-		Object.Destroy(m_Scene);
-		Object.Destroy(m_Agreement);
-		EngineLoop.Step();
-		EngineHost.ResourcesPath = m_OldResources;
-		Directory.Delete(m_Resources, true);
-	}
-
-	void WriteView(string path, string json)
-	{
-		string file = Path.Combine(m_Resources, path + ".prefab");
-		Directory.CreateDirectory(Path.GetDirectoryName(file));
-		File.WriteAllText(file, json.Replace('\'', '"'));
 	}
 
 	[Fact]

@@ -1,34 +1,11 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // Views: a prefab's view file, loaded by Resources.Load and copied into the scene by Instantiate, drives the
 // game's own scripts (fields joined by path, clips whose events call the scripts back).
 [Collection("Engine")]
-public class ViewTests : IDisposable
+public class ViewTests : EngineTest
 {
-	readonly string m_Resources = Path.Combine(Path.GetTempPath(), "views-" + Guid.NewGuid().ToString("N"));
-	readonly string m_OldResources = EngineHost.ResourcesPath;
-
-	public ViewTests()
-	{
-		EngineHost.ResourcesPath = m_Resources;
-	}
-
-	public void Dispose()
-	{
-		EngineHost.ResourcesPath = m_OldResources;
-		Directory.Delete(m_Resources, true);
-	}
-
-	void WriteView(string path, string json)
-	{
-		string file = Path.Combine(m_Resources, path + ".prefab");
-		Directory.CreateDirectory(Path.GetDirectoryName(file));
-		File.WriteAllText(file, json.Replace('\'', '"'));
-	}
-
 	// An SS card's entrance: its clip's end event reaches the card through the relay on the animated object.
 	const string SsCardView = @"{'components': [{'cardStatusView_CardNewSS': {
 		'EvolStampIcon_obj': 'Evol', 'AwakeStampIcon_obj': 'Awake',
@@ -53,8 +30,7 @@ public class ViewTests : IDisposable
 	[Fact]
 	public void SsCardEntranceCallsBackWhenItsClipEnds()
 	{
-		WriteView("Prefabs/Card/SSCard", SsCardView);
-		GameObject view = (GameObject)Resources.Load("Prefabs/Card/SSCard");
+		GameObject view = (GameObject)View("Prefabs/Card/SSCard", SsCardView);
 		cardStatusView_CardNewSS first = ((GameObject)UnityEngine.Object.Instantiate(view)).GetComponent<cardStatusView_CardNewSS>();
 		cardStatusView_CardNewSS second = ((GameObject)UnityEngine.Object.Instantiate(view)).GetComponent<cardStatusView_CardNewSS>();
 		Texture2D firstChara = new Texture2D(4, 4), secondChara = new Texture2D(4, 4);
