@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Resources: the game's assets, read from the Resources folder (EngineHost.ResourcesPath,
 // src/Resources copied beside the program). Resources.Load(path) looks, case-insensitively as Unity does, for a
-// file whose name is the path's last part plus one extension ("JSON/AreaAchievement.json" is the file
-// JSON/AreaAchievement.json.txt, or .json):
+// file whose name is the path's last part plus one extension (so "JSON/AreaAchievement.json" is the file
+// JSON/AreaAchievement.json.txt, or AreaAchievement.json.json):
 // - .prefab: a view, built by ViewLoader (the file format is at its top) into a GameObject that is an asset, not
 //   live, until Object.Instantiate copies it into the scene;
 // - .txt .json .csv .bytes .xml: a TextAsset with the file's text;
