@@ -395,7 +395,7 @@ class Routes
 	JObject TutorialCards(Request r)
 	{
 		int id = 0;
-		return Ok("UserCard", new JArray(world["tutorialCards"].Select(c => Keys(CardOf(new JObject { { "id", ++id }, { "cardId", c } })))));
+		return Ok("UserCard", new JArray(world["tutorialCards"].Select(c => Keys(CardOf(NewCard(++id, (int)c))))));
 	}
 
 	JObject TutorialBattle(Request r)
@@ -419,12 +419,18 @@ class Routes
 	int AddCard(int cardId)
 	{
 		int id = OwnedCards().Max(c => (int)c["id"]) + 1;
+		player["cards"].Last.AddAfterSelf(NewCard(id, cardId));
+		return id;
+	}
+
+	/// <summary>A new card of the given master card at level 1.</summary>
+	JObject NewCard(int id, int cardId)
+	{
 		JObject master = Master(cardId);
-		player["cards"].Last.AddAfterSelf(new JObject {
+		return new JObject {
 			{ "id", id }, { "cardId", cardId }, { "level", 1 }, { "experience", 0 }, { "status", 0 },
 			{ "attack", master["minAttack"] }, { "health", master["minHealth"] }, { "maxLv", master["maxLv"] },
-		});
-		return id;
+		};
 	}
 
 	void RemoveCards(IEnumerable<int> ids)
