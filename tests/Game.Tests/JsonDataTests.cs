@@ -28,3 +28,28 @@ public class JsonDataTests
 		Assert.Equal(Game.Story.Info.Kind.INVALID, info.m_Kind);
 	}
 }
+
+// A quiz as the server sends it, then through the local form the battle save keeps it in.
+public class QuizDataJsonTests
+{
+	[Fact]
+	public void QuizFromTheServerComesBackFromItsSavedForm()
+	{
+		QuizData quiz = new QuizData();
+		quiz.json2Quiz(new JSONObject("{\"id\":\"12\",\"quizText\":\"Q\\u3042\",\"genreId\":3,\"difficulty\":2,\"answer1\":\"A\",\"answer2\":\"B\",\"answer3\":\"C\",\"answer4\":\"D\",\"type\":1,\"answerRatio\":40}"));
+		Assert.Equal("Q\u3042", quiz.text);
+		Assert.Equal(QuizData.Genre.Rikei, quiz.genre);
+		quiz.text += "\nline";
+		quiz.timelimit = 9;
+
+		QuizData saved = new QuizData();
+		saved.JsonToQuizData(new JSONObject(quiz.QuizDataToJson().print()));
+		Assert.Equal(12, saved.id);
+		Assert.Equal("Q\u3042\nline", saved.text);
+		Assert.Equal(QuizData.Genre.Rikei, saved.genre);
+		Assert.Equal(2, saved.difficulty);
+		Assert.Equal(40, saved.answerRatio);
+		Assert.Equal(9, saved.timelimit);
+		Assert.Equal(new[] { "A", "B", "C", "D" }, saved.answer);
+	}
+}
