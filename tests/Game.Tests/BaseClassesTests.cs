@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -8,35 +6,11 @@ using Object = UnityEngine.Object;
 // view's copy wakes, and GameString's Initialize at that moment builds the id lookup that every screen's texts
 // come from; the quest and helper lists take their taps and drags from a TouchCollision over them.
 [Collection("Engine")]
-public class BaseClassesTests : IDisposable
+public class BaseClassesTests : EngineTest
 {
-	readonly string m_Views = Path.Combine(Path.GetTempPath(), "base-classes-" + Guid.NewGuid().ToString("N"));
-	readonly string m_OldViews = EngineHost.ResourcesPath;
-
-	public BaseClassesTests()
-	{
-		foreach (GameObject go in Object.FindSceneObjectsOfType(typeof(GameObject))) Object.Destroy(go);
-		EngineLoop.Step();
-		EngineHost.ResourcesPath = m_Views;
-	}
-
-	public void Dispose()
-	{
-		EngineHost.ResourcesPath = m_OldViews;
-		if (Directory.Exists(m_Views)) Directory.Delete(m_Views, true);
-	}
-
-	Object LoadView(string path, string json)
-	{
-		string file = Path.Combine(m_Views, path + ".prefab");
-		Directory.CreateDirectory(Path.GetDirectoryName(file));
-		File.WriteAllText(file, json.Replace('\'', '"'));
-		return Resources.Load(path);
-	}
-
 	Object LoadStrings()
 	{
-		return LoadView("Prefabs/System/GameString", @"{'components': [{'GameString': {'Strings': [
+		return View("Prefabs/System/GameString", @"{'components': [{'GameString': {'Strings': [
 			{'ID': 'SYS_LV', 'Strings': ['Lv.', '', '', '']},
 			{'ID': 'FRIEND_BAN', 'Strings': [' banned\\n{0} ', '', '', '']},
 			{'ID': '', 'Strings': ['left empty', '', '', '']}]}}]}");
@@ -85,7 +59,7 @@ public class BaseClassesTests : IDisposable
 	[Fact]
 	public void ATapCallsTheTouchHandlerAndADragTheSwipeHandler()
 	{
-		Object view = LoadView("Prefabs/Quest/QuestListCollision", @"{'components': [{'TouchCollision': {}}],
+		Object view = View("Prefabs/Quest/QuestListCollision", @"{'components': [{'TouchCollision': {}}],
 			'children': [{'name': 'Collision', 'position': [0, 100, 0], 'components': [{'BoxCollider': {'center': [0, -20, 0], 'size': [600, 400, 1]}}]}]}");
 		TouchCollision collision = ((GameObject)Object.Instantiate(view)).GetComponent<TouchCollision>();
 		List list = new GameObject("QuestList").AddComponent<List>();

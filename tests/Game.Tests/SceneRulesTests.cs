@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -7,46 +6,15 @@ using Object = UnityEngine.Object;
 // The engine's rules that the game's scripts rest on: a prefab copied into the scene with its own objects, the
 // scripts called frame by frame, messages by name, objects destroyed at the end of a frame.
 [Collection("Engine")]
-public class SceneRulesTests : IDisposable
+public class SceneRulesTests : EngineTest
 {
-	readonly string m_Views = Path.Combine(Path.GetTempPath(), "scene-rules-" + Guid.NewGuid().ToString("N"));
-	readonly string m_OldViews = EngineHost.ResourcesPath;
-
-	public SceneRulesTests()
-	{
-		ClearScene();
-		EngineHost.ResourcesPath = m_Views;
-	}
-
-	public void Dispose()
-	{
-		ClearScene();
-		EngineHost.ResourcesPath = m_OldViews;
-		if (Directory.Exists(m_Views)) Directory.Delete(m_Views, true);
-	}
-
-	// an empty scene: what a test leaves is gone before the next one's first frame
-	static void ClearScene()
-	{
-		foreach (GameObject go in Object.FindSceneObjectsOfType(typeof(GameObject))) Object.Destroy(go);
-		EngineLoop.Step();
-	}
-
-	Object LoadView(string path, string json)
-	{
-		string file = Path.Combine(m_Views, path + ".prefab");
-		Directory.CreateDirectory(Path.GetDirectoryName(file));
-		File.WriteAllText(file, json.Replace('\'', '"'));
-		return Resources.Load(path);
-	}
-
 	// CardCharacter's SS attack: the particle copied from its prefab follows its ball; the ball destroyed goes at
 	// the end of the frame, then the particle stops emitting and is destroyed 2 seconds later. The prefab itself
 	// never runs.
 	[Fact]
 	public void SsBallParticleFollowsItsBallThenOutlivesItByTwoSeconds()
 	{
-		Object prefab = LoadView("Prefabs/Battle/Effect/BallSSParticle", "{'components': [{'ParticleSystem': {}}, {'BallSSParticle': {}}]}");
+		Object prefab = View("Prefabs/Battle/Effect/BallSSParticle", "{'components': [{'ParticleSystem': {}}, {'BallSSParticle': {}}]}");
 		GameObject ball = new GameObject("ball");
 		GameObject particle = (GameObject)Object.Instantiate(prefab, ball.transform.position, Quaternion.identity);
 		particle.GetComponent<BallSSParticle>().parent = ball;
@@ -71,7 +39,7 @@ public class SceneRulesTests : IDisposable
 	[Fact]
 	public void SwipeTakesTheButtonMessagesAndItsMomentumDecaysEachFrame()
 	{
-		Object prefab = LoadView("Prefabs/Common/Swipe", "{'components': [{'SwipeCtrl': {'MAX_ACC': 10}}]}");
+		Object prefab = View("Prefabs/Common/Swipe", "{'components': [{'SwipeCtrl': {'MAX_ACC': 10}}]}");
 		GameObject swipe = (GameObject)Object.Instantiate(prefab);
 		swipe.SendMessage("OnPressed", Vector3.zero, SendMessageOptions.DontRequireReceiver);
 		swipe.SendMessage("OnMoved", new Vector3(15f, 4f, 0f), SendMessageOptions.DontRequireReceiver);
@@ -87,7 +55,7 @@ public class SceneRulesTests : IDisposable
 	[Fact]
 	public void DamageNumberSetUpAfterItsCopyTakesTheGuiPathAndGoesAfterItsFade()
 	{
-		Object prefab = LoadView("Prefabs/Battle/Effect/DamageFont", "{'components': [{'MeshRenderer': {}}, {'exSpriteFont': {}}, {'DamageFont': {}}]}");
+		Object prefab = View("Prefabs/Battle/Effect/DamageFont", "{'components': [{'MeshRenderer': {}}, {'exSpriteFont': {}}, {'DamageFont': {}}]}");
 		GameObject damageFont = (GameObject)Object.Instantiate(prefab);
 		damageFont.transform.parent = new GameObject("CardHPBG").transform;
 		damageFont.GetComponent<exSpriteFont>().text = "120";
@@ -107,7 +75,7 @@ public class SceneRulesTests : IDisposable
 	[Fact]
 	public void TargetLineStaysAtItsEndForItsWaitThenGoes()
 	{
-		Object prefab = LoadView("Prefabs/Battle/Effect/TargetLineFire", "{'components': [{'TrailRenderer': {}}, {'TargetLine': {}}]}");
+		Object prefab = View("Prefabs/Battle/Effect/TargetLineFire", "{'components': [{'TrailRenderer': {}}, {'TargetLine': {}}]}");
 		GameObject line = (GameObject)Object.Instantiate(prefab);
 		line.GetComponent<TargetLine>().Setup(Vector3.zero, new Vector3(10f, 1f, 0f));
 		EngineLoop.Run(1.1f);
@@ -123,7 +91,7 @@ public class SceneRulesTests : IDisposable
 	[Fact]
 	public void JingleCallsItsCompletionWhenItsObjectIsDestroyed()
 	{
-		Object prefab = LoadView("Prefabs/Sound/Jingle", "{'components': [{'AudioSource': {}}, {'OneShotSE': {}}]}");
+		Object prefab = View("Prefabs/Sound/Jingle", "{'components': [{'AudioSource': {}}, {'OneShotSE': {}}]}");
 		GameObject jingle = (GameObject)Object.Instantiate(prefab);
 		OneShotSE se = jingle.GetComponent<OneShotSE>();
 		se.SE = (AudioClip)Resources.Load("Sound/Jingle/Win");
@@ -138,7 +106,7 @@ public class SceneRulesTests : IDisposable
 	[Fact]
 	public void EachCopyOfAViewReferencesItsOwnObjects()
 	{
-		Object prefab = LoadView("Prefabs/EditCard/Cover", @"{'components': [{'MaterialFieldCover': {'m_guides': ['Guide1', 'Guide2']}}],
+		Object prefab = View("Prefabs/EditCard/Cover", @"{'components': [{'MaterialFieldCover': {'m_guides': ['Guide1', 'Guide2']}}],
 			'children': [{'name': 'Guide1'}, {'name': 'Guide2'}]}");
 		GameObject first = (GameObject)Object.Instantiate(prefab), second = (GameObject)Object.Instantiate(prefab);
 		first.GetComponent<MaterialFieldCover>().ShowGuides(false);
@@ -151,7 +119,7 @@ public class SceneRulesTests : IDisposable
 	[Fact]
 	public void DefenceLogoReportsBackWhenItsClipEnds()
 	{
-		Object prefab = LoadView("Prefabs/Event/Defence/Btl_gameover", @"{'components': [
+		Object prefab = View("Prefabs/Event/Defence/Btl_gameover", @"{'components': [
 			{'Animation': {'playAutomatically': false, 'clips': [{'name': 'gameover', 'length': 1.0}]}}, {'OneShotAnim': {}}]}");
 		GameObject logo = (GameObject)Object.Instantiate(prefab);
 		GameObject reported = null;
@@ -167,28 +135,18 @@ public class SceneRulesTests : IDisposable
 	[Fact]
 	public void GoingToTheBackgroundSavesThePlayersPlaceForTheNextRun()
 	{
-		string data = Path.Combine(m_Views, "Data");
-		string oldData = EngineHost.DataPath;
-		EngineHost.DataPath = data;
-		try
-		{
-			GameObject scene = new GameObject("GameManager");
-			scene.AddComponent<GameManager>();
-			PlayersStatus status = scene.AddComponent<PlayersStatus>();
-			status.currentWorldId = 2;
-			status.currentAreaId = 3;
-			EngineLoop.Pause(true);
-			Object.Destroy(scene);
-			EngineLoop.Step();
+		GameObject scene = new GameObject("GameManager");
+		scene.AddComponent<GameManager>();
+		PlayersStatus status = scene.AddComponent<PlayersStatus>();
+		status.currentWorldId = 2;
+		status.currentAreaId = 3;
+		EngineLoop.Pause(true);
+		Object.Destroy(scene);
+		EngineLoop.Step();
 
-			PlayersStatus next = new GameObject("PlayersStatus").AddComponent<PlayersStatus>();
-			Assert.Equal(2, next.currentWorldId);
-			Assert.Equal(3, next.currentAreaId);
-		}
-		finally
-		{
-			EngineHost.DataPath = oldData;
-		}
+		PlayersStatus next = new GameObject("PlayersStatus").AddComponent<PlayersStatus>();
+		Assert.Equal(2, next.currentWorldId);
+		Assert.Equal(3, next.currentAreaId);
 	}
 
 	// A script that throws in Update is logged as an exception and the frames go on: the exception viewer, which
