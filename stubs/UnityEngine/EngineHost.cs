@@ -13,7 +13,8 @@
 //                              false when no keyboard is open.
 //   EngineHost.Back()          presses the back key (KeyCode.Escape) for the next frame.
 //   EngineHost.ScreenText()    what the screen shows, as text (below).
-// The screen text: the trees of active objects under the roots of the active cameras, one object a line,
+// The screen text: the trees of active objects under the roots of the active cameras, then the other trees at the
+// scene's root (views instantiated there), one object a line,
 // indented two spaces a level, keeping only the objects that show a text or can be tapped and the objects
 // above them. A line is the object's name, "[tap]" if it has an enabled collider, and the text its labels show
 // in quotes. A label is a script with a string field or property named "text" or "Text" (exSpriteFont.text,
@@ -87,6 +88,11 @@ namespace UnityEngine
 			{
 				Transform root = Root(camera.gameObject);
 				if (!roots.Contains(root)) roots.Add(root);
+			}
+			// then the views instantiated at the scene's root, which the cameras see as well
+			foreach (GameObject go in GameObject.s_scene.ToArray())
+			{
+				if ((object)go.transform.m_parent == null && !roots.Contains(go.transform)) roots.Add(go.transform);
 			}
 			foreach (Transform root in roots) Print(root, 0, screen);
 			foreach (string control in GUI.s_Shown) screen.Append("OnGUI ").Append(control).Append('\n');
