@@ -45,10 +45,9 @@ public class Host
 	// Points the game at the server, loads the start view and runs its first frame.
 	public void Start()
 	{
-		// Game.SaveData keeps its keys in CryptoPrefs under the names of Game.SaveData.Key.
-		CryptoPrefs.SetString("HOST_URL", m_Server);
-		CryptoPrefs.SetString("IMAGE_HOST_URL", m_Server);
-		CryptoPrefs.Save();
+		Game.SaveData.SetString(Game.SaveData.Key.HOST_URL, m_Server);
+		Game.SaveData.SetString(Game.SaveData.Key.IMAGE_HOST_URL, m_Server);
+		Game.SaveData.Save();
 		UnityEngine.Object.Instantiate(Resources.Load(StartView));
 		EngineLoop.Step();
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,9 +8,6 @@ using Xunit;
 [Collection("Engine")]
 public class SaveDataTests : IDisposable
 {
-	// Game.SaveData is internal to the game
-	static readonly Type SaveData = typeof(CryptoPrefs).Assembly.GetType("Game.SaveData");
-
 	readonly string m_Data = Path.Combine(Path.GetTempPath(), "savedata-" + Guid.NewGuid().ToString("N"));
 	readonly string m_Other = Path.Combine(Path.GetTempPath(), "savedata-" + Guid.NewGuid().ToString("N"));
 	readonly string m_OldData = EngineHost.DataPath;
@@ -30,18 +26,13 @@ public class SaveDataTests : IDisposable
 		Directory.Delete(m_Other, true);
 	}
 
-	static object Call(string method, params object[] args)
-	{
-		return SaveData.GetMethod(method, Array.ConvertAll(args, a => a.GetType())).Invoke(null, args);
-	}
-
 	[Fact]
 	public void SavedValuesComeBackInTheNextRunAndAreNotStoredInPlainText()
 	{
-		Call("SetString", "QUEST_START_VER", "1.5.5 Zanzibar");
-		Call("SetInt", "HAS_SAVEDATA", 2);
-		Call("SetFloat", "VOLUME", 0.25f);
-		Call("Save");
+		Game.SaveData.SetString("QUEST_START_VER", "1.5.5 Zanzibar");
+		Game.SaveData.SetInt("HAS_SAVEDATA", 2);
+		Game.SaveData.SetFloat("VOLUME", 0.25f);
+		Game.SaveData.Save();
 
 		// another data folder, then this one again: PlayerPrefs is read back from its file
 		EngineHost.DataPath = m_Other;
@@ -56,12 +47,12 @@ public class SaveDataTests : IDisposable
 	[Fact]
 	public void DeleteAllClearsTheSaveAndKeepsThePlainPrefs()
 	{
-		Call("SetString", "QUEST_START_VER", "1.5.5");
-		Call("SetIntNotEncrypt", "FIRST", 1);
-		Call("Save");
+		Game.SaveData.SetString("QUEST_START_VER", "1.5.5");
+		Game.SaveData.SetIntNotEncrypt("FIRST", 1);
+		Game.SaveData.Save();
 
-		Call("DeleteAll");
-		Assert.False((bool)Call("HasKey", "QUEST_START_VER"));
+		Game.SaveData.DeleteAll();
+		Assert.False(Game.SaveData.HasKey("QUEST_START_VER"));
 		Assert.Equal("none", CryptoPrefs.GetString("QUEST_START_VER", "none"));
 		Assert.Equal(1, PlayerPrefs.GetInt("FIRST", 0));
 	}
