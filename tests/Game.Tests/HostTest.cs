@@ -1,0 +1,97 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+// Base of the tests that run the program from its start: the host loads the start view and a player plays through
+// its typed commands, against the game server stand-in (its own process, on a free port, stopped by closing its
+// standard input). Each start runs in an application domain of its own, as each start of the program is a
+// process of its own; what it prints on standard output (the screen, the phone's and the browser's prints) is
+// what Play returns.
+public abstract class HostTest : IDisposable
+{
+	readonly string m_Data = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+	readonly Process m_Server;
+	readonly string m_Url;
+
+	protected HostTest()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		string bin = AppDomain.CurrentDomain.BaseDirectory;
+		string server = Path.Combine(bin, "GameServer.exe");
+		string arguments = port + " \"" + Path.Combine(bin, "Resources/Settings/Network.json") + "\"";
+		bool mono = Type.GetType("Mono.Runtime") != null;
+		m_Server = Process.Start(new ProcessStartInfo(mono ? "mono" : server, mono ? "\"" + server + "\" " + arguments : arguments) {
+			UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+		m_Server.StandardOutput.ReadLine();
+		m_Url = "http://127.0.0.1:" + port;
+	}
+
+	// The game's data folder (its saved settings, the phone's answer file Phone.json).
+	protected string DataFolder { get { return m_Data; } }
+
+	public void Dispose()
+	{
+		m_Server.StandardInput.Close();
+		m_Server.WaitForExit(10000);
+		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
+	}
+
+	// One start of the host in its own domain: the typed commands, and what they printed.
+	public class Start : MarshalByRefObject
+	{
+		public string Play(string server, string data, string token, string[] commands)
+		{
+			StringWriter output = new StringWriter();
+			Console.SetOut(output);
+			Host host = new Host(server, data, output);
+			if (token != null)
+			{
+				UnityEngine.PlayerPrefs.SetString("token", token);
+				UnityEngine.PlayerPrefs.Save();
+			}
+			host.Start();
+			host.Run(new StringReader(string.Join("\n", commands)), true);
+			return output.ToString();
+		}
+	}
+
+	protected string Play(string token, params string[] commands)
+	{
+		AppDomain domain = AppDomain.CreateDomain("start", null, AppDomain.CurrentDomain.BaseDirectory, null, false);
+		try
+		{
+			Start start = (Start)domain.CreateInstanceAndUnwrap(typeof(Start).Assembly.FullName, typeof(Start).FullName);
+			return start.Play(m_Url, m_Data, token, commands);
+		}
+		finally
+		{
+			AppDomain.Unload(domain);
+		}
+	}
+
+	// What the last "screen" printed.
+	protected static string LastScreen(string output)
+	{
+		int at = output.LastIndexOf("> screen", StringComparison.Ordinal);
+		return output.Substring(at);
+	}
+
+	// A registered player's commands from the title to the world map: the account offer, the login bonus and the
+	// news closed.
+	protected static readonly string[] ToTheWorldMap = {
+		"wait 4", "tap Close", "wait 1", "tap Next", "wait 4", "tap Screen", "wait 1", "tap OK", "wait 1", "tap Close", "wait 4" };
+
+	// Plays a registered player's commands from the world map on.
+	protected string PlayFromTheWorldMap(params string[] commands)
+	{
+		string[] all = new string[ToTheWorldMap.Length + commands.Length];
+		ToTheWorldMap.CopyTo(all, 0);
+		commands.CopyTo(all, ToTheWorldMap.Length);
+		return Play("player-token", all);
+	}
+}
