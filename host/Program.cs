@@ -9,6 +9,7 @@
 // from standard input:
 //   tap NAME       a touch on the active object of that name ("Parent/Child" tells them apart), or a click
 //                  on the OnGUI control with that label
+//   drag FROM TO   a long press on the object FROM that moves onto the object TO and lifts there
 //   type TEXT      types the text into the on-screen keyboard and confirms it
 //   back           the back key
 //   wait SECONDS   runs the game for that long
@@ -66,6 +67,11 @@ public class Host
 			if (!EngineHost.Tap(rest)) m_Out.WriteLine("nothing to tap: " + rest);
 			EngineLoop.Run(CommandTime);
 			break;
+		case "drag":
+			string[] ends = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (ends.Length != 2 || !EngineHost.Drag(ends[0], ends[1])) m_Out.WriteLine("nothing to drag: " + rest);
+			EngineLoop.Run(EngineHost.HoldTime + CommandTime);
+			break;
 		case "type":
 			if (!EngineHost.Type(rest)) m_Out.WriteLine("no keyboard open");
 			EngineLoop.Run(CommandTime);
@@ -87,7 +93,7 @@ public class Host
 			Quit();
 			return false;
 		default:
-			m_Out.WriteLine("commands: tap NAME, type TEXT, back, wait SECONDS, screen, quit");
+			m_Out.WriteLine("commands: tap NAME, drag FROM TO, type TEXT, back, wait SECONDS, screen, quit");
 			break;
 		}
 		m_Out.Flush();

@@ -98,7 +98,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 		cardBack.transform.localPosition = Vector3.zero;
 		cardBack.transform.Translate(0f , 0f , 400f);
 
-		if(EditCardManager.GetInstance() == null) {
+		if(EditCardTextureManager.GetInstance() == null) {
 			var cardTexBoot = new GameObject("EditCardTextureManager");
 			cardTexBoot.AddComponent<EditCardTextureManager>();
 			cardTexBoot.transform.parent = transform;

@@ -107,7 +107,7 @@ class Routes
 			{ "/card/sell", CardSell },
 			{ "/card/newupdate", CardNewUpdate },
 			{ "/cardcollect/usercardcollectlist", PictBook },
-			{ "/cardcollect/usercompleterewardlist", r => Ok("CollectionRewards", cards["collectionRewards"]) },
+			{ "/cardcollect/usercompleterewardlist", PictBookRewards },
 			// gacha, shop, presents, serial codes, daily bonuses
 			{ "/gacha/list", GachaList },
 			{ "/gacha/exe", GachaExe },
@@ -532,21 +532,52 @@ class Routes
 		return Ok("decks", player["decks"], "mainDeckNo", player["mainDeckNo"]);
 	}
 
+	/// <summary>Mixes the posted materials into the base: the fee that the mix screen shows is paid, the base gains the
+	/// experience the screen shows (a material of the base's attribute gives its final_attributeExp, others their
+	/// final_compoExp), and rises a level each time its experience reaches nextExp (the span of its level again on
+	/// the next one), up to its maxLv.</summary>
 	JObject CardCompo(Request r)
 	{
-		RemoveCards(r.Ids("usercardid"));
-		JObject card = OwnedCard(Owned(r.Int("baseusercardid")));
-		return Ok("money", Status()["money"], "CardCompo", new JArray(card), "UserCard", new JArray(card.DeepClone()), "LvUp", new JArray());
+		List<int> materials = r.Ids("usercardid");
+		JObject owned = Owned(r.Int("baseusercardid"));
+		JObject card = CardOf(owned);
+		int gain = 0;
+		foreach (int id in materials)
+		{
+			JObject material = CardOf(Owned(id));
+			gain += (int?)material[(int)material["attr"] == (int)card["attr"] ? "final_attributeExp" : "final_compoExp"] ?? 0;
+		}
+		int fee = (int)Math.Ceiling((30 + (int)card["cost"]) * ((int)card["level"] * 2) * ((double?)card["compoCostRatio"] ?? 0)) * materials.Count;
+		Status()["money"] = (int)Status()["money"] - fee;
+		int level = (int)card["level"], exp = (int)card["experience"] + gain;
+		int next = (int?)card["nextExp"] ?? 0, span = next - ((int?)card["nowLvExp"] ?? 0);
+		JArray levelUps = new JArray();
+		while (level < (int)card["maxLv"] && exp >= next && span > 0)
+		{
+			levelUps.Add(new JObject { { "lv", ++level }, { "exp", next }, { "hp", card["health"] }, { "attack", card["attack"] } });
+			owned["nowLvExp"] = next;
+			next += span;
+		}
+		owned["level"] = level;
+		owned["experience"] = exp;
+		owned["nextExp"] = next;
+		RemoveCards(materials);
+		card = OwnedCard(owned);
+		return Ok("money", Status()["money"], "CardCompo", new JArray(card), "UserCard", new JArray(card.DeepClone()), "LvUp", levelUps);
 	}
 
+	/// <summary>Evolves the base with the posted materials: its evolution fee is paid, and it becomes its next card at level 1.</summary>
 	JObject CardEvolve(Request r)
 	{
 		RemoveCards(r.Ids("usercardid"));
 		JObject owned = Owned(r.Int("baseusercardid"));
-		int next = (int)Master((int)owned["cardId"])["nextEvoCardId"];
+		JObject master = Master((int)owned["cardId"]);
+		int next = (int)master["nextEvoCardId"];
 		if (next > 0)
 		{
-			owned["cardId"] = next;
+			Status()["money"] = (int)Status()["money"] - (int)master["nextEvoMoney"];
+			owned.Replace(NewCard((int)owned["id"], next));
+			owned = Owned((int)owned["id"]);
 		}
 		JObject card = OwnedCard(owned);
 		return Ok("money", Status()["money"], "CardEvolve", new JArray(card), "UserCard", new JArray(card.DeepClone()));
@@ -580,20 +611,33 @@ class Routes
 		return Ok("UserCardStatus", changed);
 	}
 
+	/// <summary>The picture book: numbers 1 to collectionSize, the cards of cards.json under their card ids (collected when
+	/// the player owns one), the other numbers cards the stand-in doesn't know.</summary>
 	JObject PictBook(Request r)
 	{
 		HashSet<int> owned = new HashSet<int>(OwnedCards().Select(c => (int)c["cardId"]));
 		JArray list = new JArray();
-		foreach (JObject master in cards["cards"])
+		for (int cardId = 1; cardId <= (int)cards["collectionSize"]; cardId++)
 		{
-			int cardId = (int)master["cardId"];
-			JObject card = MasterCard(cardId);
-			card["maxLv"] = master["maxLv"];
+			JToken master = FindBy(cards["cards"], "cardId", cardId);
+			JObject card = master != null ? MasterCard(cardId) : Keys(new JObject { { "id", cardId } });
+			card["maxLv"] = master != null ? master["maxLv"] : 0;
 			card["cardCollectionId"] = cardId;
 			card["collectStatus"] = owned.Contains(cardId) ? 1 : 0;
 			list.Add(card);
 		}
 		return Ok("collectedCnt", owned.Count, "cardCollection", list, "recievedReward", new JArray());
+	}
+
+	/// <summary>The picture book's rewards, a reward card (its card id in the data) as the client reads a card.</summary>
+	JObject PictBookRewards(Request r)
+	{
+		JArray rewards = (JArray)cards["collectionRewards"].DeepClone();
+		foreach (JObject reward in rewards.Where(w => w["rewardCard"].Type == JTokenType.Integer))
+		{
+			reward["rewardCard"] = Keys(Master((int)reward["rewardCard"]));
+		}
+		return Ok("CollectionRewards", rewards);
 	}
 
 	// ---- quests and battles ----

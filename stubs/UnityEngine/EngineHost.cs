@@ -4,11 +4,15 @@
 //   EngineHost.DataPath        the data folder: Application.persistentDataPath, where PlayerPrefs.txt is kept;
 //                              Application.temporaryCachePath is its "Cache" folder (default: "Data" beside the
 //                              program)
-//   EngineHost.Tap(name)       a tap on the active object of that name that has a collider (the newest, if
-//                              several; a path "Parent/Child" tells them apart): the touch begins in the next
-//                              frame and ends in the one after (Input, Physics.Raycast), so run two frames or more.
-//                              With no such object, a click on the OnGUI control with that label in the next
-//                              frame (GUI). False when there is neither.
+//   EngineHost.Tap(name)       a tap on the active object of that name that has a collider (of several, the newest
+//                              that a camera sees on the screen, else the newest; a path "Parent/Child" tells them
+//                              apart, and "NAME#N" is the Nth of them in the order they were made): the touch
+//                              begins in the next frame and ends in the one after (Input, Physics.Raycast), so run
+//                              two frames or more. With no such object, a click on the OnGUI control with that
+//                              label in the next frame (GUI). False when there is neither.
+//   EngineHost.Drag(from, to)  a drag from one such object onto another: the finger holds still on the first for
+//                              HoldTime seconds (a long press), then moves onto the second and lifts there, one frame
+//                              each. False when either is missing.
 //   EngineHost.Type(text)      types the text into the on-screen keyboard and confirms it (TouchScreenKeyboard);
 //                              false when no keyboard is open.
 //   EngineHost.Back()          presses the back key (KeyCode.Escape) for the next frame.
@@ -51,23 +55,44 @@ namespace UnityEngine
 			set { s_DataPath = value; }
 		}
 
+		public const float HoldTime = 0.6f;
+
 		public static bool Tap(string name)
 		{
-			GameObject target = null;
-			Collider collider = null;
+			Collider collider = Touchable(name);
+			if (collider == null) return GUI.Click(name);
+			Input.TapOn(collider, ScreenPoint(collider.gameObject));
+			return true;
+		}
+
+		public static bool Drag(string from, string to)
+		{
+			Collider a = Touchable(from), b = Touchable(to);
+			if (a == null || b == null) return false;
+			Input.DragOn(a, ScreenPoint(a.gameObject), b, ScreenPoint(b.gameObject), (int)Math.Round(HoldTime / Time.step));
+			return true;
+		}
+
+		// The enabled collider of the active object of that name: of several, the newest that a camera sees, else
+		// the newest; "NAME#N" is the Nth of them in the order they were made (those a camera sees, if any). Null
+		// when there is none.
+		static Collider Touchable(string name)
+		{
+			int hash = name.LastIndexOf('#'), nth;
+			if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out nth)) nth = 0;
+			else name = name.Substring(0, hash);
+			List<Collider> all = new List<Collider>(), seen = new List<Collider>();
 			foreach (GameObject go in GameObject.s_scene)
 			{
 				if (!go.activeInHierarchy || !Named(go, name)) continue;
 				Collider c = go.GetComponent<Collider>();
-				if (c != null && c.enabled)
-				{
-					target = go;
-					collider = c;
-				}
+				if (c == null || !c.enabled) continue;
+				all.Add(c);
+				if (Seeing(go) != null) seen.Add(c);
 			}
-			if (target == null) return GUI.Click(name);
-			Input.TapOn(collider, ScreenPoint(target));
-			return true;
+			List<Collider> found = seen.Count > 0 ? seen : all;
+			if (nth == 0) nth = found.Count;
+			return nth >= 1 && nth <= found.Count ? found[nth - 1] : null;
 		}
 
 		public static bool Type(string text)
@@ -129,12 +154,23 @@ namespace UnityEngine
 			return cameras;
 		}
 
-		// Where the object is on the screen, seen by an active camera under the same root (else the first active
-		// camera); the middle of the screen when none sees it.
+		// The first active camera that has the object's place on its screen, or null.
+		static Camera Seeing(GameObject go)
+		{
+			foreach (Camera camera in ActiveCameras())
+			{
+				Vector3 v = camera.WorldToViewportPoint(go.transform.position);
+				if (v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f && (camera.orthographic || v.z > 0f)) return camera;
+			}
+			return null;
+		}
+
+		// Where the object is on the screen, seen by a camera that has it on its screen, else by an active camera
+		// under the same root (else the first active camera); the middle of the screen when none sees it.
 		static Vector2 ScreenPoint(GameObject go)
 		{
-			Camera seeing = null;
-			foreach (Camera camera in ActiveCameras())
+			Camera seeing = Seeing(go);
+			if (seeing == null) foreach (Camera camera in ActiveCameras())
 			{
 				if ((object)Root(camera.gameObject) == (object)Root(go))
 				{

@@ -3,7 +3,9 @@
 // tap it is a touch in phase Began, with the mouse button going down at the same point (as Unity reports a
 // touch as the mouse too); in the next frame the touch is Ended and the mouse button goes up; then there is
 // no touch, and the mouse stays where it was. While the finger is down (those two frames), Physics.Raycast hits
-// the collider of the object tapped. Taps made before the earlier one has ended follow it, one at a time. The
+// the collider of the object tapped. A drag is a finger that touches one object, holds still there (Stationary)
+// for a while, moves onto another object (Moved) and lifts there (Ended); from the move on, Physics.Raycast hits
+// the other object's collider. Taps and drags made before the earlier one has ended follow it, one at a time. The
 // back key (KeyCode.Escape) is down for the frame after the host presses it.
 using System.Collections.Generic;
 
@@ -39,9 +41,15 @@ namespace UnityEngine
 		{
 			public Collider target;
 			public Vector2 position;
+			// a drag's: the object it ends on, where that is, and the frames it holds still first
+			public Collider dropTarget;
+			public Vector2 dropPosition;
+			public int holdFrames;
 		}
 
 		static readonly Queue<Tap> s_Taps = new Queue<Tap>();
+		static Tap s_Current;
+		static int s_Held;
 		static bool s_Touching;
 		static Touch s_Touch;
 		static Collider s_Target;
@@ -82,6 +90,12 @@ namespace UnityEngine
 			s_Taps.Enqueue(new Tap { target = target, position = position });
 		}
 
+		// The host's drag from one object's collider to another's, holding still on the first for that many frames.
+		internal static void DragOn(Collider target, Vector2 position, Collider dropTarget, Vector2 dropPosition, int holdFrames)
+		{
+			s_Taps.Enqueue(new Tap { target = target, position = position, dropTarget = dropTarget, dropPosition = dropPosition, holdFrames = holdFrames });
+		}
+
 		internal static void PressBack()
 		{
 			s_BackPressed = true;
@@ -92,15 +106,24 @@ namespace UnityEngine
 		{
 			s_BackDown = s_BackPressed;
 			s_BackPressed = false;
-			if (s_Touching && s_Touch.m_Phase == TouchPhase.Began)
+			if (s_Touching && s_Touch.m_Phase != TouchPhase.Ended)
 			{
-				s_Touch.m_Phase = TouchPhase.Ended;
+				if (s_Current.dropTarget == null || s_Touch.m_Phase == TouchPhase.Moved) s_Touch.m_Phase = TouchPhase.Ended;
+				else if (s_Held++ < s_Current.holdFrames) s_Touch.m_Phase = TouchPhase.Stationary;
+				else
+				{
+					s_Target = s_Current.dropTarget;
+					s_Touch = new Touch { m_Position = s_Current.dropPosition, m_Phase = TouchPhase.Moved };
+					s_MousePosition = s_Current.dropPosition;
+				}
 				return;
 			}
 			s_Touching = false;
 			s_Target = null;
 			if (s_Taps.Count == 0) return;
 			Tap tap = s_Taps.Dequeue();
+			s_Current = tap;
+			s_Held = 0;
 			s_Touching = true;
 			s_Target = tap.target;
 			s_Touch = new Touch { m_Position = tap.position, m_Phase = TouchPhase.Began };
