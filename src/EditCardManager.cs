@@ -223,7 +223,7 @@ public class EditCardManager : EL_Singleton<EditCardManager> {
 		var info = GetCardInfo(cardNo);
 		info.favorite = (int)cardStatus;
 		
-		return (info.favorite == (int)EditCardInfo.CARD_STATUS_US.NEW_FAVORITE);
+		return info.favorite > 0;
 	}
 
 	public EditCardInfo SearchCardInfo( int id ) {
