@@ -9,6 +9,10 @@
 // from standard input:
 //   tap NAME       a touch on the active object of that name ("Parent/Child" tells them apart), or a click
 //                  on the OnGUI control with that label
+//   touch X Y [SECONDS]
+//                  a touch at the point (X, Y) of the screen, in pixels from its bottom-left corner, held
+//                  still for SECONDS (default: a tap)
+//   page MESSAGE   the open web page sends the game that message (as its script would)
 //   type TEXT      types the text into the on-screen keyboard and confirms it
 //   back           the back key
 //   wait SECONDS   runs the game for that long
@@ -66,6 +70,23 @@ public class Host
 			if (!EngineHost.Tap(rest)) m_Out.WriteLine("nothing to tap: " + rest);
 			EngineLoop.Run(CommandTime);
 			break;
+		case "touch":
+			string[] point = rest.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			float x, y, hold = 0f;
+			if (point.Length < 2 || point.Length > 3 || !float.TryParse(point[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+				|| !float.TryParse(point[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+				|| (point.Length == 3 && !float.TryParse(point[2], NumberStyles.Float, CultureInfo.InvariantCulture, out hold)))
+			{
+				m_Out.WriteLine("touch X Y [SECONDS]");
+				break;
+			}
+			EngineHost.Touch(x, y, hold);
+			EngineLoop.Run(CommandTime + hold);
+			break;
+		case "page":
+			if (!WebViewObject.SendPageMessage(rest)) m_Out.WriteLine("no web page open");
+			EngineLoop.Run(CommandTime);
+			break;
 		case "type":
 			if (!EngineHost.Type(rest)) m_Out.WriteLine("no keyboard open");
 			EngineLoop.Run(CommandTime);
@@ -87,7 +108,7 @@ public class Host
 			Quit();
 			return false;
 		default:
-			m_Out.WriteLine("commands: tap NAME, type TEXT, back, wait SECONDS, screen, quit");
+			m_Out.WriteLine("commands: tap NAME, touch X Y [SECONDS], page MESSAGE, type TEXT, back, wait SECONDS, screen, quit");
 			break;
 		}
 		m_Out.Flush();

@@ -52,6 +52,7 @@ public abstract class AbstractNetworkAction
 
 	public static readonly string DEFAULTNHASH;
 	protected static readonly string sIV;
+	public static string DefaultIV { get { return sIV; } }
 
 	public static int userId;
 

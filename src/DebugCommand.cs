@@ -58,6 +58,12 @@ public class DebugCommand : MonoBehaviour
 	/// </summary>
 	private void OnGUI()
 	{
+		OnDebugMaster();
+
+		if(m_isDebug == true)
+		{
+			OnDebugMenu();
+		}
 	}
 
 	/// <summary>

@@ -9,6 +9,18 @@ public static class SceneDumper
 	/// <param name="output_path">Output_path.</param>
 	public static void DumpScene(string output_path)
 	{
+		using (StreamWriter writer = new StreamWriter(output_path))
+		{
+			// ルートのオブジェクトから階層をたどる
+			foreach (GameObject gameObject in Object.FindSceneObjectsOfType(typeof(GameObject)))
+			{
+				if (gameObject.transform.parent == null)
+				{
+					DumpGameObject(gameObject, writer, string.Empty);
+				}
+			}
+		}
+		Debug.Log("DumpScene: " + output_path);
 	}
 	
 	/// <param name="gameObject">Game object.</param>
@@ -16,6 +28,15 @@ public static class SceneDumper
 	/// <param name="indent">Indent.</param>
 	private static void DumpGameObject(GameObject gameObject, StreamWriter writer, string indent)
 	{
+		writer.WriteLine(indent + "+" + gameObject.name);
+		foreach (Component component in gameObject.GetComponents<Component>())
+		{
+			DumpComponent(component, writer, indent + "  ");
+		}
+		foreach (Transform child in gameObject.transform)
+		{
+			DumpGameObject(child.gameObject, writer, indent + "  ");
+		}
 	}
 	
 	/// <param name="component">Component.</param>
@@ -23,5 +44,6 @@ public static class SceneDumper
 	/// <param name="indent">Indent.</param>
 	private static void DumpComponent(Component component, StreamWriter writer, string indent)
 	{
+		writer.WriteLine(indent + "- " + component.GetType().Name);
 	}
 }

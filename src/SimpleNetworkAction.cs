@@ -17,6 +17,11 @@ public class SimpleNetworkAction
 
     public SimpleNetworkAction()
     {
+        // この端末の鍵とIVは他の通信と同じ設定 (Settings/Network) から。設定が無ければ上の既定値のまま
+        if (!string.IsNullOrEmpty(AbstractNetworkAction.DefaultIV))
+        {
+            IvPassStr = AbstractNetworkAction.DefaultIV;
+        }
     }
 
     public void setURL(string _url)
@@ -32,6 +37,10 @@ public class SimpleNetworkAction
         }
 
         sKy = PlayerPrefs.GetString("nHash", "<ENCRYPTION_KEY_PLACEHOLDER>");
+        if (!PlayerPrefs.HasKey("nHash") && !string.IsNullOrEmpty(AbstractNetworkAction.DEFAULTNHASH))
+        {
+            sKy = AbstractNetworkAction.DEFAULTNHASH;
+        }
         JSONObject jsonObj = new JSONObject();
 
         // -General data

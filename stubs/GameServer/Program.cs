@@ -5,7 +5,9 @@
 //   GameServer.exe PORT SETTINGS_JSON [DATA_DIR]
 //
 // SETTINGS_JSON is the client's network settings file (src/Resources/Settings/Network.json): its "key"
-// and "iv" are the protocol's default key and IV. DATA_DIR defaults to data/ beside the program.
+// and "iv" are the protocol's default key and IV. DATA_DIR defaults to data/ beside the program. Where
+// DATA_DIR holds errors.json (route → result code, e.g. {"/register/checkregister": -60000}), those routes
+// answer only that result code: an error the client then shows.
 // The server stops when its standard input closes or reads the line "quit". It prints one line when it
 // listens; a request it has no route for, or that fails, is told on standard error.
 using System;
@@ -118,6 +120,7 @@ class Server
 	readonly string iv;
 	readonly Routes routes;
 	readonly byte[] blankPng;
+	readonly JObject errors;
 
 	public Server(string key, string iv, string dataDir)
 	{
@@ -125,6 +128,8 @@ class Server
 		this.iv = iv;
 		routes = new Routes(dataDir, key);
 		blankPng = File.ReadAllBytes(System.IO.Path.Combine(dataDir, "blank.png"));
+		string errorsFile = System.IO.Path.Combine(dataDir, "errors.json");
+		errors = File.Exists(errorsFile) ? JObject.Parse(File.ReadAllText(errorsFile)) : new JObject();
 	}
 
 	public void Handle(HttpListenerContext context)
@@ -150,7 +155,7 @@ class Server
 					response.Close();
 					return;
 				}
-				JObject reply = route(request);
+				JObject reply = errors[path] != null ? new JObject { { "result", errors[path] } } : route(request);
 				body = Encoding.UTF8.GetBytes(SimpleHash.EncryptRJ256(key, iv, reply.ToString(Formatting.None)));
 				response.ContentType = "text/plain";
 			}

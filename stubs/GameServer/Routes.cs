@@ -65,7 +65,7 @@ class Routes
 			{ "/advanced/changesecretquestion", ChangeQuizQuestion },
 			{ "/advanced/setgooglepassword", r => Ok() },
 			{ "/notification/register", r => Ok() },
-			{ "/client/post", r => Ok() },
+			{ "/client/post", ClientPost },
 			// the player
 			{ "/dataresponse", DataResponse },
 			{ "/user/checkuserage", CheckUserAge },
@@ -206,6 +206,13 @@ class Routes
 		status["presentNum"] = player["presents"].Count();
 		status["followerNum"] = Users().Count(u => (bool)u["isFollower"]);
 		return status;
+	}
+
+	/// <summary>An image error or cheat report (AsyncManager.PostSubData): told on standard error.</summary>
+	JObject ClientPost(Request r)
+	{
+		Console.Error.WriteLine("GameServer: client post " + r.Data.ToString(Newtonsoft.Json.Formatting.None));
+		return Ok();
 	}
 
 	JObject Login()

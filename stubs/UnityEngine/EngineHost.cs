@@ -9,6 +9,8 @@
 //                              frame and ends in the one after (Input, Physics.Raycast), so run two frames or more.
 //                              With no such object, a click on the OnGUI control with that label in the next
 //                              frame (GUI). False when there is neither.
+//   EngineHost.Touch(x, y, s)  a touch at the point (x, y) of the screen, in pixels from its bottom-left corner,
+//                              that hits no object's collider, held still for s seconds (0: a tap) (Input).
 //   EngineHost.Type(text)      types the text into the on-screen keyboard and confirms it (TouchScreenKeyboard);
 //                              false when no keyboard is open.
 //   EngineHost.Back()          presses the back key (KeyCode.Escape) for the next frame.
@@ -68,6 +70,11 @@ namespace UnityEngine
 			if (target == null) return GUI.Click(name);
 			Input.TapOn(collider, ScreenPoint(target));
 			return true;
+		}
+
+		public static void Touch(float x, float y, float seconds)
+		{
+			Input.TouchAt(new Vector2(x, y), (int)Math.Round(seconds / Time.step));
 		}
 
 		public static bool Type(string text)

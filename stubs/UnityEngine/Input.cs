@@ -3,8 +3,10 @@
 // tap it is a touch in phase Began, with the mouse button going down at the same point (as Unity reports a
 // touch as the mouse too); in the next frame the touch is Ended and the mouse button goes up; then there is
 // no touch, and the mouse stays where it was. While the finger is down (those two frames), Physics.Raycast hits
-// the collider of the object tapped. Taps made before the earlier one has ended follow it, one at a time. The
-// back key (KeyCode.Escape) is down for the frame after the host presses it.
+// the collider of the object tapped. A touch at a point of the screen (EngineHost.Touch) hits no collider, and
+// may be held: the finger then stays still (phase Stationary, the mouse button down) for the frames of the hold
+// before it ends. Taps made before the earlier one has ended follow it, one at a time. The back key
+// (KeyCode.Escape) is down for the frame after the host presses it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -39,12 +41,14 @@ namespace UnityEngine
 		{
 			public Collider target;
 			public Vector2 position;
+			public int holdFrames;
 		}
 
 		static readonly Queue<Tap> s_Taps = new Queue<Tap>();
 		static bool s_Touching;
 		static Touch s_Touch;
 		static Collider s_Target;
+		static int s_HoldFrames;
 		static Vector3 s_MousePosition;
 		static bool s_BackPressed;
 		static bool s_BackDown;
@@ -82,6 +86,12 @@ namespace UnityEngine
 			s_Taps.Enqueue(new Tap { target = target, position = position });
 		}
 
+		// The host's touch at a point of the screen, held still for that many frames after it begins.
+		internal static void TouchAt(Vector2 position, int holdFrames)
+		{
+			s_Taps.Enqueue(new Tap { position = position, holdFrames = holdFrames });
+		}
+
 		internal static void PressBack()
 		{
 			s_BackPressed = true;
@@ -92,9 +102,9 @@ namespace UnityEngine
 		{
 			s_BackDown = s_BackPressed;
 			s_BackPressed = false;
-			if (s_Touching && s_Touch.m_Phase == TouchPhase.Began)
+			if (s_Touching && s_Touch.m_Phase != TouchPhase.Ended)
 			{
-				s_Touch.m_Phase = TouchPhase.Ended;
+				s_Touch.m_Phase = s_HoldFrames-- > 0 ? TouchPhase.Stationary : TouchPhase.Ended;
 				return;
 			}
 			s_Touching = false;
@@ -103,6 +113,7 @@ namespace UnityEngine
 			Tap tap = s_Taps.Dequeue();
 			s_Touching = true;
 			s_Target = tap.target;
+			s_HoldFrames = tap.holdFrames;
 			s_Touch = new Touch { m_Position = tap.position, m_Phase = TouchPhase.Began };
 			s_MousePosition = tap.position;
 		}

@@ -3,19 +3,27 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 
 // Base of the tests that run the program from its start: the host loads the start view and a player plays through
 // its typed commands, against the game server stand-in (its own process, on a free port, stopped by closing its
 // standard input). Each start runs in an application domain of its own, as each start of the program is a
 // process of its own; what it prints on standard output (the screen, the phone's and the browser's prints) is
-// what Play returns.
+// what Play returns. What the server tells on its standard error is ServerLog.
 public abstract class HostTest : IDisposable
 {
 	readonly string m_Data = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
 	readonly Process m_Server;
 	readonly string m_Url;
+	readonly StringBuilder m_ServerLog = new StringBuilder();
+	readonly string m_ServerData;
 
-	protected HostTest()
+	protected HostTest() : this(null, null)
+	{
+	}
+
+	// A server whose data folder is a copy of its own with that file written into it (errors.json, a data file).
+	protected HostTest(string serverFile, string text)
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
@@ -24,9 +32,19 @@ public abstract class HostTest : IDisposable
 		string bin = AppDomain.CurrentDomain.BaseDirectory;
 		string server = Path.Combine(bin, "GameServer.exe");
 		string arguments = port + " \"" + Path.Combine(bin, "Resources/Settings/Network.json") + "\"";
+		if (serverFile != null)
+		{
+			m_ServerData = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(m_ServerData);
+			foreach (string file in Directory.GetFiles(Path.Combine(bin, "data"))) File.Copy(file, Path.Combine(m_ServerData, Path.GetFileName(file)));
+			File.WriteAllText(Path.Combine(m_ServerData, serverFile), text);
+			arguments += " \"" + m_ServerData + "\"";
+		}
 		bool mono = Type.GetType("Mono.Runtime") != null;
 		m_Server = Process.Start(new ProcessStartInfo(mono ? "mono" : server, mono ? "\"" + server + "\" " + arguments : arguments) {
-			UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+			UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
+		m_Server.ErrorDataReceived += (sender, e) => { lock (m_ServerLog) m_ServerLog.AppendLine(e.Data); };
+		m_Server.BeginErrorReadLine();
 		m_Server.StandardOutput.ReadLine();
 		m_Url = "http://127.0.0.1:" + port;
 	}
@@ -34,11 +52,15 @@ public abstract class HostTest : IDisposable
 	// The game's data folder (its saved settings, the phone's answer file Phone.json).
 	protected string DataFolder { get { return m_Data; } }
 
+	// What the server has told on its standard error so far.
+	protected string ServerLog { get { lock (m_ServerLog) return m_ServerLog.ToString(); } }
+
 	public void Dispose()
 	{
 		m_Server.StandardInput.Close();
 		m_Server.WaitForExit(10000);
 		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
+		if (m_ServerData != null) Directory.Delete(m_ServerData, true);
 	}
 
 	// One start of the host in its own domain: the typed commands, and what they printed.
