@@ -10,6 +10,10 @@
 //   tap NAME       a touch on the active object of that name ("Parent/Child" tells them apart), or a click
 //                  on the OnGUI control with that label
 //   drag FROM TO   a long press on the object FROM that moves onto the object TO and lifts there
+//   touch X Y [SECONDS]
+//                  a touch at the point (X, Y) of the screen, in pixels from its bottom-left corner, held
+//                  still for SECONDS (default: a tap)
+//   page MESSAGE   the open web page sends the game that message (as its script would)
 //   type TEXT      types the text into the on-screen keyboard and confirms it
 //   back           the back key
 //   wait SECONDS   runs the game for that long
@@ -72,6 +76,23 @@ public class Host
 			if (ends.Length != 2 || !EngineHost.Drag(ends[0], ends[1])) m_Out.WriteLine("nothing to drag: " + rest);
 			EngineLoop.Run(EngineHost.HoldTime + CommandTime);
 			break;
+		case "touch":
+			string[] point = rest.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			float x, y, hold = 0f;
+			if (point.Length < 2 || point.Length > 3 || !float.TryParse(point[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+				|| !float.TryParse(point[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+				|| (point.Length == 3 && !float.TryParse(point[2], NumberStyles.Float, CultureInfo.InvariantCulture, out hold)))
+			{
+				m_Out.WriteLine("touch X Y [SECONDS]");
+				break;
+			}
+			EngineHost.Touch(x, y, hold);
+			EngineLoop.Run(CommandTime + hold);
+			break;
+		case "page":
+			if (!WebViewObject.SendPageMessage(rest)) m_Out.WriteLine("no web page open");
+			EngineLoop.Run(CommandTime);
+			break;
 		case "type":
 			if (!EngineHost.Type(rest)) m_Out.WriteLine("no keyboard open");
 			EngineLoop.Run(CommandTime);
@@ -93,7 +114,7 @@ public class Host
 			Quit();
 			return false;
 		default:
-			m_Out.WriteLine("commands: tap NAME, drag FROM TO, type TEXT, back, wait SECONDS, screen, quit");
+			m_Out.WriteLine("commands: tap NAME, drag FROM TO, touch X Y [SECONDS], page MESSAGE, type TEXT, back, wait SECONDS, screen, quit");
 			break;
 		}
 		m_Out.Flush();

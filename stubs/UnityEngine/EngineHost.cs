@@ -13,6 +13,8 @@
 //   EngineHost.Drag(from, to)  a drag from one such object onto another: the finger holds still on the first for
 //                              HoldTime seconds (a long press), then moves onto the second and lifts there, one frame
 //                              each. False when either is missing.
+//   EngineHost.Touch(x, y, s)  a touch at the point (x, y) of the screen, in pixels from its bottom-left corner,
+//                              that hits no object's collider, held still for s seconds (0: a tap) (Input).
 //   EngineHost.Type(text)      types the text into the on-screen keyboard and confirms it (TouchScreenKeyboard);
 //                              false when no keyboard is open.
 //   EngineHost.Back()          presses the back key (KeyCode.Escape) for the next frame.
@@ -93,6 +95,11 @@ namespace UnityEngine
 			List<Collider> found = seen.Count > 0 ? seen : all;
 			if (nth == 0) nth = found.Count;
 			return nth >= 1 && nth <= found.Count ? found[nth - 1] : null;
+		}
+
+		public static void Touch(float x, float y, float seconds)
+		{
+			Input.TouchAt(new Vector2(x, y), (int)Math.Round(seconds / Time.step));
 		}
 
 		public static bool Type(string text)

@@ -3,10 +3,12 @@
 // tap it is a touch in phase Began, with the mouse button going down at the same point (as Unity reports a
 // touch as the mouse too); in the next frame the touch is Ended and the mouse button goes up; then there is
 // no touch, and the mouse stays where it was. While the finger is down (those two frames), Physics.Raycast hits
-// the collider of the object tapped. A drag is a finger that touches one object, holds still there (Stationary)
-// for a while, moves onto another object (Moved) and lifts there (Ended); from the move on, Physics.Raycast hits
-// the other object's collider. Taps and drags made before the earlier one has ended follow it, one at a time. The
-// back key (KeyCode.Escape) is down for the frame after the host presses it.
+// the collider of the object tapped. A touch at a point of the screen (EngineHost.Touch) hits no collider, and
+// may be held: the finger then stays still (phase Stationary, the mouse button down) for the frames of the hold
+// before it ends. A drag is a finger that touches one object, holds still there (Stationary) for the frames of its
+// hold, moves onto another object (Moved) and lifts there (Ended); from the move on, Physics.Raycast hits the other
+// object's collider. Taps made before the earlier one has ended follow it, one at a time. The back key
+// (KeyCode.Escape) is down for the frame after the host presses it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -41,7 +43,7 @@ namespace UnityEngine
 		{
 			public Collider target;
 			public Vector2 position;
-			// a drag's: the object it ends on, where that is, and the frames it holds still first
+			// a drag's: the object it ends on, and where that is
 			public Collider dropTarget;
 			public Vector2 dropPosition;
 			public int holdFrames;
@@ -49,10 +51,10 @@ namespace UnityEngine
 
 		static readonly Queue<Tap> s_Taps = new Queue<Tap>();
 		static Tap s_Current;
-		static int s_Held;
 		static bool s_Touching;
 		static Touch s_Touch;
 		static Collider s_Target;
+		static int s_HoldFrames;
 		static Vector3 s_MousePosition;
 		static bool s_BackPressed;
 		static bool s_BackDown;
@@ -90,6 +92,12 @@ namespace UnityEngine
 			s_Taps.Enqueue(new Tap { target = target, position = position });
 		}
 
+		// The host's touch at a point of the screen, held still for that many frames after it begins.
+		internal static void TouchAt(Vector2 position, int holdFrames)
+		{
+			s_Taps.Enqueue(new Tap { position = position, holdFrames = holdFrames });
+		}
+
 		// The host's drag from one object's collider to another's, holding still on the first for that many frames.
 		internal static void DragOn(Collider target, Vector2 position, Collider dropTarget, Vector2 dropPosition, int holdFrames)
 		{
@@ -108,8 +116,8 @@ namespace UnityEngine
 			s_BackPressed = false;
 			if (s_Touching && s_Touch.m_Phase != TouchPhase.Ended)
 			{
-				if (s_Current.dropTarget == null || s_Touch.m_Phase == TouchPhase.Moved) s_Touch.m_Phase = TouchPhase.Ended;
-				else if (s_Held++ < s_Current.holdFrames) s_Touch.m_Phase = TouchPhase.Stationary;
+				if (s_Touch.m_Phase != TouchPhase.Moved && s_HoldFrames-- > 0) s_Touch.m_Phase = TouchPhase.Stationary;
+				else if (s_Current.dropTarget == null || s_Touch.m_Phase == TouchPhase.Moved) s_Touch.m_Phase = TouchPhase.Ended;
 				else
 				{
 					s_Target = s_Current.dropTarget;
@@ -123,9 +131,9 @@ namespace UnityEngine
 			if (s_Taps.Count == 0) return;
 			Tap tap = s_Taps.Dequeue();
 			s_Current = tap;
-			s_Held = 0;
 			s_Touching = true;
 			s_Target = tap.target;
+			s_HoldFrames = tap.holdFrames;
 			s_Touch = new Touch { m_Position = tap.position, m_Phase = TouchPhase.Began };
 			s_MousePosition = tap.position;
 		}
