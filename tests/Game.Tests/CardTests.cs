@@ -62,15 +62,16 @@ public class CardTests : HostTest
 	}
 
 	[Fact]
-	public void MixRaisesTheBaseWithItsMaterialForItsFee()
+	public void MixRaisesTheBaseWithItsMaterialForItsFeeAndTheHighestLevelAndAwakeningAreChecked()
 	{
 		string output = PlayFromTheWorldMap(ToTheCards(
-			"tap mix", "wait 3", "drag Card1 Base", "wait 1", "screen", "tap OK", "wait 1",
+			"tap mix", "wait 3", "drag Card3 Base", "wait 1", "screen", "tap OK", "wait 1",
 			"drag Card5 Base", "wait 1", "drag Card2 Base", "wait 1", "tap Submit", "wait 1", "screen",
 			"tap Yes", "wait 7", "screen", "tap Screen", "wait 2", "screen",
-			"tap Base", "wait 3", "screen", "quit"));
+			"tap Base", "wait 3", "screen", "tap Close", "wait 1",
+			"drag Base Card1", "wait 1", "drag Card1 Base", "wait 1", "drag Card2 Base", "wait 1", "screen", "quit"));
 
-		Assert.Contains("Text \"CARD_MIX_DIALOG_WARNING_MAXLV\"", ScreenAfter(output, "drag Card1 Base\n> wait 1"));
+		Assert.Contains("Text \"CARD_MIX_DIALOG_WARNING_MAXLV\"", ScreenAfter(output, "drag Card3 Base\n> wait 1"));
 		string asked = ScreenAfter(output, "tap Submit\n> wait 1");
 		Assert.Contains("MoneyRequire \"CARD_VALUE_TOTAL210\"", asked);
 		Assert.Contains("Exp \"CARD_GET_EXP100\"", asked);
@@ -79,9 +80,11 @@ public class CardTests : HostTest
 		string mixed = ScreenAfter(output, "tap Screen\n> wait 2");
 		Assert.Contains("Money \"4,790\"", mixed);
 		Assert.Contains("Count \"5 / 100\"", mixed);
-		string baseCard = LastScreen(output);
+		string baseCard = ScreenAfter(output, "tap Base\n> wait 3");
 		Assert.Contains("Name \"Aqua Mage\"", baseCard);
 		Assert.Contains("LvTop \"CARD_LV5/30\"", baseCard);
+		// a base at its highest level that can still awaken takes only a material that can awaken it
+		Assert.Contains("Text \"CARD_MIX_DIALOG_WARNING_NOT_AWAKE_CARD\"", LastScreen(output));
 	}
 
 	[Fact]
