@@ -9,6 +9,7 @@
 // from standard input:
 //   tap NAME       a touch on the active object of that name ("Parent/Child" tells them apart), or a click
 //                  on the OnGUI control with that label
+//   drag FROM TO   a long press on the object FROM that moves onto the object TO and lifts there
 //   touch X Y [SECONDS]
 //                  a touch at the point (X, Y) of the screen, in pixels from its bottom-left corner, held
 //                  still for SECONDS (default: a tap)
@@ -70,6 +71,11 @@ public class Host
 			if (!EngineHost.Tap(rest)) m_Out.WriteLine("nothing to tap: " + rest);
 			EngineLoop.Run(CommandTime);
 			break;
+		case "drag":
+			string[] ends = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (ends.Length != 2 || !EngineHost.Drag(ends[0], ends[1])) m_Out.WriteLine("nothing to drag: " + rest);
+			EngineLoop.Run(EngineHost.HoldTime + CommandTime);
+			break;
 		case "touch":
 			string[] point = rest.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			float x, y, hold = 0f;
@@ -108,7 +114,7 @@ public class Host
 			Quit();
 			return false;
 		default:
-			m_Out.WriteLine("commands: tap NAME, touch X Y [SECONDS], page MESSAGE, type TEXT, back, wait SECONDS, screen, quit");
+			m_Out.WriteLine("commands: tap NAME, drag FROM TO, touch X Y [SECONDS], page MESSAGE, type TEXT, back, wait SECONDS, screen, quit");
 			break;
 		}
 		m_Out.Flush();
