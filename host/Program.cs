@@ -7,8 +7,8 @@
 // (Game.SaveData HOST_URL and IMAGE_HOST_URL = SERVER_URL), loads the start view (the scene: GameManager
 // and the other scene objects) and runs frames. Then it reads typed commands, one a line, from the file or
 // from standard input:
-//   tap NAME       a touch on the active object of that name ("Parent/Child" tells them apart), or a click
-//                  on the OnGUI control with that label
+//   tap NAME       a touch on the active object of that name, or that shows that text or sprite ("Parent/Child"
+//                  tells them apart), or a click on the OnGUI control with that label
 //   type TEXT      types the text into the on-screen keyboard and confirms it
 //   back           the back key
 //   wait SECONDS   runs the game for that long

@@ -144,6 +144,12 @@ public class JSONObject
 		return sb.ToString();
 	}
 
+	// the JSON text, as print()
+	public override string ToString()
+	{
+		return print();
+	}
+
 	void Print(StringBuilder sb)
 	{
 		switch (type) {

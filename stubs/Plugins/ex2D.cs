@@ -36,6 +36,11 @@ public class exAtlas
 		}
 		return index;
 	}
+
+	internal string NameAt(int index)
+	{
+		return index >= 0 && index < elementNames.Count ? elementNames[index] : null;
+	}
 }
 
 public class exSprite : exSpriteBase
@@ -47,6 +52,12 @@ public class exSprite : exSpriteBase
 	public exSpriteAnimation spanim
 	{
 		get { return GetComponent<exSpriteAnimation>(); }
+	}
+
+	// The name of the sprite shown (the screen print shows it as <name>); null before one is set.
+	public string spriteName
+	{
+		get { return atlas != null ? atlas.NameAt(index) : null; }
 	}
 
 	public void SetSprite(exAtlas atlas, int index)

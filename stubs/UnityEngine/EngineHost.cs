@@ -4,9 +4,10 @@
 //   EngineHost.DataPath        the data folder: Application.persistentDataPath, where PlayerPrefs.txt is kept;
 //                              Application.temporaryCachePath is its "Cache" folder (default: "Data" beside the
 //                              program)
-//   EngineHost.Tap(name)       a tap on the active object of that name that has a collider (the newest, if
-//                              several; a path "Parent/Child" tells them apart): the touch begins in the next
-//                              frame and ends in the one after (Input, Physics.Raycast), so run two frames or more.
+//   EngineHost.Tap(name)       a tap on the active object of that name (or that shows that text or sprite) that
+//                              has a collider (the newest, if several; a path "Parent/Child" tells them
+//                              apart): the touch begins in the next frame and ends in the one after (Input,
+//                              Physics.Raycast), so run two frames or more.
 //                              With no such object, a click on the OnGUI control with that label in the next
 //                              frame (GUI). False when there is neither.
 //   EngineHost.Type(text)      types the text into the on-screen keyboard and confirms it (TouchScreenKeyboard);
@@ -17,10 +18,10 @@
 // scene's root (views instantiated there), one object a line,
 // indented two spaces a level, keeping only the objects that show a text or can be tapped and the objects
 // above them. A line is the object's name, "[tap]" if it has an enabled collider, and the text its labels show
-// in quotes. A label is a script with a string field or property named "text" or "Text" (exSpriteFont.text,
-// SysFontText.Text); empty texts, and those of a label switched off or on an object whose renderer is off, are
-// left out. Then the OnGUI controls of the last frame ("button: Exit"), and
-// the on-screen keyboard if it is open.
+// in quotes, and the sprite its image shows in <>. A label is a script with a string field or property named
+// "text" or "Text" (exSpriteFont.text, SysFontText.Text), an image one with "spriteName" (exSprite); empty
+// texts, and those of a label switched off or on an object whose renderer is off, are left out. Then the OnGUI
+// controls of the last frame ("button: Exit"), and the on-screen keyboard if it is open.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,7 +34,7 @@ namespace UnityEngine
 	{
 		static string s_ResourcesPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
 		static string s_DataPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
-		static readonly Dictionary<Type, MemberInfo> s_TextMembers = new Dictionary<Type, MemberInfo>();
+		static readonly Dictionary<string, MemberInfo> s_TextMembers = new Dictionary<string, MemberInfo>();
 
 		public static string ResourcesPath
 		{
@@ -107,8 +108,15 @@ namespace UnityEngine
 			string[] parts = name.Split('/');
 			Transform t = go.transform;
 			for (int i = parts.Length - 1; i >= 0; i--, t = t.m_parent)
-				if ((object)t == null || t.m_gameObject.name != parts[i]) return false;
+				if ((object)t == null || (t.m_gameObject.name != parts[i] && (i < parts.Length - 1 || !Shows(go, parts[i])))) return false;
 			return true;
+		}
+
+		static bool Shows(GameObject go, string text)
+		{
+			foreach (Component c in go.m_components)
+				if (Text(c) == text || Text(c, "spriteName") == text) return true;
+			return false;
 		}
 
 		static Transform Root(GameObject go)
@@ -167,6 +175,9 @@ namespace UnityEngine
 			{
 				if ((renderer != null && !renderer.enabled) || (c is Behaviour && !((Behaviour)c).enabled)) continue;
 				string text = Text(c);
+				string sprite = Text(c, "spriteName");
+				if (!string.IsNullOrEmpty(sprite)) line.Append(" <").Append(sprite).Append('>');
+				shows |= !string.IsNullOrEmpty(sprite);
 				if (string.IsNullOrEmpty(text)) continue;
 				line.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
 				shows = true;
@@ -180,15 +191,18 @@ namespace UnityEngine
 			return shows || below;
 		}
 
-		// The text a label script shows: its string field or property "text" or "Text", if it has one.
-		static string Text(Component c)
+		// The text a label script shows: its string field or property "text" or "Text" (or the names given), if it
+		// has one.
+		static string Text(Component c, params string[] names)
 		{
 			Type type = c.GetType();
 			if (type.Assembly == typeof(Object).Assembly) return null;
+			if (names.Length == 0) names = new[] { "text", "Text" };
 			MemberInfo member;
-			if (!s_TextMembers.TryGetValue(type, out member))
+			string key = type.FullName + ":" + names[0];
+			if (!s_TextMembers.TryGetValue(key, out member))
 			{
-				foreach (string name in new[] { "text", "Text" })
+				foreach (string name in names)
 				{
 					PropertyInfo p = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
 					FieldInfo f = type.GetField(name, BindingFlags.Instance | BindingFlags.Public);
@@ -196,7 +210,7 @@ namespace UnityEngine
 					else if (f != null && f.FieldType == typeof(string)) member = f;
 					if (member != null) break;
 				}
-				s_TextMembers[type] = member;
+				s_TextMembers[key] = member;
 			}
 			try
 			{
