@@ -2,7 +2,8 @@
 # The start (see README, "Start"): builds what is out of date, starts the game server stand-in on a free port of
 # 127.0.0.1, and the host pointed at it. The host reads the typed commands from standard input, or from the
 # file given; the game's data folder (its saved settings, so the registered player) is host/bin/Data, or the
-# folder in $DATA. The server stops when the host has quit: its standard input closes.
+# folder in $DATA. The server stops when the host has quit: its standard input closes. The JSON files of the
+# folder in $SERVER_DATA, if set, are laid over the server's data (stubs/GameServer/Program.cs).
 #   host/start.sh [COMMANDS_FILE]
 set -e
 cd "$(dirname "$0")/.."
@@ -16,7 +17,7 @@ if [ ! -f "$HOST" ] || [ ! -f "$SERVER" ] || [ -n "$(find src host stubs -newer 
 fi
 PORT=${PORT:-8080}
 while (echo >"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null; do PORT=$((PORT + 1)); done
-coproc SERVER_PROC { exec mono "$SERVER" "$PORT" src/Resources/Settings/Network.json; }
+coproc SERVER_PROC { exec mono "$SERVER" "$PORT" src/Resources/Settings/Network.json ${SERVER_DATA:+"$SERVER_DATA"}; }
 read -r LISTENING <&"${SERVER_PROC[0]}"
 echo "$LISTENING" >&2
 mono "$HOST" --data "${DATA:-host/bin/Data}" "http://127.0.0.1:$PORT" "$@"

@@ -5,7 +5,8 @@
 //   GameServer.exe PORT SETTINGS_JSON [DATA_DIR]
 //
 // SETTINGS_JSON is the client's network settings file (src/Resources/Settings/Network.json): its "key"
-// and "iv" are the protocol's default key and IV. DATA_DIR defaults to data/ beside the program.
+// and "iv" are the protocol's default key and IV. The data are data/ beside the program; the JSON files of
+// DATA_DIR are laid over them, key by key (a list whole), e.g. a world.json of {"banners": [...]}.
 // The server stops when its standard input closes or reads the line "quit". It prints one line when it
 // listens; a request it has no route for, or that fails, is told on standard error.
 using System;
@@ -19,6 +20,8 @@ using Newtonsoft.Json.Linq;
 
 static class Program
 {
+	public static readonly string DefaultData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+
 	static int Main(string[] args)
 	{
 		if (args.Length < 2)
@@ -28,7 +31,7 @@ static class Program
 		}
 		int port = int.Parse(args[0]);
 		JObject settings = JObject.Parse(File.ReadAllText(args[1]));
-		string dataDir = args.Length > 2 ? args[2] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+		string dataDir = args.Length > 2 ? args[2] : DefaultData;
 		Server server = new Server((string)settings["key"], (string)settings["iv"], dataDir);
 
 		HttpListener listener = new HttpListener();
@@ -124,7 +127,7 @@ class Server
 		this.key = key;
 		this.iv = iv;
 		routes = new Routes(dataDir, key);
-		blankPng = File.ReadAllBytes(System.IO.Path.Combine(dataDir, "blank.png"));
+		blankPng = File.ReadAllBytes(System.IO.Path.Combine(Program.DefaultData, "blank.png"));
 	}
 
 	public void Handle(HttpListenerContext context)

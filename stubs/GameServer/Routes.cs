@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 class Routes
@@ -143,9 +144,17 @@ class Routes
 		};
 	}
 
+	/// <summary>A data file of data/ beside the program, with the same file of the data folder given laid over it: its
+	/// keys replace those of data/ (an object's keys one by one, a list or null whole).</summary>
 	static JObject Load(string dataDir, string name)
 	{
-		return JObject.Parse(File.ReadAllText(Path.Combine(dataDir, name + ".json")));
+		JObject data = JObject.Parse(File.ReadAllText(Path.Combine(Program.DefaultData, name + ".json")));
+		string over = Path.Combine(dataDir, name + ".json");
+		if (File.Exists(over))
+		{
+			data.Merge(JObject.Parse(File.ReadAllText(over)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace, MergeNullValueHandling = MergeNullValueHandling.Merge });
+		}
+		return data;
 	}
 
 	/// <summary>The route for a path, or null. The client's version picks the key set of its reply.</summary>
@@ -844,8 +853,13 @@ class Routes
 			})), "stampItemList", stamp["items"]);
 	}
 
+	/// <summary>Today's quiz, answered or not; -3 when the data hold none.</summary>
 	JObject LoginQuiz(Request r)
 	{
+		if (bonus["loginQuiz"].Type == JTokenType.Null)
+		{
+			return new JObject { { R, -3 } };
+		}
 		JObject quiz = (JObject)bonus["loginQuiz"].DeepClone();
 		quiz["state"] = bonus["loginQuizAnswered"] != null ? 2 : 1;
 		return Ok("loginQuiz", quiz);
@@ -864,9 +878,18 @@ class Routes
 		return reply;
 	}
 
+	/// <summary>The rewards for counts of right answers, each with its card (cardId), or null for none.</summary>
 	JObject LoginQuizRewards(Request r)
 	{
-		return Ok("loginQuizRewards", bonus["loginQuizRewards"], "correctAnswerTotal", bonus["correctAnswerTotal"]);
+		JArray rewards = new JArray();
+		foreach (JToken reward in bonus["loginQuizRewards"])
+		{
+			JObject sent = (JObject)reward.DeepClone();
+			int cardId = (int?)reward["cardId"] ?? 0;
+			sent["rewardCard"] = cardId > 0 ? (JToken)Keys(Master(cardId)) : JValue.CreateNull();
+			rewards.Add(sent);
+		}
+		return Ok("loginQuizRewards", rewards, "correctAnswerTotal", bonus["correctAnswerTotal"]);
 	}
 
 	// ---- friends ----

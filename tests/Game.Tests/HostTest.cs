@@ -15,7 +15,12 @@ public abstract class HostTest : IDisposable
 	readonly Process m_Server;
 	readonly string m_Url;
 
-	protected HostTest()
+	protected HostTest() : this(null)
+	{
+	}
+
+	// serverData: a folder of the server's data (stubs/GameServer/data) whose files are laid over its data.
+	protected HostTest(string serverData)
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
@@ -23,7 +28,8 @@ public abstract class HostTest : IDisposable
 		free.Stop();
 		string bin = AppDomain.CurrentDomain.BaseDirectory;
 		string server = Path.Combine(bin, "GameServer.exe");
-		string arguments = port + " \"" + Path.Combine(bin, "Resources/Settings/Network.json") + "\"";
+		string arguments = port + " \"" + Path.Combine(bin, "Resources/Settings/Network.json") + "\""
+			+ (serverData == null ? string.Empty : " \"" + Path.Combine(bin, "data/" + serverData) + "\"");
 		bool mono = Type.GetType("Mono.Runtime") != null;
 		m_Server = Process.Start(new ProcessStartInfo(mono ? "mono" : server, mono ? "\"" + server + "\" " + arguments : arguments) {
 			UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
