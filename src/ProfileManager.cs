@@ -5,7 +5,8 @@ using UnityEngine;
 /// プロフィールウィンドウ
 /// The profile window of a friend (Prefabs/System/Profile) or of the player (ProfileSelf). On a
 /// friend's profile the cheer and follow buttons go through FriendManager and report to the screen
-/// that opened the window, and the message button opens the messages with that friend. Close
+/// that opened the window, and the message button opens the messages with that friend. On the
+/// player's own profile the comment is edited with the keyboard and kept by the server. Close
 /// destroys the window and calls the close handler.
 /// </summary>
 public class ProfileManager : EL_Singleton<ProfileManager>
@@ -31,6 +32,10 @@ public class ProfileManager : EL_Singleton<ProfileManager>
 	private SysFontText m_battleRecord;
 	[SerializeField]
 	private GameObject m_leaderCard;
+
+	// 自分のプロフィールのみ
+	[SerializeField]
+	private EX2D_Button m_commentButton;
 
 	// フレンドのプロフィールのみ
 	[SerializeField]
@@ -156,5 +161,31 @@ public class ProfileManager : EL_Singleton<ProfileManager>
 	private void OnPressedClose(EX2D_Button button)
 	{
 		Close();
+	}
+
+	// コメント編集 (キーボードで入力してサーバーへ)
+	private void OnPressedComment(EX2D_Button button)
+	{
+		m_commentButton.ButtonEnable = false;
+		GameObject obj_keyboard = Instantiate(Resources.Load("Prefabs/System/Keyboard")) as GameObject;
+		obj_keyboard.transform.parent = transform;
+		Keyboard.OpenInfo info = new Keyboard.OpenInfo();
+		info.default_text = m_comment.Text;
+		info.text_length_max = Consts.PROFILE_COMMENT_LENGTH_MAX;
+		obj_keyboard.GetComponent<Keyboard>().Open(info, (Keyboard.RESULT inputResult, string comment) => {
+			NetworkRequestManager.GetInstance().requestUserCommentUpdate(comment, (int result) => {
+				// 失敗したらコメントはそのまま
+				if (result < 0)
+				{
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, (_result) => {
+						m_commentButton.ButtonEnable = true;
+					});
+					return;
+				}
+				m_comment.Text = comment;
+				EL_Singleton<PlayersStatus>.GetInstance().Comment = comment;
+				m_commentButton.ButtonEnable = true;
+			});
+		});
 	}
 }
