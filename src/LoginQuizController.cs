@@ -6,7 +6,7 @@ using UnityEngine;
 /// ログインクイズ画面 (Prefabs/LoginQuiz/LoginQuizUI)
 /// Shows the question, its image and the answers. The answer the player decides on is sent to the
 /// server; then the answers and the mascot show whether it was correct, with the player's total of
-/// correct answers, and the quiz exits after a short wait.
+/// correct answers and the reward of the answer, and the quiz exits after a short wait.
 /// </summary>
 public class LoginQuizController : EL_Singleton<LoginQuizController>
 {
@@ -23,6 +23,8 @@ public class LoginQuizController : EL_Singleton<LoginQuizController>
 	private LoginQuizWizController m_wizController;
 	[SerializeField]
 	private SysFontText m_correctTotal;
+	[SerializeField]
+	private SysFontText m_reward;
 
 	private LoginQuizData m_quizData;
 	private Action m_onExit;
@@ -36,6 +38,7 @@ public class LoginQuizController : EL_Singleton<LoginQuizController>
 
 		m_quizText.Text = quizData.quizText;
 		m_correctTotal.Text = string.Empty;
+		m_reward.Text = string.Empty;
 		m_wizController.Initialize();
 		NetworkRequestManager.GetInstance().requestLoginQuizTexture(quizData, (int status) => {
 			m_quizImage.renderer.material.mainTexture = m_quizData.image;
@@ -86,8 +89,23 @@ public class LoginQuizController : EL_Singleton<LoginQuizController>
 				m_wizController.PlayIncorrect();
 			}
 			m_correctTotal.Text = resultData.m_correctAnswerTotal.ToString();
+			m_reward.Text = RewardText(isCorrect);
 			StartCoroutine(Exit());
 		}, m_quizData.CreateResultRequest(isCorrect));
+	}
+
+	// 正解なら正解報酬と回数報酬、不正解なら残念賞
+	private string RewardText(bool isCorrect)
+	{
+		string text = string.Empty;
+		foreach (LoginQuizRewardInfo.Reward reward in m_quizData.GetRewards())
+		{
+			if ((reward.kind == LoginQuizRewardInfo.Reward.Kind.MISS) != isCorrect)
+			{
+				text += (text.Length > 0 ? "\n" : string.Empty) + reward.Text;
+			}
+		}
+		return text;
 	}
 
 	private IEnumerator Exit()
