@@ -6,7 +6,9 @@
 //
 // SETTINGS_JSON is the client's network settings file (src/Resources/Settings/Network.json): its "key"
 // and "iv" are the protocol's default key and IV. The data are data/ beside the program; the JSON files of
-// DATA_DIR are laid over them, key by key (a list whole), e.g. a world.json of {"banners": [...]}.
+// DATA_DIR are laid over them, key by key (a list whole), e.g. a world.json of {"banners": [...]}. Where
+// DATA_DIR holds errors.json (route → result code, e.g. {"/register/checkregister": -60000}), those routes
+// answer only that result code: an error the client then shows.
 // The server stops when its standard input closes or reads the line "quit". It prints one line when it
 // listens; a request it has no route for, or that fails, is told on standard error.
 using System;
@@ -121,6 +123,7 @@ class Server
 	readonly string iv;
 	readonly Routes routes;
 	readonly byte[] blankPng;
+	readonly JObject errors;
 
 	public Server(string key, string iv, string dataDir)
 	{
@@ -128,6 +131,8 @@ class Server
 		this.iv = iv;
 		routes = new Routes(dataDir, key);
 		blankPng = File.ReadAllBytes(System.IO.Path.Combine(Program.DefaultData, "blank.png"));
+		string errorsFile = System.IO.Path.Combine(dataDir, "errors.json");
+		errors = File.Exists(errorsFile) ? JObject.Parse(File.ReadAllText(errorsFile)) : new JObject();
 	}
 
 	public void Handle(HttpListenerContext context)
@@ -153,7 +158,7 @@ class Server
 					response.Close();
 					return;
 				}
-				JObject reply = route(request);
+				JObject reply = errors[path] != null ? new JObject { { "result", errors[path] } } : route(request);
 				body = Encoding.UTF8.GetBytes(SimpleHash.EncryptRJ256(key, iv, reply.ToString(Formatting.None)));
 				response.ContentType = "text/plain";
 			}
