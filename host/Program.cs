@@ -7,8 +7,8 @@
 // (Game.SaveData HOST_URL and IMAGE_HOST_URL = SERVER_URL), loads the start view (the scene: GameManager
 // and the other scene objects) and runs frames. Then it reads typed commands, one a line, from the file or
 // from standard input:
-//   tap NAME       a touch on the active object of that name ("Parent/Child" tells them apart), or a click
-//                  on the OnGUI control with that label
+//   tap NAME       a touch on the active object of that name, or that shows that text or sprite ("Parent/Child"
+//                  tells them apart), or a click on the OnGUI control with that label
 //   drag FROM TO   a long press on the object FROM that moves onto the object TO and lifts there
 //   touch X Y [SECONDS]
 //                  a touch at the point (X, Y) of the screen, in pixels from its bottom-left corner, held
