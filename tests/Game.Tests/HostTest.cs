@@ -16,23 +16,13 @@ public abstract class HostTest : IDisposable
 	readonly Process m_Server;
 	readonly string m_Url;
 	readonly StringBuilder m_ServerLog = new StringBuilder();
-	readonly string m_ServerData;
 
-	protected HostTest() : this(null, null, null)
-	{
-	}
-
-	// A server whose data folder is a copy of its own with that file written into it (errors.json, a data file).
-	protected HostTest(string serverFile, string text) : this(serverFile, text, null)
+	protected HostTest() : this(null)
 	{
 	}
 
 	// A server with the files of a folder of its data (stubs/GameServer/data/NAME) laid over its data.
-	protected HostTest(string serverData) : this(null, null, serverData)
-	{
-	}
-
-	HostTest(string serverFile, string text, string serverData)
+	protected HostTest(string serverData)
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
@@ -41,14 +31,6 @@ public abstract class HostTest : IDisposable
 		string bin = AppDomain.CurrentDomain.BaseDirectory;
 		string server = Path.Combine(bin, "GameServer.exe");
 		string arguments = port + " \"" + Path.Combine(bin, "Resources/Settings/Network.json") + "\"";
-		if (serverFile != null)
-		{
-			m_ServerData = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(m_ServerData);
-			foreach (string file in Directory.GetFiles(Path.Combine(bin, "data"))) File.Copy(file, Path.Combine(m_ServerData, Path.GetFileName(file)));
-			File.WriteAllText(Path.Combine(m_ServerData, serverFile), text);
-			arguments += " \"" + m_ServerData + "\"";
-		}
 		if (serverData != null) arguments += " \"" + Path.Combine(bin, "data/" + serverData) + "\"";
 		bool mono = Type.GetType("Mono.Runtime") != null;
 		m_Server = Process.Start(new ProcessStartInfo(mono ? "mono" : server, mono ? "\"" + server + "\" " + arguments : arguments) {
@@ -70,7 +52,6 @@ public abstract class HostTest : IDisposable
 		m_Server.StandardInput.Close();
 		m_Server.WaitForExit(10000);
 		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
-		if (m_ServerData != null) Directory.Delete(m_ServerData, true);
 	}
 
 	// One start of the host in its own domain: the typed commands, and what they printed.

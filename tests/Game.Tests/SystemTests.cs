@@ -46,7 +46,7 @@ public class SystemTests : HostTest
 
 	public class FatalError : HostTest
 	{
-		public FatalError() : base("errors.json", "{\"/present/list\": -1}")
+		public FatalError() : base("fatal")
 		{
 		}
 
@@ -64,7 +64,7 @@ public class SystemTests : HostTest
 
 	public class VersionError : HostTest
 	{
-		public VersionError() : base("errors.json", "{\"/register/checkregister\": -60000}")
+		public VersionError() : base("versionerror")
 		{
 		}
 
