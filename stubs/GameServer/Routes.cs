@@ -755,6 +755,14 @@ class Routes
 	{
 		JObject reply = Ok("Pvn", guild["pvn"], "UserStatus", StatusReply());
 		reply.Merge(guild["guildMaster"]);
+		// The tournament's event and the event's rewards come only while the data have them.
+		foreach (string key in new[] { "evInfo", "pvnEveReward", "pvnEvntPsnlRwd", "pvnEvntTotalRwd" })
+		{
+			if (guild[key] != null && guild[key].Type != JTokenType.Null)
+			{
+				reply[key] = guild[key];
+			}
+		}
 		return reply;
 	}
 
@@ -768,17 +776,21 @@ class Routes
 			user["leaderCard"] = FriendLeader(friend);
 			users.Add(user);
 		}
-		return Ok("rankUpComment", string.Empty, "matchUsers", users, "UserStatus", StatusReply());
+		return Ok("rankUpComment", guild["rankUpComment"], "matchUsers", users, "UserStatus", StatusReply());
 	}
 
+	/// <summary>The day's ranking (rankType 0) or the event's (1): the places asked for, and the player's own.</summary>
 	JObject PvnRanking(Request r)
 	{
-		return Ok("eventInfo", guild["eventInfo"], "userRank", guild["userRank"], "rankings", guild["ranking"]);
+		JToken ranking = guild[r.Int("rankType") == 1 ? "totalRanking" : "ranking"];
+		return Ok("eventInfo", guild["eventInfo"], "userRank", FindBy(ranking, "userId", (int)Status()["userId"]) ?? guild["userRank"],
+			"rankings", new JArray(ranking.Skip(r.Int("startOrder") - 1).Take(r.Int("numPerPage"))));
 	}
 
 	JObject PvnHistory(Request r)
 	{
-		return Ok("totalRecords", guild["history"].Count(), "history", guild["history"]);
+		int perPage = r.Int("numPerPage");
+		return Ok("totalRecords", guild["history"].Count(), "history", new JArray(guild["history"].Skip((r.Int("pageNo") - 1) * perPage).Take(perPage)));
 	}
 
 	// ---- gacha, presents, serial codes, daily bonuses ----

@@ -113,6 +113,7 @@ public class exSpriteAnimClip
 {
 	public string name = "";
 	public float length;
+	public List<string> frames = new List<string>();	// the sprite of each frame, by its name
 }
 
 public class exSpriteAnimState
@@ -160,7 +161,7 @@ public class exSpriteAnimation : MonoBehaviour
 		m_playing = false;
 	}
 
-	// Shows one frame of the clip, stopped.
+	// Shows one frame of the clip, stopped: the sprite's image becomes that frame's.
 	public void SetFrame(string name, int index)
 	{
 		exSpriteAnimClip clip = animations.Find(c => c.name == name);
@@ -168,6 +169,8 @@ public class exSpriteAnimation : MonoBehaviour
 		m_current = new exSpriteAnimState(clip);
 		m_current.frame = index;
 		m_playing = false;
+		exSprite sprite = GetComponent<exSprite>();
+		if (sprite != null && index >= 0 && index < clip.frames.Count) sprite.SetSprite(sprite.atlas, sprite.atlas.GetIndexByName(clip.frames[index]));
 	}
 
 	public bool IsPlaying(string name)

@@ -41,10 +41,11 @@ namespace UnityEngine
 		Coroutine StartCoroutine(string methodName, object value, bool withValue)
 		{
 			object routine;
-			Messages.Call(this, methodName, value, withValue, out routine);
+			// A method that is no coroutine has run as a plain call, as in Unity.
+			bool found = Messages.Call(this, methodName, value, withValue, out routine);
 			if (!(routine is IEnumerator))
 			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				if (!found) Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
 			return Coroutine.Start(this, (IEnumerator)routine, methodName);
