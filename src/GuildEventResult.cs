@@ -104,6 +104,12 @@ public class GuildEventResult : MonoBehaviour {
 		// フォント
 		m_endTimeText.Text = GameString.GetString("PVN_EV_END");	// 終了
 		m_restTimeText.Text = pvnData.endDate;
+		// 終了日時が読めれば、サーバ時間からの残り時間を数える
+		m_isTimeCount = System.DateTime.TryParse(pvnData.endDate, out m_remainDate);
+		m_passSec = 0.0f;
+		if (m_isTimeCount) {
+			setRemainTimeText(m_remainDate);
+		}
 		// The ordinal suffix stays empty until the rank count-up reaches its final value.
 		m_OrderUnitText.text = string.Empty;
 		m_banner.renderer.material.mainTexture = GameManager.GetInstance().GetPvnEvLogoBanner();
@@ -115,6 +121,13 @@ public class GuildEventResult : MonoBehaviour {
 	/// </summary>
 	/// <param name="remainDate">終了日時</param>
 	private void setRemainTimeText(System.DateTime remainDate)  {
+		// 残り = 終了日時 - (サーバ時間 + 経過時間)、時:分:秒で表示し、0で止める
+		System.TimeSpan rest = remainDate - GameManager.GetInstance().GetPvnResultData().nowTime.AddSeconds(m_passSec);
+		if (rest <= System.TimeSpan.Zero) {
+			rest = System.TimeSpan.Zero;
+			m_isTimeCount = false;
+		}
+		m_restTimeText.Text = string.Format("{0}:{1:00}:{2:00}", (int)rest.TotalHours, rest.Minutes, rest.Seconds);
 	}
 
 	/// <summary>
@@ -123,9 +136,8 @@ public class GuildEventResult : MonoBehaviour {
 	private void Update() {
 		// 残り時間演出
 		if (m_isTimeCount) {
-			// Only counts elapsed time; m_isTimeCount is never set in the shown code, so nothing
-			// reads this yet.
 			m_passSec += Time.deltaTime;
+			setRemainTimeText(m_remainDate);
 		}
 		switch(m_state) {
 		case ResultState.STATE_IDLE:
