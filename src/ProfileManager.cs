@@ -146,11 +146,18 @@ public class ProfileManager : EL_Singleton<ProfileManager>
 		});
 	}
 
-	// メッセージ画面へ (FriendManager が表示中のフレンドを覚えている)
+	// メッセージ画面へ (FriendManager が表示中のフレンドを覚えている): そのフレンドとのメッセージを読んでから
 	private void OnPressedMessage(EX2D_Button button)
 	{
 		Close();
-		EL_Singleton<FriendManager>.GetInstance().ChangeScene(FriendManager.SCENE.MESSAGE_VIEW);
+		EL_Singleton<FriendManager>.GetInstance().RequestListMessage(1, (int result) => {
+			if (result < 0)
+			{
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null);
+				return;
+			}
+			EL_Singleton<FriendManager>.GetInstance().ChangeScene(FriendManager.SCENE.MESSAGE_VIEW);
+		});
 	}
 
 	private void OnPressedClose(EX2D_Button button)

@@ -37,6 +37,9 @@ class Routes
 	int lastStepId;
 	readonly Dictionary<int, JObject> questOfStep = new Dictionary<int, JObject>();
 	int gachaDraws;
+	readonly JObject players;
+	string facebookAccount;
+	readonly List<string> invited = new List<string>();
 
 	public Routes(string dataDir, string key)
 	{
@@ -51,6 +54,7 @@ class Routes
 		guild = Load(dataDir, "guild");
 		bonus = Load(dataDir, "bonus");
 		shop = Load(dataDir, "shop");
+		players = Load(dataDir, "players");
 		table = new Dictionary<string, Func<Request, JObject>> {
 			// registration and accounts
 			{ "/register/checkregister", CheckRegister },
@@ -126,20 +130,20 @@ class Routes
 			{ "/friend/friendtop", r => Ok("FriendTopData", FriendTop()) },
 			{ "/friend/friendlist", FriendList },
 			{ "/friend/frienddetails", FriendDetail },
-			{ "/friend/friendselectlist", r => Candidates(null) },
-			{ "/friend/friendselectlistfromname", r => Candidates(r.Get("name")) },
+			{ "/friend/friendselectlist", r => Candidates(r, null) },
+			{ "/friend/friendselectlistfromname", r => Candidates(r, r.Get("name")) },
 			{ "/friend/setfollow", Follow },
 			{ "/friend/deletefollow", Unfollow },
 			{ "/friend/greeting", Greeting },
 			{ "/Userboard/getusermessagelist", MessageTargets },
 			{ "/Userboard/getusermessagefromfriend", Messages },
-			{ "/Userboard/sendmessage", r => Ok() },
+			{ "/Userboard/sendmessage", SendMessage },
 			// social networks
 			{ "/sns/twfbevent", r => Ok() },
-			{ "/facebook/connect", r => Ok("facebookAccount", r.Get("facebookAccount")) },
-			{ "/facebook/disconnect", r => Ok() },
-			{ "/facebook/invite-check", r => Ok("facebookAccounts", string.Empty) },
-			{ "/facebook/invite", r => Ok("facebookAccounts", r.Get("facebookAccounts") ?? string.Empty) },
+			{ "/facebook/connect", FacebookConnect },
+			{ "/facebook/disconnect", r => { facebookAccount = null; return Ok(); } },
+			{ "/facebook/invite-check", FacebookInviteCheck },
+			{ "/facebook/invite", FacebookInvite },
 		};
 	}
 
@@ -205,6 +209,7 @@ class Routes
 		status["nowCard"] = OwnedCards().Count();
 		status["presentNum"] = player["presents"].Count();
 		status["followerNum"] = Users().Count(u => (bool)u["isFollower"]);
+		status["messageTotalNum"] = Unread(0).Count();
 		return status;
 	}
 
@@ -220,7 +225,7 @@ class Routes
 		{
 			return Error(-1, -2);
 		}
-		JObject reply = Ok("userId", UserId());
+		JObject reply = Ok("userId", UserId(), "facebookInvite", friends["facebookInvite"]);
 		if (player["quizAccount"] != null)
 		{
 			reply["QuizUser"] = QuizUser();
@@ -876,15 +881,41 @@ class Routes
 		return friends["users"];
 	}
 
+	/// <summary>Everyone the friend screens show: the friends and helpers, then the players met only by search.</summary>
+	IEnumerable<JToken> People()
+	{
+		return Users().Concat(players["players"]);
+	}
+
+	JToken Person(int userId)
+	{
+		return People().FirstOrDefault(u => (int)u["userId"] == userId);
+	}
+
 	bool Following(int userId)
 	{
 		return player["following"].Any(id => (int)id == userId);
+	}
+
+	/// <summary>One page of a list, as pageNo and numPerPage ask (ten a page by default), and the number of pages.</summary>
+	static JArray Page(IEnumerable<JToken> list, Request r, out int pageMax)
+	{
+		int perPage = r.Int("numPerPage") > 0 ? r.Int("numPerPage") : 10;
+		List<JToken> all = list.ToList();
+		pageMax = Math.Max(1, (all.Count + perPage - 1) / perPage);
+		return new JArray(all.Skip((Math.Max(1, r.Int("pageNo")) - 1) * perPage).Take(perPage));
 	}
 
 	/// <summary>A friend's leader card, as UserDeckData reads it.</summary>
 	JObject FriendLeader(JToken user)
 	{
 		return Keys(CardOf((JObject)user["leader"]));
+	}
+
+	/// <summary>The messages that friends wrote to the player and the player has not read.</summary>
+	IEnumerable<JToken> Unread(int fromUserId)
+	{
+		return friends["messages"].Where(m => m["toUserId"] == null && (fromUserId == 0 || (int)m["fromUserId"] == fromUserId) && m["read"] == null);
 	}
 
 	/// <summary>A user as FriendData reads it.</summary>
@@ -896,7 +927,7 @@ class Routes
 			{ "userId", userId }, { "level", user["level"] }, { "name", user["name"] }, { "appealComment", user["appealComment"] },
 			{ "greetingFlag", user["greetingFlag"] }, { "leaderCardImg", leader["smallImg"] }, { "leaderCardAttr", leader["attr"] },
 			{ "leaderCardRarity", leader["rarity"] }, { "isFollowing", Following(userId) }, { "isFollower", user["isFollower"] },
-			{ "noReadNum", friends["messages"].Count(m => (int)m["fromUserId"] == userId) }, { "status", user["status"] },
+			{ "noReadNum", Unread(userId).Count() }, { "status", user["status"] },
 		};
 	}
 
@@ -918,22 +949,23 @@ class Routes
 		};
 	}
 
-	/// <summary>?type=0 the users the player follows, ?type=1 the users who follow the player.</summary>
+	/// <summary>?type=0 the users the player follows, ?type=1 the users who follow the player; a page of them.</summary>
 	JObject FriendList(Request r)
 	{
 		bool followers = r.Int("type") == 1;
-		JArray list = new JArray(Users().Where(u => followers ? (bool)u["isFollower"] : Following((int)u["userId"])).Select(FriendData));
+		int pageMax;
+		JArray list = Page(People().Where(u => followers ? (bool)u["isFollower"] : Following((int)u["userId"])).Select(FriendData), r, out pageMax);
 		if (list.Count == 0)
 		{
 			return Error(1, -1);
 		}
-		return Ok(followers ? "Follower" : "Following", list, "maxPage", 1, "FriendTopData", FriendTop());
+		return Ok(followers ? "Follower" : "Following", list, "maxPage", pageMax, "FriendTopData", FriendTop());
 	}
 
 	JObject FriendDetail(Request r)
 	{
 		int userId = r.Int("friendId");
-		JToken user = FindBy(friends["users"], "userId", userId);
+		JToken user = Person(userId);
 		JObject userData;
 		JObject status;
 		if (user == null)
@@ -962,27 +994,33 @@ class Routes
 			"greetingFlag", user != null && (bool)user["greetingFlag"]);
 	}
 
-	/// <summary>Users to follow: those not followed yet, with the posted name in theirs when one is given.</summary>
-	JObject Candidates(string name)
+	/// <summary>Users to follow: those not followed yet, with the posted name in theirs when one is given; a page of them.</summary>
+	JObject Candidates(Request r, string name)
 	{
-		JArray list = new JArray(Users().Where(u => !Following((int)u["userId"])
-			&& (name == null || ((string)u["name"]).IndexOf(Uri.UnescapeDataString(name), StringComparison.OrdinalIgnoreCase) >= 0))
-			.Select(FriendData));
-		return Ok("FriendSelectData", list, "pageMax", 1);
+		int pageMax;
+		JArray list = Page(People().Where(u => !Following((int)u["userId"])
+			&& (name == null || ((string)u["name"]).IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0))
+			.Select(FriendData), r, out pageMax);
+		return Ok("FriendSelectData", list, "pageMax", pageMax);
 	}
 
+	/// <summary>Follows the posted users, as long as the player follows fewer than the most the friend top tells (-1 past it).</summary>
 	JObject Follow(Request r)
 	{
 		JArray options = new JArray();
 		foreach (int id in r.Ids("friendId"))
 		{
-			JToken user = FindBy(friends["users"], "userId", id);
+			JToken user = Person(id);
 			if (user == null)
 			{
 				return Error(-1, -5);
 			}
 			if (!Following(id))
 			{
+				if (player["following"].Count() >= (int)friends["followMax"])
+				{
+					return Error(-1, -1);
+				}
 				((JArray)player["following"]).Add(id);
 			}
 			options.Add(new JObject { { "friendId", id.ToString() }, { "isFollowing", true }, { "isFollower", user["isFollower"] }, { "isGreeting", user["greetingFlag"] } });
@@ -1005,7 +1043,7 @@ class Routes
 		int cheered = 0;
 		foreach (int id in r.Ids("friendIdList"))
 		{
-			JToken user = FindBy(friends["users"], "userId", id);
+			JToken user = Person(id);
 			if (user != null)
 			{
 				user["greetingFlag"] = true;
@@ -1015,27 +1053,71 @@ class Routes
 		return Ok("pointTotal", cheered * (int)friends["cheerPoint"]);
 	}
 
+	/// <summary>Who the player may write to: the users the player follows, a page of them.</summary>
 	JObject MessageTargets(Request r)
 	{
-		return Ok("UserMessageTargetList", new JArray(Users().Where(u => Following((int)u["userId"])).Select(FriendData)), "pageMax", 1);
+		int pageMax;
+		return Ok("UserMessageTargetList", Page(People().Where(u => Following((int)u["userId"])).Select(FriendData), r, out pageMax), "pageMax", pageMax);
 	}
 
+	/// <summary>The messages between the player and a friend, newest first, a page of them; the friend's are read from now on.</summary>
 	JObject Messages(Request r)
 	{
 		int userId = r.Int("friendId");
-		JToken user = FindBy(friends["users"], "userId", userId);
-		JArray list = new JArray();
-		foreach (JObject message in friends["messages"].Where(m => (int)m["fromUserId"] == userId))
+		JToken user = Person(userId);
+		JObject friend = FriendData(user);
+		JObject self = StatusReply();
+		JObject leader = Master((int)Owned((int)player["decks"][(int)player["mainDeckNo"] - 1][0])["cardId"]);
+		List<JObject> list = new List<JObject>();
+		foreach (JObject message in friends["messages"].Where(m => (int)m["fromUserId"] == userId || (int?)m["toUserId"] == userId))
 		{
-			JObject friend = FriendData(user);
+			bool mine = message["toUserId"] != null;
 			JObject sent = (JObject)message.DeepClone();
-			sent["fromName"] = user["name"];
-			sent["fromLevel"] = user["level"];
-			sent["leaderCardImg"] = friend["leaderCardImg"];
-			sent["leaderCardAttr"] = friend["leaderCardAttr"];
-			sent["leaderCardRarity"] = friend["leaderCardRarity"];
+			sent["fromName"] = mine ? self["name"] : user["name"];
+			sent["fromLevel"] = mine ? self["level"] : user["level"];
+			sent["leaderCardImg"] = mine ? leader["smallImg"] : friend["leaderCardImg"];
+			sent["leaderCardAttr"] = mine ? leader["attr"] : friend["leaderCardAttr"];
+			sent["leaderCardRarity"] = mine ? leader["rarity"] : friend["leaderCardRarity"];
 			list.Add(sent);
 		}
-		return Ok("UserMessage", list, "pageMax", 1);
+		Unread(userId).ToList().ForEach(m => m["read"] = true);
+		int pageMax;
+		JArray page = Page(list.OrderByDescending(m => (string)m["fromTime"]), r, out pageMax);
+		return Ok("UserMessage", page, "pageMax", pageMax);
+	}
+
+	/// <summary>Keeps the posted message, to each posted friend.</summary>
+	JObject SendMessage(Request r)
+	{
+		string text = Uri.UnescapeDataString(r.Get("message") ?? string.Empty);
+		foreach (int id in r.Ids("friendId"))
+		{
+			((JArray)friends["messages"]).Add(new JObject {
+				{ "fromUserId", UserId() }, { "toUserId", id }, { "fromMessage", text }, { "fromTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } });
+		}
+		return Ok();
+	}
+
+	// ---- Facebook ----
+
+	/// <summary>Links the posted Facebook account to the player.</summary>
+	JObject FacebookConnect(Request r)
+	{
+		facebookAccount = r.Get("facebookAccount");
+		return Ok("facebookAccount", facebookAccount);
+	}
+
+	/// <summary>The Facebook accounts the player has invited, "a,b".</summary>
+	JObject FacebookInviteCheck(Request r)
+	{
+		return Ok("facebookAccounts", string.Join(",", invited));
+	}
+
+	/// <summary>Keeps the posted accounts as invited, and tells them back.</summary>
+	JObject FacebookInvite(Request r)
+	{
+		string accounts = r.Get("facebookAccounts") ?? string.Empty;
+		invited.AddRange(accounts.Split(',').Where(a => a.Length > 0 && !invited.Contains(a)));
+		return Ok("facebookAccounts", accounts);
 	}
 }

@@ -7,6 +7,11 @@
 // it, the answer is nothing (null, 0, false): no newer version, no push message, no Google account.
 // The store's calls (requestPurchase, restorePurchasedItem) are printed and answered with nothing whatever the
 // file says: no purchase is ever completed.
+// The Facebook plug-in (class …FacebookNative) answers its calls in the next frame through the scene's object
+// FacebookReceiver, as the plug-in's messages to Unity do: getMe with the account that the file gives under "getMe"
+// (a list of one user: [{"uid": 100001, "name": "…", "first_name": "…", "last_name": "…"}]), getFriends with the
+// file's "getFriends" (a list of users), each with its error message when the file gives none (no account, no
+// friends); inviteFriends with the ids it was asked to invite, logout and postFeed as done.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,9 +31,39 @@ namespace UnityEngine
 			m_ClassName = className;
 		}
 
+		// The Facebook plug-in's calls → the receiver's methods for done and for failed.
+		static readonly Dictionary<string, string[]> s_FacebookAnswers = new Dictionary<string, string[]> {
+			{ "getMe", new[] { "OnGetMeCompleted", "OnGetMeError" } },
+			{ "getFriends", new[] { "OnGetFriendsCompleted", "OnGetFriendsError" } },
+			{ "inviteFriends", new[] { "OnInviteFriendsCompleted" } },
+			{ "logout", new[] { "OnLogoutCompleted" } },
+			{ "postFeed", new[] { "OnPostFeedCompleted" } },
+		};
+
 		public void CallStatic(string methodName, params object[] args)
 		{
 			Print(methodName, args);
+			string[] callbacks;
+			if (!m_ClassName.EndsWith(".FacebookNative", StringComparison.Ordinal) || !s_FacebookAnswers.TryGetValue(methodName, out callbacks)) return;
+			if (callbacks.Length == 1)
+			{
+				SendLater("FacebookReceiver", callbacks[0], methodName == "inviteFriends" ? Convert.ToString(args[0], CultureInfo.InvariantCulture) : string.Empty);
+				return;
+			}
+			object answer = Answer(methodName);
+			SendLater("FacebookReceiver", answer != null ? callbacks[0] : callbacks[1], answer != null ? Write(answer) : "no " + methodName + " on this phone");
+		}
+
+		// A message from the phone to a scene object, delivered at the start of the next frame (UnitySendMessage).
+		static void SendLater(string objectName, string methodName, string value)
+		{
+			Action send = null;
+			send = () => {
+				EngineLoop.beforeFrame -= send;
+				GameObject target = GameObject.Find(objectName);
+				if (target != null) target.SendMessage(methodName, value);
+			};
+			EngineLoop.beforeFrame += send;
 		}
 
 		public T CallStatic<T>(string methodName, params object[] args)
