@@ -34,6 +34,9 @@ public abstract class HostTest : IDisposable
 	// The game's data folder (its saved settings, the phone's answer file Phone.json).
 	protected string DataFolder { get { return m_Data; } }
 
+	// The game server's address, for what a test asks of the server itself.
+	protected string ServerUrl { get { return m_Url; } }
+
 	public void Dispose()
 	{
 		m_Server.StandardInput.Close();
