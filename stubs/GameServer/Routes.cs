@@ -69,7 +69,7 @@ class Routes
 			{ "/advanced/changesecretquestion", ChangeQuizQuestion },
 			{ "/advanced/setgooglepassword", r => Ok() },
 			{ "/notification/register", r => Ok() },
-			{ "/client/post", r => Ok() },
+			{ "/client/post", ClientPost },
 			// the player
 			{ "/dataresponse", DataResponse },
 			{ "/user/checkuserage", CheckUserAge },
@@ -211,6 +211,13 @@ class Routes
 		status["followerNum"] = Users().Count(u => (bool)u["isFollower"]);
 		status["messageTotalNum"] = Unread(0).Count();
 		return status;
+	}
+
+	/// <summary>An image error or cheat report (AsyncManager.PostSubData): told on standard error.</summary>
+	JObject ClientPost(Request r)
+	{
+		Console.Error.WriteLine("GameServer: client post " + r.Data.ToString(Newtonsoft.Json.Formatting.None));
+		return Ok();
 	}
 
 	JObject Login()
