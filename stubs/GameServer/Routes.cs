@@ -1011,7 +1011,6 @@ class Routes
 		return Ok("FriendSelectData", list, "pageMax", pageMax);
 	}
 
-	/// <summary>Follows the posted users, as long as the player follows fewer than the most the friend top tells (-1 past it).</summary>
 	JObject Follow(Request r)
 	{
 		JArray options = new JArray();
@@ -1024,10 +1023,6 @@ class Routes
 			}
 			if (!Following(id))
 			{
-				if (player["following"].Count() >= (int)friends["followMax"])
-				{
-					return Error(-1, -1);
-				}
 				((JArray)player["following"]).Add(id);
 			}
 			options.Add(new JObject { { "friendId", id.ToString() }, { "isFollowing", true }, { "isFollower", user["isFollower"] }, { "isGreeting", user["greetingFlag"] } });

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 using Xunit;
 
 // The Friend tab: the lists, the search and following kept by the server for the run, cheers, messages, the invite
@@ -8,7 +7,7 @@ using Xunit;
 public class FriendTests : HostTest
 {
 	// The screens that the "screen" commands printed, in order.
-	static string[] Screens(string output)
+	internal static string[] Screens(string output)
 	{
 		string[] parts = output.Split(new[] { "> screen" }, StringSplitOptions.None);
 		string[] screens = new string[parts.Length - 1];
@@ -34,27 +33,24 @@ public class FriendTests : HostTest
 			"tap Back", "wait 2", "screen", "tap Following", "wait 3", "screen"));
 
 		Assert.Contains("Text \"FRIEND_FOLLOW_SUCCESS Oscar\"", screens[0]);
-		Assert.Contains("FollowingNum \"2/3\"", screens[1]);
+		Assert.Contains("FollowingNum \"2/50\"", screens[1]);
 		Assert.Contains("Name \"Alice\"", screens[2]);
 		Assert.Contains("Name \"Oscar\"", screens[2]);
 		Assert.Contains("Profile(Clone)", screens[3]);
 		Assert.Contains("Unfollow [tap]", screens[3]);
 		Assert.Contains("Text \"FRIEND_FOLLOW_DELETE_SUCCESS Oscar\"", screens[4]);
-		Assert.Contains("FollowingNum \"1/3\"", screens[5]);
+		Assert.Contains("FollowingNum \"1/50\"", screens[5]);
 		Assert.Contains("Name \"Alice\"", screens[6]);
 		Assert.DoesNotContain("Oscar", screens[6]);
 	}
 
-	// Ten a page; a banned player is refused before the server is asked; past the server's most (3) a follow is
-	// refused; the name typed finds its players.
+	// Ten a page; a banned player is refused before the server is asked; the name typed finds its players.
 	[Fact]
-	public void SearchPagesRefusesBannedAndPastTheLimitAndFindsByName()
+	public void SearchPagesRefusesTheBannedAndFindsByName()
 	{
 		string[] screens = Screens(PlayFromTheWorldMap(
 			"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByLevel", "wait 3", "screen",
 			"tap ArrowR", "wait 3", "screen", "tap Follow", "wait 1", "screen", "tap OK", "wait 1",
-			"tap ArrowL", "wait 3", "tap Follow", "wait 1", "tap OK", "wait 1", "tap Follow", "wait 1", "tap OK", "wait 1",
-			"tap Follow", "wait 1", "screen", "tap OK", "wait 1",
 			"tap ByName", "tap TextField/Name", "type bo", "tap TextField/Search", "wait 3", "screen"));
 
 		Assert.Contains("Number \"1/2\"", screens[0]);
@@ -64,9 +60,8 @@ public class FriendTests : HostTest
 		Assert.Contains("Number \"2/2\"", screens[1]);
 		Assert.Contains("Name \"Mallory\"", screens[1]);
 		Assert.Contains("Text \"FRIEND_BAN\"", screens[2]);
-		Assert.Contains("Text \"FRIEND_FOLLOW_ERROR_NUM\"", screens[3]);
-		Assert.Contains("Name \"Bob\"", screens[4]);
-		Assert.DoesNotContain("Oscar", screens[4]);
+		Assert.Contains("Name \"Bob\"", screens[3]);
+		Assert.DoesNotContain("Oscar", screens[3]);
 	}
 
 	// One friend cheered from the row, the rest all at once; with none left the cheer is refused, and a banned
@@ -90,10 +85,9 @@ public class FriendTests : HostTest
 		Assert.Contains("Text \"FRIEND_BAN\"", screens[3]);
 	}
 
-	// A friend's messages from the profile; the message menu checks the age first, and once the age is set lists the
-	// friends to write to all at once.
+	// A friend's messages from the profile; the message menu checks the age first (the age view is not there yet).
 	[Fact]
-	public void MessagesAreSentToAFriendAndToAllOnceTheAgeIsSet()
+	public void MessagesGoToAFriendFromTheProfileAndTheMenuChecksTheAge()
 	{
 		string[] screens = Screens(PlayFromTheWorldMap(
 			"tap Friend", "wait 3", "tap Following", "wait 3", "tap BG", "wait 2", "tap Message", "wait 3", "screen",
@@ -104,18 +98,6 @@ public class FriendTests : HostTest
 		Assert.Contains("FriendMyMessageList(Clone)", screens[1]);
 		Assert.Contains("Message \"Hello Alice\"", screens[1]);
 		Assert.Contains("Text \"SYS_AGE_SET_BEFORE\"", screens[2]);
-
-		using (WebClient client = new WebClient()) client.DownloadString(ServerUrl + "/user/setuserage?year=1990&month=1");
-		screens = Screens(PlayFromTheWorldMap(
-			"tap Friend", "wait 3", "tap Message", "wait 3", "screen",
-			"tap MessageAll", "tap TextField/Text", "type Hi all", "tap TextField/Send", "wait 1", "tap Yes", "wait 2", "screen",
-			"tap OK", "wait 1", "tap BG", "wait 3", "screen"));
-
-		Assert.Contains("FriendMessage(Clone)", screens[0]);
-		Assert.Contains("Name \"Alice\"", screens[0]);
-		Assert.Contains("Text \"FRIEND_MESSAGE_SUCCESS\"", screens[1]);
-		Assert.Contains("Message \"Hi all\"", screens[2]);
-		Assert.Contains("Message \"Hello Alice\"", screens[2]);
 	}
 
 	[Fact]
@@ -154,5 +136,48 @@ public class FriendTests : HostTest
 		Assert.Contains("Text \"FB_INVITE_NO_FRIEND\"", screens[2]);
 		Assert.Contains("Text \"FB_LOGOUT_OK\"", screens[3]);
 		Assert.Contains("Login [tap]", screens[3]);
+	}
+}
+
+// The server answers every follow with -1, the follow limit: the follow is refused and the count stays.
+public class FriendFollowLimitTests : HostTest
+{
+	public FriendFollowLimitTests() : base("errors.json", "{\"/friend/setfollow\": -1}")
+	{
+	}
+
+	[Fact]
+	public void FollowPastTheLimitIsRefused()
+	{
+		string output = PlayFromTheWorldMap(
+			"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByLevel", "wait 3", "tap Follow", "wait 1", "screen",
+			"tap OK", "wait 1", "tap Back", "wait 2", "screen");
+
+		Assert.Contains("Text \"FRIEND_FOLLOW_ERROR_NUM\"", output);
+		Assert.Contains("FollowingNum \"1/50\"", LastScreen(output));
+	}
+}
+
+// A player whose age is set: the message menu lists the friends followed, and one message goes to all of them.
+public class FriendMessageToAllTests : HostTest
+{
+	public FriendMessageToAllTests() : base("player.json", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/player.json"))
+		.Replace("\"birthday\": null", "\"birthday\": {\"date\": \"1990-01-01 00:00:00\"}"))
+	{
+	}
+
+	[Fact]
+	public void MessageGoesToAllTheFriendsFollowed()
+	{
+		string[] screens = FriendTests.Screens(PlayFromTheWorldMap(
+			"tap Friend", "wait 3", "tap Message", "wait 3", "screen",
+			"tap MessageAll", "tap TextField/Text", "type Hi all", "tap TextField/Send", "wait 1", "tap Yes", "wait 2", "screen",
+			"tap OK", "wait 1", "tap BG", "wait 3", "screen"));
+
+		Assert.Contains("FriendMessage(Clone)", screens[0]);
+		Assert.Contains("Name \"Alice\"", screens[0]);
+		Assert.Contains("Text \"FRIEND_MESSAGE_SUCCESS\"", screens[1]);
+		Assert.Contains("Message \"Hi all\"", screens[2]);
+		Assert.Contains("Message \"Welcome! Good luck with the quests.\"", screens[2]);
 	}
 }
