@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 // The Friend tab: the lists, the search and following kept by the server for the run, cheers, messages, the invite
@@ -137,47 +138,91 @@ public class FriendTests : HostTest
 		Assert.Contains("Text \"FB_LOGOUT_OK\"", screens[3]);
 		Assert.Contains("Login [tap]", screens[3]);
 	}
-}
 
-// The server answers every follow with -1, the follow limit: the follow is refused and the count stays.
-public class FriendFollowLimitTests : HostTest
-{
-	public FriendFollowLimitTests() : base("errors.json", "{\"/friend/setfollow\": -1}")
+	// The server answers every follow with -1, the follow limit: the follow is refused and the count stays.
+	public class FollowLimit : HostTest
 	{
+		public FollowLimit() : base("errors.json", "{\"/friend/setfollow\": -1}")
+		{
+		}
+
+		[Fact]
+		public void FollowPastTheLimitIsRefused()
+		{
+			string output = PlayFromTheWorldMap(
+				"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByLevel", "wait 3", "tap Follow", "wait 1", "screen",
+				"tap OK", "wait 1", "tap Back", "wait 2", "screen");
+
+			Assert.Contains("Text \"FRIEND_FOLLOW_ERROR_NUM\"", output);
+			Assert.Contains("FollowingNum \"1/50\"", LastScreen(output));
+		}
 	}
 
-	[Fact]
-	public void FollowPastTheLimitIsRefused()
+	// A player whose age is set: the message menu lists the friends followed, and one message goes to all of them.
+	public class AgeSet : HostTest
 	{
-		string output = PlayFromTheWorldMap(
-			"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByLevel", "wait 3", "tap Follow", "wait 1", "screen",
-			"tap OK", "wait 1", "tap Back", "wait 2", "screen");
+		public AgeSet() : base("player.json", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/player.json"))
+			.Replace("\"birthday\": null", "\"birthday\": {\"date\": \"1990-01-01 00:00:00\"}"))
+		{
+		}
 
-		Assert.Contains("Text \"FRIEND_FOLLOW_ERROR_NUM\"", output);
-		Assert.Contains("FollowingNum \"1/50\"", LastScreen(output));
+		[Fact]
+		public void MessageGoesToAllTheFriendsFollowed()
+		{
+			string[] screens = Screens(PlayFromTheWorldMap(
+				"tap Friend", "wait 3", "tap Message", "wait 3", "screen",
+				"tap MessageAll", "tap TextField/Text", "type Hi all", "tap TextField/Send", "wait 1", "tap Yes", "wait 2", "screen",
+				"tap OK", "wait 1", "tap BG", "wait 3", "screen"));
+
+			Assert.Contains("FriendMessage(Clone)", screens[0]);
+			Assert.Contains("Name \"Alice\"", screens[0]);
+			Assert.Contains("Text \"FRIEND_MESSAGE_SUCCESS\"", screens[1]);
+			Assert.Contains("Message \"Hi all\"", screens[2]);
+			Assert.Contains("Message \"Welcome! Good luck with the quests.\"", screens[2]);
+		}
 	}
-}
 
-// A player whose age is set: the message menu lists the friends followed, and one message goes to all of them.
-public class FriendMessageToAllTests : HostTest
-{
-	public FriendMessageToAllTests() : base("player.json", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/player.json"))
-		.Replace("\"birthday\": null", "\"birthday\": {\"date\": \"1990-01-01 00:00:00\"}"))
+	// The share button as the result, the gacha's result and a card's detail show it (Prefabs/Friend/PostSns): Twitter
+	// tells the server of the post, then opens the post's URL with the player's invite code.
+	[Collection("Engine")]
+	public class Share : HostTest
 	{
-	}
+		class Runner : MonoBehaviour { }
 
-	[Fact]
-	public void MessageGoesToAllTheFriendsFollowed()
-	{
-		string[] screens = FriendTests.Screens(PlayFromTheWorldMap(
-			"tap Friend", "wait 3", "tap Message", "wait 3", "screen",
-			"tap MessageAll", "tap TextField/Text", "type Hi all", "tap TextField/Send", "wait 1", "tap Yes", "wait 2", "screen",
-			"tap OK", "wait 1", "tap BG", "wait 3", "screen"));
+		[Fact]
+		public void TwitterTellsTheServerThenOpensThePost()
+		{
+			TextWriter console = Console.Out;
+			StringWriter output = new StringWriter();
+			string oldHost = AbstractNetworkAction.HOST, oldData = EngineHost.DataPath;
+			GameObject scene = new GameObject("Scene");
+			try
+			{
+				Console.SetOut(output);
+				EngineHost.DataPath = DataFolder;
+				AbstractNetworkAction.HOST = ServerUrl;
+				NetworkRequestManager.GetInstance();
+				NetworkRequestManager.gameObject = scene.AddComponent<Runner>();
+				scene.AddComponent<PlayersStatus>().InviteCode = "INV1001";
+				GameObject start = (GameObject)Resources.Load(Host.StartView);
+				UnityEngine.Object.Instantiate(start.transform.Find("GameString").gameObject).transform.parent = scene.transform;
+				GameObject view = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Friend/PostSns"));
+				view.GetComponent<PostSns>().Open(true, "POST_FEED_QUEST Forest");
+				EX2D_Button twitter = view.transform.Find("Twitter").GetComponent<EX2D_Button>();
+				twitter.CallBackClass.SendMessage(twitter.MethodToInvoke, twitter);
+				for (int i = 0; i < 30 && !output.ToString().Contains("OpenURL"); i++) EngineLoop.Step();
+			}
+			finally
+			{
+				Console.SetOut(console);
+				AbstractNetworkAction.HOST = oldHost;
+				EngineHost.DataPath = oldData;
+				UnityEngine.Object.Destroy(scene);
+				foreach (UnityEngine.Object view in UnityEngine.Object.FindSceneObjectsOfType(typeof(PostSns))) UnityEngine.Object.Destroy(((PostSns)view).gameObject);
+				EngineLoop.Step();
+			}
 
-		Assert.Contains("FriendMessage(Clone)", screens[0]);
-		Assert.Contains("Name \"Alice\"", screens[0]);
-		Assert.Contains("Text \"FRIEND_MESSAGE_SUCCESS\"", screens[1]);
-		Assert.Contains("Message \"Hi all\"", screens[2]);
-		Assert.Contains("Message \"Welcome! Good luck with the quests.\"", screens[2]);
+			Assert.Contains("OpenURL: https://twitter.com/intent/tweet?text=POST_FEED_QUEST+Forest%0Ainvite+code%3A+INV1001%0ADOWNLOAD_LINK%0AQUIZ_HASH_TAG", output.ToString());
+		}
 	}
 }
