@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 // The Friend tab: the lists, the search and following kept by the server for the run, cheers, messages, the invite
@@ -28,21 +27,21 @@ public class FriendTests : HostTest
 	{
 		string[] screens = Screens(PlayFromTheWorldMap(
 			"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByLevel", "wait 3",
-			"tap Follow", "wait 1", "screen", "tap OK", "wait 1",
+			"tap Follow#2", "wait 1", "screen", "tap OK", "wait 1",
 			"tap Back", "wait 2", "screen", "tap Following", "wait 3", "screen",
-			"tap BG", "wait 2", "screen", "tap Unfollow", "wait 1", "screen", "tap OK", "wait 1", "tap Close", "wait 1",
+			"tap BG#2", "wait 2", "screen", "tap Unfollow", "wait 1", "screen", "tap OK", "wait 1", "tap Close", "wait 1",
 			"tap Back", "wait 2", "screen", "tap Following", "wait 3", "screen"));
 
-		Assert.Contains("Text \"FRIEND_FOLLOW_SUCCESS Oscar\"", screens[0]);
+		Assert.Contains("Text \"FRIEND_FOLLOW_SUCCESS Carol\"", screens[0]);
 		Assert.Contains("FollowingNum \"2/50\"", screens[1]);
 		Assert.Contains("Name \"Alice\"", screens[2]);
-		Assert.Contains("Name \"Oscar\"", screens[2]);
+		Assert.Contains("Name \"Carol\"", screens[2]);
 		Assert.Contains("Profile(Clone)", screens[3]);
 		Assert.Contains("Unfollow [tap]", screens[3]);
-		Assert.Contains("Text \"FRIEND_FOLLOW_DELETE_SUCCESS Oscar\"", screens[4]);
+		Assert.Contains("Text \"FRIEND_FOLLOW_DELETE_SUCCESS Carol\"", screens[4]);
 		Assert.Contains("FollowingNum \"1/50\"", screens[5]);
 		Assert.Contains("Name \"Alice\"", screens[6]);
-		Assert.DoesNotContain("Oscar", screens[6]);
+		Assert.DoesNotContain("Carol", screens[6]);
 	}
 
 	// Ten a page; a banned player is refused before the server is asked; the name typed finds its players.
@@ -65,25 +64,26 @@ public class FriendTests : HostTest
 		Assert.DoesNotContain("Oscar", screens[3]);
 	}
 
-	// One friend cheered from the row, the rest all at once; with none left the cheer is refused, and a banned
-	// player's cheer too.
+	// A banned player's cheer is refused; one friend cheered from the row, the rest all at once; with none left the
+	// cheer is refused.
 	[Fact]
 	public void CheersOneThenTheRestThenNone()
 	{
 		string[] screens = Screens(PlayFromTheWorldMap(
-			"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByLevel", "wait 3", "tap Follow", "wait 1", "tap OK", "wait 1",
-			"tap Back", "wait 2", "tap Following", "wait 3", "tap Cheer", "wait 2", "screen",
+			"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByLevel", "wait 3", "tap ArrowR", "wait 3",
+			"tap BG", "wait 2", "tap Cheer", "wait 1", "screen", "tap OK", "wait 1", "tap Close", "wait 1",
+			"tap ArrowL", "wait 3", "tap Follow#1", "wait 1", "tap OK", "wait 1",
+			"tap Back", "wait 2", "tap Following", "wait 3", "tap Cheer#2", "wait 2", "screen",
 			"tap CheerAll", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
-			"tap CheerAll", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
-			"tap Back", "wait 2", "tap Search", "wait 2", "tap ByLevel", "wait 3", "tap ArrowR", "wait 3",
-			"tap BG", "wait 2", "tap Cheer", "wait 1", "screen"));
+			"tap CheerAll", "wait 1", "tap Yes", "wait 2", "screen"));
 
-		Assert.Contains("Cheered [tap]", screens[0]);
-		Assert.Contains("Cheer [tap]", screens[0]);
-		Assert.Contains("Text \"FRIEND_ALL_CHEER_SUCCESS 10\"", screens[1]);
-		Assert.Contains("Text \"FRIEND_CHEER_ERROR\"", screens[2]);
-		Assert.Contains("Name \"Mallory\"", screens[3]);
-		Assert.Contains("Text \"FRIEND_BAN\"", screens[3]);
+		Assert.Contains("Name \"Mallory\"", screens[0]);
+		Assert.Contains("Text \"FRIEND_BAN\"", screens[0]);
+		Assert.Contains("Name \"Bob\"", screens[1]);
+		Assert.Contains("Cheered [tap]", screens[1]);
+		Assert.Contains("Cheer [tap]", screens[1]);
+		Assert.Contains("Text \"FRIEND_ALL_CHEER_SUCCESS 10\"", screens[2]);
+		Assert.Contains("Text \"FRIEND_CHEER_ERROR\"", screens[3]);
 	}
 
 	// A friend's messages from the profile; the message menu checks the age first (the age view is not there yet).
@@ -139,6 +139,20 @@ public class FriendTests : HostTest
 		Assert.Contains("Login [tap]", screens[3]);
 	}
 
+	// The share buttons of a card's detail (Prefabs/Friend/PostSns, as the result and the gacha's result show them too):
+	// Twitter tells the server of the post, then opens it with the invite code; Facebook posts it through the phone.
+	[Fact]
+	public void ACardIsSharedOnTwitterAndFacebook()
+	{
+		Phone("{\"getMe\": [{\"uid\": 100001, \"name\": \"Fay\"}]}");
+		string output = PlayFromTheWorldMap(
+			"tap Card", "wait 3", "tap deck", "wait 3", "tap Card1", "wait 2", "tap Twitter", "wait 2", "tap FB", "wait 2", "screen");
+
+		Assert.Contains("OpenURL: https://twitter.com/intent/tweet?text=POST_FEED_CARD+B+Flame+Knight%0Ainvite+code%3A+INV1001", output);
+		Assert.Contains("phone: jp.brarovik.enquizwiz.FacebookNative.postFeed(POST_FEED_CARD B Flame Knight", output);
+		Assert.Contains("Text \"FB_POST_FEED_OK\"", LastScreen(output));
+	}
+
 	// The server answers every follow with -1, the follow limit: the follow is refused and the count stays.
 	public class FollowLimit : HostTest
 	{
@@ -179,50 +193,6 @@ public class FriendTests : HostTest
 			Assert.Contains("Text \"FRIEND_MESSAGE_SUCCESS\"", screens[1]);
 			Assert.Contains("Message \"Hi all\"", screens[2]);
 			Assert.Contains("Message \"Welcome! Good luck with the quests.\"", screens[2]);
-		}
-	}
-
-	// The share button as the result, the gacha's result and a card's detail show it (Prefabs/Friend/PostSns): Twitter
-	// tells the server of the post, then opens the post's URL with the player's invite code.
-	[Collection("Engine")]
-	public class Share : HostTest
-	{
-		class Runner : MonoBehaviour { }
-
-		[Fact]
-		public void TwitterTellsTheServerThenOpensThePost()
-		{
-			TextWriter console = Console.Out;
-			StringWriter output = new StringWriter();
-			string oldHost = AbstractNetworkAction.HOST, oldData = EngineHost.DataPath;
-			GameObject scene = new GameObject("Scene");
-			try
-			{
-				Console.SetOut(output);
-				EngineHost.DataPath = DataFolder;
-				AbstractNetworkAction.HOST = ServerUrl;
-				NetworkRequestManager.GetInstance();
-				NetworkRequestManager.gameObject = scene.AddComponent<Runner>();
-				scene.AddComponent<PlayersStatus>().InviteCode = "INV1001";
-				GameObject start = (GameObject)Resources.Load(Host.StartView);
-				UnityEngine.Object.Instantiate(start.transform.Find("GameString").gameObject).transform.parent = scene.transform;
-				GameObject view = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Friend/PostSns"));
-				view.GetComponent<PostSns>().Open(true, "POST_FEED_QUEST Forest");
-				EX2D_Button twitter = view.transform.Find("Twitter").GetComponent<EX2D_Button>();
-				twitter.CallBackClass.SendMessage(twitter.MethodToInvoke, twitter);
-				for (int i = 0; i < 30 && !output.ToString().Contains("OpenURL"); i++) EngineLoop.Step();
-			}
-			finally
-			{
-				Console.SetOut(console);
-				AbstractNetworkAction.HOST = oldHost;
-				EngineHost.DataPath = oldData;
-				UnityEngine.Object.Destroy(scene);
-				foreach (UnityEngine.Object view in UnityEngine.Object.FindSceneObjectsOfType(typeof(PostSns))) UnityEngine.Object.Destroy(((PostSns)view).gameObject);
-				EngineLoop.Step();
-			}
-
-			Assert.Contains("OpenURL: https://twitter.com/intent/tweet?text=POST_FEED_QUEST+Forest%0Ainvite+code%3A+INV1001%0ADOWNLOAD_LINK%0AQUIZ_HASH_TAG", output.ToString());
 		}
 	}
 }

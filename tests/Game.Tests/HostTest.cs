@@ -52,9 +52,6 @@ public abstract class HostTest : IDisposable
 	// The game's data folder (its saved settings, the phone's answer file Phone.json).
 	protected string DataFolder { get { return m_Data; } }
 
-	// The server's address, for the scripts that a test runs in its own scene.
-	protected string ServerUrl { get { return m_Url; } }
-
 	// What the server has told on its standard error so far.
 	protected string ServerLog { get { lock (m_ServerLog) return m_ServerLog.ToString(); } }
 
