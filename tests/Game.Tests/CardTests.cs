@@ -37,7 +37,7 @@ public class CardTests : HostTest
 		Assert.Contains("Name \"Flame Knight\"", detail);
 		Assert.Contains("LvTop \"CARD_PARAM_MAXLV\"", detail);
 		string sorted = ScreenAfter(output, "tap Close\n> wait 1\n> tap Sort");
-		Assert.Matches("Card1 \\[tap\\]\\s+EditCardIconSet\\(Clone\\)\\s+Param \"600\"", sorted);
+		Assert.Matches("Card1 \\[tap\\]\\s+EditCardIconSet\\(Clone\\)(?:\\s+\\S+ <[^>\\n]*>)*\\s+Param \"600\"", sorted);
 		Assert.Contains("deck [tap]", LastScreen(output));
 	}
 
@@ -56,9 +56,9 @@ public class CardTests : HostTest
 		Assert.Contains("Text \"CARD_DECK_CHANGE_WARNING_DIALOG_BODY\"", output);
 		string kept = ScreenAfter(output, "tap deck\n> wait 3\n> screen");
 		Assert.Contains("Cost \"CARD_COST20 / 20\"", kept);
-		Assert.Matches("Slot4 \\[tap\\]\\s+EditCardIconSetLarge\\(Clone\\)\\s+Status\\s+HP \"350\"", kept);
+		Assert.Matches("Slot4 \\[tap\\]\\s+EditCardIconSetLarge\\(Clone\\)(?:\\s+\\S+ <[^>\\n]*>)*\\s+Status(?:\\s+\\S+ <[^>\\n]*>)*\\s+HP \"350\"", kept);
 		// the deck without its leader was not saved
-		Assert.Matches("Slot1 \\[tap\\]\\s+EditCardIconSetLarge\\(Clone\\)\\s+Status\\s+HP \"500\"", LastScreen(output));
+		Assert.Matches("Slot1 \\[tap\\]\\s+EditCardIconSetLarge\\(Clone\\)(?:\\s+\\S+ <[^>\\n]*>)*\\s+Status(?:\\s+\\S+ <[^>\\n]*>)*\\s+HP \"500\"", LastScreen(output));
 	}
 
 	[Fact]
