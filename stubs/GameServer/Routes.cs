@@ -218,7 +218,6 @@ class Routes
 		status["nowCard"] = OwnedCards().Count();
 		status["presentNum"] = player["presents"].Count();
 		status["followerNum"] = Users().Count(u => (bool)u["isFollower"]);
-		status["messageTotalNum"] = Unread(0).Count();
 		return status;
 	}
 
@@ -986,10 +985,10 @@ class Routes
 		return Keys(CardOf((JObject)user["leader"]));
 	}
 
-	/// <summary>The messages that friends wrote to the player and the player has not read.</summary>
+	/// <summary>The messages that a friend wrote to the player and the player has not read.</summary>
 	IEnumerable<JToken> Unread(int fromUserId)
 	{
-		return friends["messages"].Where(m => m["toUserId"] == null && (fromUserId == 0 || (int)m["fromUserId"] == fromUserId) && m["read"] == null);
+		return friends["messages"].Where(m => m["toUserId"] == null && (int)m["fromUserId"] == fromUserId && m["read"] == null);
 	}
 
 	/// <summary>A user as FriendData reads it.</summary>
@@ -1129,7 +1128,8 @@ class Routes
 		return Ok("UserMessageTargetList", Page(People().Where(u => Following((int)u["userId"])).Select(FriendData), r, out pageMax), "pageMax", pageMax);
 	}
 
-	/// <summary>The messages between the player and a friend, newest first, a page of them; the friend's are read from now on.</summary>
+	/// <summary>The messages between the player and a friend, newest first, a page of them; the friend's are read from now
+	/// on, and leave the player's unread count.</summary>
 	JObject Messages(Request r)
 	{
 		int userId = r.Int("friendId");
@@ -1149,7 +1149,9 @@ class Routes
 			sent["leaderCardRarity"] = mine ? leader["rarity"] : friend["leaderCardRarity"];
 			list.Add(sent);
 		}
-		Unread(userId).ToList().ForEach(m => m["read"] = true);
+		List<JToken> read = Unread(userId).ToList();
+		read.ForEach(m => m["read"] = true);
+		Status()["messageTotalNum"] = Math.Max(0, (int)Status()["messageTotalNum"] - read.Count);
 		int pageMax;
 		JArray page = Page(list.OrderByDescending(m => (string)m["fromTime"]), r, out pageMax);
 		return Ok("UserMessage", page, "pageMax", pageMax);

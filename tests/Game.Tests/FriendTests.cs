@@ -153,10 +153,11 @@ public class FriendTests : HostTest
 		Assert.Contains("Text \"FB_POST_FEED_OK\"", LastScreen(output));
 	}
 
-	// The server answers every follow with -1, the follow limit: the follow is refused and the count stays.
+	// The server answers every follow with -1, the follow limit (data/followlimit): the follow is refused and the count
+	// stays.
 	public class FollowLimit : HostTest
 	{
-		public FollowLimit() : base("errors.json", "{\"/friend/setfollow\": -1}")
+		public FollowLimit() : base("followlimit")
 		{
 		}
 
@@ -172,11 +173,11 @@ public class FriendTests : HostTest
 		}
 	}
 
-	// A player whose age is set: the message menu lists the friends followed, and one message goes to all of them.
+	// A player whose age is set (data/ageset): the message menu lists the friends followed, and one message goes to all
+	// of them.
 	public class AgeSet : HostTest
 	{
-		public AgeSet() : base("player.json", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/player.json"))
-			.Replace("\"birthday\": null", "\"birthday\": {\"date\": \"1990-01-01 00:00:00\"}"))
+		public AgeSet() : base("ageset")
 		{
 		}
 
