@@ -2,9 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// シングルトン基底クラス
-/// The live component of T in the scene. It registers itself when it wakes, so a caller that
+/// The component of T that woke last. It registers itself when it wakes, so a caller that
 /// instantiates a view can call GetInstance() in the same frame; GetInstance() is null while there
-/// is none, or once it has been destroyed.
+/// is none. Once destroyed it compares equal to null, as Unity's objects do, but the fields it
+/// kept can still be read (a result reads the quest's outcome after the quest has gone).
 /// </summary>
 public class EL_Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -12,7 +13,7 @@ public class EL_Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
 	public static T GetInstance()
 	{
-		return (s_instance == null) ? null : s_instance;
+		return s_instance;
 	}
 
 	protected void Awake()
