@@ -17,7 +17,7 @@ public class BaseClassesTests : EngineTest
 	}
 
 	// The loaded view is an asset: no instance until it is copied into the scene, the copy at once (in the same
-	// frame), and none again once the copy has been destroyed.
+	// frame), and once the copy has been destroyed, one that compares equal to null, as Unity's destroyed objects do.
 	[Fact]
 	public void GetInstanceIsNullUntilTheViewIsInstantiatedAndAfterItIsDestroyed()
 	{
@@ -29,7 +29,7 @@ public class BaseClassesTests : EngineTest
 
 		Object.Destroy(copy);
 		EngineLoop.Step();
-		Assert.Null(GameString.GetInstance());
+		Assert.True(GameString.GetInstance() == null);
 	}
 
 	// GetString finds a string by its id as soon as the view wakes; an unknown id, and the id of an entry left
