@@ -37,6 +37,12 @@ class Routes
 	int lastStepId;
 	readonly Dictionary<int, JObject> questOfStep = new Dictionary<int, JObject>();
 	int gachaDraws;
+	// The draw of a gacha that must be taken or drawn again (CRYSTAL_RETRY, CARD_10_RETRY, EVENT_RETRY,
+	// EVENT_10_RETRY) until /gacha/gacharetrydone: its gacha, its retryId and the cards given.
+	static readonly int[] RetryGachas = { 5, 6, 8, 10 };
+	JObject pendingDraw;
+	int retryIds;
+	const int PresentsPerPage = 10;
 
 	public Routes(string dataDir, string key)
 	{
@@ -111,7 +117,7 @@ class Routes
 			// gacha, shop, presents, serial codes, daily bonuses
 			{ "/gacha/list", GachaList },
 			{ "/gacha/exe", GachaExe },
-			{ "/gacha/gacharetrydone", r => Ok() },
+			{ "/gacha/gacharetrydone", GachaRetryDone },
 			{ "/item/checkpurchaselimit", r => Ok("PurchaseStatus", shop["purchaseStatus"]) },
 			{ "/item/purchaseitemlist", r => Ok("ItemShp", shop["items"]) },
 			{ "/present/list", PresentList },
@@ -221,6 +227,10 @@ class Routes
 			return Error(-1, -2);
 		}
 		JObject reply = Ok("userId", UserId());
+		if (pendingDraw != null)
+		{
+			reply["GachaRetry"] = new JObject { { "retryFlg", 1 }, { "gachaId", pendingDraw["gachaId"] } };
+		}
 		if (player["quizAccount"] != null)
 		{
 			reply["QuizUser"] = QuizUser();
@@ -734,28 +744,79 @@ class Routes
 			"GachaInfo", gacha["info"], "AdsCard", new JArray(gacha["adsCards"].Select(id => MasterCard((int)id))));
 	}
 
-	/// <summary>Gives the gacha's num cards, taken in turn from its list of cards.</summary>
+	/// <summary>Gives the gacha's num cards, taken in turn from its list of cards, for its cost in crystals or
+	/// friend points (-1 when the player has too few; -3 for a gacha that isn't held, or is past its endDate).
+	/// A card with no room in the card box goes to the present box (present 1). A retry gacha's draw stays
+	/// pending: asked again with retryId 0 it is given again, with its retryId it is drawn anew.</summary>
 	JObject GachaExe(Request r)
 	{
-		JToken chosen = FindBy(gacha["gachas"], "id", r.Int("gachaid"));
-		if (chosen == null)
+		int gachaId = r.Int("gachaid");
+		JToken chosen = FindBy(gacha["gachas"], "id", gachaId);
+		if (chosen == null || (chosen["endDate"] != null && string.CompareOrdinal(DateTime.Now.ToString("yyyy-MM-dd"), (string)chosen["endDate"]) > 0))
 		{
 			return new JObject { { R, -3 } };
 		}
+		bool retry = RetryGachas.Contains(gachaId);
+		if (retry && pendingDraw != null && (int)pendingDraw["gachaId"] == gachaId)
+		{
+			if (r.Int("retryId") != (int)pendingDraw["retryId"])
+			{
+				return Ok("GachaUserCard", new JArray(pendingDraw["cards"].Select(c => c.DeepClone())), "UserStatus", StatusReply(),
+					"retryId", pendingDraw["retryId"]);
+			}
+			RemoveCards(pendingDraw["owned"].Select(id => (int)id));
+		}
+		else
+		{
+			int crystal = (int)Status()["crystal"], friendPoint = (int)Status()["friendPoint"];
+			if (crystal < (int)chosen["costCrystal"] || friendPoint < (int)chosen["costFriendPoint"])
+			{
+				return new JObject { { R, -1 } };
+			}
+			Status()["crystal"] = crystal - (int)chosen["costCrystal"];
+			Status()["friendPoint"] = friendPoint - (int)chosen["costFriendPoint"];
+		}
 		JArray pool = (JArray)chosen["cards"];
-		JArray given = new JArray();
+		JArray given = new JArray(), owned = new JArray();
 		for (int i = 0; i < Math.Max(1, (int)chosen["num"]); i++)
 		{
-			JObject card = OwnedCard(Owned(AddCard((int)pool[gachaDraws++ % pool.Count])));
-			card["present"] = 0;
+			int cardId = (int)pool[gachaDraws++ % pool.Count];
+			JObject card;
+			if (OwnedCards().Count() < (int)Status()["maxCard"])
+			{
+				owned.Add(AddCard(cardId));
+				card = OwnedCard(Owned((int)owned.Last));
+				card["present"] = 0;
+			}
+			else
+			{
+				int presentId = player["presents"].Select(p => (int)p["id"]).DefaultIfEmpty(0).Max() + 1;
+				((JArray)player["presents"]).Add(new JObject { { "id", presentId }, { "text", (string)chosen["name"] }, { "type", 4 }, { "typeValue", "1" }, { "card", cardId } });
+				card = Keys(CardOf(NewCard(0, cardId)));
+				card["present"] = 1;
+			}
 			given.Add(card);
 		}
-		return Ok("GachaUserCard", given, "UserStatus", StatusReply(), "retryId", 0);
+		if (retry)
+		{
+			pendingDraw = new JObject { { "gachaId", gachaId }, { "retryId", ++retryIds }, { "cards", given }, { "owned", owned } };
+		}
+		return Ok("GachaUserCard", given, "UserStatus", StatusReply(), "retryId", retry ? retryIds : 0);
 	}
 
+	/// <summary>The pending draw is taken: its cards stay the player's.</summary>
+	JObject GachaRetryDone(Request r)
+	{
+		pendingDraw = null;
+		return Ok();
+	}
+
+	/// <summary>The box's page pg, ten presents a page, newest last as they came.</summary>
 	JObject PresentList(Request r)
 	{
-		JArray list = new JArray(player["presents"].Select(p => {
+		int count = player["presents"].Count();
+		int page = Math.Max(1, r.Int("pg"));
+		JArray list = new JArray(player["presents"].Skip((page - 1) * PresentsPerPage).Take(PresentsPerPage).Select(p => {
 			JObject sent = (JObject)p.DeepClone();
 			sent["userId"] = UserId();
 			if (p["card"] != null)
@@ -764,10 +825,11 @@ class Routes
 			}
 			return sent;
 		}));
-		return Ok("Present", list, "pagemax", 1, "total", list.Count);
+		return Ok("Present", list, "pagemax", Math.Max(1, (count + PresentsPerPage - 1) / PresentsPerPage), "total", count);
 	}
 
-	/// <summary>Takes the presents: each one leaves the box and its card, money, crystals or points go to the player.</summary>
+	/// <summary>Takes the presents: each one leaves the box and its card, money, crystals or points go to the player.
+	/// A card finds no room in a full card box (status 2), crystals none past crystalMax (status 3): those stay.</summary>
 	JObject PresentAccept(Request r)
 	{
 		string[] counters = { null, "money", "crystal", "friendPoint" };
@@ -780,16 +842,29 @@ class Routes
 				continue;
 			}
 			int type = (int)present["type"];
-			if (type == 4)
+			int value = int.Parse((string)present["typeValue"]);
+			int status = 1;
+			if (type == 4 && OwnedCards().Count() >= (int)Status()["maxCard"])
+			{
+				status = 2;
+			}
+			else if (type == 2 && (int)Status()["crystal"] + value > (int)player["crystalMax"])
+			{
+				status = 3;
+			}
+			else if (type == 4)
 			{
 				AddCard((int)present["card"]);
 			}
 			else if (type > 0 && type < counters.Length)
 			{
-				Status()[counters[type]] = (int)Status()[counters[type]] + int.Parse((string)present["typeValue"]);
+				Status()[counters[type]] = (int)Status()[counters[type]] + value;
 			}
-			present.Remove();
-			states.Add(new JObject { { "status", 1 }, { "presentid", id } });
+			if (status == 1)
+			{
+				present.Remove();
+			}
+			states.Add(new JObject { { "status", status }, { "presentid", id } });
 		}
 		return Ok("State", states);
 	}
@@ -800,11 +875,13 @@ class Routes
 			JObject sent = (JObject)s.DeepClone();
 			sent.Remove("code");
 			sent.Remove("present");
+			sent.Remove("startDate");
 			return sent;
 		})));
 	}
 
-	/// <summary>A right code puts its present in the box once; a used one answers -3, a wrong one -6.</summary>
+	/// <summary>A right code puts its present in the box once; a used one answers -3, a wrong one -6, and one
+	/// outside its campaign's dates -4 after the end, -5 before the start.</summary>
 	JObject SerialInput(Request r)
 	{
 		JToken serial = FindBy(bonus["serials"], "id", r.Int("id"));
@@ -812,6 +889,15 @@ class Routes
 		if (serial == null || !string.Equals((string)serial["code"], code, StringComparison.OrdinalIgnoreCase))
 		{
 			return new JObject { { R, -6 } };
+		}
+		string today = DateTime.Now.ToString("yyyy-MM-dd");
+		if (string.CompareOrdinal(today, (string)serial["endDate"]) > 0)
+		{
+			return new JObject { { R, -4 } };
+		}
+		if (serial["startDate"] != null && string.CompareOrdinal(today, (string)serial["startDate"]) < 0)
+		{
+			return new JObject { { R, -5 } };
 		}
 		if (serial["used"] != null)
 		{
