@@ -15,7 +15,10 @@ public abstract class HostTest : IDisposable
 	readonly Process m_Server;
 	readonly string m_Url;
 
-	protected HostTest()
+	protected HostTest() : this(null) { }
+
+	// editServerData changes the test's own copy of the server's data folder (its path given) before the server starts.
+	protected HostTest(Action<string> editServerData)
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
@@ -24,6 +27,13 @@ public abstract class HostTest : IDisposable
 		string bin = AppDomain.CurrentDomain.BaseDirectory;
 		string server = Path.Combine(bin, "GameServer.exe");
 		string arguments = port + " \"" + Path.Combine(bin, "Resources/Settings/Network.json") + "\"";
+		if (editServerData != null)
+		{
+			Directory.CreateDirectory(ServerData);
+			foreach (string file in Directory.GetFiles(Path.Combine(bin, "data"))) File.Copy(file, Path.Combine(ServerData, Path.GetFileName(file)));
+			editServerData(ServerData);
+			arguments += " \"" + ServerData + "\"";
+		}
 		bool mono = Type.GetType("Mono.Runtime") != null;
 		m_Server = Process.Start(new ProcessStartInfo(mono ? "mono" : server, mono ? "\"" + server + "\" " + arguments : arguments) {
 			UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
@@ -34,11 +44,14 @@ public abstract class HostTest : IDisposable
 	// The game's data folder (its saved settings, the phone's answer file Phone.json).
 	protected string DataFolder { get { return m_Data; } }
 
+	string ServerData { get { return m_Data + "-server"; } }
+
 	public void Dispose()
 	{
 		m_Server.StandardInput.Close();
 		m_Server.WaitForExit(10000);
 		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
+		if (Directory.Exists(ServerData)) Directory.Delete(ServerData, true);
 	}
 
 	// One start of the host in its own domain: the typed commands, and what they printed.
@@ -74,11 +87,29 @@ public abstract class HostTest : IDisposable
 		}
 	}
 
+	// Replaces a text of a data file (that must be there) in a server data folder, for editServerData.
+	protected static void Replace(string folder, string file, string text, string by)
+	{
+		string path = Path.Combine(folder, file);
+		string data = File.ReadAllText(path);
+		if (!data.Contains(text)) throw new ArgumentException(file + " has no " + text);
+		File.WriteAllText(path, data.Replace(text, by));
+	}
+
 	// What the last "screen" printed.
 	protected static string LastScreen(string output)
 	{
 		int at = output.LastIndexOf("> screen", StringComparison.Ordinal);
 		return output.Substring(at);
+	}
+
+	// What each "screen" printed, in order.
+	protected static string[] Screens(string output)
+	{
+		string[] parts = output.Split(new[] { "> screen" }, StringSplitOptions.None);
+		string[] screens = new string[parts.Length - 1];
+		Array.Copy(parts, 1, screens, 0, screens.Length);
+		return screens;
 	}
 
 	// A registered player's commands from the title to the world map: the account offer, the login bonus and the
