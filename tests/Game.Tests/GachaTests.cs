@@ -60,7 +60,7 @@ public class GachaTests : HostTest
 // A full card box (5 cards of 5): a friend draw is refused; a crystal card goes to the present box.
 public class GachaFullCardBoxTests : HostTest
 {
-	public GachaFullCardBoxTests() : base(data => Replace(data, "player.json", "\"maxCard\": 100", "\"maxCard\": 5")) { }
+	public GachaFullCardBoxTests() : base("player.json", ServerDataFile("player.json", "\"maxCard\": 100", "\"maxCard\": 5")) { }
 
 	[Fact]
 	public void WithNoRoomAFriendDrawIsRefusedAndACrystalCardGoesToThePresentBox()
@@ -80,11 +80,9 @@ public class GachaFullCardBoxTests : HostTest
 // A crystal gacha whose draw must be taken or drawn again (CRYSTAL_RETRY), and a friend gacha past its end.
 public class GachaRetryTests : HostTest
 {
-	public GachaRetryTests() : base(data => {
-		Replace(data, "gacha.json", "{ \"id\": 2,", "{ \"id\": 5,");
-		Replace(data, "gacha.json", "\"num\": 1, \"isDiscount\": false, \"buttonImg\": \"gacha_friend\"",
-			"\"num\": 1, \"endDate\": \"2015-12-31\", \"isDiscount\": false, \"buttonImg\": \"gacha_friend\"");
-	}) { }
+	public GachaRetryTests() : base("gacha.json", ServerDataFile("gacha.json", "{ \"id\": 2,", "{ \"id\": 5,",
+		"\"num\": 1, \"isDiscount\": false, \"buttonImg\": \"gacha_friend\"",
+		"\"num\": 1, \"endDate\": \"2015-12-31\", \"isDiscount\": false, \"buttonImg\": \"gacha_friend\"")) { }
 
 	[Fact]
 	public void ARetryDrawIsDrawnAgainAndAtTheNextStartShownAgainUntilItIsTaken()
@@ -114,7 +112,7 @@ public class GachaRetryTests : HostTest
 // Before the tournament is cleared the gacha is locked: a push that opens it is turned back to the world map.
 public class GachaLockedTests : HostTest
 {
-	public GachaLockedTests() : base(data => Replace(data, "player.json", "\"tutorialStep\": 33", "\"tutorialStep\": 27")) { }
+	public GachaLockedTests() : base("player.json", ServerDataFile("player.json", "\"tutorialStep\": 33", "\"tutorialStep\": 27")) { }
 
 	[Fact]
 	public void ThePushToTheLockedGachaEndsOnTheWorldMap()

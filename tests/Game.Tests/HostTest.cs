@@ -3,22 +3,27 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 
 // Base of the tests that run the program from its start: the host loads the start view and a player plays through
 // its typed commands, against the game server stand-in (its own process, on a free port, stopped by closing its
 // standard input). Each start runs in an application domain of its own, as each start of the program is a
 // process of its own; what it prints on standard output (the screen, the phone's and the browser's prints) is
-// what Play returns.
+// what Play returns. What the server tells on its standard error is ServerLog.
 public abstract class HostTest : IDisposable
 {
 	readonly string m_Data = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
 	readonly Process m_Server;
 	readonly string m_Url;
+	readonly StringBuilder m_ServerLog = new StringBuilder();
+	readonly string m_ServerData;
 
-	protected HostTest() : this(null) { }
+	protected HostTest() : this(null, null)
+	{
+	}
 
-	// editServerData changes the test's own copy of the server's data folder (its path given) before the server starts.
-	protected HostTest(Action<string> editServerData)
+	// A server whose data folder is a copy of its own with that file written into it (errors.json, a data file).
+	protected HostTest(string serverFile, string text)
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
@@ -27,16 +32,19 @@ public abstract class HostTest : IDisposable
 		string bin = AppDomain.CurrentDomain.BaseDirectory;
 		string server = Path.Combine(bin, "GameServer.exe");
 		string arguments = port + " \"" + Path.Combine(bin, "Resources/Settings/Network.json") + "\"";
-		if (editServerData != null)
+		if (serverFile != null)
 		{
-			Directory.CreateDirectory(ServerData);
-			foreach (string file in Directory.GetFiles(Path.Combine(bin, "data"))) File.Copy(file, Path.Combine(ServerData, Path.GetFileName(file)));
-			editServerData(ServerData);
-			arguments += " \"" + ServerData + "\"";
+			m_ServerData = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(m_ServerData);
+			foreach (string file in Directory.GetFiles(Path.Combine(bin, "data"))) File.Copy(file, Path.Combine(m_ServerData, Path.GetFileName(file)));
+			File.WriteAllText(Path.Combine(m_ServerData, serverFile), text);
+			arguments += " \"" + m_ServerData + "\"";
 		}
 		bool mono = Type.GetType("Mono.Runtime") != null;
 		m_Server = Process.Start(new ProcessStartInfo(mono ? "mono" : server, mono ? "\"" + server + "\" " + arguments : arguments) {
-			UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+			UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
+		m_Server.ErrorDataReceived += (sender, e) => { lock (m_ServerLog) m_ServerLog.AppendLine(e.Data); };
+		m_Server.BeginErrorReadLine();
 		m_Server.StandardOutput.ReadLine();
 		m_Url = "http://127.0.0.1:" + port;
 	}
@@ -44,14 +52,15 @@ public abstract class HostTest : IDisposable
 	// The game's data folder (its saved settings, the phone's answer file Phone.json).
 	protected string DataFolder { get { return m_Data; } }
 
-	string ServerData { get { return m_Data + "-server"; } }
+	// What the server has told on its standard error so far.
+	protected string ServerLog { get { lock (m_ServerLog) return m_ServerLog.ToString(); } }
 
 	public void Dispose()
 	{
 		m_Server.StandardInput.Close();
 		m_Server.WaitForExit(10000);
 		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
-		if (Directory.Exists(ServerData)) Directory.Delete(ServerData, true);
+		if (m_ServerData != null) Directory.Delete(m_ServerData, true);
 	}
 
 	// One start of the host in its own domain: the typed commands, and what they printed.
@@ -87,15 +96,6 @@ public abstract class HostTest : IDisposable
 		}
 	}
 
-	// Replaces a text of a data file (that must be there) in a server data folder, for editServerData.
-	protected static void Replace(string folder, string file, string text, string by)
-	{
-		string path = Path.Combine(folder, file);
-		string data = File.ReadAllText(path);
-		if (!data.Contains(text)) throw new ArgumentException(file + " has no " + text);
-		File.WriteAllText(path, data.Replace(text, by));
-	}
-
 	// What the last "screen" printed.
 	protected static string LastScreen(string output)
 	{
@@ -110,6 +110,18 @@ public abstract class HostTest : IDisposable
 		string[] screens = new string[parts.Length - 1];
 		Array.Copy(parts, 1, screens, 0, screens.Length);
 		return screens;
+	}
+
+	// A data file of the server's with texts replaced (text, by, text, by …), each text one that is in it.
+	protected static string ServerDataFile(string file, params string[] replacements)
+	{
+		string data = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file));
+		for (int i = 0; i < replacements.Length; i += 2)
+		{
+			if (!data.Contains(replacements[i])) throw new ArgumentException(file + " has no " + replacements[i]);
+			data = data.Replace(replacements[i], replacements[i + 1]);
+		}
+		return data;
 	}
 
 	// A registered player's commands from the title to the world map: the account offer, the login bonus and the

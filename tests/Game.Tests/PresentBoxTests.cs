@@ -26,12 +26,9 @@ public class PresentBoxTests : HostTest
 // the card and the crystals stay in the box, each result with its message.
 public class PresentBoxFullTests : HostTest
 {
-	public PresentBoxFullTests() : base(data => {
-		Replace(data, "player.json", "\"maxCard\": 100", "\"maxCard\": 5");
-		Replace(data, "player.json", "\"crystalMax\": 9999", "\"crystalMax\": 12");
-		Replace(data, "player.json", "\"presents\": [", "\"presents\": [" + string.Concat(Enumerable.Range(101, 11).Select(id =>
-			"{ \"id\": " + id + ", \"text\": \"Coins\", \"type\": 1, \"typeValue\": \"100\" }, ")));
-	}) { }
+	public PresentBoxFullTests() : base("player.json", ServerDataFile("player.json", "\"maxCard\": 100", "\"maxCard\": 5",
+		"\"crystalMax\": 9999", "\"crystalMax\": 12", "\"presents\": [", "\"presents\": [" + string.Concat(Enumerable.Range(101, 11).Select(id =>
+			"{ \"id\": " + id + ", \"text\": \"Coins\", \"type\": 1, \"typeValue\": \"100\" }, ")))) { }
 
 	[Fact]
 	public void PresentsWithNoRoomStayWithTheirMessages()

@@ -24,7 +24,7 @@ public class SerialCodeTests : HostTest
 // A campaign past its end refuses its code.
 public class SerialCodeEndedTests : HostTest
 {
-	public SerialCodeEndedTests() : base(data => Replace(data, "bonus.json", "\"endDate\": \"2030-12-31\"", "\"endDate\": \"2015-12-31\"")) { }
+	public SerialCodeEndedTests() : base("bonus.json", ServerDataFile("bonus.json", "\"endDate\": \"2030-12-31\"", "\"endDate\": \"2015-12-31\"")) { }
 
 	[Fact]
 	public void AnEndedCampaignRefusesItsCode()
@@ -39,7 +39,7 @@ public class SerialCodeEndedTests : HostTest
 // A campaign before its start refuses its code.
 public class SerialCodeNotStartedTests : HostTest
 {
-	public SerialCodeNotStartedTests() : base(data => Replace(data, "bonus.json", "\"endDate\": \"2030-12-31\"",
+	public SerialCodeNotStartedTests() : base("bonus.json", ServerDataFile("bonus.json", "\"endDate\": \"2030-12-31\"",
 		"\"startDate\": \"2030-12-01\", \"endDate\": \"2030-12-31\"")) { }
 
 	[Fact]
