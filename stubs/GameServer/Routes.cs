@@ -37,12 +37,6 @@ class Routes
 	int lastStepId;
 	readonly Dictionary<int, JObject> questOfStep = new Dictionary<int, JObject>();
 	int gachaDraws;
-	// The draw of a gacha that must be taken or drawn again (CRYSTAL_RETRY, CARD_10_RETRY, EVENT_RETRY,
-	// EVENT_10_RETRY) until /gacha/gacharetrydone: its gacha, its retryId and the cards given.
-	static readonly int[] RetryGachas = { 5, 6, 8, 10 };
-	JObject pendingDraw;
-	int retryIds;
-	const int PresentsPerPage = 10;
 
 	public Routes(string dataDir, string key)
 	{
@@ -739,6 +733,13 @@ class Routes
 	}
 
 	// ---- gacha, presents, serial codes, daily bonuses ----
+
+	// The draw of a gacha that must be taken or drawn again (CRYSTAL_RETRY, CARD_10_RETRY, EVENT_RETRY,
+	// EVENT_10_RETRY) until /gacha/gacharetrydone: its gacha, its retryId and the cards given.
+	static readonly int[] RetryGachas = { 5, 6, 8, 10 };
+	JObject pendingDraw;
+	int retryIds;
+	const int PresentsPerPage = 10;
 
 	JObject GachaList(Request r)
 	{
