@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 class Routes
@@ -37,6 +38,9 @@ class Routes
 	int lastStepId;
 	readonly Dictionary<int, JObject> questOfStep = new Dictionary<int, JObject>();
 	int gachaDraws;
+	readonly JObject players;
+	string facebookAccount;
+	readonly List<string> invited = new List<string>();
 
 	public Routes(string dataDir, string key)
 	{
@@ -51,6 +55,7 @@ class Routes
 		guild = Load(dataDir, "guild");
 		bonus = Load(dataDir, "bonus");
 		shop = Load(dataDir, "shop");
+		players = Load(dataDir, "players");
 		table = new Dictionary<string, Func<Request, JObject>> {
 			// registration and accounts
 			{ "/register/checkregister", CheckRegister },
@@ -107,7 +112,7 @@ class Routes
 			{ "/card/sell", CardSell },
 			{ "/card/newupdate", CardNewUpdate },
 			{ "/cardcollect/usercardcollectlist", PictBook },
-			{ "/cardcollect/usercompleterewardlist", r => Ok("CollectionRewards", cards["collectionRewards"]) },
+			{ "/cardcollect/usercompleterewardlist", PictBookRewards },
 			// gacha, shop, presents, serial codes, daily bonuses
 			{ "/gacha/list", GachaList },
 			{ "/gacha/exe", GachaExe },
@@ -126,26 +131,34 @@ class Routes
 			{ "/friend/friendtop", r => Ok("FriendTopData", FriendTop()) },
 			{ "/friend/friendlist", FriendList },
 			{ "/friend/frienddetails", FriendDetail },
-			{ "/friend/friendselectlist", r => Candidates(null) },
-			{ "/friend/friendselectlistfromname", r => Candidates(r.Get("name")) },
+			{ "/friend/friendselectlist", r => Candidates(r, null) },
+			{ "/friend/friendselectlistfromname", r => Candidates(r, r.Get("name")) },
 			{ "/friend/setfollow", Follow },
 			{ "/friend/deletefollow", Unfollow },
 			{ "/friend/greeting", Greeting },
 			{ "/Userboard/getusermessagelist", MessageTargets },
 			{ "/Userboard/getusermessagefromfriend", Messages },
-			{ "/Userboard/sendmessage", r => Ok() },
+			{ "/Userboard/sendmessage", SendMessage },
 			// social networks
 			{ "/sns/twfbevent", r => Ok() },
-			{ "/facebook/connect", r => Ok("facebookAccount", r.Get("facebookAccount")) },
-			{ "/facebook/disconnect", r => Ok() },
-			{ "/facebook/invite-check", r => Ok("facebookAccounts", string.Empty) },
-			{ "/facebook/invite", r => Ok("facebookAccounts", r.Get("facebookAccounts") ?? string.Empty) },
+			{ "/facebook/connect", FacebookConnect },
+			{ "/facebook/disconnect", r => { facebookAccount = null; return Ok(); } },
+			{ "/facebook/invite-check", FacebookInviteCheck },
+			{ "/facebook/invite", FacebookInvite },
 		};
 	}
 
+	/// <summary>A data file of data/ beside the program, with the same file of the data folder given laid over it: its
+	/// keys replace those of data/ (an object's keys one by one, a list or null whole).</summary>
 	static JObject Load(string dataDir, string name)
 	{
-		return JObject.Parse(File.ReadAllText(Path.Combine(dataDir, name + ".json")));
+		JObject data = JObject.Parse(File.ReadAllText(Path.Combine(Program.DefaultData, name + ".json")));
+		string over = Path.Combine(dataDir, name + ".json");
+		if (File.Exists(over))
+		{
+			data.Merge(JObject.Parse(File.ReadAllText(over)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace, MergeNullValueHandling = MergeNullValueHandling.Merge });
+		}
+		return data;
 	}
 
 	/// <summary>The route for a path, or null. The client's version picks the key set of its reply.</summary>
@@ -227,7 +240,7 @@ class Routes
 		{
 			return Error(-1, -2);
 		}
-		JObject reply = Ok("userId", UserId());
+		JObject reply = Ok("userId", UserId(), "facebookInvite", friends["facebookInvite"]);
 		if (pendingDraw != null)
 		{
 			reply["GachaRetry"] = new JObject { { "retryFlg", 1 }, { "gachaId", pendingDraw["gachaId"] } };
@@ -543,21 +556,52 @@ class Routes
 		return Ok("decks", player["decks"], "mainDeckNo", player["mainDeckNo"]);
 	}
 
+	/// <summary>Mixes the posted materials into the base: the fee that the mix screen shows is paid, the base gains the
+	/// experience the screen shows (a material of the base's attribute gives its final_attributeExp, others their
+	/// final_compoExp), and rises a level each time its experience reaches nextExp (the span of its level again on
+	/// the next one), up to its maxLv.</summary>
 	JObject CardCompo(Request r)
 	{
-		RemoveCards(r.Ids("usercardid"));
-		JObject card = OwnedCard(Owned(r.Int("baseusercardid")));
-		return Ok("money", Status()["money"], "CardCompo", new JArray(card), "UserCard", new JArray(card.DeepClone()), "LvUp", new JArray());
+		List<int> materials = r.Ids("usercardid");
+		JObject owned = Owned(r.Int("baseusercardid"));
+		JObject card = CardOf(owned);
+		int gain = 0;
+		foreach (int id in materials)
+		{
+			JObject material = CardOf(Owned(id));
+			gain += (int?)material[(int)material["attr"] == (int)card["attr"] ? "final_attributeExp" : "final_compoExp"] ?? 0;
+		}
+		int fee = (int)Math.Ceiling((30 + (int)card["cost"]) * ((int)card["level"] * 2) * ((double?)card["compoCostRatio"] ?? 0)) * materials.Count;
+		Status()["money"] = (int)Status()["money"] - fee;
+		int level = (int)card["level"], exp = (int)card["experience"] + gain;
+		int next = (int?)card["nextExp"] ?? 0, span = next - ((int?)card["nowLvExp"] ?? 0);
+		JArray levelUps = new JArray();
+		while (level < (int)card["maxLv"] && exp >= next && span > 0)
+		{
+			levelUps.Add(new JObject { { "lv", ++level }, { "exp", next }, { "hp", card["health"] }, { "attack", card["attack"] } });
+			owned["nowLvExp"] = next;
+			next += span;
+		}
+		owned["level"] = level;
+		owned["experience"] = exp;
+		owned["nextExp"] = next;
+		RemoveCards(materials);
+		card = OwnedCard(owned);
+		return Ok("money", Status()["money"], "CardCompo", new JArray(card), "UserCard", new JArray(card.DeepClone()), "LvUp", levelUps);
 	}
 
+	/// <summary>Evolves the base with the posted materials: its evolution fee is paid, and it becomes its next card at level 1.</summary>
 	JObject CardEvolve(Request r)
 	{
 		RemoveCards(r.Ids("usercardid"));
 		JObject owned = Owned(r.Int("baseusercardid"));
-		int next = (int)Master((int)owned["cardId"])["nextEvoCardId"];
+		JObject master = Master((int)owned["cardId"]);
+		int next = (int)master["nextEvoCardId"];
 		if (next > 0)
 		{
-			owned["cardId"] = next;
+			Status()["money"] = (int)Status()["money"] - (int)master["nextEvoMoney"];
+			owned.Replace(NewCard((int)owned["id"], next));
+			owned = Owned((int)owned["id"]);
 		}
 		JObject card = OwnedCard(owned);
 		return Ok("money", Status()["money"], "CardEvolve", new JArray(card), "UserCard", new JArray(card.DeepClone()));
@@ -591,20 +635,33 @@ class Routes
 		return Ok("UserCardStatus", changed);
 	}
 
+	/// <summary>The picture book: numbers 1 to collectionSize, the cards of cards.json under their card ids (collected when
+	/// the player owns one), the other numbers cards the stand-in doesn't know.</summary>
 	JObject PictBook(Request r)
 	{
 		HashSet<int> owned = new HashSet<int>(OwnedCards().Select(c => (int)c["cardId"]));
 		JArray list = new JArray();
-		foreach (JObject master in cards["cards"])
+		for (int cardId = 1; cardId <= (int)cards["collectionSize"]; cardId++)
 		{
-			int cardId = (int)master["cardId"];
-			JObject card = MasterCard(cardId);
-			card["maxLv"] = master["maxLv"];
+			JToken master = FindBy(cards["cards"], "cardId", cardId);
+			JObject card = master != null ? MasterCard(cardId) : Keys(new JObject { { "id", cardId } });
+			card["maxLv"] = master != null ? master["maxLv"] : 0;
 			card["cardCollectionId"] = cardId;
 			card["collectStatus"] = owned.Contains(cardId) ? 1 : 0;
 			list.Add(card);
 		}
 		return Ok("collectedCnt", owned.Count, "cardCollection", list, "recievedReward", new JArray());
+	}
+
+	/// <summary>The picture book's rewards, a reward card (its card id in the data) as the client reads a card.</summary>
+	JObject PictBookRewards(Request r)
+	{
+		JArray rewards = (JArray)cards["collectionRewards"].DeepClone();
+		foreach (JObject reward in rewards.Where(w => w["rewardCard"].Type == JTokenType.Integer))
+		{
+			reward["rewardCard"] = Keys(Master((int)reward["rewardCard"]));
+		}
+		return Ok("CollectionRewards", rewards);
 	}
 
 	// ---- quests and battles ----
@@ -753,14 +810,14 @@ class Routes
 	}
 
 	/// <summary>Gives the gacha's num cards, taken in turn from its list of cards, for its cost in crystals or
-	/// friend points (-1 when the player has too few; -3 for a gacha that isn't held, or is past its endDate).
+	/// friend points (-1 when the player has too few; -3 for a gacha that isn't held).
 	/// A card with no room in the card box goes to the present box (present 1). A retry gacha's draw stays
 	/// pending: asked again with retryId 0 it is given again, with its retryId it is drawn anew.</summary>
 	JObject GachaExe(Request r)
 	{
 		int gachaId = r.Int("gachaid");
 		JToken chosen = FindBy(gacha["gachas"], "id", gachaId);
-		if (chosen == null || (chosen["endDate"] != null && string.CompareOrdinal(DateTime.Now.ToString("yyyy-MM-dd"), (string)chosen["endDate"]) > 0))
+		if (chosen == null)
 		{
 			return new JObject { { R, -3 } };
 		}
@@ -883,13 +940,11 @@ class Routes
 			JObject sent = (JObject)s.DeepClone();
 			sent.Remove("code");
 			sent.Remove("present");
-			sent.Remove("startDate");
 			return sent;
 		})));
 	}
 
-	/// <summary>A right code puts its present in the box once; a used one answers -3, a wrong one -6, and one
-	/// outside its campaign's dates -4 after the end, -5 before the start.</summary>
+	/// <summary>A right code puts its present in the box once; a used one answers -3, a wrong one -6.</summary>
 	JObject SerialInput(Request r)
 	{
 		JToken serial = FindBy(bonus["serials"], "id", r.Int("id"));
@@ -897,15 +952,6 @@ class Routes
 		if (serial == null || !string.Equals((string)serial["code"], code, StringComparison.OrdinalIgnoreCase))
 		{
 			return new JObject { { R, -6 } };
-		}
-		string today = DateTime.Now.ToString("yyyy-MM-dd");
-		if (string.CompareOrdinal(today, (string)serial["endDate"]) > 0)
-		{
-			return new JObject { { R, -4 } };
-		}
-		if (serial["startDate"] != null && string.CompareOrdinal(today, (string)serial["startDate"]) < 0)
-		{
-			return new JObject { { R, -5 } };
 		}
 		if (serial["used"] != null)
 		{
@@ -938,8 +984,13 @@ class Routes
 			})), "stampItemList", stamp["items"]);
 	}
 
+	/// <summary>Today's quiz, answered or not; -3 when the data hold none.</summary>
 	JObject LoginQuiz(Request r)
 	{
+		if (bonus["loginQuiz"].Type == JTokenType.Null)
+		{
+			return new JObject { { R, -3 } };
+		}
 		JObject quiz = (JObject)bonus["loginQuiz"].DeepClone();
 		quiz["state"] = bonus["loginQuizAnswered"] != null ? 2 : 1;
 		return Ok("loginQuiz", quiz);
@@ -958,9 +1009,18 @@ class Routes
 		return reply;
 	}
 
+	/// <summary>The rewards for counts of right answers, each with its card (cardId), or null for none.</summary>
 	JObject LoginQuizRewards(Request r)
 	{
-		return Ok("loginQuizRewards", bonus["loginQuizRewards"], "correctAnswerTotal", bonus["correctAnswerTotal"]);
+		JArray rewards = new JArray();
+		foreach (JToken reward in bonus["loginQuizRewards"])
+		{
+			JObject sent = (JObject)reward.DeepClone();
+			int cardId = (int?)reward["cardId"] ?? 0;
+			sent["rewardCard"] = cardId > 0 ? (JToken)Keys(Master(cardId)) : JValue.CreateNull();
+			rewards.Add(sent);
+		}
+		return Ok("loginQuizRewards", rewards, "correctAnswerTotal", bonus["correctAnswerTotal"]);
 	}
 
 	// ---- friends ----
@@ -970,15 +1030,41 @@ class Routes
 		return friends["users"];
 	}
 
+	/// <summary>Everyone the friend screens show: the friends and helpers, then the players met only by search.</summary>
+	IEnumerable<JToken> People()
+	{
+		return Users().Concat(players["players"]);
+	}
+
+	JToken Person(int userId)
+	{
+		return People().FirstOrDefault(u => (int)u["userId"] == userId);
+	}
+
 	bool Following(int userId)
 	{
 		return player["following"].Any(id => (int)id == userId);
+	}
+
+	/// <summary>One page of a list, as pageNo and numPerPage ask (ten a page by default), and the number of pages.</summary>
+	static JArray Page(IEnumerable<JToken> list, Request r, out int pageMax)
+	{
+		int perPage = r.Int("numPerPage") > 0 ? r.Int("numPerPage") : 10;
+		List<JToken> all = list.ToList();
+		pageMax = Math.Max(1, (all.Count + perPage - 1) / perPage);
+		return new JArray(all.Skip((Math.Max(1, r.Int("pageNo")) - 1) * perPage).Take(perPage));
 	}
 
 	/// <summary>A friend's leader card, as UserDeckData reads it.</summary>
 	JObject FriendLeader(JToken user)
 	{
 		return Keys(CardOf((JObject)user["leader"]));
+	}
+
+	/// <summary>The messages that a friend wrote to the player and the player has not read.</summary>
+	IEnumerable<JToken> Unread(int fromUserId)
+	{
+		return friends["messages"].Where(m => m["toUserId"] == null && (int)m["fromUserId"] == fromUserId && m["read"] == null);
 	}
 
 	/// <summary>A user as FriendData reads it.</summary>
@@ -990,7 +1076,7 @@ class Routes
 			{ "userId", userId }, { "level", user["level"] }, { "name", user["name"] }, { "appealComment", user["appealComment"] },
 			{ "greetingFlag", user["greetingFlag"] }, { "leaderCardImg", leader["smallImg"] }, { "leaderCardAttr", leader["attr"] },
 			{ "leaderCardRarity", leader["rarity"] }, { "isFollowing", Following(userId) }, { "isFollower", user["isFollower"] },
-			{ "noReadNum", friends["messages"].Count(m => (int)m["fromUserId"] == userId) }, { "status", user["status"] },
+			{ "noReadNum", Unread(userId).Count() }, { "status", user["status"] },
 		};
 	}
 
@@ -1012,22 +1098,23 @@ class Routes
 		};
 	}
 
-	/// <summary>?type=0 the users the player follows, ?type=1 the users who follow the player.</summary>
+	/// <summary>?type=0 the users the player follows, ?type=1 the users who follow the player; a page of them.</summary>
 	JObject FriendList(Request r)
 	{
 		bool followers = r.Int("type") == 1;
-		JArray list = new JArray(Users().Where(u => followers ? (bool)u["isFollower"] : Following((int)u["userId"])).Select(FriendData));
+		int pageMax;
+		JArray list = Page(People().Where(u => followers ? (bool)u["isFollower"] : Following((int)u["userId"])).Select(FriendData), r, out pageMax);
 		if (list.Count == 0)
 		{
 			return Error(1, -1);
 		}
-		return Ok(followers ? "Follower" : "Following", list, "maxPage", 1, "FriendTopData", FriendTop());
+		return Ok(followers ? "Follower" : "Following", list, "maxPage", pageMax, "FriendTopData", FriendTop());
 	}
 
 	JObject FriendDetail(Request r)
 	{
 		int userId = r.Int("friendId");
-		JToken user = FindBy(friends["users"], "userId", userId);
+		JToken user = Person(userId);
 		JObject userData;
 		JObject status;
 		if (user == null)
@@ -1056,13 +1143,14 @@ class Routes
 			"greetingFlag", user != null && (bool)user["greetingFlag"]);
 	}
 
-	/// <summary>Users to follow: those not followed yet, with the posted name in theirs when one is given.</summary>
-	JObject Candidates(string name)
+	/// <summary>Users to follow: those not followed yet, with the posted name in theirs when one is given; a page of them.</summary>
+	JObject Candidates(Request r, string name)
 	{
-		JArray list = new JArray(Users().Where(u => !Following((int)u["userId"])
-			&& (name == null || ((string)u["name"]).IndexOf(Uri.UnescapeDataString(name), StringComparison.OrdinalIgnoreCase) >= 0))
-			.Select(FriendData));
-		return Ok("FriendSelectData", list, "pageMax", 1);
+		int pageMax;
+		JArray list = Page(People().Where(u => !Following((int)u["userId"])
+			&& (name == null || ((string)u["name"]).IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0))
+			.Select(FriendData), r, out pageMax);
+		return Ok("FriendSelectData", list, "pageMax", pageMax);
 	}
 
 	JObject Follow(Request r)
@@ -1070,7 +1158,7 @@ class Routes
 		JArray options = new JArray();
 		foreach (int id in r.Ids("friendId"))
 		{
-			JToken user = FindBy(friends["users"], "userId", id);
+			JToken user = Person(id);
 			if (user == null)
 			{
 				return Error(-1, -5);
@@ -1099,7 +1187,7 @@ class Routes
 		int cheered = 0;
 		foreach (int id in r.Ids("friendIdList"))
 		{
-			JToken user = FindBy(friends["users"], "userId", id);
+			JToken user = Person(id);
 			if (user != null)
 			{
 				user["greetingFlag"] = true;
@@ -1109,27 +1197,74 @@ class Routes
 		return Ok("pointTotal", cheered * (int)friends["cheerPoint"]);
 	}
 
+	/// <summary>Who the player may write to: the users the player follows, a page of them.</summary>
 	JObject MessageTargets(Request r)
 	{
-		return Ok("UserMessageTargetList", new JArray(Users().Where(u => Following((int)u["userId"])).Select(FriendData)), "pageMax", 1);
+		int pageMax;
+		return Ok("UserMessageTargetList", Page(People().Where(u => Following((int)u["userId"])).Select(FriendData), r, out pageMax), "pageMax", pageMax);
 	}
 
+	/// <summary>The messages between the player and a friend, newest first, a page of them; the friend's are read from now
+	/// on, and leave the player's unread count.</summary>
 	JObject Messages(Request r)
 	{
 		int userId = r.Int("friendId");
-		JToken user = FindBy(friends["users"], "userId", userId);
-		JArray list = new JArray();
-		foreach (JObject message in friends["messages"].Where(m => (int)m["fromUserId"] == userId))
+		JToken user = Person(userId);
+		JObject friend = FriendData(user);
+		JObject self = StatusReply();
+		JObject leader = Master((int)Owned((int)player["decks"][(int)player["mainDeckNo"] - 1][0])["cardId"]);
+		List<JObject> list = new List<JObject>();
+		foreach (JObject message in friends["messages"].Where(m => (int)m["fromUserId"] == userId || (int?)m["toUserId"] == userId))
 		{
-			JObject friend = FriendData(user);
+			bool mine = message["toUserId"] != null;
 			JObject sent = (JObject)message.DeepClone();
-			sent["fromName"] = user["name"];
-			sent["fromLevel"] = user["level"];
-			sent["leaderCardImg"] = friend["leaderCardImg"];
-			sent["leaderCardAttr"] = friend["leaderCardAttr"];
-			sent["leaderCardRarity"] = friend["leaderCardRarity"];
+			sent["fromName"] = mine ? self["name"] : user["name"];
+			sent["fromLevel"] = mine ? self["level"] : user["level"];
+			sent["leaderCardImg"] = mine ? leader["smallImg"] : friend["leaderCardImg"];
+			sent["leaderCardAttr"] = mine ? leader["attr"] : friend["leaderCardAttr"];
+			sent["leaderCardRarity"] = mine ? leader["rarity"] : friend["leaderCardRarity"];
 			list.Add(sent);
 		}
-		return Ok("UserMessage", list, "pageMax", 1);
+		List<JToken> read = Unread(userId).ToList();
+		read.ForEach(m => m["read"] = true);
+		Status()["messageTotalNum"] = Math.Max(0, (int)Status()["messageTotalNum"] - read.Count);
+		int pageMax;
+		JArray page = Page(list.OrderByDescending(m => (string)m["fromTime"]), r, out pageMax);
+		return Ok("UserMessage", page, "pageMax", pageMax);
+	}
+
+	/// <summary>Keeps the posted message, to each posted friend.</summary>
+	JObject SendMessage(Request r)
+	{
+		string text = Uri.UnescapeDataString(r.Get("message") ?? string.Empty);
+		foreach (int id in r.Ids("friendId"))
+		{
+			((JArray)friends["messages"]).Add(new JObject {
+				{ "fromUserId", UserId() }, { "toUserId", id }, { "fromMessage", text }, { "fromTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } });
+		}
+		return Ok();
+	}
+
+	// ---- Facebook ----
+
+	/// <summary>Links the posted Facebook account to the player.</summary>
+	JObject FacebookConnect(Request r)
+	{
+		facebookAccount = r.Get("facebookAccount");
+		return Ok("facebookAccount", facebookAccount);
+	}
+
+	/// <summary>The Facebook accounts the player has invited, "a,b".</summary>
+	JObject FacebookInviteCheck(Request r)
+	{
+		return Ok("facebookAccounts", string.Join(",", invited));
+	}
+
+	/// <summary>Keeps the posted accounts as invited, and tells them back.</summary>
+	JObject FacebookInvite(Request r)
+	{
+		string accounts = r.Get("facebookAccounts") ?? string.Empty;
+		invited.AddRange(accounts.Split(',').Where(a => a.Length > 0 && !invited.Contains(a)));
+		return Ok("facebookAccounts", accounts);
 	}
 }

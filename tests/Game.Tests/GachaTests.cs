@@ -29,7 +29,7 @@ public class GachaTests : HostTest
 	public void TenCardsAreDrawnForTheFriendPointsAndNoMoreWhenTheyRunOut()
 	{
 		string output = PlayFromTheWorldMap("tap Gacha", "wait 4", "tap FriendDraw10", "wait 1", "tap Yes", "wait 3", "screen",
-			"wait 2", "tap Screen", "wait 3", "screen", "tap Icon", "wait 3", "screen", "tap Close", "wait 2",
+			"wait 2", "tap Screen", "wait 3", "screen", "tap Icon#10", "wait 3", "screen", "tap Close", "wait 2",
 			"tap OneMoreFriend", "wait 1", "tap Yes", "wait 2", "screen", "quit");
 
 		string[] screens = Screens(output);
@@ -57,48 +57,46 @@ public class GachaTests : HostTest
 	}
 }
 
-// A full card box (5 cards of 5): a friend draw is refused; a crystal card goes to the present box.
+// A full card box (room for 5 cards): the friend draws are refused, with the card screen offered; a crystal draw's
+// card goes to the present box.
 public class GachaFullCardBoxTests : HostTest
 {
-	public GachaFullCardBoxTests() : base("player.json", ServerDataFile("player.json", "\"maxCard\": 100", "\"maxCard\": 5")) { }
+	public GachaFullCardBoxTests() : base("fullcardbox") { }
 
 	[Fact]
-	public void WithNoRoomAFriendDrawIsRefusedAndACrystalCardGoesToThePresentBox()
+	public void WithNoRoomTheFriendDrawsLeadToTheCardScreenAndACrystalCardGoesToThePresentBox()
 	{
-		string output = PlayFromTheWorldMap("tap Gacha", "wait 4",
-			"tap FriendDraw", "wait 1", "screen", "tap No", "wait 1", "tap FriendDraw10", "wait 1", "screen", "tap No", "wait 1",
-			"tap CrystalDraw", "wait 1", "tap Yes", "wait 8", "tap Screen", "wait 3",
-			"tap Menu", "wait 1", "tap Present", "wait 4", "screen", "quit");
+		string output = PlayFromTheWorldMap("tap Gacha", "wait 4", "tap FriendDraw10", "wait 1", "screen", "tap No", "wait 1",
+			"tap CrystalDraw", "wait 1", "tap Yes", "wait 8", "tap Screen", "wait 3", "screen", "tap OK", "wait 1",
+			"tap Menu", "wait 1", "tap Present", "wait 4", "screen",
+			"tap Gacha", "wait 4", "tap FriendDraw", "wait 1", "screen", "tap Yes", "wait 4", "screen", "quit");
 
 		string[] screens = Screens(output);
-		Assert.Contains("Text \"GACHA_ERROR_CARD_NUM\"", screens[0]);
-		Assert.Contains("Text \"GACHA_ERROR_CARD_NUM_10\"", screens[1]);
+		Assert.Contains("Text \"GACHA_ERROR_CARD_NUM_10\"", screens[0]);
+		Assert.Contains("Text \"GACHA_WARNING_CARD_NUM\"", screens[1]);
 		Assert.Contains("Title \"Flame Lord\"", screens[2]);
+		Assert.Contains("Text \"GACHA_ERROR_CARD_NUM\"", screens[3]);
+		Assert.Contains("EditCardManager(Clone)", screens[4]);
 	}
 }
 
-// A crystal gacha whose draw must be taken or drawn again (CRYSTAL_RETRY), and a friend gacha past its end.
+// A crystal gacha whose draw must be taken or drawn again (CRYSTAL_RETRY).
 public class GachaRetryTests : HostTest
 {
-	public GachaRetryTests() : base("gacha.json", ServerDataFile("gacha.json", "{ \"id\": 2,", "{ \"id\": 5,",
-		"\"num\": 1, \"isDiscount\": false, \"buttonImg\": \"gacha_friend\"",
-		"\"num\": 1, \"endDate\": \"2015-12-31\", \"isDiscount\": false, \"buttonImg\": \"gacha_friend\"")) { }
+	public GachaRetryTests() : base("retrygacha") { }
 
 	[Fact]
 	public void ARetryDrawIsDrawnAgainAndAtTheNextStartShownAgainUntilItIsTaken()
 	{
 		string output = PlayFromTheWorldMap("tap Gacha", "wait 4",
-			"tap FriendDraw", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 4", "screen",
 			"tap CrystalDraw", "wait 1", "tap Yes", "wait 8", "tap Screen", "wait 3", "screen",
 			"tap Redraw", "wait 1", "tap Yes", "wait 8", "tap Screen", "wait 3", "screen", "quit");
 		string[] screens = Screens(output);
-		Assert.Contains("Text \"GACHA_ERROR_EVENT_DATE\"", screens[0]);
-		Assert.Contains("GachaMenu(Clone)", screens[1]);
-		Assert.Contains("Name \"Flame Lord\"", screens[2]);
-		Assert.Contains("GetCard [tap]", screens[2]);
-		Assert.DoesNotContain("OneMoreCrystal", screens[2]);
-		Assert.Contains("Name \"Flame Knight\"", screens[3]);
-		Assert.Contains("Crystal \"5\"", screens[3]);
+		Assert.Contains("Name \"Flame Lord\"", screens[0]);
+		Assert.Contains("GetCard [tap]", screens[0]);
+		Assert.DoesNotContain("OneMoreCrystal", screens[0]);
+		Assert.Contains("Name \"Flame Knight\"", screens[1]);
+		Assert.Contains("Crystal \"5\"", screens[1]);
 
 		output = PlayFromTheWorldMap("screen", "tap OK", "wait 3", "screen", "tap GetCard", "wait 1", "tap Yes", "wait 3", "screen", "quit");
 		screens = Screens(output);
@@ -109,10 +107,29 @@ public class GachaRetryTests : HostTest
 	}
 }
 
-// Before the tournament is cleared the gacha is locked: a push that opens it is turned back to the world map.
+// A gacha no longer held (-3): the draw is refused and the list loaded again.
+public class GachaClosedTests : HostTest
+{
+	public GachaClosedTests() : base("gachaclosed") { }
+
+	[Fact]
+	public void ADrawOfAGachaNoLongerHeldReloadsTheList()
+	{
+		string output = PlayFromTheWorldMap("tap Gacha", "wait 4", "tap FriendDraw", "wait 1", "tap Yes", "wait 2", "screen",
+			"tap OK", "wait 4", "screen", "quit");
+
+		string[] screens = Screens(output);
+		Assert.Contains("Text \"GACHA_ERROR_EVENT_DATE\"", screens[0]);
+		Assert.Contains("FriendDraw [tap]", screens[1]);
+		Assert.DoesNotContain("Dialog", screens[1]);
+	}
+}
+
+// In the friends tutorial (before the tournament is cleared) the gacha is locked: a push that opens it is turned back
+// to the world map.
 public class GachaLockedTests : HostTest
 {
-	public GachaLockedTests() : base("player.json", ServerDataFile("player.json", "\"tutorialStep\": 33", "\"tutorialStep\": 27")) { }
+	public GachaLockedTests() : base("lockedtabs") { }
 
 	[Fact]
 	public void ThePushToTheLockedGachaEndsOnTheWorldMap()

@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -9,7 +8,7 @@ public class PresentBoxTests : HostTest
 	public void OnePresentAndThenAllAreTakenAndLeaveTheBox()
 	{
 		string output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Present", "wait 4", "screen",
-			"tap Accept", "wait 2", "screen", "tap AcceptAll", "wait 2", "screen", "tap OK", "wait 2", "screen", "quit");
+			"tap Accept#2", "wait 2", "screen", "tap AcceptAll", "wait 2", "screen", "tap OK", "wait 2", "screen", "quit");
 
 		string[] screens = Screens(output);
 		Assert.Contains("Title \"SYS_CRYSTAL_UNION 5\"", screens[0]);
@@ -26,16 +25,14 @@ public class PresentBoxTests : HostTest
 // the card and the crystals stay in the box, each result with its message.
 public class PresentBoxFullTests : HostTest
 {
-	public PresentBoxFullTests() : base("player.json", ServerDataFile("player.json", "\"maxCard\": 100", "\"maxCard\": 5",
-		"\"crystalMax\": 9999", "\"crystalMax\": 12", "\"presents\": [", "\"presents\": [" + string.Concat(Enumerable.Range(101, 11).Select(id =>
-			"{ \"id\": " + id + ", \"text\": \"Coins\", \"type\": 1, \"typeValue\": \"100\" }, ")))) { }
+	public PresentBoxFullTests() : base("presentpages") { }
 
 	[Fact]
 	public void PresentsWithNoRoomStayWithTheirMessages()
 	{
 		string output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Present", "wait 4", "screen",
 			"tap Next", "wait 2", "screen",
-			"tap Accept", "wait 2", "screen", "tap No", "wait 1",
+			"tap Accept#3", "wait 2", "screen", "tap No", "wait 1",
 			"tap AcceptAll", "wait 2", "screen", "tap OK", "wait 2",
 			"tap AcceptAll", "wait 2", "screen", "tap OK", "wait 2",
 			"tap First", "wait 2", "tap AcceptAll", "wait 2", "screen", "tap OK", "wait 2", "screen", "quit");

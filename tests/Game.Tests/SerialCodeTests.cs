@@ -7,9 +7,9 @@ public class SerialCodeTests : HostTest
 	public void ARightCodePutsItsPresentInTheBoxOnceAndAWrongOneIsRefused()
 	{
 		string output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Serial", "wait 3", "screen",
-			"tap Code", "type quiz2016", "tap Send", "wait 2", "screen", "tap OK", "wait 1",
-			"tap Code", "type QUIZ2015", "tap Send", "wait 2", "screen", "tap OK", "wait 2", "screen",
-			"tap Code", "type QUIZ2015", "tap Send", "wait 2", "screen", "quit");
+			"tap Code#2", "type quiz2016", "tap Send#2", "wait 2", "screen", "tap OK", "wait 1",
+			"tap Code#2", "type QUIZ2015", "tap Send#2", "wait 2", "screen", "tap OK", "wait 2", "screen",
+			"tap Code#2", "type QUIZ2015", "tap Send#2", "wait 2", "screen", "quit");
 
 		string[] screens = Screens(output);
 		Assert.Contains("Title \"Spring code\"", screens[0]);
@@ -21,32 +21,31 @@ public class SerialCodeTests : HostTest
 	}
 }
 
-// A campaign past its end refuses its code.
+// The server refuses a code as of a campaign past its end (-4).
 public class SerialCodeEndedTests : HostTest
 {
-	public SerialCodeEndedTests() : base("bonus.json", ServerDataFile("bonus.json", "\"endDate\": \"2030-12-31\"", "\"endDate\": \"2015-12-31\"")) { }
+	public SerialCodeEndedTests() : base("serialover") { }
 
 	[Fact]
 	public void AnEndedCampaignRefusesItsCode()
 	{
 		string output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Serial", "wait 3",
-			"tap Code", "type QUIZ2015", "tap Send", "wait 2", "screen", "quit");
+			"tap Code#2", "type QUIZ2015", "tap Send#2", "wait 2", "screen", "quit");
 
 		Assert.Contains("Text \"SERIAL_CODE_ERROR_OVER\"", LastScreen(output));
 	}
 }
 
-// A campaign before its start refuses its code.
+// The server refuses a code as of a campaign not started (-5).
 public class SerialCodeNotStartedTests : HostTest
 {
-	public SerialCodeNotStartedTests() : base("bonus.json", ServerDataFile("bonus.json", "\"endDate\": \"2030-12-31\"",
-		"\"startDate\": \"2030-12-01\", \"endDate\": \"2030-12-31\"")) { }
+	public SerialCodeNotStartedTests() : base("serialunder") { }
 
 	[Fact]
 	public void ACampaignNotStartedRefusesItsCode()
 	{
 		string output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Serial", "wait 3",
-			"tap Code", "type QUIZ2015", "tap Send", "wait 2", "screen", "quit");
+			"tap Code#2", "type QUIZ2015", "tap Send#2", "wait 2", "screen", "quit");
 
 		Assert.Contains("Text \"SERIAL_CODE_ERROR_UNDER\"", LastScreen(output));
 	}
