@@ -44,13 +44,15 @@ public class FriendTests : HostTest
 		Assert.DoesNotContain("Carol", screens[6]);
 	}
 
-	// Ten a page; a banned player is refused before the server is asked; the name typed finds its players.
+	// Ten a page; a banned player is refused before the server is asked; a page past the last is refused; the name
+	// typed finds its players.
 	[Fact]
 	public void SearchPagesRefusesTheBannedAndFindsByName()
 	{
 		string[] screens = Screens(PlayFromTheWorldMap(
 			"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByLevel", "wait 3", "screen",
 			"tap ArrowR", "wait 3", "screen", "tap Follow", "wait 1", "screen", "tap OK", "wait 1",
+			"tap Page", "wait 1", "drag Drum OK", "wait 2", "tap OK", "wait 1", "screen", "tap OK", "tap Close", "wait 1",
 			"tap ByName", "tap TextField/Name", "type bo", "tap TextField/Search", "wait 3", "screen"));
 
 		Assert.Contains("Number \"1/2\"", screens[0]);
@@ -60,8 +62,10 @@ public class FriendTests : HostTest
 		Assert.Contains("Number \"2/2\"", screens[1]);
 		Assert.Contains("Name \"Mallory\"", screens[1]);
 		Assert.Contains("Text \"FRIEND_BAN\"", screens[2]);
-		Assert.Contains("Name \"Bob\"", screens[3]);
-		Assert.DoesNotContain("Oscar", screens[3]);
+		// the page chooser rolled past the last page refuses it
+		Assert.Contains("Text \"PRESENT_PAGE_OVER\"", screens[3]);
+		Assert.Contains("Name \"Bob\"", screens[4]);
+		Assert.DoesNotContain("Oscar", screens[4]);
 	}
 
 	// A banned player's cheer is refused; one friend cheered from the row, the rest all at once; with none left the
