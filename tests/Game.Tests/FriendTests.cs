@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 // The Friend tab: the lists, the search and following kept by the server for the run, cheers, messages, the invite
@@ -16,12 +15,6 @@ public class FriendTests : HostTest
 	}
 
 	// Writes the phone's answer file.
-	void Phone(string json)
-	{
-		Directory.CreateDirectory(DataFolder);
-		File.WriteAllText(Path.Combine(DataFolder, "Phone.json"), json);
-	}
-
 	[Fact]
 	public void FollowingFromTheSearchIsKeptAndUndoneFromTheProfile()
 	{

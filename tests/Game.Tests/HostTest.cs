@@ -44,6 +44,13 @@ public abstract class HostTest : IDisposable
 	// The game's data folder (its saved settings, the phone's answer file Phone.json).
 	protected string DataFolder { get { return m_Data; } }
 
+	// Writes the phone's answer file (Phone.json) into the data folder.
+	protected void Phone(string json)
+	{
+		Directory.CreateDirectory(m_Data);
+		File.WriteAllText(Path.Combine(m_Data, "Phone.json"), json);
+	}
+
 	// What the server has told on its standard error so far.
 	protected string ServerLog { get { lock (m_ServerLog) return m_ServerLog.ToString(); } }
 

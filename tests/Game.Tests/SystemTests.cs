@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 // The system jobs from the start: the soft reset, the web pages and their messages, the version-up, and (with
@@ -35,13 +34,23 @@ public class SystemTests : HostTest
 	[Fact]
 	public void ANewerVersionOnThePhoneIsOfferedAndYesOpensTheMarket()
 	{
-		Directory.CreateDirectory(DataFolder);
-		File.WriteAllText(Path.Combine(DataFolder, "Phone.json"), "{\"isNewVersionAppExists\": true}");
+		Phone("{\"isNewVersionAppExists\": true}");
 
 		string output = PlayFromTheWorldMap("screen", "tap Yes", "wait 1", "quit");
 
 		Assert.Contains("Text \"SYS_NEW_VERSION\"", output);
 		Assert.Contains("OpenURL: market://details?id=", output);
+	}
+
+	[Fact]
+	public void APushMessageOpensItsScreenInsteadOfTheTitle()
+	{
+		Phone("{\"getMessageFromGCM\": \"Friend\"}");
+
+		string output = Play("player-token", "wait 5", "screen", "quit");
+
+		Assert.Contains("FriendMain(Clone)", output);
+		Assert.DoesNotContain("TitleMain", output);
 	}
 
 	public class FatalError : HostTest
