@@ -1,4 +1,3 @@
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -134,8 +133,7 @@ public class GachaLockedTests : HostTest
 	[Fact]
 	public void ThePushToTheLockedGachaEndsOnTheWorldMap()
 	{
-		Directory.CreateDirectory(DataFolder);
-		File.WriteAllText(Path.Combine(DataFolder, "Phone.json"), "{\"getMessageFromGCM\": \"Gacha\"}");
+		Phone("{\"getMessageFromGCM\": \"Gacha\"}");
 		string output = Play("player-token", "wait 4", "screen", "tap OK", "wait 4", "screen", "quit");
 
 		Assert.Contains("Text \"GACHA_OMIT\"", Screens(output)[0]);

@@ -31,7 +31,7 @@ public class PresentBoxFullTests : HostTest
 	public void PresentsWithNoRoomStayWithTheirMessages()
 	{
 		string output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Present", "wait 4", "screen",
-			"tap Next", "wait 2", "screen",
+			"tap Page", "wait 1", "screen", "tap Close", "wait 1", "tap Next", "wait 2", "screen",
 			"tap Accept#3", "wait 2", "screen", "tap No", "wait 1",
 			"tap AcceptAll", "wait 2", "screen", "tap OK", "wait 2",
 			"tap AcceptAll", "wait 2", "screen", "tap OK", "wait 2",
@@ -40,15 +40,16 @@ public class PresentBoxFullTests : HostTest
 		string[] screens = Screens(output);
 		Assert.Contains("Number \"1/2\"", screens[0]);
 		Assert.Equal(10, Regex.Matches(screens[0], "SYS_MONEY_UNION 100").Count);
-		Assert.Contains("Number \"2/2\"", screens[1]);
-		Assert.Contains("Title \"Thunder Cat\"", screens[1]);
-		Assert.Contains("Text \"PRESENT_ERROR_CARD\"", screens[2]);
-		Assert.Contains("Text \"PRESENT_ERROR_MULTI 1\"", screens[3]);
-		Assert.Contains("Text \"PRESENT_ERROR_ALL\"", screens[4]);
-		Assert.Contains("Text \"PRESENT_GET 10\"", screens[5]);
-		Assert.Contains("Number \"1/1\"", screens[6]);
-		Assert.Contains("Title \"SYS_CRYSTAL_UNION 5\"", screens[6]);
-		Assert.Contains("Title \"Thunder Cat\"", screens[6]);
-		Assert.Contains("Money \"6,100\"", screens[6]);
+		Assert.Contains("PageChangeDialog(Clone)", screens[1]);
+		Assert.Contains("Number \"2/2\"", screens[2]);
+		Assert.Contains("Title \"Thunder Cat\"", screens[2]);
+		Assert.Contains("Text \"PRESENT_ERROR_CARD\"", screens[3]);
+		Assert.Contains("Text \"PRESENT_ERROR_MULTI 1\"", screens[4]);
+		Assert.Contains("Text \"PRESENT_ERROR_ALL\"", screens[5]);
+		Assert.Contains("Text \"PRESENT_GET 10\"", screens[6]);
+		Assert.Contains("Number \"1/1\"", screens[7]);
+		Assert.Contains("Title \"SYS_CRYSTAL_UNION 5\"", screens[7]);
+		Assert.Contains("Title \"Thunder Cat\"", screens[7]);
+		Assert.Contains("Money \"6,100\"", screens[7]);
 	}
 }
