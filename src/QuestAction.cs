@@ -31,6 +31,15 @@ public class QuestAction : AbstractNetworkAction
 			return;
 		}
 
+		// The helpers offered for the stage's quests, as ListEventDungeonAction takes them.
+		ArrayList helperInfo = JsonManager.parseJson(JsonManager.HELPERINFODATA, decryptedJsonObject);
+		if (helperInfo != null && helperInfo.Count >= 2)
+		{
+			GameManager.GetInstance().DeleteHelpers();
+			GameManager.GetInstance().SetHelperVersion((string)helperInfo[0]);
+			GameManager.GetInstance().SetHelpers((HelperData[])helperInfo[1]);
+		}
+
 		ArrayList questDataList = JsonManager.parseJson(JsonManager.QUESTDATA, decryptedJsonObject);
 
 		NetworkRequestManager.GetInstance().recieveQuestDataList(resultu, questDataList);

@@ -2272,7 +2272,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 
 		GameManager.GetInstance().SetGotoOutGame( true );
 
-		// Tournament retires go to the guild screen. All other retires go home.
+		// Tournament retires go to the guild screen. All other retires go back to the area.
 		GameManager.GetInstance().ChangeScene(GameManager.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.GUILD_MAIN : GameManager.SceneState.AREA);
 		PlayersStatus.GetInstance().SetUserStatusData(_user, true);
 	}

@@ -92,7 +92,7 @@ class Routes
 			{ "/battlelog/additionalgoodgenrequiz", r => Ok("Quiz", quizzes["quizzes"]) },
 			{ "/battlelog/additionalquiz", r => Ok("Quiz", quizzes["quizzes"]) },
 			{ "/item/continue", r => Ok("UserStatus", StatusReply()) },
-			{ "/item/usecrystal", r => Ok("UserStatus", StatusReply()) },
+			{ "/item/usecrystal", UseCrystal },
 			// guild and tournament
 			{ "/guild/info", GuildInfo },
 			{ "/pvn/matching", PvnMatching },
@@ -645,6 +645,17 @@ class Routes
 			player["mainDeckNo"] = r.Int("deck");
 		}
 		int deckNo = (int)player["mainDeckNo"];
+		// A quest costs its stamina (-1 when short), and the deck's cost may not pass the player's (-2).
+		int required = (int?)quest["requiredAction"] ?? 0;
+		if ((int)Status()["action"] < required)
+		{
+			return Error(-1, -1);
+		}
+		if (player["decks"][deckNo - 1].Sum(id => (int)Master((int)Owned((int)id)["cardId"])["cost"]) > (int)Status()["costMax"])
+		{
+			return Error(-2, -2);
+		}
+		Status()["action"] = (int)Status()["action"] - required;
 		questOfStep[++lastStepId] = (JObject)quest;
 		JObject reply = Ok("stid", lastStepId, "QuestStep", steps, "UserDeck", Deck(deckNo), "Quiz", quizzes["quizzes"],
 			"UserStatus", StatusReply());
@@ -657,6 +668,21 @@ class Routes
 			reply["isHelperFollower"] = helper["isFollower"];
 		}
 		return reply;
+	}
+
+	/// <summary>A crystal spent (-1 when none is left); for a stamina refill (actionId 3), the stamina is full again.</summary>
+	JObject UseCrystal(Request r)
+	{
+		if ((int)Status()["crystal"] < 1)
+		{
+			return Error(-1, -1);
+		}
+		Status()["crystal"] = (int)Status()["crystal"] - 1;
+		if (r.Int("actionId") == 3)
+		{
+			Status()["action"] = Status()["actionMax"];
+		}
+		return Ok("UserStatus", StatusReply());
 	}
 
 	JObject BattleLog(Request r)
