@@ -869,9 +869,11 @@ public class QuestManager : EL_Singleton<QuestManager>
 		weatherEffect.transform.parent = GameManager.GetInstance().BattleCamera.gameObject.transform;
 	}
 
+	//風の創造
 	void CreateWind()
 	{
-
+		weatherEffect = (GameObject)Instantiate(Resources.Load("Prefabs/Weather/Wind"));
+		weatherEffect.transform.parent = GameManager.GetInstance().BattleCamera.gameObject.transform;
 	}
 
 	//花火

@@ -31,7 +31,7 @@ class Routes
 	};
 
 	readonly string key;
-	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop;
+	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop, levels;
 	readonly Dictionary<string, Func<Request, JObject>> table;
 	bool shortKeys;
 	int lastStepId;
@@ -51,6 +51,7 @@ class Routes
 		guild = Load(dataDir, "guild");
 		bonus = Load(dataDir, "bonus");
 		shop = Load(dataDir, "shop");
+		levels = Load(dataDir, "levels");
 		table = new Dictionary<string, Func<Request, JObject>> {
 			// registration and accounts
 			{ "/register/checkregister", CheckRegister },
@@ -366,7 +367,7 @@ class Routes
 		if (rt.Contains("5"))
 		{
 			int worldId = r.Int("w");
-			reply["Area"] = new JArray(world["areas"].Where(a => worldId == 0 || (int)a["worldId"] == worldId));
+			reply["Area"] = new JArray(world["areas"].Where(a => worldId == 0 || (int)a["worldId"] == worldId).Select(AreaOf));
 			reply["dungeon"] = world["dungeons"];
 			reply["banner"] = world["banners"];
 		}
@@ -375,6 +376,11 @@ class Routes
 			int areaId = r.Int("a");
 			reply["Stage"] = new JArray(world["stages"].Where(s => areaId == 0 || (int)s["areaId"] == areaId));
 			reply["CatMsgs"] = world["catMessages"];
+			// A stage just cleared is shown so once.
+			foreach (JObject shown in world["stages"].Where(s => (int)s["state"] == 3 && (areaId == 0 || (int)s["areaId"] == areaId)))
+			{
+				shown["state"] = 4;
+			}
 		}
 		if (rt.Contains("7"))
 		{
@@ -390,6 +396,17 @@ class Routes
 			reply["mainDeckNo"] = player["mainDeckNo"];
 		}
 		return reply;
+	}
+
+	/// <summary>An area with the card that clearing it gives, as AreaData reads it.</summary>
+	JObject AreaOf(JToken area)
+	{
+		JObject sent = (JObject)area.DeepClone();
+		if ((int)area["cardId"] > 0)
+		{
+			sent["rewardCard"] = MasterCard((int)area["cardId"]);
+		}
+		return sent;
 	}
 
 	JObject TutorialCards(Request r)
@@ -685,18 +702,109 @@ class Routes
 		return Ok("UserStatus", StatusReply());
 	}
 
+	/// <summary>
+	/// The log of a quest. A finished one earns the quest's reward and the treasures of the steps whose quiz was
+	/// answered right (TreasureResult, r 1), which the player keeps, and clears the quest.
+	/// </summary>
 	JObject BattleLog(Request r)
 	{
 		JObject quest;
 		questOfStep.TryGetValue(r.Int("stid"), out quest);
-		JToken reward = quest != null && r.Get("questfinished") == "true" ? quest["reward"] : null;
-		JObject questReward = new JObject { { "exp", 0 }, { "money", 0 } };
-		if (reward != null)
+		JObject result = new JObject { { "QuestReward", new JObject { { "exp", 0 }, { "money", 0 } } }, { "LvUp", new JArray() } };
+		if (quest != null && r.Get("questfinished") == "true")
 		{
-			questReward = (JObject)reward.DeepClone();
-			questReward["card"] = new JArray((reward["card"] ?? new JArray()).Select(id => MasterCard((int)id)));
+			// A treasure step's type: 2 and 5 a card (its value the card), 3 and 6 crystals, 4 and 7 money.
+			JObject treasure = new JObject { { "money", 0 }, { "crystal", 0 }, { "card", new JArray() } };
+			foreach (JToken found in (r.Data["TreasureResult"] as JArray ?? new JArray()).Where(t => (int)t["r"] == 1))
+			{
+				JToken step = quest["steps"][(int)found["stpnum"]];
+				int type = (int)step["type"];
+				if (type == 2 || type == 5)
+				{
+					((JArray)treasure["card"]).Add(step["value"]);
+				}
+				else
+				{
+					string kind = type == 3 || type == 6 ? "crystal" : "money";
+					treasure[kind] = (int)treasure[kind] + (int)step["value"];
+				}
+			}
+			result["QuestReward"] = Earn(quest["reward"]);
+			result["TreasureReward"] = Earn(treasure);
+			result["LvUp"] = LevelUps();
+			Clear(quest);
 		}
-		return Ok("BattleResult", new JObject { { "QuestReward", questReward }, { "UserStatus", StatusReply() }, { "LvUp", new JArray() } });
+		result["UserStatus"] = StatusReply();
+		return Ok("BattleResult", result);
+	}
+
+	/// <summary>The player keeps a reward's money, crystals, experience and cards; the reward as the client reads it.</summary>
+	JObject Earn(JToken reward)
+	{
+		JObject earned = (JObject)reward.DeepClone();
+		foreach (string kind in new[] { "money", "crystal", "exp" })
+		{
+			string field = kind == "exp" ? "experience" : kind;
+			Status()[field] = (int)Status()[field] + ((int?)reward[kind] ?? 0);
+		}
+		earned["card"] = new JArray((reward["card"] ?? new JArray()).Select(id => MasterCard((int)id)));
+		foreach (JToken id in reward["card"] ?? new JArray())
+		{
+			AddCard((int)id);
+		}
+		return earned;
+	}
+
+	/// <summary>The levels the player's experience has passed (levels.json): each raises the stamina and the deck cost.</summary>
+	JArray LevelUps()
+	{
+		JArray passed = new JArray();
+		JToken next;
+		while ((int)Status()["experience"] >= (int)Status()["nextExp"]
+			&& (next = FindBy(levels["levels"], "lv", (int)Status()["level"] + 1)) != null)
+		{
+			Status()["level"] = next["lv"];
+			Status()["nowLvExp"] = Status()["nextExp"];
+			Status()["nextExp"] = next["exp"];
+			Status()["actionMax"] = (int)Status()["actionMax"] + (int)next["addBaseAction"];
+			Status()["action"] = Status()["actionMax"];
+			Status()["costMax"] = (int)Status()["costMax"] + (int)next["addDeckCostMax"];
+			passed.Add(next);
+		}
+		return passed;
+	}
+
+	/// <summary>
+	/// A story quest won: it is cleared, its stage is just cleared (state 3, until the area has shown it) and the
+	/// stages after it open; clearing the boss stage clears the area and opens the areas after it.
+	/// </summary>
+	void Clear(JObject quest)
+	{
+		quest["state"] = 4;
+		JObject stage = quest["stageId"] == null ? null : (JObject)FindBy(world["stages"], "id", (int)quest["stageId"]);
+		if (stage == null || (int)stage["state"] >= 3)
+		{
+			return;
+		}
+		stage["state"] = 3;
+		foreach (JObject next in world["stages"].Where(s => (int)s["prevStageId"] == (int)stage["id"] && (int)s["state"] == 0))
+		{
+			next["state"] = 1;
+			next["questNew"] = true;
+			foreach (JObject opened in world["quests"].Where(q => (int)q["stageId"] == (int)next["id"] && (int)q["state"] == 0))
+			{
+				opened["state"] = 1;
+			}
+		}
+		if ((int)stage["boss"] == 1)
+		{
+			JToken area = FindBy(world["areas"], "id", (int)stage["areaId"]);
+			area["state"] = 3;
+			foreach (JObject next in world["areas"].Where(a => (int)a["prevArea"] == (int)area["id"] && (int)a["state"] == 0))
+			{
+				next["state"] = 1;
+			}
+		}
 	}
 
 	JObject PvnLog(Request r)
