@@ -648,6 +648,12 @@ class Routes
 	{
 		JToken quest = r.Get("qdi") != null ? FindBy(world["dungeonQuests"], "qdi", r.Int("qdi"))
 			: r.Get("qsi") != null ? FindBy(world["quests"], "qsi", r.Int("qsi")) : guild["quest"];
+		// A quest costs its stamina (-1 when short).
+		int required = (int?)quest["requiredAction"] ?? 0;
+		if ((int)Status()["action"] < required)
+		{
+			return Error(-1, -1);
+		}
 		JArray steps = new JArray();
 		foreach (JObject step in quest["steps"])
 		{
@@ -669,16 +675,6 @@ class Routes
 			player["mainDeckNo"] = r.Int("deck");
 		}
 		int deckNo = (int)player["mainDeckNo"];
-		// A quest costs its stamina (-1 when short), and the deck's cost may not pass the player's (-2).
-		int required = (int?)quest["requiredAction"] ?? 0;
-		if ((int)Status()["action"] < required)
-		{
-			return Error(-1, -1);
-		}
-		if (player["decks"][deckNo - 1].Sum(id => (int)Master((int)Owned((int)id)["cardId"])["cost"]) > (int)Status()["costMax"])
-		{
-			return Error(-2, -2);
-		}
 		Status()["action"] = (int)Status()["action"] - required;
 		questOfStep[++lastStepId] = (JObject)quest;
 		JObject reply = Ok("stid", lastStepId, "QuestStep", steps, "UserDeck", Deck(deckNo), "Quiz", quizzes["quizzes"],
