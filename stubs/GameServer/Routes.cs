@@ -684,6 +684,12 @@ class Routes
 	JObject QuestList(Request r)
 	{
 		int stageId = r.Int("Stage");
+		// The stage's quests are no longer new once listed.
+		JToken stage = FindBy(world["stages"], "id", stageId);
+		if (stage != null)
+		{
+			stage["questNew"] = false;
+		}
 		return Ok("Quest", new JArray(world["quests"].Where(q => (int)q["stageId"] == stageId)), "helpinfo", Helpers());
 	}
 
@@ -735,7 +741,9 @@ class Routes
 		JToken helper = FindBy(friends["users"], "userId", r.Int("huid"));
 		if (helper != null)
 		{
+			// The helper's card carries its owner, whom the result offers to follow.
 			reply["Helper"] = FriendLeader(helper);
+			reply["Helper"]["userId"] = helper["userId"];
 			reply["HelperStatus"] = UserStatusOf(helper);
 			reply["isHelperFollow"] = Following(r.Int("huid"));
 			reply["isHelperFollower"] = helper["isFollower"];
@@ -811,7 +819,7 @@ class Routes
 		return earned;
 	}
 
-	/// <summary>The levels the player's experience has passed (levels.json): each raises the stamina and the deck cost.</summary>
+	/// <summary>The levels the player's experience has passed (levels.json): each raises the stamina and fills it.</summary>
 	JArray LevelUps()
 	{
 		JArray passed = new JArray();
@@ -824,7 +832,6 @@ class Routes
 			Status()["nextExp"] = next["exp"];
 			Status()["actionMax"] = (int)Status()["actionMax"] + (int)next["addBaseAction"];
 			Status()["action"] = Status()["actionMax"];
-			Status()["costMax"] = (int)Status()["costMax"] + (int)next["addDeckCostMax"];
 			passed.Add(next);
 		}
 		return passed;
