@@ -470,11 +470,12 @@ public class EX2D_GUIController : EL_Singleton<EX2D_GUIController>
 
 	/// <summary>
 	/// Buttons linked to the back key form a stack; the newest registered one is the one the Escape
-	/// key invokes. Destroyed entries compare equal to null, so purging nulls drops them.
+	/// key invokes. Destroyed entries compare equal to null through the engine's ==, so purging them drops
+	/// them (List.Remove(null) would keep them: it compares references).
 	/// </summary>
 	public void PushBackButton(EX2D_Button back_button)
 	{
-		while(back_button_list.Remove(null));
+		back_button_list.RemoveAll(button => button == null);
 		back_button_list.Add(back_button);
 	}
 	
@@ -493,7 +494,7 @@ public class EX2D_GUIController : EL_Singleton<EX2D_GUIController>
 		
 		if (Input.GetKeyDown(KeyCode.Escape))   
 		{
-            while(back_button_list.Remove(null));
+            back_button_list.RemoveAll(button => button == null);
 			if(back_button_list.Count > 0)
 			{
 				Debug.Log("Pressed back button");

@@ -1,0 +1,77 @@
+using System.Linq;
+using Xunit;
+
+// The area screen and the story quest, from the world map: the stages, a stage's quests, helpers and decks, the
+// quest map with its treasure, the retire menu, and the stamina the server keeps.
+public class QuestTests : HostTest
+{
+	// The open stage's quest, the second helper, and the deck dialog that confirms the start.
+	internal static readonly string[] ToTheDeck = {
+		"tap harbor_on", "wait 4", "tap Stage#2", "wait 3", "tap Bridge Toll", "wait 2", "tap Bob", "wait 2" };
+
+	// The commands of the parts, one after another.
+	internal static string[] Commands(params string[][] parts)
+	{
+		return parts.SelectMany(part => part).ToArray();
+	}
+
+	// The area's stages and event dungeon button; a stage's quests, helpers and decks; back steps back, to the world map.
+	[Fact]
+	public void AreaShowsItsStagesAndAStageItsQuestsHelpersAndDecks()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap harbor_on", "wait 4", "screen",
+			"tap Stage#2", "wait 3", "tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "screen",
+			"back", "wait 1", "back", "wait 1", "back", "wait 2", "screen", "back", "wait 4", "screen", "quit"));
+
+		Assert.Contains("Number \"1\"\n            State <clear>", screens[0]);
+		Assert.Contains("Number \"2\"\n            State <new>", screens[0]);
+		Assert.Contains("EventDungeon [tap]", screens[0]);
+		Assert.Contains("CatsTalk \"Welcome back!\"", screens[0]);
+		Assert.Contains("Title \"Old Bridge\"", screens[1]);
+		Assert.Contains("Quest [tap] \"The Bridge\"", screens[1]);
+		Assert.Contains("Quest [tap] \"Bridge Toll\"", screens[1]);
+		Assert.Contains("Helper [tap] \"Alice\"", screens[1]);
+		Assert.Contains("ArrowR [tap]", screens[1]);
+		Assert.DoesNotContain("Title \"Old Bridge\"", screens[2]);
+		Assert.Contains("Area(Clone)", screens[2]);
+		Assert.Contains("WorldMenu(Clone)", screens[3]);
+	}
+
+	// A quest spends its stamina, which the server keeps after a retire; short of it, a crystal fills it again and the
+	// quest starts, where the sort quiz's treasure, answered in order, gives its money.
+	[Fact]
+	public void RetireKeepsTheStaminaSpentAndACrystalFillsItForTheQuestAndItsTreasure()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(Commands(ToTheDeck,
+			new[] { "tap Yes", "wait 2", "tap Menu", "wait 1", "tap Yes", "wait 1", "tap Yes", "wait 4", "screen" }, ToTheDeck,
+			new[] { "tap Yes", "wait 1", "screen", "tap Yes", "wait 1", "screen", "tap OK", "wait 7", "screen",
+			"tap 1", "tap 2", "tap 3", "tap 4", "wait 6", "screen", "quit" })));
+
+		Assert.Contains("Area(Clone)", screens[0]);
+		Assert.Contains("Stamina \"10/30\"", screens[0]);
+		Assert.Contains("Text \"STAGE_ERROR_MP 10\"", screens[1]);
+		Assert.Contains("Text \"STAGE_HEAL_MP\"", screens[2]);
+		Assert.Contains("Crystal \"9\"", screens[2]);
+		Assert.Contains("SortQuiz(Clone)", screens[3]);
+		Assert.Contains("Count \"x 150\"", screens[4]);
+	}
+}
+
+// A deck past its cost, which the server refuses (-2), is sent to the card screen.
+public class QuestDeckCostTests : HostTest
+{
+	public QuestDeckCostTests() : base("deckcost")
+	{
+	}
+
+	[Fact]
+	public void DeckPastItsCostIsSentToTheCardScreen()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
+			new[] { "tap Yes", "wait 1", "screen", "tap No", "wait 1", "tap Yes", "wait 1", "tap Yes", "wait 4", "screen", "quit" })));
+
+		Assert.Contains("Text \"STAGE_ERROR_DECK_COST\"", screens[0]);
+		Assert.Contains("EditCardManager(Clone)", screens[1]);
+		Assert.DoesNotContain("Area(Clone)", screens[1]);
+	}
+}
