@@ -38,6 +38,9 @@ class Routes
 	int lastStepId;
 	readonly Dictionary<int, JObject> questOfStep = new Dictionary<int, JObject>();
 	int gachaDraws;
+	readonly JObject players;
+	string facebookAccount;
+	readonly List<string> invited = new List<string>();
 
 	public Routes(string dataDir, string key)
 	{
@@ -53,6 +56,7 @@ class Routes
 		bonus = Load(dataDir, "bonus");
 		shop = Load(dataDir, "shop");
 		levels = Load(dataDir, "levels");
+		players = Load(dataDir, "players");
 		table = new Dictionary<string, Func<Request, JObject>> {
 			// registration and accounts
 			{ "/register/checkregister", CheckRegister },
@@ -113,7 +117,7 @@ class Routes
 			// gacha, shop, presents, serial codes, daily bonuses
 			{ "/gacha/list", GachaList },
 			{ "/gacha/exe", GachaExe },
-			{ "/gacha/gacharetrydone", r => Ok() },
+			{ "/gacha/gacharetrydone", GachaRetryDone },
 			{ "/item/checkpurchaselimit", r => Ok("PurchaseStatus", shop["purchaseStatus"]) },
 			{ "/item/purchaseitemlist", r => Ok("ItemShp", shop["items"]) },
 			{ "/present/list", PresentList },
@@ -128,20 +132,20 @@ class Routes
 			{ "/friend/friendtop", r => Ok("FriendTopData", FriendTop()) },
 			{ "/friend/friendlist", FriendList },
 			{ "/friend/frienddetails", FriendDetail },
-			{ "/friend/friendselectlist", r => Candidates(null) },
-			{ "/friend/friendselectlistfromname", r => Candidates(r.Get("name")) },
+			{ "/friend/friendselectlist", r => Candidates(r, null) },
+			{ "/friend/friendselectlistfromname", r => Candidates(r, r.Get("name")) },
 			{ "/friend/setfollow", Follow },
 			{ "/friend/deletefollow", Unfollow },
 			{ "/friend/greeting", Greeting },
 			{ "/Userboard/getusermessagelist", MessageTargets },
 			{ "/Userboard/getusermessagefromfriend", Messages },
-			{ "/Userboard/sendmessage", r => Ok() },
+			{ "/Userboard/sendmessage", SendMessage },
 			// social networks
 			{ "/sns/twfbevent", r => Ok() },
-			{ "/facebook/connect", r => Ok("facebookAccount", r.Get("facebookAccount")) },
-			{ "/facebook/disconnect", r => Ok() },
-			{ "/facebook/invite-check", r => Ok("facebookAccounts", string.Empty) },
-			{ "/facebook/invite", r => Ok("facebookAccounts", r.Get("facebookAccounts") ?? string.Empty) },
+			{ "/facebook/connect", FacebookConnect },
+			{ "/facebook/disconnect", r => { facebookAccount = null; return Ok(); } },
+			{ "/facebook/invite-check", FacebookInviteCheck },
+			{ "/facebook/invite", FacebookInvite },
 		};
 	}
 
@@ -237,7 +241,11 @@ class Routes
 		{
 			return Error(-1, -2);
 		}
-		JObject reply = Ok("userId", UserId());
+		JObject reply = Ok("userId", UserId(), "facebookInvite", friends["facebookInvite"]);
+		if (pendingDraw != null)
+		{
+			reply["GachaRetry"] = new JObject { { "retryFlg", 1 }, { "gachaId", pendingDraw["gachaId"] } };
+		}
 		if (player["quizAccount"] != null)
 		{
 			reply["QuizUser"] = QuizUser();
@@ -920,6 +928,13 @@ class Routes
 
 	// ---- gacha, presents, serial codes, daily bonuses ----
 
+	// The draw of a gacha that must be taken or drawn again (CRYSTAL_RETRY, CARD_10_RETRY, EVENT_RETRY,
+	// EVENT_10_RETRY) until /gacha/gacharetrydone: its gacha, its retryId and the cards given.
+	static readonly int[] RetryGachas = { 5, 6, 8, 10 };
+	JObject pendingDraw;
+	int retryIds;
+	const int PresentsPerPage = 10;
+
 	JObject GachaList(Request r)
 	{
 		JArray list = new JArray(gacha["gachas"].Select(g => {
@@ -931,28 +946,79 @@ class Routes
 			"GachaInfo", gacha["info"], "AdsCard", new JArray(gacha["adsCards"].Select(id => MasterCard((int)id))));
 	}
 
-	/// <summary>Gives the gacha's num cards, taken in turn from its list of cards.</summary>
+	/// <summary>Gives the gacha's num cards, taken in turn from its list of cards, for its cost in crystals or
+	/// friend points (-1 when the player has too few; -3 for a gacha that isn't held).
+	/// A card with no room in the card box goes to the present box (present 1). A retry gacha's draw stays
+	/// pending: asked again with retryId 0 it is given again, with its retryId it is drawn anew.</summary>
 	JObject GachaExe(Request r)
 	{
-		JToken chosen = FindBy(gacha["gachas"], "id", r.Int("gachaid"));
+		int gachaId = r.Int("gachaid");
+		JToken chosen = FindBy(gacha["gachas"], "id", gachaId);
 		if (chosen == null)
 		{
 			return new JObject { { R, -3 } };
 		}
+		bool retry = RetryGachas.Contains(gachaId);
+		if (retry && pendingDraw != null && (int)pendingDraw["gachaId"] == gachaId)
+		{
+			if (r.Int("retryId") != (int)pendingDraw["retryId"])
+			{
+				return Ok("GachaUserCard", new JArray(pendingDraw["cards"].Select(c => c.DeepClone())), "UserStatus", StatusReply(),
+					"retryId", pendingDraw["retryId"]);
+			}
+			RemoveCards(pendingDraw["owned"].Select(id => (int)id));
+		}
+		else
+		{
+			int crystal = (int)Status()["crystal"], friendPoint = (int)Status()["friendPoint"];
+			if (crystal < (int)chosen["costCrystal"] || friendPoint < (int)chosen["costFriendPoint"])
+			{
+				return new JObject { { R, -1 } };
+			}
+			Status()["crystal"] = crystal - (int)chosen["costCrystal"];
+			Status()["friendPoint"] = friendPoint - (int)chosen["costFriendPoint"];
+		}
 		JArray pool = (JArray)chosen["cards"];
-		JArray given = new JArray();
+		JArray given = new JArray(), owned = new JArray();
 		for (int i = 0; i < Math.Max(1, (int)chosen["num"]); i++)
 		{
-			JObject card = OwnedCard(Owned(AddCard((int)pool[gachaDraws++ % pool.Count])));
-			card["present"] = 0;
+			int cardId = (int)pool[gachaDraws++ % pool.Count];
+			JObject card;
+			if (OwnedCards().Count() < (int)Status()["maxCard"])
+			{
+				owned.Add(AddCard(cardId));
+				card = OwnedCard(Owned((int)owned.Last));
+				card["present"] = 0;
+			}
+			else
+			{
+				int presentId = player["presents"].Select(p => (int)p["id"]).DefaultIfEmpty(0).Max() + 1;
+				((JArray)player["presents"]).Add(new JObject { { "id", presentId }, { "text", (string)chosen["name"] }, { "type", 4 }, { "typeValue", "1" }, { "card", cardId } });
+				card = Keys(CardOf(NewCard(0, cardId)));
+				card["present"] = 1;
+			}
 			given.Add(card);
 		}
-		return Ok("GachaUserCard", given, "UserStatus", StatusReply(), "retryId", 0);
+		if (retry)
+		{
+			pendingDraw = new JObject { { "gachaId", gachaId }, { "retryId", ++retryIds }, { "cards", given }, { "owned", owned } };
+		}
+		return Ok("GachaUserCard", given, "UserStatus", StatusReply(), "retryId", retry ? retryIds : 0);
 	}
 
+	/// <summary>The pending draw is taken: its cards stay the player's.</summary>
+	JObject GachaRetryDone(Request r)
+	{
+		pendingDraw = null;
+		return Ok();
+	}
+
+	/// <summary>The box's page pg, ten presents a page, newest last as they came.</summary>
 	JObject PresentList(Request r)
 	{
-		JArray list = new JArray(player["presents"].Select(p => {
+		int count = player["presents"].Count();
+		int page = Math.Max(1, r.Int("pg"));
+		JArray list = new JArray(player["presents"].Skip((page - 1) * PresentsPerPage).Take(PresentsPerPage).Select(p => {
 			JObject sent = (JObject)p.DeepClone();
 			sent["userId"] = UserId();
 			if (p["card"] != null)
@@ -961,10 +1027,11 @@ class Routes
 			}
 			return sent;
 		}));
-		return Ok("Present", list, "pagemax", 1, "total", list.Count);
+		return Ok("Present", list, "pagemax", Math.Max(1, (count + PresentsPerPage - 1) / PresentsPerPage), "total", count);
 	}
 
-	/// <summary>Takes the presents: each one leaves the box and its card, money, crystals or points go to the player.</summary>
+	/// <summary>Takes the presents: each one leaves the box and its card, money, crystals or points go to the player.
+	/// A card finds no room in a full card box (status 2), crystals none past crystalMax (status 3): those stay.</summary>
 	JObject PresentAccept(Request r)
 	{
 		string[] counters = { null, "money", "crystal", "friendPoint" };
@@ -977,16 +1044,29 @@ class Routes
 				continue;
 			}
 			int type = (int)present["type"];
-			if (type == 4)
+			int value = int.Parse((string)present["typeValue"]);
+			int status = 1;
+			if (type == 4 && OwnedCards().Count() >= (int)Status()["maxCard"])
+			{
+				status = 2;
+			}
+			else if (type == 2 && (int)Status()["crystal"] + value > (int)player["crystalMax"])
+			{
+				status = 3;
+			}
+			else if (type == 4)
 			{
 				AddCard((int)present["card"]);
 			}
 			else if (type > 0 && type < counters.Length)
 			{
-				Status()[counters[type]] = (int)Status()[counters[type]] + int.Parse((string)present["typeValue"]);
+				Status()[counters[type]] = (int)Status()[counters[type]] + value;
 			}
-			present.Remove();
-			states.Add(new JObject { { "status", 1 }, { "presentid", id } });
+			if (status == 1)
+			{
+				present.Remove();
+			}
+			states.Add(new JObject { { "status", status }, { "presentid", id } });
 		}
 		return Ok("State", states);
 	}
@@ -1087,15 +1167,41 @@ class Routes
 		return friends["users"];
 	}
 
+	/// <summary>Everyone the friend screens show: the friends and helpers, then the players met only by search.</summary>
+	IEnumerable<JToken> People()
+	{
+		return Users().Concat(players["players"]);
+	}
+
+	JToken Person(int userId)
+	{
+		return People().FirstOrDefault(u => (int)u["userId"] == userId);
+	}
+
 	bool Following(int userId)
 	{
 		return player["following"].Any(id => (int)id == userId);
+	}
+
+	/// <summary>One page of a list, as pageNo and numPerPage ask (ten a page by default), and the number of pages.</summary>
+	static JArray Page(IEnumerable<JToken> list, Request r, out int pageMax)
+	{
+		int perPage = r.Int("numPerPage") > 0 ? r.Int("numPerPage") : 10;
+		List<JToken> all = list.ToList();
+		pageMax = Math.Max(1, (all.Count + perPage - 1) / perPage);
+		return new JArray(all.Skip((Math.Max(1, r.Int("pageNo")) - 1) * perPage).Take(perPage));
 	}
 
 	/// <summary>A friend's leader card, as UserDeckData reads it.</summary>
 	JObject FriendLeader(JToken user)
 	{
 		return Keys(CardOf((JObject)user["leader"]));
+	}
+
+	/// <summary>The messages that a friend wrote to the player and the player has not read.</summary>
+	IEnumerable<JToken> Unread(int fromUserId)
+	{
+		return friends["messages"].Where(m => m["toUserId"] == null && (int)m["fromUserId"] == fromUserId && m["read"] == null);
 	}
 
 	/// <summary>A user as FriendData reads it.</summary>
@@ -1107,7 +1213,7 @@ class Routes
 			{ "userId", userId }, { "level", user["level"] }, { "name", user["name"] }, { "appealComment", user["appealComment"] },
 			{ "greetingFlag", user["greetingFlag"] }, { "leaderCardImg", leader["smallImg"] }, { "leaderCardAttr", leader["attr"] },
 			{ "leaderCardRarity", leader["rarity"] }, { "isFollowing", Following(userId) }, { "isFollower", user["isFollower"] },
-			{ "noReadNum", friends["messages"].Count(m => (int)m["fromUserId"] == userId) }, { "status", user["status"] },
+			{ "noReadNum", Unread(userId).Count() }, { "status", user["status"] },
 		};
 	}
 
@@ -1129,22 +1235,23 @@ class Routes
 		};
 	}
 
-	/// <summary>?type=0 the users the player follows, ?type=1 the users who follow the player.</summary>
+	/// <summary>?type=0 the users the player follows, ?type=1 the users who follow the player; a page of them.</summary>
 	JObject FriendList(Request r)
 	{
 		bool followers = r.Int("type") == 1;
-		JArray list = new JArray(Users().Where(u => followers ? (bool)u["isFollower"] : Following((int)u["userId"])).Select(FriendData));
+		int pageMax;
+		JArray list = Page(People().Where(u => followers ? (bool)u["isFollower"] : Following((int)u["userId"])).Select(FriendData), r, out pageMax);
 		if (list.Count == 0)
 		{
 			return Error(1, -1);
 		}
-		return Ok(followers ? "Follower" : "Following", list, "maxPage", 1, "FriendTopData", FriendTop());
+		return Ok(followers ? "Follower" : "Following", list, "maxPage", pageMax, "FriendTopData", FriendTop());
 	}
 
 	JObject FriendDetail(Request r)
 	{
 		int userId = r.Int("friendId");
-		JToken user = FindBy(friends["users"], "userId", userId);
+		JToken user = Person(userId);
 		JObject userData;
 		JObject status;
 		if (user == null)
@@ -1173,13 +1280,14 @@ class Routes
 			"greetingFlag", user != null && (bool)user["greetingFlag"]);
 	}
 
-	/// <summary>Users to follow: those not followed yet, with the posted name in theirs when one is given.</summary>
-	JObject Candidates(string name)
+	/// <summary>Users to follow: those not followed yet, with the posted name in theirs when one is given; a page of them.</summary>
+	JObject Candidates(Request r, string name)
 	{
-		JArray list = new JArray(Users().Where(u => !Following((int)u["userId"])
-			&& (name == null || ((string)u["name"]).IndexOf(Uri.UnescapeDataString(name), StringComparison.OrdinalIgnoreCase) >= 0))
-			.Select(FriendData));
-		return Ok("FriendSelectData", list, "pageMax", 1);
+		int pageMax;
+		JArray list = Page(People().Where(u => !Following((int)u["userId"])
+			&& (name == null || ((string)u["name"]).IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0))
+			.Select(FriendData), r, out pageMax);
+		return Ok("FriendSelectData", list, "pageMax", pageMax);
 	}
 
 	JObject Follow(Request r)
@@ -1187,7 +1295,7 @@ class Routes
 		JArray options = new JArray();
 		foreach (int id in r.Ids("friendId"))
 		{
-			JToken user = FindBy(friends["users"], "userId", id);
+			JToken user = Person(id);
 			if (user == null)
 			{
 				return Error(-1, -5);
@@ -1216,7 +1324,7 @@ class Routes
 		int cheered = 0;
 		foreach (int id in r.Ids("friendIdList"))
 		{
-			JToken user = FindBy(friends["users"], "userId", id);
+			JToken user = Person(id);
 			if (user != null)
 			{
 				user["greetingFlag"] = true;
@@ -1226,27 +1334,74 @@ class Routes
 		return Ok("pointTotal", cheered * (int)friends["cheerPoint"]);
 	}
 
+	/// <summary>Who the player may write to: the users the player follows, a page of them.</summary>
 	JObject MessageTargets(Request r)
 	{
-		return Ok("UserMessageTargetList", new JArray(Users().Where(u => Following((int)u["userId"])).Select(FriendData)), "pageMax", 1);
+		int pageMax;
+		return Ok("UserMessageTargetList", Page(People().Where(u => Following((int)u["userId"])).Select(FriendData), r, out pageMax), "pageMax", pageMax);
 	}
 
+	/// <summary>The messages between the player and a friend, newest first, a page of them; the friend's are read from now
+	/// on, and leave the player's unread count.</summary>
 	JObject Messages(Request r)
 	{
 		int userId = r.Int("friendId");
-		JToken user = FindBy(friends["users"], "userId", userId);
-		JArray list = new JArray();
-		foreach (JObject message in friends["messages"].Where(m => (int)m["fromUserId"] == userId))
+		JToken user = Person(userId);
+		JObject friend = FriendData(user);
+		JObject self = StatusReply();
+		JObject leader = Master((int)Owned((int)player["decks"][(int)player["mainDeckNo"] - 1][0])["cardId"]);
+		List<JObject> list = new List<JObject>();
+		foreach (JObject message in friends["messages"].Where(m => (int)m["fromUserId"] == userId || (int?)m["toUserId"] == userId))
 		{
-			JObject friend = FriendData(user);
+			bool mine = message["toUserId"] != null;
 			JObject sent = (JObject)message.DeepClone();
-			sent["fromName"] = user["name"];
-			sent["fromLevel"] = user["level"];
-			sent["leaderCardImg"] = friend["leaderCardImg"];
-			sent["leaderCardAttr"] = friend["leaderCardAttr"];
-			sent["leaderCardRarity"] = friend["leaderCardRarity"];
+			sent["fromName"] = mine ? self["name"] : user["name"];
+			sent["fromLevel"] = mine ? self["level"] : user["level"];
+			sent["leaderCardImg"] = mine ? leader["smallImg"] : friend["leaderCardImg"];
+			sent["leaderCardAttr"] = mine ? leader["attr"] : friend["leaderCardAttr"];
+			sent["leaderCardRarity"] = mine ? leader["rarity"] : friend["leaderCardRarity"];
 			list.Add(sent);
 		}
-		return Ok("UserMessage", list, "pageMax", 1);
+		List<JToken> read = Unread(userId).ToList();
+		read.ForEach(m => m["read"] = true);
+		Status()["messageTotalNum"] = Math.Max(0, (int)Status()["messageTotalNum"] - read.Count);
+		int pageMax;
+		JArray page = Page(list.OrderByDescending(m => (string)m["fromTime"]), r, out pageMax);
+		return Ok("UserMessage", page, "pageMax", pageMax);
+	}
+
+	/// <summary>Keeps the posted message, to each posted friend.</summary>
+	JObject SendMessage(Request r)
+	{
+		string text = Uri.UnescapeDataString(r.Get("message") ?? string.Empty);
+		foreach (int id in r.Ids("friendId"))
+		{
+			((JArray)friends["messages"]).Add(new JObject {
+				{ "fromUserId", UserId() }, { "toUserId", id }, { "fromMessage", text }, { "fromTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } });
+		}
+		return Ok();
+	}
+
+	// ---- Facebook ----
+
+	/// <summary>Links the posted Facebook account to the player.</summary>
+	JObject FacebookConnect(Request r)
+	{
+		facebookAccount = r.Get("facebookAccount");
+		return Ok("facebookAccount", facebookAccount);
+	}
+
+	/// <summary>The Facebook accounts the player has invited, "a,b".</summary>
+	JObject FacebookInviteCheck(Request r)
+	{
+		return Ok("facebookAccounts", string.Join(",", invited));
+	}
+
+	/// <summary>Keeps the posted accounts as invited, and tells them back.</summary>
+	JObject FacebookInvite(Request r)
+	{
+		string accounts = r.Get("facebookAccounts") ?? string.Empty;
+		invited.AddRange(accounts.Split(',').Where(a => a.Length > 0 && !invited.Contains(a)));
+		return Ok("facebookAccounts", accounts);
 	}
 }

@@ -44,6 +44,13 @@ public abstract class HostTest : IDisposable
 	// The game's data folder (its saved settings, the phone's answer file Phone.json).
 	protected string DataFolder { get { return m_Data; } }
 
+	// Writes the phone's answer file (Phone.json) into the data folder.
+	protected void Phone(string json)
+	{
+		Directory.CreateDirectory(m_Data);
+		File.WriteAllText(Path.Combine(m_Data, "Phone.json"), json);
+	}
+
 	// What the server has told on its standard error so far.
 	protected string ServerLog { get { lock (m_ServerLog) return m_ServerLog.ToString(); } }
 
@@ -92,6 +99,15 @@ public abstract class HostTest : IDisposable
 	{
 		int at = output.LastIndexOf("> screen", StringComparison.Ordinal);
 		return output.Substring(at);
+	}
+
+	// What each "screen" printed, in order.
+	protected static string[] Screens(string output)
+	{
+		string[] parts = output.Split(new[] { "> screen" }, StringSplitOptions.None);
+		string[] screens = new string[parts.Length - 1];
+		Array.Copy(parts, 1, screens, 0, screens.Length);
+		return screens;
 	}
 
 	// A registered player's commands from the title to the world map: the account offer, the login bonus and the
