@@ -75,3 +75,23 @@ public class QuestDeckCostTests : HostTest
 		Assert.DoesNotContain("Area(Clone)", screens[1]);
 	}
 }
+
+// The boss stage just cleared (areaclear): the area tells its lines, shows its reward card and goes to the world map.
+public class AreaClearTests : HostTest
+{
+	public AreaClearTests() : base("areaclear")
+	{
+	}
+
+	[Fact]
+	public void BossStageClearedShowsTheAreaClearAndItsCardThenTheWorldMap()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap harbor_on", "wait 5", "screen",
+			"tap GetCard", "wait 4", "screen", "tap Screen", "wait 5", "screen", "quit"));
+
+		Assert.Contains("Message \"ARCS_01_00\"", screens[0]);
+		Assert.Contains("Upper \"AREA_CLEAR_BONUS 1\"", screens[1]);
+		Assert.Contains("Lower \"CARD_GET Flame Lord\"", screens[1]);
+		Assert.Contains("WorldMenu(Clone)", screens[2]);
+	}
+}
