@@ -32,7 +32,7 @@ class Routes
 	};
 
 	readonly string key;
-	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop;
+	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop, levels;
 	readonly Dictionary<string, Func<Request, JObject>> table;
 	bool shortKeys;
 	int lastStepId;
@@ -55,6 +55,7 @@ class Routes
 		guild = Load(dataDir, "guild");
 		bonus = Load(dataDir, "bonus");
 		shop = Load(dataDir, "shop");
+		levels = Load(dataDir, "levels");
 		players = Load(dataDir, "players");
 		table = new Dictionary<string, Func<Request, JObject>> {
 			// registration and accounts
@@ -97,7 +98,7 @@ class Routes
 			{ "/battlelog/additionalgoodgenrequiz", r => Ok("Quiz", quizzes["quizzes"]) },
 			{ "/battlelog/additionalquiz", r => Ok("Quiz", quizzes["quizzes"]) },
 			{ "/item/continue", r => Ok("UserStatus", StatusReply()) },
-			{ "/item/usecrystal", r => Ok("UserStatus", StatusReply()) },
+			{ "/item/usecrystal", UseCrystal },
 			// guild and tournament
 			{ "/guild/info", GuildInfo },
 			{ "/pvn/matching", PvnMatching },
@@ -390,7 +391,7 @@ class Routes
 		if (rt.Contains("5"))
 		{
 			int worldId = r.Int("w");
-			reply["Area"] = new JArray(world["areas"].Where(a => worldId == 0 || (int)a["worldId"] == worldId));
+			reply["Area"] = new JArray(world["areas"].Where(a => worldId == 0 || (int)a["worldId"] == worldId).Select(AreaOf));
 			reply["dungeon"] = world["dungeons"];
 			reply["banner"] = world["banners"];
 		}
@@ -399,6 +400,11 @@ class Routes
 			int areaId = r.Int("a");
 			reply["Stage"] = new JArray(world["stages"].Where(s => areaId == 0 || (int)s["areaId"] == areaId));
 			reply["CatMsgs"] = world["catMessages"];
+			// A stage just cleared is shown so once.
+			foreach (JObject shown in world["stages"].Where(s => (int)s["state"] == 3 && (areaId == 0 || (int)s["areaId"] == areaId)))
+			{
+				shown["state"] = 4;
+			}
 		}
 		if (rt.Contains("7"))
 		{
@@ -414,6 +420,17 @@ class Routes
 			reply["mainDeckNo"] = player["mainDeckNo"];
 		}
 		return reply;
+	}
+
+	/// <summary>An area with the card that clearing it gives, as AreaData reads it.</summary>
+	JObject AreaOf(JToken area)
+	{
+		JObject sent = (JObject)area.DeepClone();
+		if ((int)area["cardId"] > 0)
+		{
+			sent["rewardCard"] = MasterCard((int)area["cardId"]);
+		}
+		return sent;
 	}
 
 	JObject TutorialCards(Request r)
@@ -675,6 +692,12 @@ class Routes
 	JObject QuestList(Request r)
 	{
 		int stageId = r.Int("Stage");
+		// The stage's quests are no longer new once listed.
+		JToken stage = FindBy(world["stages"], "id", stageId);
+		if (stage != null)
+		{
+			stage["questNew"] = false;
+		}
 		return Ok("Quest", new JArray(world["quests"].Where(q => (int)q["stageId"] == stageId)), "helpinfo", Helpers());
 	}
 
@@ -692,6 +715,12 @@ class Routes
 	{
 		JToken quest = r.Get("qdi") != null ? FindBy(world["dungeonQuests"], "qdi", r.Int("qdi"))
 			: r.Get("qsi") != null ? FindBy(world["quests"], "qsi", r.Int("qsi")) : guild["quest"];
+		// A quest costs its stamina (-1 when short).
+		int required = (int?)quest["requiredAction"] ?? 0;
+		if ((int)Status()["action"] < required)
+		{
+			return Error(-1, -1);
+		}
 		JArray steps = new JArray();
 		foreach (JObject step in quest["steps"])
 		{
@@ -713,13 +742,16 @@ class Routes
 			player["mainDeckNo"] = r.Int("deck");
 		}
 		int deckNo = (int)player["mainDeckNo"];
+		Status()["action"] = (int)Status()["action"] - required;
 		questOfStep[++lastStepId] = (JObject)quest;
 		JObject reply = Ok("stid", lastStepId, "QuestStep", steps, "UserDeck", Deck(deckNo), "Quiz", quizzes["quizzes"],
 			"UserStatus", StatusReply());
 		JToken helper = FindBy(friends["users"], "userId", r.Int("huid"));
 		if (helper != null)
 		{
+			// The helper's card carries its owner, whom the result offers to follow.
 			reply["Helper"] = FriendLeader(helper);
+			reply["Helper"]["userId"] = helper["userId"];
 			reply["HelperStatus"] = UserStatusOf(helper);
 			reply["isHelperFollow"] = Following(r.Int("huid"));
 			reply["isHelperFollower"] = helper["isFollower"];
@@ -727,18 +759,123 @@ class Routes
 		return reply;
 	}
 
+	/// <summary>A crystal spent (-1 when none is left); for a stamina refill (actionId 3), the stamina is full again.</summary>
+	JObject UseCrystal(Request r)
+	{
+		if ((int)Status()["crystal"] < 1)
+		{
+			return Error(-1, -1);
+		}
+		Status()["crystal"] = (int)Status()["crystal"] - 1;
+		if (r.Int("actionId") == 3)
+		{
+			Status()["action"] = Status()["actionMax"];
+		}
+		return Ok("UserStatus", StatusReply());
+	}
+
+	/// <summary>
+	/// The log of a quest. A finished one earns the quest's reward and the treasures of the steps whose quiz was
+	/// answered right (TreasureResult, r 1), which the player keeps, and clears the quest.
+	/// </summary>
 	JObject BattleLog(Request r)
 	{
 		JObject quest;
 		questOfStep.TryGetValue(r.Int("stid"), out quest);
-		JToken reward = quest != null && r.Get("questfinished") == "true" ? quest["reward"] : null;
-		JObject questReward = new JObject { { "exp", 0 }, { "money", 0 } };
-		if (reward != null)
+		JObject result = new JObject { { "QuestReward", new JObject { { "exp", 0 }, { "money", 0 } } }, { "LvUp", new JArray() } };
+		if (quest != null && r.Get("questfinished") == "true")
 		{
-			questReward = (JObject)reward.DeepClone();
-			questReward["card"] = new JArray((reward["card"] ?? new JArray()).Select(id => MasterCard((int)id)));
+			// A treasure step's type: 2 and 5 a card (its value the card), 3 and 6 crystals, 4 and 7 money.
+			JObject treasure = new JObject { { "money", 0 }, { "crystal", 0 }, { "card", new JArray() } };
+			foreach (JToken found in (r.Data["TreasureResult"] as JArray ?? new JArray()).Where(t => (int)t["r"] == 1))
+			{
+				JToken step = quest["steps"][(int)found["stpnum"]];
+				int type = (int)step["type"];
+				if (type == 2 || type == 5)
+				{
+					((JArray)treasure["card"]).Add(step["value"]);
+				}
+				else
+				{
+					string kind = type == 3 || type == 6 ? "crystal" : "money";
+					treasure[kind] = (int)treasure[kind] + (int)step["value"];
+				}
+			}
+			result["QuestReward"] = Earn(quest["reward"]);
+			result["TreasureReward"] = Earn(treasure);
+			result["LvUp"] = LevelUps();
+			Clear(quest);
 		}
-		return Ok("BattleResult", new JObject { { "QuestReward", questReward }, { "UserStatus", StatusReply() }, { "LvUp", new JArray() } });
+		result["UserStatus"] = StatusReply();
+		return Ok("BattleResult", result);
+	}
+
+	/// <summary>The player keeps a reward's money, crystals, experience and cards; the reward as the client reads it.</summary>
+	JObject Earn(JToken reward)
+	{
+		JObject earned = (JObject)reward.DeepClone();
+		foreach (string kind in new[] { "money", "crystal", "exp" })
+		{
+			string field = kind == "exp" ? "experience" : kind;
+			Status()[field] = (int)Status()[field] + ((int?)reward[kind] ?? 0);
+		}
+		earned["card"] = new JArray((reward["card"] ?? new JArray()).Select(id => MasterCard((int)id)));
+		foreach (JToken id in reward["card"] ?? new JArray())
+		{
+			AddCard((int)id);
+		}
+		return earned;
+	}
+
+	/// <summary>The levels the player's experience has passed (levels.json): each raises the stamina and fills it.</summary>
+	JArray LevelUps()
+	{
+		JArray passed = new JArray();
+		JToken next;
+		while ((int)Status()["experience"] >= (int)Status()["nextExp"]
+			&& (next = FindBy(levels["levels"], "lv", (int)Status()["level"] + 1)) != null)
+		{
+			Status()["level"] = next["lv"];
+			Status()["nowLvExp"] = Status()["nextExp"];
+			Status()["nextExp"] = next["exp"];
+			Status()["actionMax"] = (int)Status()["actionMax"] + (int)next["addBaseAction"];
+			Status()["action"] = Status()["actionMax"];
+			passed.Add(next);
+		}
+		return passed;
+	}
+
+	/// <summary>
+	/// A story quest won: it is cleared, its stage is just cleared (state 3, until the area has shown it) and the
+	/// stages after it open; clearing the boss stage clears the area and opens the areas after it.
+	/// </summary>
+	void Clear(JObject quest)
+	{
+		quest["state"] = 4;
+		JObject stage = quest["stageId"] == null ? null : (JObject)FindBy(world["stages"], "id", (int)quest["stageId"]);
+		if (stage == null || (int)stage["state"] >= 3)
+		{
+			return;
+		}
+		stage["state"] = 3;
+		foreach (JObject next in world["stages"].Where(s => (int)s["prevStageId"] == (int)stage["id"] && (int)s["state"] == 0))
+		{
+			next["state"] = 1;
+			next["questNew"] = true;
+			foreach (JObject opened in world["quests"].Where(q => (int)q["stageId"] == (int)next["id"] && (int)q["state"] == 0))
+			{
+				opened["state"] = 1;
+			}
+		}
+		if ((int)stage["boss"] == 1)
+		{
+			JToken area = FindBy(world["areas"], "id", (int)stage["areaId"]);
+			area["state"] = 3;
+			foreach (JObject next in world["areas"].Where(a => (int)a["prevArea"] == (int)area["id"] && (int)a["state"] == 0))
+			{
+				next["state"] = 1;
+			}
+		}
 	}
 
 	JObject PvnLog(Request r)
