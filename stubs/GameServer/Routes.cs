@@ -878,10 +878,27 @@ class Routes
 		}
 	}
 
+	/// <summary>
+	/// A tournament match's log (/battlelog/pvn, or /battlelog/pvnlose for a match lost): the place and league of the
+	/// data's result of a match finished, else of its lose, whose reward the player keeps with its battle points; a
+	/// match won while the tournament's event is on adds the event's points of its evResult to the event's.
+	/// </summary>
 	JObject PvnLog(Request r)
 	{
-		JObject pvn = new JObject { { "user", guild["result"] }, { "matchUsers", new JArray(guild["opponents"].Select(PvnOpponentResult)) } };
-		pvn["user"]["pvninfo"] = guild["pvn"];
+		bool won = r.Get("questfinished") == "true";
+		JObject user = (JObject)guild[won ? "result" : "lose"].DeepClone();
+		user["pvninfo"] = guild["pvn"];
+		user["reward"] = Earn(user["reward"]);
+		Status()["battlePoint"] = (int)Status()["battlePoint"] + (int)user["reward"]["battlePoint"];
+		JObject pvn = new JObject { { "user", user }, { "matchUsers", new JArray(guild["opponents"].Select(PvnOpponentResult)) } };
+		if (won && guild["evInfo"].Type != JTokenType.Null)
+		{
+			JObject ev = (JObject)guild["evResult"].DeepClone();
+			ev["upOrder"] = (int)guild["evInfo"]["order"] - (int)ev["order"];
+			ev["totalPt"] = guild["evInfo"]["pt"] = (int)guild["evInfo"]["pt"] + (int)ev["getPt"];
+			guild["evInfo"]["order"] = ev["order"];
+			pvn["evResult"] = ev;
+		}
 		return Ok("BattleResult", new JObject {
 			{ "QuestReward", new JObject { { "exp", 0 }, { "money", 0 } } }, { "UserStatus", StatusReply() }, { "Pvn", pvn },
 			{ "LvUp", new JArray() },
