@@ -562,6 +562,9 @@ public partial class Card
             case SkillData.Type.Haste:
                 _specialSkill = new SpecialSkill_Haste(this);
                 break;
+            case SkillData.Type.Quick:
+                _specialSkill = new SpecialSkill_Quick(this);
+                break;
             case SkillData.Type.PartyHPReduceAttack:
                 _specialSkill = new SpecialSkill_PartyHPReduceAttack(this);
                 break;

@@ -161,6 +161,13 @@ public partial class Card : Character
 
 	public void PlaySSQuick(int num)
 	{
+		// クイック状態：num ターンの間、通常攻撃回数が倍になる
+		SetupBuff(BuffType.Quick, 2, 0, param.attr, num);
+
+		GameObject effectObj = (GameObject)Instantiate(Resources.Load("Prefabs/Battle/Effect/eff_dmg_haste"));
+		effectObj.transform.parent = CardBody.transform;
+		effectObj.transform.localPosition = Vector3.zero;
+		effectObj.transform.localScale = Vector3.one;
 	}
 
 	public void AddDamage(int enemyAttr, int enemyAttack, bool fixedDamage, bool showDamageFont = true)

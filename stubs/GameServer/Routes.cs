@@ -91,8 +91,8 @@ class Routes
 			{ "/battlelog/pvn", PvnLog },
 			{ "/battlelog/additionalgoodgenrequiz", r => Ok("Quiz", quizzes["quizzes"]) },
 			{ "/battlelog/additionalquiz", r => Ok("Quiz", quizzes["quizzes"]) },
-			{ "/item/continue", r => Ok("UserStatus", StatusReply()) },
-			{ "/item/usecrystal", r => Ok("UserStatus", StatusReply()) },
+			{ "/item/continue", Continue },
+			{ "/item/usecrystal", UseCrystal },
 			// guild and tournament
 			{ "/guild/info", GuildInfo },
 			{ "/pvn/matching", PvnMatching },
@@ -678,6 +678,29 @@ class Routes
 			questReward["card"] = new JArray((reward["card"] ?? new JArray()).Select(id => MasterCard((int)id)));
 		}
 		return Ok("BattleResult", new JObject { { "QuestReward", questReward }, { "UserStatus", StatusReply() }, { "LvUp", new JArray() } });
+	}
+
+	/// <summary>A crystal spent on what the client asks (actionId 1: a continue, kept until /item/continue takes
+	/// it); -1 when the player has none left.</summary>
+	JObject UseCrystal(Request r)
+	{
+		if ((int)Status()["crystal"] < 1)
+		{
+			return Error(-1, 0);
+		}
+		Status()["crystal"] = (int)Status()["crystal"] - 1;
+		if (r.Int("actionId") == 1)
+		{
+			Status()["continueValue"] = 1;
+		}
+		return Ok("UserStatus", StatusReply());
+	}
+
+	/// <summary>A continue: the one the crystal paid for is taken.</summary>
+	JObject Continue(Request r)
+	{
+		Status()["continueValue"] = 0;
+		return Ok("UserStatus", StatusReply());
 	}
 
 	JObject PvnLog(Request r)
