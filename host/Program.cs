@@ -16,6 +16,8 @@
 //   type TEXT      types the text into the on-screen keyboard and confirms it
 //   back           the back key
 //   wait SECONDS   runs the game for that long
+//   seed NUMBER    starts the engine's random numbers from NUMBER, so what the game draws at random from then on
+//                  (the order of the quizzes, the places of the answers, the damage) is the same at each run
 //   screen         prints what the screen shows
 //   quit           ends the game (OnApplicationQuit)
 // The end of the input is a quit too; the commands of a file are echoed ("> tap Next"). What the engine logs
@@ -100,6 +102,11 @@ public class Host
 			if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) EngineLoop.Run(seconds);
 			else m_Out.WriteLine("wait SECONDS");
 			break;
+		case "seed":
+			int seed;
+			if (int.TryParse(rest, NumberStyles.Integer, CultureInfo.InvariantCulture, out seed)) UnityEngine.Random.seed = seed;
+			else m_Out.WriteLine("seed NUMBER");
+			break;
 		case "screen":
 			m_Out.Write(EngineHost.ScreenText());
 			m_Out.WriteLine("--");
@@ -108,7 +115,7 @@ public class Host
 			Quit();
 			return false;
 		default:
-			m_Out.WriteLine("commands: tap NAME, touch X Y [SECONDS], page MESSAGE, type TEXT, back, wait SECONDS, screen, quit");
+			m_Out.WriteLine("commands: tap NAME, touch X Y [SECONDS], page MESSAGE, type TEXT, back, wait SECONDS, seed NUMBER, screen, quit");
 			break;
 		}
 		m_Out.Flush();
