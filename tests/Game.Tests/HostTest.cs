@@ -18,12 +18,21 @@ public abstract class HostTest : IDisposable
 	readonly StringBuilder m_ServerLog = new StringBuilder();
 	readonly string m_ServerData;
 
-	protected HostTest() : this(null, null)
+	protected HostTest() : this(null, null, null)
 	{
 	}
 
 	// A server whose data folder is a copy of its own with that file written into it (errors.json, a data file).
-	protected HostTest(string serverFile, string text)
+	protected HostTest(string serverFile, string text) : this(serverFile, text, null)
+	{
+	}
+
+	// A server with the files of a folder of its data (stubs/GameServer/data/NAME) laid over its data.
+	protected HostTest(string serverData) : this(null, null, serverData)
+	{
+	}
+
+	HostTest(string serverFile, string text, string serverData)
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
@@ -40,6 +49,7 @@ public abstract class HostTest : IDisposable
 			File.WriteAllText(Path.Combine(m_ServerData, serverFile), text);
 			arguments += " \"" + m_ServerData + "\"";
 		}
+		if (serverData != null) arguments += " \"" + Path.Combine(bin, "data/" + serverData) + "\"";
 		bool mono = Type.GetType("Mono.Runtime") != null;
 		m_Server = Process.Start(new ProcessStartInfo(mono ? "mono" : server, mono ? "\"" + server + "\" " + arguments : arguments) {
 			UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
