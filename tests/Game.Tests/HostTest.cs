@@ -57,7 +57,7 @@ public abstract class HostTest : IDisposable
 	// One start of the host in its own domain: the typed commands, and what they printed.
 	public class Start : MarshalByRefObject
 	{
-		public string Play(string server, string data, string token, string[] commands)
+		public virtual string Play(string server, string data, string token, string[] commands)
 		{
 			StringWriter output = new StringWriter();
 			Console.SetOut(output);
@@ -75,10 +75,16 @@ public abstract class HostTest : IDisposable
 
 	protected string Play(string token, params string[] commands)
 	{
+		return Play<Start>(token, commands);
+	}
+
+	// A start played by a Start of the test's own (a player who reads the screen before each move).
+	protected string Play<T>(string token, params string[] commands) where T : Start
+	{
 		AppDomain domain = AppDomain.CreateDomain("start", null, AppDomain.CurrentDomain.BaseDirectory, null, false);
 		try
 		{
-			Start start = (Start)domain.CreateInstanceAndUnwrap(typeof(Start).Assembly.FullName, typeof(Start).FullName);
+			Start start = (Start)domain.CreateInstanceAndUnwrap(typeof(T).Assembly.FullName, typeof(T).FullName);
 			return start.Play(m_Url, m_Data, token, commands);
 		}
 		finally
