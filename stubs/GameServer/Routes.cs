@@ -97,7 +97,7 @@ class Routes
 			{ "/battlelog/pvn", PvnLog },
 			{ "/battlelog/additionalgoodgenrequiz", r => Ok("Quiz", quizzes["quizzes"]) },
 			{ "/battlelog/additionalquiz", r => Ok("Quiz", quizzes["quizzes"]) },
-			{ "/item/continue", r => Ok("UserStatus", StatusReply()) },
+			{ "/item/continue", Continue },
 			{ "/item/usecrystal", UseCrystal },
 			// guild and tournament
 			{ "/guild/info", GuildInfo },
@@ -759,7 +759,8 @@ class Routes
 		return reply;
 	}
 
-	/// <summary>A crystal spent (-1 when none is left); for a stamina refill (actionId 3), the stamina is full again.</summary>
+	/// <summary>A crystal spent (-1 when none is left): for a continue (actionId 1), kept until /item/continue takes it;
+	/// for a stamina refill (actionId 3), the stamina is full again.</summary>
 	JObject UseCrystal(Request r)
 	{
 		if ((int)Status()["crystal"] < 1)
@@ -767,6 +768,10 @@ class Routes
 			return Error(-1, -1);
 		}
 		Status()["crystal"] = (int)Status()["crystal"] - 1;
+		if (r.Int("actionId") == 1)
+		{
+			Status()["continueValue"] = 1;
+		}
 		if (r.Int("actionId") == 3)
 		{
 			Status()["action"] = Status()["actionMax"];
@@ -876,6 +881,13 @@ class Routes
 				next["state"] = 1;
 			}
 		}
+	}
+
+	/// <summary>A continue: the one the crystal paid for is taken.</summary>
+	JObject Continue(Request r)
+	{
+		Status()["continueValue"] = 0;
+		return Ok("UserStatus", StatusReply());
 	}
 
 	JObject PvnLog(Request r)
