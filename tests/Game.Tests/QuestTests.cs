@@ -95,3 +95,38 @@ public class AreaClearTests : HostTest
 		Assert.Contains("WorldMenu(Clone)", screens[2]);
 	}
 }
+
+// A whole quest: a sort quiz's treasure, a battle, the boss and its talk, won in the battle's auto play (seed 1);
+// the result, its level-up, clear present and the helper followed; the area shows the stage cleared, and what the
+// server keeps (level, money, stamina).
+public class WholeQuestTests : HostTest
+{
+	// From the world map to the boss's talk: the battles won by the auto play, the same at each run (seed 1).
+	internal static readonly string[] ToTheBossTalk = QuestTests.Commands(new[] { "tap DEBUG ON", "wait 1", "tap Auto Play", "wait 1" },
+		QuestTests.ToTheDeck, new[] { "seed 1", "tap Yes", "wait 7", "tap 1", "tap 2", "tap 3", "tap 4", "wait 60" });
+
+	// On to the result's clear present, the level-up's dialogs closed.
+	internal static readonly string[] ToTheClearPresent = QuestTests.Commands(ToTheBossTalk,
+		new[] { "tap Talk", "wait 90", "tap OK", "wait 2", "tap OK", "wait 20", "tap OK", "wait 2" });
+
+	[Fact]
+	public void QuestWithATreasureAndBattlesReachesItsResultTheHelperAndTheStageCleared()
+	{
+		string output = PlayFromTheWorldMap(QuestTests.Commands(ToTheBossTalk, new[] { "screen", "tap Talk", "wait 90", "screen",
+			"tap OK", "wait 2", "tap OK", "wait 20", "tap OK", "wait 2", "screen", "tap OK", "wait 2", "tap Yes", "wait 2", "screen",
+			"tap OK", "wait 6", "screen", "quit" }));
+		string[] screens = MenuTests.Screens(output);
+
+		Assert.Contains("Message \"The troll blocks the bridge!\"", screens[0]);
+		Assert.Contains("Money \"450\"", screens[1]);
+		Assert.Contains("Exp \"600\"", screens[1]);
+		Assert.Contains("Text \"RESULT_LVUP_STAMINA 2\"", screens[1]);
+		Assert.Contains("Text \"QUEST_CLEAR_PRESENT 1\"", screens[2]);
+		Assert.Contains("Text \"FRIEND_FOLLOW_SUCCESS Bob\"", screens[3]);
+		Assert.Contains("Upper \"STAGE_CLEAR_BONUS 2\"", screens[4]);
+		Assert.Contains("Number \"3\"\n            State <new>", screens[4]);
+		Assert.Contains("Level \"11\"", screens[4]);
+		Assert.Contains("Money \"5,450\"", screens[4]);
+	}
+}
+
