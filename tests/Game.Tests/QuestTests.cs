@@ -15,26 +15,28 @@ public class QuestTests : HostTest
 		return parts.SelectMany(part => part).ToArray();
 	}
 
-	// The area's stages and event dungeon button; a stage's quests, helpers and decks; back steps back, to the world map.
+	// The area's stages and its event dungeon button (the server's dungeons); a stage's quests, helpers and decks; back
+// steps back, to the world map.
 	[Fact]
 	public void AreaShowsItsStagesAndAStageItsQuestsHelpersAndDecks()
 	{
 		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap harbor_on", "wait 4", "screen",
-			"tap Stage#2", "wait 3", "tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "screen",
+			"tap EventDungeon", "wait 2", "screen", "tap Back", "wait 2", "tap Stage#2", "wait 3", "tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "screen",
 			"back", "wait 1", "back", "wait 1", "back", "wait 2", "screen", "back", "wait 4", "screen", "quit"));
 
 		Assert.Contains("Number \"1\"\n            State <clear>", screens[0]);
 		Assert.Contains("Number \"2\"\n            State <new>", screens[0]);
 		Assert.Contains("EventDungeon [tap]", screens[0]);
 		Assert.Contains("CatsTalk \"Welcome back!\"", screens[0]);
-		Assert.Contains("Title \"Old Bridge\"", screens[1]);
-		Assert.Contains("Quest [tap] \"The Bridge\"", screens[1]);
-		Assert.Contains("Quest [tap] \"Bridge Toll\"", screens[1]);
-		Assert.Contains("Helper [tap] \"Alice\"", screens[1]);
-		Assert.Contains("ArrowR [tap]", screens[1]);
-		Assert.DoesNotContain("Title \"Old Bridge\"", screens[2]);
-		Assert.Contains("Area(Clone)", screens[2]);
-		Assert.Contains("WorldMenu(Clone)", screens[3]);
+		Assert.Contains("\"Weekend Cave\"", screens[1]);
+		Assert.Contains("Title \"Old Bridge\"", screens[2]);
+		Assert.Contains("Quest [tap] \"The Bridge\"", screens[2]);
+		Assert.Contains("Quest [tap] \"Bridge Toll\"", screens[2]);
+		Assert.Contains("Helper [tap] \"Alice\"", screens[2]);
+		Assert.Contains("ArrowR [tap]", screens[2]);
+		Assert.DoesNotContain("Title \"Old Bridge\"", screens[3]);
+		Assert.Contains("Area(Clone)", screens[3]);
+		Assert.Contains("WorldMenu(Clone)", screens[4]);
 	}
 
 	// A quest spends its stamina, which the server keeps after a retire; short of it, a crystal fills it again and the
