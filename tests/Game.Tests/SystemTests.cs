@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Xunit;
 
 // The system jobs from the start: the soft reset, the web pages and their messages, the version-up, and (with
@@ -68,6 +69,24 @@ public class SystemTests : HostTest
 			Assert.Contains("SYS_ERROR_CODE -1", screens[1]);
 			Assert.Contains("Text \"FATAL_ERROR\"", screens[2]);
 			Assert.Contains("TitleMain(Clone)", screens[3]);
+		}
+	}
+
+	public class ImageError : HostTest
+	{
+		public ImageError() : base("imageerror")
+		{
+		}
+
+		[Fact]
+		public void AnImageThatCantBeHadIsReportedToTheServer()
+		{
+			string output = PlayFromTheWorldMap("tap harbor_on", "wait 5", "screen", "quit");
+
+			Assert.Contains("SYS_ERROR_CODE -1119", LastScreen(output));
+			const string post = "GameServer: client post {\"agent\":\"\",\"type\":0,\"body\":\"-1119,area_1.jpg\"}";
+			for (int i = 0; i < 50 && !ServerLog.Contains(post); i++) Thread.Sleep(100);
+			Assert.Contains(post, ServerLog);
 		}
 	}
 
