@@ -132,3 +132,27 @@ public class WholeQuestTests : HostTest
 	}
 }
 
+// A full card box (cardlimit: the player's 6 cards in 6 places, Old Bridge already cleared): the quest's reward card
+// passes the limit; back in the area, and at the next quest's start, the player is asked to make room, and Yes goes
+// to the card screen.
+public class QuestCardLimitTests : HostTest
+{
+	public QuestCardLimitTests() : base("cardlimit")
+	{
+	}
+
+	[Fact]
+	public void CardsPastTheLimitAreSentToTheCardScreenFromTheAreaAndTheQuestStart()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(QuestTests.Commands(WholeQuestTests.ToTheClearPresent,
+			new[] { "tap OK", "wait 2", "tap No", "wait 6", "screen", "tap No", "wait 2",
+			"tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "tap Yes", "wait 1", "screen",
+			"tap Yes", "wait 4", "screen", "quit" })));
+
+		Assert.Contains("Text \"STAGE_ERROR_CARD_NUM\"", screens[0]);
+		Assert.Contains("Area(Clone)", screens[0]);
+		Assert.Contains("Text \"STAGE_ERROR_CARD_NUM\"", screens[1]);
+		Assert.Contains("Stage(Clone)", screens[1]);
+		Assert.Contains("EditCardManager(Clone)", screens[2]);
+	}
+}
