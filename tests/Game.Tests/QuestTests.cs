@@ -78,6 +78,24 @@ public class QuestDeckCostTests : HostTest
 	}
 }
 
+// Short of stamina with no crystal left (nostamina): the server refuses the quest, then the crystal.
+public class QuestNoCrystalTests : HostTest
+{
+	public QuestNoCrystalTests() : base("nostamina")
+	{
+	}
+
+	[Fact]
+	public void NoStaminaAndNoCrystalAreRefused()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
+			new[] { "tap Yes", "wait 1", "screen", "tap Yes", "wait 1", "screen", "quit" })));
+
+		Assert.Contains("Text \"STAGE_ERROR_MP 0\"", screens[0]);
+		Assert.Contains("Text \"STAGE_NO_CRYSTAL\"", screens[1]);
+	}
+}
+
 // The boss stage just cleared (areaclear): the area tells its lines, shows its reward card and goes to the world map.
 public class AreaClearTests : HostTest
 {
