@@ -247,6 +247,7 @@ class Routes
 	JObject CreateUser(Request r)
 	{
 		Status()["name"] = r.Get("name");
+		Status()["tutorialStep"] = player["registeredTutorialStep"];
 		if (r.Get("birthday") != null)
 		{
 			Status()["birthday"] = new JObject { { "date", r.Get("birthday") + "-01 00:00:00" } };
