@@ -55,15 +55,14 @@ public class MenuTests : HostTest
 		Assert.Contains("TopMenu(Clone)", screens[1]);
 	}
 
-	// A new player's first world map: the login bonus, then the news, then the newer version's offer.
+	// A registered player's world map: the login bonus, then the news, then the newer version's offer.
 	[Fact]
 	public void WorldMapEventsComeInTurn()
 	{
 		Directory.CreateDirectory(DataFolder);
 		File.WriteAllText(Path.Combine(DataFolder, "Phone.json"), "{\"isNewVersionAppExists\": true}");
-		string output = Play(null, "wait 3", "tap Next", "wait 4", "tap OK", "tap OK", "wait 2", "tap Talk", "tap Name", "type Alice",
-			"tap Decide", "tap Check", "tap Decide", "wait 1", "tap BG", "tap Decide", "wait 1", "tap Yes", "wait 3", "screen",
-			"wait 3", "tap Screen", "wait 1", "tap OK", "wait 1", "screen", "tap Close", "wait 2", "screen", "tap Yes", "wait 1", "quit");
+		string output = Play("player-token", "wait 4", "tap Close", "wait 1", "tap Next", "wait 4", "screen",
+			"tap Screen", "wait 1", "tap OK", "wait 1", "screen", "tap Close", "wait 2", "screen", "tap Yes", "wait 1", "quit");
 		string[] screens = Screens(output);
 
 		Assert.Contains("LoginBonusCtrl(Clone)", screens[0]);

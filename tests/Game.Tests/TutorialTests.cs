@@ -1,0 +1,61 @@
+using Xunit;
+
+// A new player's tutorials: the world map's first talk opens the first area and points at it, with the other tabs
+// locked.
+public class TutorialTests : HostTest
+{
+	static readonly string[] ToTheWorldMap = {
+		"wait 3", "tap Next", "wait 4", "tap OK", "tap OK", "wait 2", "tap Talk", "tap Name", "type Alice", "tap Decide",
+		"tap Check", "tap Decide", "wait 1", "tap BG", "tap Decide", "wait 1", "tap Yes", "wait 3" };
+
+	[Fact]
+	public void NewPlayerIsLedFromTheWorldMapIntoTheFirstArea()
+	{
+		string[] screens = MenuTests.Screens(Play(null, Concat(ToTheWorldMap,
+			"screen", "tap Talk", "wait 2", "tap Card", "wait 3", "screen", "quit")));
+
+		Assert.Contains("Message \"area_open\"", screens[0]);
+		Assert.DoesNotContain("LoginBonusCtrl", screens[0]);
+		Assert.DoesNotContain("Talk(Clone)", screens[1]);
+		Assert.Contains("WorldMenu(Clone)", screens[1]);
+		Assert.Contains("Area [tap] <harbor_on>\n              Name <harbor_name>\n              Finger(Clone)", screens[1]);
+	}
+
+	static string[] Concat(string[] first, params string[] then)
+	{
+		string[] all = new string[first.Length + then.Length];
+		first.CopyTo(all, 0);
+		then.CopyTo(all, first.Length);
+		return all;
+	}
+}
+
+// The card tutorial, from its first talk on the card screen, through the decks, the mix (its base, its material and
+// its submit pointed at in turn) and the sale's talk, back to the world map with the quest tab open again.
+public class CardTutorialTests : HostTest
+{
+	public CardTutorialTests() : base("cardtutorial")
+	{
+	}
+
+	[Fact]
+	public void CardTutorialLeadsThroughTheDecksAndTheMixBackToTheWorldMap()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("screen", "tap Card", "wait 3", "screen",
+			"tap Talk", "wait 2", "tap deck", "wait 3", "tap Talk", "wait 2", "screen", "tap Back", "wait 3", "tap mix", "wait 3",
+			"tap Talk", "wait 2", "screen", "drag Card1 Base", "wait 2", "tap Talk", "wait 2", "drag Card4 Material1", "wait 2",
+			"screen", "tap Talk", "wait 2", "tap Submit", "wait 8", "tap Screen", "wait 3", "screen", "tap Talk", "wait 2",
+			"tap Back", "wait 3", "screen", "tap Talk", "wait 4", "screen", "quit"));
+
+		Assert.DoesNotContain("WorldArea", screens[0]);
+		Assert.Contains("Card [tap] <btn_card_off>\n          Finger(Clone)", screens[0]);
+		Assert.Contains("Message \"card_2\"", screens[1]);
+		Assert.Contains("Back [tap]\n              Finger(Clone)", screens[2]);
+		Assert.Contains("Param \"CARD_LV5\"\n                  Finger(Clone)", screens[3]);
+		Assert.Contains("Message \"card_powerup_3\"", screens[4]);
+		Assert.Contains("Message \"card_powerup_4\"", screens[5]);
+		Assert.Contains("Count \"5 / 100\"", screens[5]);
+		Assert.Contains("Message \"card_sale\"", screens[6]);
+		Assert.Contains("Area [tap] <harbor_on>", screens[7]);
+	}
+}
