@@ -4,29 +4,18 @@ using Xunit;
 // locked.
 public class TutorialTests : HostTest
 {
-	static readonly string[] ToTheWorldMap = {
-		"wait 3", "tap Next", "wait 4", "tap OK", "tap OK", "wait 2", "tap Talk", "tap Name", "type Alice", "tap Decide",
-		"tap Check", "tap Decide", "wait 1", "tap BG", "tap Decide", "wait 1", "tap Yes", "wait 3" };
-
 	[Fact]
 	public void NewPlayerIsLedFromTheWorldMapIntoTheFirstArea()
 	{
-		string[] screens = MenuTests.Screens(Play(null, Concat(ToTheWorldMap,
-			"screen", "tap Talk", "wait 2", "tap Card", "wait 3", "screen", "quit")));
+		string[] screens = MenuTests.Screens(Play(null, "wait 3", "tap Next", "wait 4", "tap OK", "tap OK", "wait 2", "tap Talk",
+			"tap Name", "type Alice", "tap Decide", "tap Check", "tap Decide", "wait 1", "tap BG", "tap Decide", "wait 1", "tap Yes",
+			"wait 3", "screen", "tap Talk", "wait 2", "tap Card", "wait 3", "screen", "quit"));
 
 		Assert.Contains("Message \"area_open\"", screens[0]);
 		Assert.DoesNotContain("LoginBonusCtrl", screens[0]);
 		Assert.DoesNotContain("Talk(Clone)", screens[1]);
 		Assert.Contains("WorldMenu(Clone)", screens[1]);
 		Assert.Contains("Area [tap] <harbor_on>\n              Name <harbor_name>\n              Finger(Clone)", screens[1]);
-	}
-
-	static string[] Concat(string[] first, params string[] then)
-	{
-		string[] all = new string[first.Length + then.Length];
-		first.CopyTo(all, 0);
-		then.CopyTo(all, first.Length);
-		return all;
 	}
 }
 
