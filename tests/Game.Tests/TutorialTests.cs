@@ -48,3 +48,28 @@ public class CardTutorialTests : HostTest
 		Assert.Contains("Area [tap] <harbor_on>", screens[7]);
 	}
 }
+
+// The friends tutorial, on a player at its step (only the friends tab open): its talks point at the search, back,
+// the following list, back, the follower list in turn; the last one opens the quest tab again.
+public class FriendTutorialTests : HostTest
+{
+	public FriendTutorialTests() : base("lockedtabs")
+	{
+	}
+
+	[Fact]
+	public void FriendTutorialLeadsThroughTheSearchAndTheListsBackToTheQuests()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap Friend", "wait 3", "tap Talk", "wait 2", "screen",
+			"tap Search", "wait 3", "tap ByLevel", "wait 3", "screen", "tap Talk", "wait 2", "tap Back", "wait 3", "screen",
+			"tap Following", "wait 3", "tap Talk", "wait 2", "tap Back", "wait 3", "screen", "tap Follower", "wait 3", "screen",
+			"tap Talk", "wait 2", "tap Quest", "wait 4", "screen", "quit"));
+
+		Assert.Contains("Search [tap]\n            Finger(Clone)", screens[0]);
+		Assert.Contains("Message \"friend_search\"", screens[1]);
+		Assert.Contains("Following [tap]\n            Finger(Clone)", screens[2]);
+		Assert.Contains("Follower [tap]\n            Finger(Clone)", screens[3]);
+		Assert.Contains("Message \"friend_follower\"", screens[4]);
+		Assert.Contains("Area [tap] <harbor_on>", screens[5]);
+	}
+}
