@@ -869,9 +869,11 @@ public class QuestManager : EL_Singleton<QuestManager>
 		weatherEffect.transform.parent = GameManager.GetInstance().BattleCamera.gameObject.transform;
 	}
 
+	//風の創造
 	void CreateWind()
 	{
-
+		weatherEffect = (GameObject)Instantiate(Resources.Load("Prefabs/Weather/Wind"));
+		weatherEffect.transform.parent = GameManager.GetInstance().BattleCamera.gameObject.transform;
 	}
 
 	//花火
@@ -2272,7 +2274,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 
 		GameManager.GetInstance().SetGotoOutGame( true );
 
-		// Tournament retires go to the guild screen. All other retires go home.
+		// Tournament retires go to the guild screen. All other retires go back to the area.
 		GameManager.GetInstance().ChangeScene(GameManager.GetInstance().GetQuestMode() == GameManager.QUEST_MODE.PVN ? GameManager.SceneState.GUILD_MAIN : GameManager.SceneState.AREA);
 		PlayersStatus.GetInstance().SetUserStatusData(_user, true);
 	}
