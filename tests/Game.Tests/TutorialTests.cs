@@ -1,21 +1,38 @@
 using Xunit;
 
-// A new player's tutorials: the world map's first talk opens the first area and points at it, with the other tabs
-// locked.
+// A new player's first tutorials: the world map's first talk opens the first area and points at it, with the other
+// tabs locked; the area's talk points at the first stage and its quest, the helper list's talk at a helper; the quest's
+// two battles open with their talks; after the result the area's talk asks to go to the cards, whose screen opens
+// with its own talk. Each step the game posts is kept by the server: the card screen reads it back.
 public class TutorialTests : HostTest
 {
 	[Fact]
-	public void NewPlayerIsLedFromTheWorldMapIntoTheFirstArea()
+	public void NewPlayerIsLedThroughTheFirstQuestToTheCards()
 	{
 		string[] screens = MenuTests.Screens(Play(null, "wait 3", "tap Next", "wait 4", "tap OK", "tap OK", "wait 2", "tap Talk",
 			"tap Name", "type Alice", "tap Decide", "tap Check", "tap Decide", "wait 1", "tap BG", "tap Decide", "wait 1", "tap Yes",
-			"wait 3", "screen", "tap Talk", "wait 2", "tap Card", "wait 3", "screen", "quit"));
+			"wait 3", "screen", "tap Talk", "wait 2", "tap Card", "wait 3", "screen", "tap harbor_on", "wait 5", "screen",
+			"tap Talk", "wait 2", "tap Stage#1", "wait 4", "screen", "tap Slime Hunt", "wait 4", "screen", "tap Talk", "wait 2",
+			"tap Helper", "wait 3", "seed 1", "tap Yes", "wait 10", "screen", "tap Talk", "wait 3", "tap Genre1", "wait 4",
+			"tap Answer2", "wait 7", "tap Genre1", "wait 4", "tap Answer1", "wait 15",
+			"tap Answer1", "tap Answer3", "tap Answer4", "tap Answer2", "wait 13", "screen", "tap Talk", "wait 3",
+			"tap Genre1", "wait 4", "tap Answer2", "wait 7", "tap Genre1", "wait 4", "tap Answer1", "wait 14", "screen",
+			"tap OK", "wait 6", "tap Talk", "wait 2", "screen", "tap Yes", "wait 4", "screen", "quit"));
 
 		Assert.Contains("Message \"area_open\"", screens[0]);
 		Assert.DoesNotContain("LoginBonusCtrl", screens[0]);
-		Assert.DoesNotContain("Talk(Clone)", screens[1]);
 		Assert.Contains("WorldMenu(Clone)", screens[1]);
 		Assert.Contains("Area [tap] <harbor_on>\n              Name <harbor_name>\n              Finger(Clone)", screens[1]);
+		Assert.Contains("Message \"area\"", screens[2]);
+		Assert.Contains("State <clear>\n            Finger(Clone)", screens[3]);
+		Assert.Contains("Cost \"STAGE_REQUIRE_MP 3\"\n              Finger(Clone)", screens[3]);
+		Assert.Contains("Message \"helper_select\"", screens[4]);
+		Assert.Contains("Message \"battle_1\"", screens[5]);
+		Assert.Contains("Message \"battle_2\"", screens[6]);
+		Assert.Contains("ResultMain(Clone)", screens[7]);
+		Assert.Contains("Message \"card_open\"", screens[8]);
+		Assert.Contains("Text \"TUTORIAL_CARD_CONF\"", screens[8]);
+		Assert.Contains("Message \"card_2\"", screens[9]);
 	}
 }
 
