@@ -90,3 +90,39 @@ public class FriendTutorialTests : HostTest
 		Assert.Contains("Area [tap] <harbor_on>", screens[5]);
 	}
 }
+
+// The event boss tutorial, on a player at its step with Dragon Hill cleared three times: the area's talk points at
+// Dragon Hill, whose list points at its fourth quest; after that quest's boss a talk opens the tutorial's boss battle
+// (/tutorial/battle: the server's deck against its boss), whose end talks and result lead back to the area; its last
+// tutorial talk shows the area's event dungeons and clears the tutorial.
+public class EventBossTutorialTests : HostTest
+{
+	public EventBossTutorialTests() : base("eventboss")
+	{
+	}
+
+	[Fact]
+	public void EventBossTutorialPlaysTheTutorialBossBattleAndClearsTheTutorial()
+	{
+		string output = PlayFromTheWorldMap("tap harbor_on", "wait 5", "screen", "tap Talk", "wait 2", "tap Stage#3", "wait 4", "screen",
+			"tap Dragon's Lair", "wait 4", "tap Helper", "wait 3", "seed 1", "tap Yes", "wait 10",
+			"tap Genre1", "wait 4", "tap Answer4", "wait 7", "tap Genre1", "wait 4", "tap Answer1", "wait 17",
+			"tap Genre1", "wait 4", "tap Genre1", "wait 4", "tap Answer1", "wait 7", "tap Answer1", "wait 7", "screen",
+			"tap Talk", "wait 3", "tap Genre1", "wait 4", "tap Answer4", "wait 7", "tap Genre1", "wait 4", "tap Answer3", "wait 7",
+			"tap Genre1", "wait 4", "tap Answer4", "wait 7", "tap Genre1", "wait 4", "tap Answer1", "wait 7",
+			"tap Genre1", "wait 4", "tap Answer4", "wait 7", "tap Genre1", "wait 4", "tap Answer3", "wait 7",
+			"tap Genre1", "wait 4", "tap Answer3", "wait 7", "tap Genre1", "wait 4", "tap Answer2", "wait 11", "screen",
+			"tap Talk", "wait 8", "tap OK", "wait 6", "screen", "tap Talk", "wait 3", "screen", "quit");
+		string[] screens = MenuTests.Screens(output);
+
+		Assert.Contains("Message \"event_boss\"", screens[0]);
+		Assert.Contains("Number \"3\"\n            Finger(Clone)", screens[1]);
+		Assert.Contains("Quest [tap] \"Dragon's Lair\"\n                Cost \"STAGE_REQUIRE_MP 3\"\n              Finger(Clone)", screens[1]);
+		Assert.Contains("Message \"event_boss_battle\"", screens[2]);
+		Assert.Contains("Message \"event_boss_after_battle\"", screens[3]);
+		Assert.Contains("Message \"event_wiz_cat\"", screens[4]);
+		Assert.DoesNotContain("AreaGuild", screens[4]);
+		Assert.Contains("AreaGuild(Clone)\n            EventDungeon [tap]", screens[5]);
+		Assert.Contains("unlockAchievement(YOUR_TUTORIAL_CLEAR_ACHIEVEMENT_ID, 100)", output);
+	}
+}
