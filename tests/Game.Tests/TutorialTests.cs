@@ -126,3 +126,27 @@ public class EventBossTutorialTests : HostTest
 		Assert.Contains("unlockAchievement(YOUR_TUTORIAL_CLEAR_ACHIEVEMENT_ID, 100)", output);
 	}
 }
+
+// Story talks that the server's data names: the second area's story file at the story step the player is at, then a
+// quest's own talks at its start (a name, its pictures from the server, a comma written <C>) and before its boss.
+public class StoryTalkTests : HostTest
+{
+	public StoryTalkTests() : base("story")
+	{
+	}
+
+	[Fact]
+	public void AreaAndQuestPlayTheStoryTalksTheirDataName()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap royal_capital_on", "wait 5", "screen", "tap Talk", "wait 2",
+			"tap Stage", "wait 4", "tap Into the Woods", "wait 3", "tap Helper", "wait 3", "seed 1", "tap Yes", "wait 6", "screen",
+			"tap Talk", "wait 8", "tap Genre1", "wait 4", "tap Answer2", "wait 7", "tap Genre1", "wait 4", "tap Answer1", "wait 7",
+			"tap Genre1", "wait 4", "tap Answer4", "wait 11", "screen", "tap Talk", "wait 10", "screen", "quit"));
+
+		Assert.Contains("Message \"ex_2_open\"", screens[0]);
+		Assert.Contains("CharaName \"Ranger\"\n            Message \"Stay on the path, traveller.\"", screens[1]);
+		Assert.Contains("Progress \"99%\"", screens[2]);
+		Assert.Contains("Message \"A wolf howls ahead.\"", screens[2]);
+		Assert.Contains("BattleUI(Clone)", screens[3]);
+	}
+}
