@@ -150,3 +150,25 @@ public class StoryTalkTests : HostTest
 		Assert.Contains("BattleUI(Clone)", screens[3]);
 	}
 }
+
+// The tournament's clear and the first gacha, on a player who has won the tutorial's match: the finger on the
+// tournament tab, the guild's clear talk leading to the gacha, its free tutorial draw and the result's talk.
+public class TournamentTutorialTests : HostTest
+{
+	public TournamentTutorialTests() : base("tournamentclear")
+	{
+	}
+
+	[Fact]
+	public void TournamentClearLeadsToTheTutorialGachaDraw()
+	{
+		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("screen", "tap Tournament", "wait 4", "screen", "tap Talk", "wait 5",
+			"tap CrystalDraw", "wait 3", "screen", "tap Yes", "wait 12", "tap Screen", "wait 4", "screen", "quit"));
+
+		Assert.Contains("Tournament [tap] <btn_tournament_off>\n          Finger(Clone)", screens[0]);
+		Assert.Contains("Message \"tournament_clear\"", screens[1]);
+		Assert.Contains("Text \"GACHA_CONF_TUTORIAL\"", screens[2]);
+		Assert.Contains("Name \"Flame Lord\"", screens[3]);
+		Assert.Contains("Message \"gacha_result\"", screens[3]);
+	}
+}
