@@ -391,8 +391,8 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
             if (player.isAgeLimitOver == 1)
             {
                 // A remaining value of -1 is accepted along with any non-negative value. Every
-                // other negative value, or canPurchase false, shows the stopper dialog. The
-                // purchase is still requested after that dialog closes.
+                // other negative value, or canPurchase false, shows the stopper dialog, which ends
+                // the attempt as the age limit's dialog below does.
                 if ((ageLimitData.canPurchase == true) && (ageLimitData.remaining >= 0 || ageLimitData.remaining == -1))
                 {
                     ItemShop.requestPurchase(GetPurchaseIdString());
@@ -405,7 +405,7 @@ public class ShopManager : EL_Singleton<ShopManager>, IPurchase
                     EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                     EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int results)
                     {
-                        ItemShop.requestPurchase(GetPurchaseIdString());
+                        OnPurchaseComplete();
                     });
                 }
             }

@@ -92,7 +92,7 @@ class Routes
 			{ "/battlelog/additionalgoodgenrequiz", r => Ok("Quiz", quizzes["quizzes"]) },
 			{ "/battlelog/additionalquiz", r => Ok("Quiz", quizzes["quizzes"]) },
 			{ "/item/continue", r => Ok("UserStatus", StatusReply()) },
-			{ "/item/usecrystal", r => Ok("UserStatus", StatusReply()) },
+			{ "/item/usecrystal", UseCrystal },
 			// guild and tournament
 			{ "/guild/info", GuildInfo },
 			{ "/pvn/matching", PvnMatching },
@@ -112,7 +112,7 @@ class Routes
 			{ "/gacha/list", GachaList },
 			{ "/gacha/exe", GachaExe },
 			{ "/gacha/gacharetrydone", r => Ok() },
-			{ "/item/checkpurchaselimit", r => Ok("PurchaseStatus", shop["purchaseStatus"]) },
+			{ "/item/checkpurchaselimit", CheckPurchaseLimit },
 			{ "/item/purchaseitemlist", r => Ok("ItemShp", shop["items"]) },
 			{ "/present/list", PresentList },
 			{ "/present/accept", PresentAccept },
@@ -292,19 +292,32 @@ class Routes
 		return Ok();
 	}
 
+	/// <summary>Not set (1) until the player's birth month is known; then set (3), with the limits of the age that
+	/// it gives (shop.json "ageLimits": the ages from which the community and purchases are open).</summary>
 	JObject CheckUserAge(Request r)
 	{
 		if (Status()["birthday"].Type == JTokenType.Null)
 		{
 			return Ok();
 		}
-		return new JObject { { R, 3 }, { "AgeLimit", player["ageLimit"] } };
+		JToken limits = shop["ageLimits"];
+		return new JObject { { R, 3 }, { "AgeLimit", new JObject {
+			{ "community", Age() >= (int)limits["community"] }, { "charge", Age() >= (int)limits["charge"] }, { "toAge", Age() } } } };
 	}
 
+	/// <summary>Keeps the birth month posted, and with it whether the player is of the age that purchases have
+	/// no limit for (above18).</summary>
 	JObject SetUserAge(Request r)
 	{
 		Status()["birthday"] = new JObject { { "date", string.Format("{0:D4}-{1:D2}-01 00:00:00", r.Int("year"), r.Int("month")) } };
+		Status()["above18"] = Age() >= (int)shop["ageLimits"]["charge"] ? 1 : 0;
 		return Ok();
+	}
+
+	int Age()
+	{
+		DateTime born = DateTime.Parse((string)Status()["birthday"]["date"]), now = DateTime.Now;
+		return now.Year - born.Year - (now.Month < born.Month ? 1 : 0);
 	}
 
 	JObject SetFlags(Request r)
@@ -325,8 +338,14 @@ class Routes
 		return posted == "1" || posted.ToLowerInvariant() == "true" ? 1 : 0;
 	}
 
+	/// <summary>Sets the parental password, or changes it (a new one posted): then the password and its
+	/// confirmation posted must be the one kept, else -1.</summary>
 	JObject SetParentalPassword(Request r)
 	{
+		if (!string.IsNullOrEmpty(r.Get("newPassword")) && ((string)player["parentalPassword"] != r.Get("password") || r.Get("password") != r.Get("confirmPassword")))
+		{
+			return Error(-1, -1);
+		}
 		player["parentalPassword"] = string.IsNullOrEmpty(r.Get("newPassword")) ? r.Get("password") : r.Get("newPassword");
 		Status()["hasPPss"] = 1;
 		SetFlags(r);
@@ -340,6 +359,50 @@ class Routes
 			return Error(-1, -1);
 		}
 		return Ok("UserStatus", StatusReply());
+	}
+
+	/// <summary>Spends crystals (shop.json "crystalCost") on a continue (actionId 1), more card storage (2: up by
+	/// "cardLimitUp", to "cardLimitMax") or a full stamina (3). Too few crystals -1, storage at its most -2,
+	/// stamina already full -3.</summary>
+	JObject UseCrystal(Request r)
+	{
+		JObject status = Status();
+		int action = r.Int("actionId");
+		int cost = (int)shop["crystalCost"];
+		if ((int)status["crystal"] < cost)
+		{
+			return Error(-1, -1);
+		}
+		if (action == 2 && (int)status["maxCard"] >= (int)shop["cardLimitMax"])
+		{
+			return Error(-2, -2);
+		}
+		if (action == 3 && (int)status["action"] >= (int)status["actionMax"])
+		{
+			return Error(-3, -3);
+		}
+		status["crystal"] = (int)status["crystal"] - cost;
+		if (action == 2)
+		{
+			status["maxCard"] = status["cardLimitNum"] = (int)status["maxCard"] + (int)shop["cardLimitUp"];
+		}
+		if (action == 3)
+		{
+			status["action"] = status["actionMax"];
+		}
+		return Ok("UserStatus", StatusReply());
+	}
+
+	/// <summary>What the item posted may cost this month (shop.json "purchaseLimits"): a player under 18
+	/// (above18 0), or one whose stopper is on, up to that limit; others without one (remaining -1). No
+	/// purchase is ever completed here, so the whole limit remains.</summary>
+	JObject CheckPurchaseLimit(Request r)
+	{
+		JToken item = shop["items"].FirstOrDefault(i => ((string)i["productId"]).EndsWith("." + r.Get("productId")));
+		int remaining = (int)Status()["above18"] == 0 ? (int)shop["purchaseLimits"]["under18"]
+			: r.Get("stopperFlag") == "1" ? (int)shop["purchaseLimits"]["stopper"] : -1;
+		bool canPurchase = item != null && (remaining < 0 || (int)item["priceIncludeTax"] <= remaining);
+		return Ok("PurchaseStatus", new JObject { { "canPurchase", canPurchase }, { "remaining", remaining } });
 	}
 
 	/// <summary>/dataresponse?rt=…: one table per digit of rt (see DataRequestAction).</summary>

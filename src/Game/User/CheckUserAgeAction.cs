@@ -115,9 +115,9 @@ namespace Game.User {
 							UnityEngine.Object.Instantiate( UnityEngine.Resources.Load("Prefabs/System/Dialog"));
 							EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, GameString.GetString("SYS_AGE_SET_AFTER"));
 							EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( delegate(int selectIndex) {
-									// Even a successful set reports -1, because the caller
-									// re-checks the age itself.
-									onComplete(-1);
+									// A successful set reports its result, so that CheckAge
+									// checks the age again with the new limit flags.
+									onComplete(resultCode);
 							}
 							);
 					}

@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The shop: the Shop tab's screen (stamina and card storage for crystals), buying crystals through the store, which
+// never completes a purchase here, and the age check before it.
+public class ShopTests : HostTest
+{
+	const string Store = "phone: jp.brarovik.enquizwiz.Native.requestPurchase(";
+
+	// The store's prices of the two packs, as the phone answers them.
+	void PhoneHasPrices()
+	{
+		Directory.CreateDirectory(DataFolder);
+		File.WriteAllText(Path.Combine(DataFolder, "Phone.json"),
+			"{\"callItemList\": {\"jp.brarovik.enquizwiz.crystal1\": \"$0.99\", \"jp.brarovik.enquizwiz.crystal6\": \"$4.99\"}}");
+	}
+
+	// The screens printed, in order.
+	static string[] Screens(string output)
+	{
+		return output.Split(new[] { "> screen" }, StringSplitOptions.None);
+	}
+
+	// From the world map: the Shop tab, the shop's list, an item, and the age asked for it (a birth year and month).
+	static string[] BuyWithAge(string item, int year, params string[] then)
+	{
+		string[] commands = { "tap Shop", "wait 3", "tap Buy", "wait 3", "tap " + item, "wait 2", "tap OK", "wait 1",
+			"tap Year", "type " + year, "wait 1", "tap Month", "type 1", "wait 1", "tap Decide", "wait 2", "tap OK", "wait 2" };
+		string[] all = new string[commands.Length + then.Length];
+		commands.CopyTo(all, 0);
+		then.CopyTo(all, commands.Length);
+		return all;
+	}
+
+	[Fact]
+	public void ShopTabRecoversStaminaAndRaisesCardStorageForCrystals_WithoutThemItOffersTheShop()
+	{
+		PhoneHasPrices();
+		string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3",
+			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
+			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
+			"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
+			"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap Yes", "wait 3", "screen"));
+
+		Assert.Contains("Text \"STAGE_HEAL_MP\"", screens[1]);
+		Assert.Contains("Stamina \"30/30\"", screens[1]);
+		Assert.Contains("Crystal \"5\"", screens[1]);
+		Assert.Contains("Text \"SHOP_RECOVER_MAX_MP\"", screens[2]);
+		Assert.Contains("Crystal \"5\"", screens[2]);
+		Assert.Contains("Text \"CARD_LIMIT_UP_SUCCESS\"", screens[3]);
+		Assert.Contains("CardNum \"5/105\"", screens[3]);
+		Assert.Contains("Crystal \"0\"", screens[3]);
+		Assert.Contains("Text \"CARD_LIMIT_UP_CRYSTAL_ERROR\"", screens[4]);
+		Assert.Contains("ShopContainer(Clone)", screens[5]);
+		Assert.Contains("Price \"$0.99\"", screens[5]);
+		Assert.Contains("Price \"$4.99\"", screens[5]);
+	}
+
+	[Fact]
+	public void CardStorageAtItsMostIsRefused_AndTheShopClosesWithoutTheStoresPrices()
+	{
+		string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3",
+			"tap CardUp", "wait 1", "tap Yes", "wait 2", "tap OK", "wait 1",
+			"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
+			"tap Buy", "wait 3", "screen", "tap OK", "wait 1", "screen"));
+
+		Assert.Contains("Text \"CARD_LIMIT_UP_CARDLIMIT_ERROR\"", screens[1]);
+		Assert.Contains("CardNum \"5/105\"", screens[1]);
+		Assert.Contains("Crystal \"5\"", screens[1]);
+		Assert.Contains("SYS_ERROR_CODE -99", screens[2]);
+		Assert.DoesNotContain("ShopContainer", screens[3]);
+	}
+
+	[Fact]
+	public void BuyingCrystalsAsksTheAgeOnce_ThenTheStoreWhichCompletesNothing()
+	{
+		PhoneHasPrices();
+		string output = PlayFromTheWorldMap("tap Shop", "wait 3", "tap Buy", "wait 3", "tap image_button2", "wait 2", "screen",
+			"tap OK", "wait 1", "tap Year", "type 2000", "wait 1", "tap Month", "type 13", "wait 1", "tap Decide", "wait 1", "screen",
+			"tap OK", "wait 1", "tap Month", "type 4", "wait 1", "tap Decide", "wait 2", "tap OK", "wait 2",
+			"tap image_button1", "wait 2", "screen");
+		string[] screens = Screens(output);
+
+		Assert.Contains("Text \"SYS_AGE_SET_BEFORE\"", screens[1]);
+		Assert.Contains("Age(Clone)", screens[2]);
+		Assert.Contains("Text \"TUTORIAL_AGE_ERROR\"", screens[2]);
+		Assert.Contains(Store + "Crystal 6, jp.brarovik.enquizwiz.crystal6,", output);
+		Assert.Contains(Store + "Crystal 1, jp.brarovik.enquizwiz.crystal1,", output);
+		Assert.Equal(output.IndexOf("SYS_AGE_SET_BEFORE"), output.LastIndexOf("SYS_AGE_SET_BEFORE"));
+		Assert.Contains("Crystal \"10\"", screens[3]);
+		Assert.Contains("ShopContainer(Clone)", screens[3]);
+		Assert.DoesNotContain("Dialog", screens[3]);
+	}
+
+	[Fact]
+	public void AChildsAccountIsRefusedThePurchase()
+	{
+		PhoneHasPrices();
+		string output = PlayFromTheWorldMap(BuyWithAge("image_button1", DateTime.Now.Year - 8, "screen"));
+
+		Assert.Contains("Text \"CHILD_LOCK\"", LastScreen(output));
+		Assert.DoesNotContain(Store, output);
+	}
+
+	[Fact]
+	public void APlayerUnder18MayBuyOnlyWithinTheMonthsLimit()
+	{
+		PhoneHasPrices();
+		// Back from the world map, which loads the player's status again with the age, the second item is over the limit.
+		string output = PlayFromTheWorldMap(BuyWithAge("image_button1", DateTime.Now.Year - 15,
+			"tap Quest", "wait 4", "tap Shop", "wait 3", "tap Buy", "wait 3", "tap image_button2", "wait 2", "screen"));
+
+		Assert.Contains(Store + "Crystal 1,", output);
+		Assert.DoesNotContain(Store + "Crystal 6,", output);
+		Assert.Contains("Text \"AGELIMIT_SHOP_BODY\"", LastScreen(output));
+	}
+}
