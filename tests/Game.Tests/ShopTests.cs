@@ -9,10 +9,10 @@ public class ShopTests : HostTest
 	const string Store = "phone: jp.brarovik.enquizwiz.Native.requestPurchase(";
 
 	// The store's prices of the two packs, as the phone answers them.
-	void PhoneHasPrices()
+	static void PhoneHasPrices(string dataFolder)
 	{
-		Directory.CreateDirectory(DataFolder);
-		File.WriteAllText(Path.Combine(DataFolder, "Phone.json"),
+		Directory.CreateDirectory(dataFolder);
+		File.WriteAllText(Path.Combine(dataFolder, "Phone.json"),
 			"{\"callItemList\": {\"jp.brarovik.enquizwiz.crystal1\": \"$0.99\", \"jp.brarovik.enquizwiz.crystal6\": \"$4.99\"}}");
 	}
 
@@ -36,7 +36,7 @@ public class ShopTests : HostTest
 	[Fact]
 	public void ShopTabRecoversStaminaAndRaisesCardStorageForCrystals_WithoutThemItOffersTheShop()
 	{
-		PhoneHasPrices();
+		PhoneHasPrices(DataFolder);
 		string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3",
 			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
 			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
@@ -75,7 +75,7 @@ public class ShopTests : HostTest
 	[Fact]
 	public void BuyingCrystalsAsksTheAgeOnce_ThenTheStoreWhichCompletesNothing()
 	{
-		PhoneHasPrices();
+		PhoneHasPrices(DataFolder);
 		string output = PlayFromTheWorldMap("tap Shop", "wait 3", "tap Buy", "wait 3", "tap image_button2", "wait 2", "screen",
 			"tap OK", "wait 1", "tap Year", "type 2000", "wait 1", "tap Month", "type 13", "wait 1", "tap Decide", "wait 1", "screen",
 			"tap OK", "wait 1", "tap Month", "type 4", "wait 1", "tap Decide", "wait 2", "tap OK", "wait 2",
@@ -96,7 +96,7 @@ public class ShopTests : HostTest
 	[Fact]
 	public void AChildsAccountIsRefusedThePurchase()
 	{
-		PhoneHasPrices();
+		PhoneHasPrices(DataFolder);
 		string output = PlayFromTheWorldMap(BuyWithAge("image_button1", DateTime.Now.Year - 8, "screen"));
 
 		Assert.Contains("Text \"CHILD_LOCK\"", LastScreen(output));
@@ -106,7 +106,7 @@ public class ShopTests : HostTest
 	[Fact]
 	public void APlayerUnder18MayBuyOnlyWithinTheMonthsLimit()
 	{
-		PhoneHasPrices();
+		PhoneHasPrices(DataFolder);
 		// Back from the world map, which loads the player's status again with the age, the second item is over the limit.
 		string output = PlayFromTheWorldMap(BuyWithAge("image_button1", DateTime.Now.Year - 15,
 			"tap Quest", "wait 4", "tap Shop", "wait 3", "tap Buy", "wait 3", "tap image_button2", "wait 2", "screen"));
@@ -114,5 +114,49 @@ public class ShopTests : HostTest
 		Assert.Contains(Store + "Crystal 1,", output);
 		Assert.DoesNotContain(Store + "Crystal 6,", output);
 		Assert.Contains("Text \"AGELIMIT_SHOP_BODY\"", LastScreen(output));
+	}
+
+	// The shop of a player whose parental lock is on (password 1234) and whose age is known: each purchase asks the
+	// password first.
+	public class ParentalLock : HostTest
+	{
+		public ParentalLock() : base("player.json", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "player.json"))
+			.Replace("\"isParentPassSet\": 0", "\"isParentPassSet\": 1").Replace("\"parentalPassword\": null", "\"parentalPassword\": \"1234\"")
+			.Replace("\"birthday\": null", "\"birthday\": { \"date\": \"1990-04-01 00:00:00\" }"))
+		{
+		}
+
+		[Fact]
+		public void AWrongPasswordIsRefusedThePurchase_TheRightOneGoesToTheStore()
+		{
+			PhoneHasPrices(DataFolder);
+			string output = PlayFromTheWorldMap("tap Shop", "wait 3", "tap Buy", "wait 3",
+				"tap image_button1", "wait 2", "tap Password", "type 9999", "wait 2", "tap Decide", "wait 2", "screen", "tap OK", "wait 2",
+				"tap image_button1", "wait 2", "tap Password", "type 1234", "wait 2", "tap Decide", "wait 2", "screen");
+			string refused = output.Substring(0, output.IndexOf("> tap OK", output.IndexOf("> screen")));
+
+			Assert.Contains("Text \"SAFETY_SHOP_BODY\"", refused);
+			Assert.DoesNotContain("requestPurchase", refused);
+			Assert.Contains(Store + "Crystal 1,", output);
+			Assert.DoesNotContain("SafetyCheckWindow", LastScreen(output));
+		}
+	}
+
+	// The server fails the use of crystals: the recovery gives up to the fatal error.
+	public class ServerError : HostTest
+	{
+		public ServerError() : base("errors.json", "{\"/item/usecrystal\": -500}")
+		{
+		}
+
+		[Fact]
+		public void AFailedRecoveryIsFatal()
+		{
+			string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3", "tap Recover", "wait 1", "tap Yes", "wait 2", "screen",
+				"tap OK", "wait 2", "screen"));
+
+			Assert.Contains("SYS_ERROR_CODE -500", screens[1]);
+			Assert.Contains("Text \"FATAL_ERROR\"", screens[2]);
+		}
 	}
 }
