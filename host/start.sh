@@ -2,8 +2,9 @@
 # The start (see README, "Start"): builds what is out of date, starts the game server stand-in on a free port of
 # 127.0.0.1, and the host pointed at it. The host reads the typed commands from standard input, or from the
 # file given; the game's data folder (its saved settings, so the registered player) is host/bin/Data, or the
-# folder in $DATA; the server's data folder is stubs/GameServer/data as built, or the folder in $SERVER_DATA.
-# The server stops when the host has quit: its standard input closes.
+# folder in $DATA; the server's data folder is stubs/GameServer/data as built, with the JSON files of the folder
+# in $SERVER_DATA, if set, laid over it (stubs/GameServer/Program.cs). The server stops when the host has quit: its
+# standard input closes.
 #   host/start.sh [COMMANDS_FILE]
 set -e
 cd "$(dirname "$0")/.."

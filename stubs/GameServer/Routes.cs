@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 class Routes
@@ -107,7 +108,7 @@ class Routes
 			{ "/card/sell", CardSell },
 			{ "/card/newupdate", CardNewUpdate },
 			{ "/cardcollect/usercardcollectlist", PictBook },
-			{ "/cardcollect/usercompleterewardlist", r => Ok("CollectionRewards", cards["collectionRewards"]) },
+			{ "/cardcollect/usercompleterewardlist", PictBookRewards },
 			// gacha, shop, presents, serial codes, daily bonuses
 			{ "/gacha/list", GachaList },
 			{ "/gacha/exe", GachaExe },
@@ -143,9 +144,17 @@ class Routes
 		};
 	}
 
+	/// <summary>A data file of data/ beside the program, with the same file of the data folder given laid over it: its
+	/// keys replace those of data/ (an object's keys one by one, a list or null whole).</summary>
 	static JObject Load(string dataDir, string name)
 	{
-		return JObject.Parse(File.ReadAllText(Path.Combine(dataDir, name + ".json")));
+		JObject data = JObject.Parse(File.ReadAllText(Path.Combine(Program.DefaultData, name + ".json")));
+		string over = Path.Combine(dataDir, name + ".json");
+		if (File.Exists(over))
+		{
+			data.Merge(JObject.Parse(File.ReadAllText(over)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace, MergeNullValueHandling = MergeNullValueHandling.Merge });
+		}
+		return data;
 	}
 
 	/// <summary>The route for a path, or null. The client's version picks the key set of its reply.</summary>
@@ -602,21 +611,52 @@ class Routes
 		return Ok("decks", player["decks"], "mainDeckNo", player["mainDeckNo"]);
 	}
 
+	/// <summary>Mixes the posted materials into the base: the fee that the mix screen shows is paid, the base gains the
+	/// experience the screen shows (a material of the base's attribute gives its final_attributeExp, others their
+	/// final_compoExp), and rises a level each time its experience reaches nextExp (the span of its level again on
+	/// the next one), up to its maxLv.</summary>
 	JObject CardCompo(Request r)
 	{
-		RemoveCards(r.Ids("usercardid"));
-		JObject card = OwnedCard(Owned(r.Int("baseusercardid")));
-		return Ok("money", Status()["money"], "CardCompo", new JArray(card), "UserCard", new JArray(card.DeepClone()), "LvUp", new JArray());
+		List<int> materials = r.Ids("usercardid");
+		JObject owned = Owned(r.Int("baseusercardid"));
+		JObject card = CardOf(owned);
+		int gain = 0;
+		foreach (int id in materials)
+		{
+			JObject material = CardOf(Owned(id));
+			gain += (int?)material[(int)material["attr"] == (int)card["attr"] ? "final_attributeExp" : "final_compoExp"] ?? 0;
+		}
+		int fee = (int)Math.Ceiling((30 + (int)card["cost"]) * ((int)card["level"] * 2) * ((double?)card["compoCostRatio"] ?? 0)) * materials.Count;
+		Status()["money"] = (int)Status()["money"] - fee;
+		int level = (int)card["level"], exp = (int)card["experience"] + gain;
+		int next = (int?)card["nextExp"] ?? 0, span = next - ((int?)card["nowLvExp"] ?? 0);
+		JArray levelUps = new JArray();
+		while (level < (int)card["maxLv"] && exp >= next && span > 0)
+		{
+			levelUps.Add(new JObject { { "lv", ++level }, { "exp", next }, { "hp", card["health"] }, { "attack", card["attack"] } });
+			owned["nowLvExp"] = next;
+			next += span;
+		}
+		owned["level"] = level;
+		owned["experience"] = exp;
+		owned["nextExp"] = next;
+		RemoveCards(materials);
+		card = OwnedCard(owned);
+		return Ok("money", Status()["money"], "CardCompo", new JArray(card), "UserCard", new JArray(card.DeepClone()), "LvUp", levelUps);
 	}
 
+	/// <summary>Evolves the base with the posted materials: its evolution fee is paid, and it becomes its next card at level 1.</summary>
 	JObject CardEvolve(Request r)
 	{
 		RemoveCards(r.Ids("usercardid"));
 		JObject owned = Owned(r.Int("baseusercardid"));
-		int next = (int)Master((int)owned["cardId"])["nextEvoCardId"];
+		JObject master = Master((int)owned["cardId"]);
+		int next = (int)master["nextEvoCardId"];
 		if (next > 0)
 		{
-			owned["cardId"] = next;
+			Status()["money"] = (int)Status()["money"] - (int)master["nextEvoMoney"];
+			owned.Replace(NewCard((int)owned["id"], next));
+			owned = Owned((int)owned["id"]);
 		}
 		JObject card = OwnedCard(owned);
 		return Ok("money", Status()["money"], "CardEvolve", new JArray(card), "UserCard", new JArray(card.DeepClone()));
@@ -650,20 +690,33 @@ class Routes
 		return Ok("UserCardStatus", changed);
 	}
 
+	/// <summary>The picture book: numbers 1 to collectionSize, the cards of cards.json under their card ids (collected when
+	/// the player owns one), the other numbers cards the stand-in doesn't know.</summary>
 	JObject PictBook(Request r)
 	{
 		HashSet<int> owned = new HashSet<int>(OwnedCards().Select(c => (int)c["cardId"]));
 		JArray list = new JArray();
-		foreach (JObject master in cards["cards"])
+		for (int cardId = 1; cardId <= (int)cards["collectionSize"]; cardId++)
 		{
-			int cardId = (int)master["cardId"];
-			JObject card = MasterCard(cardId);
-			card["maxLv"] = master["maxLv"];
+			JToken master = FindBy(cards["cards"], "cardId", cardId);
+			JObject card = master != null ? MasterCard(cardId) : Keys(new JObject { { "id", cardId } });
+			card["maxLv"] = master != null ? master["maxLv"] : 0;
 			card["cardCollectionId"] = cardId;
 			card["collectStatus"] = owned.Contains(cardId) ? 1 : 0;
 			list.Add(card);
 		}
 		return Ok("collectedCnt", owned.Count, "cardCollection", list, "recievedReward", new JArray());
+	}
+
+	/// <summary>The picture book's rewards, a reward card (its card id in the data) as the client reads a card.</summary>
+	JObject PictBookRewards(Request r)
+	{
+		JArray rewards = (JArray)cards["collectionRewards"].DeepClone();
+		foreach (JObject reward in rewards.Where(w => w["rewardCard"].Type == JTokenType.Integer))
+		{
+			reward["rewardCard"] = Keys(Master((int)reward["rewardCard"]));
+		}
+		return Ok("CollectionRewards", rewards);
 	}
 
 	// ---- quests and battles ----
@@ -914,8 +967,13 @@ class Routes
 			})), "stampItemList", stamp["items"]);
 	}
 
+	/// <summary>Today's quiz, answered or not; -3 when the data hold none.</summary>
 	JObject LoginQuiz(Request r)
 	{
+		if (bonus["loginQuiz"].Type == JTokenType.Null)
+		{
+			return new JObject { { R, -3 } };
+		}
 		JObject quiz = (JObject)bonus["loginQuiz"].DeepClone();
 		quiz["state"] = bonus["loginQuizAnswered"] != null ? 2 : 1;
 		return Ok("loginQuiz", quiz);
@@ -934,9 +992,18 @@ class Routes
 		return reply;
 	}
 
+	/// <summary>The rewards for counts of right answers, each with its card (cardId), or null for none.</summary>
 	JObject LoginQuizRewards(Request r)
 	{
-		return Ok("loginQuizRewards", bonus["loginQuizRewards"], "correctAnswerTotal", bonus["correctAnswerTotal"]);
+		JArray rewards = new JArray();
+		foreach (JToken reward in bonus["loginQuizRewards"])
+		{
+			JObject sent = (JObject)reward.DeepClone();
+			int cardId = (int?)reward["cardId"] ?? 0;
+			sent["rewardCard"] = cardId > 0 ? (JToken)Keys(Master(cardId)) : JValue.CreateNull();
+			rewards.Add(sent);
+		}
+		return Ok("loginQuizRewards", rewards, "correctAnswerTotal", bonus["correctAnswerTotal"]);
 	}
 
 	// ---- friends ----

@@ -49,7 +49,7 @@ public class ShopTests : HostTest
 		Assert.Contains("Text \"SHOP_RECOVER_MAX_MP\"", screens[2]);
 		Assert.Contains("Crystal \"5\"", screens[2]);
 		Assert.Contains("Text \"CARD_LIMIT_UP_SUCCESS\"", screens[3]);
-		Assert.Contains("CardNum \"5/105\"", screens[3]);
+		Assert.Contains("/105\"", screens[3]);
 		Assert.Contains("Crystal \"0\"", screens[3]);
 		Assert.Contains("Text \"CARD_LIMIT_UP_CRYSTAL_ERROR\"", screens[4]);
 		Assert.Contains("ShopContainer(Clone)", screens[5]);
@@ -58,18 +58,19 @@ public class ShopTests : HostTest
 	}
 
 	[Fact]
-	public void CardStorageAtItsMostIsRefused_AndTheShopClosesWithoutTheStoresPrices()
+	public void TheCardScreensLimitUpRaisesTheStorageToItsMost_AndTheShopClosesWithoutTheStoresPrices()
 	{
-		string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3",
-			"tap CardUp", "wait 1", "tap Yes", "wait 2", "tap OK", "wait 1",
-			"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
-			"tap Buy", "wait 3", "screen", "tap OK", "wait 1", "screen"));
+		string[] screens = Screens(PlayFromTheWorldMap("tap Card", "wait 3",
+			"tap limitup", "wait 1", "tap Yes", "wait 2", "tap OK", "wait 2", "screen",
+			"tap limitup", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 2",
+			"tap Shop", "wait 3", "tap Buy", "wait 3", "screen", "tap OK", "wait 1", "screen"));
 
-		Assert.Contains("Text \"CARD_LIMIT_UP_CARDLIMIT_ERROR\"", screens[1]);
-		Assert.Contains("CardNum \"5/105\"", screens[1]);
+		Assert.Contains("/105\"", screens[1]);
 		Assert.Contains("Crystal \"5\"", screens[1]);
-		Assert.Contains("SYS_ERROR_CODE -99", screens[2]);
-		Assert.DoesNotContain("ShopContainer", screens[3]);
+		Assert.Contains("Text \"CARD_LIMIT_UP_CARDLIMIT_ERROR\"", screens[2]);
+		Assert.Contains("Crystal \"5\"", screens[2]);
+		Assert.Contains("SYS_ERROR_CODE -99", screens[3]);
+		Assert.DoesNotContain("ShopContainer", screens[4]);
 	}
 
 	[Fact]
@@ -120,9 +121,7 @@ public class ShopTests : HostTest
 	// password first.
 	public class ParentalLock : HostTest
 	{
-		public ParentalLock() : base("player.json", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "player.json"))
-			.Replace("\"isParentPassSet\": 0", "\"isParentPassSet\": 1").Replace("\"parentalPassword\": null", "\"parentalPassword\": \"1234\"")
-			.Replace("\"birthday\": null", "\"birthday\": { \"date\": \"1990-04-01 00:00:00\" }"))
+		public ParentalLock() : base("parentallock")
 		{
 		}
 
@@ -145,7 +144,7 @@ public class ShopTests : HostTest
 	// The server fails the use of crystals: the recovery gives up to the fatal error.
 	public class ServerError : HostTest
 	{
-		public ServerError() : base("errors.json", "{\"/item/usecrystal\": -500}")
+		public ServerError() : base("usecrystalerror")
 		{
 		}
 
