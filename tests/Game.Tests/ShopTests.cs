@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 // The shop: the Shop tab's screen (stamina and card storage for crystals), buying crystals through the store, which
@@ -9,12 +8,7 @@ public class ShopTests : HostTest
 	const string Store = "phone: jp.brarovik.enquizwiz.Native.requestPurchase(";
 
 	// The store's prices of the two packs, as the phone answers them.
-	static void PhoneHasPrices(string dataFolder)
-	{
-		Directory.CreateDirectory(dataFolder);
-		File.WriteAllText(Path.Combine(dataFolder, "Phone.json"),
-			"{\"callItemList\": {\"jp.brarovik.enquizwiz.crystal1\": \"$0.99\", \"jp.brarovik.enquizwiz.crystal6\": \"$4.99\"}}");
-	}
+	const string Prices = "{\"callItemList\": {\"jp.brarovik.enquizwiz.crystal1\": \"$0.99\", \"jp.brarovik.enquizwiz.crystal6\": \"$4.99\"}}";
 
 	// The screens printed, in order.
 	static string[] Screens(string output)
@@ -36,7 +30,7 @@ public class ShopTests : HostTest
 	[Fact]
 	public void ShopTabRecoversStaminaAndRaisesCardStorageForCrystals_WithoutThemItOffersTheShop()
 	{
-		PhoneHasPrices(DataFolder);
+		Phone(Prices);
 		string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3",
 			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
 			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
@@ -76,7 +70,7 @@ public class ShopTests : HostTest
 	[Fact]
 	public void BuyingCrystalsAsksTheAgeOnce_ThenTheStoreWhichCompletesNothing()
 	{
-		PhoneHasPrices(DataFolder);
+		Phone(Prices);
 		string output = PlayFromTheWorldMap("tap Shop", "wait 3", "tap Buy", "wait 3", "tap image_button2", "wait 2", "screen",
 			"tap OK", "wait 1", "tap Year", "type 2000", "wait 1", "tap Month", "type 13", "wait 1", "tap Decide", "wait 1", "screen",
 			"tap OK", "wait 1", "tap Month", "type 4", "wait 1", "tap Decide", "wait 2", "tap OK", "wait 2",
@@ -97,7 +91,7 @@ public class ShopTests : HostTest
 	[Fact]
 	public void AChildsAccountIsRefusedThePurchase()
 	{
-		PhoneHasPrices(DataFolder);
+		Phone(Prices);
 		string output = PlayFromTheWorldMap(BuyWithAge("image_button1", DateTime.Now.Year - 8, "screen"));
 
 		Assert.Contains("Text \"CHILD_LOCK\"", LastScreen(output));
@@ -107,7 +101,7 @@ public class ShopTests : HostTest
 	[Fact]
 	public void APlayerUnder18MayBuyOnlyWithinTheMonthsLimit()
 	{
-		PhoneHasPrices(DataFolder);
+		Phone(Prices);
 		// Back from the world map, which loads the player's status again with the age, the second item is over the limit.
 		string output = PlayFromTheWorldMap(BuyWithAge("image_button1", DateTime.Now.Year - 15,
 			"tap Quest", "wait 4", "tap Shop", "wait 3", "tap Buy", "wait 3", "tap image_button2", "wait 2", "screen"));
@@ -128,7 +122,7 @@ public class ShopTests : HostTest
 		[Fact]
 		public void AWrongPasswordIsRefusedThePurchase_TheRightOneGoesToTheStore()
 		{
-			PhoneHasPrices(DataFolder);
+			Phone(Prices);
 			string output = PlayFromTheWorldMap("tap Shop", "wait 3", "tap Buy", "wait 3",
 				"tap image_button1", "wait 2", "tap Password", "type 9999", "wait 2", "tap Decide", "wait 2", "screen", "tap OK", "wait 2",
 				"tap image_button1", "wait 2", "tap Password", "type 1234", "wait 2", "tap Decide", "wait 2", "screen");
