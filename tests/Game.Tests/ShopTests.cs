@@ -10,12 +10,6 @@ public class ShopTests : HostTest
 	// The store's prices of the two packs, as the phone answers them.
 	const string Prices = "{\"callItemList\": {\"jp.brarovik.enquizwiz.crystal1\": \"$0.99\", \"jp.brarovik.enquizwiz.crystal6\": \"$4.99\"}}";
 
-	// The screens printed, in order.
-	static string[] Screens(string output)
-	{
-		return output.Split(new[] { "> screen" }, StringSplitOptions.None);
-	}
-
 	// From the world map: the Shop tab, the shop's list, an item, and the age asked for it (a birth year and month).
 	static string[] BuyWithAge(string item, int year, params string[] then)
 	{
@@ -37,18 +31,18 @@ public class ShopTests : HostTest
 			"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
 			"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap Yes", "wait 3", "screen"));
 
-		Assert.Contains("Text \"STAGE_HEAL_MP\"", screens[1]);
-		Assert.Contains("Stamina \"30/30\"", screens[1]);
+		Assert.Contains("Text \"STAGE_HEAL_MP\"", screens[0]);
+		Assert.Contains("Stamina \"30/30\"", screens[0]);
+		Assert.Contains("Crystal \"5\"", screens[0]);
+		Assert.Contains("Text \"SHOP_RECOVER_MAX_MP\"", screens[1]);
 		Assert.Contains("Crystal \"5\"", screens[1]);
-		Assert.Contains("Text \"SHOP_RECOVER_MAX_MP\"", screens[2]);
-		Assert.Contains("Crystal \"5\"", screens[2]);
-		Assert.Contains("Text \"CARD_LIMIT_UP_SUCCESS\"", screens[3]);
-		Assert.Contains("/105\"", screens[3]);
-		Assert.Contains("Crystal \"0\"", screens[3]);
-		Assert.Contains("Text \"CARD_LIMIT_UP_CRYSTAL_ERROR\"", screens[4]);
-		Assert.Contains("ShopContainer(Clone)", screens[5]);
-		Assert.Contains("Price \"$0.99\"", screens[5]);
-		Assert.Contains("Price \"$4.99\"", screens[5]);
+		Assert.Contains("Text \"CARD_LIMIT_UP_SUCCESS\"", screens[2]);
+		Assert.Contains("/105\"", screens[2]);
+		Assert.Contains("Crystal \"0\"", screens[2]);
+		Assert.Contains("Text \"CARD_LIMIT_UP_CRYSTAL_ERROR\"", screens[3]);
+		Assert.Contains("ShopContainer(Clone)", screens[4]);
+		Assert.Contains("Price \"$0.99\"", screens[4]);
+		Assert.Contains("Price \"$4.99\"", screens[4]);
 	}
 
 	[Fact]
@@ -59,12 +53,12 @@ public class ShopTests : HostTest
 			"tap limitup", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 2",
 			"tap Shop", "wait 3", "tap Buy", "wait 3", "screen", "tap OK", "wait 1", "screen"));
 
-		Assert.Contains("/105\"", screens[1]);
+		Assert.Contains("/105\"", screens[0]);
+		Assert.Contains("Crystal \"5\"", screens[0]);
+		Assert.Contains("Text \"CARD_LIMIT_UP_CARDLIMIT_ERROR\"", screens[1]);
 		Assert.Contains("Crystal \"5\"", screens[1]);
-		Assert.Contains("Text \"CARD_LIMIT_UP_CARDLIMIT_ERROR\"", screens[2]);
-		Assert.Contains("Crystal \"5\"", screens[2]);
-		Assert.Contains("SYS_ERROR_CODE -99", screens[3]);
-		Assert.DoesNotContain("ShopContainer", screens[4]);
+		Assert.Contains("SYS_ERROR_CODE -99", screens[2]);
+		Assert.DoesNotContain("ShopContainer", screens[3]);
 	}
 
 	[Fact]
@@ -77,15 +71,15 @@ public class ShopTests : HostTest
 			"tap image_button1", "wait 2", "screen");
 		string[] screens = Screens(output);
 
-		Assert.Contains("Text \"SYS_AGE_SET_BEFORE\"", screens[1]);
-		Assert.Contains("Age(Clone)", screens[2]);
-		Assert.Contains("Text \"TUTORIAL_AGE_ERROR\"", screens[2]);
+		Assert.Contains("Text \"SYS_AGE_SET_BEFORE\"", screens[0]);
+		Assert.Contains("Age(Clone)", screens[1]);
+		Assert.Contains("Text \"TUTORIAL_AGE_ERROR\"", screens[1]);
 		Assert.Contains(Store + "Crystal 6, jp.brarovik.enquizwiz.crystal6,", output);
 		Assert.Contains(Store + "Crystal 1, jp.brarovik.enquizwiz.crystal1,", output);
 		Assert.Equal(output.IndexOf("SYS_AGE_SET_BEFORE"), output.LastIndexOf("SYS_AGE_SET_BEFORE"));
-		Assert.Contains("Crystal \"10\"", screens[3]);
-		Assert.Contains("ShopContainer(Clone)", screens[3]);
-		Assert.DoesNotContain("Dialog", screens[3]);
+		Assert.Contains("Crystal \"10\"", screens[2]);
+		Assert.Contains("ShopContainer(Clone)", screens[2]);
+		Assert.DoesNotContain("Dialog", screens[2]);
 	}
 
 	[Fact]
@@ -148,8 +142,8 @@ public class ShopTests : HostTest
 			string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3", "tap Recover", "wait 1", "tap Yes", "wait 2", "screen",
 				"tap OK", "wait 2", "screen"));
 
-			Assert.Contains("SYS_ERROR_CODE -500", screens[1]);
-			Assert.Contains("Text \"FATAL_ERROR\"", screens[2]);
+			Assert.Contains("SYS_ERROR_CODE -500", screens[0]);
+			Assert.Contains("Text \"FATAL_ERROR\"", screens[1]);
 		}
 	}
 }
