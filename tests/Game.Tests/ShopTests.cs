@@ -22,43 +22,46 @@ public class ShopTests : HostTest
 	}
 
 	[Fact]
-	public void ShopTabRecoversStaminaAndRaisesCardStorageForCrystals_WithoutThemItOffersTheShop()
-	{
-		Phone(Prices);
-		string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3",
-			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
-			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
-			"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
-			"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap Yes", "wait 3", "screen"));
-
-		Assert.Contains("Text \"STAGE_HEAL_MP\"", screens[0]);
-		Assert.Contains("Stamina \"30/30\"", screens[0]);
-		Assert.Contains("Crystal \"5\"", screens[0]);
-		Assert.Contains("Text \"SHOP_RECOVER_MAX_MP\"", screens[1]);
-		Assert.Contains("Crystal \"5\"", screens[1]);
-		Assert.Contains("Text \"CARD_LIMIT_UP_SUCCESS\"", screens[2]);
-		Assert.Contains("/105\"", screens[2]);
-		Assert.Contains("Crystal \"0\"", screens[2]);
-		Assert.Contains("Text \"CARD_LIMIT_UP_CRYSTAL_ERROR\"", screens[3]);
-		Assert.Contains("ShopContainer(Clone)", screens[4]);
-		Assert.Contains("Price \"$0.99\"", screens[4]);
-		Assert.Contains("Price \"$4.99\"", screens[4]);
-	}
-
-	[Fact]
-	public void TheCardScreensLimitUpRaisesTheStorageToItsMost_AndTheShopClosesWithoutTheStoresPrices()
+	public void CardStorageRisesToItsMostOnTheCardScreenAndTheShopTab_AFullStaminaIsRefused_NoPricesCloseTheShop()
 	{
 		string[] screens = Screens(PlayFromTheWorldMap("tap Card", "wait 3",
 			"tap limitup", "wait 1", "tap Yes", "wait 2", "tap OK", "wait 2", "screen",
-			"tap limitup", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 2",
-			"tap Shop", "wait 3", "tap Buy", "wait 3", "screen", "tap OK", "wait 1", "screen"));
+			"tap Shop", "wait 3", "tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
+			"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
+			"tap Buy", "wait 3", "screen", "tap OK", "wait 1", "screen"));
 
 		Assert.Contains("/105\"", screens[0]);
-		Assert.Contains("Crystal \"5\"", screens[0]);
+		Assert.Contains("Crystal \"9\"", screens[0]);
 		Assert.Contains("Text \"CARD_LIMIT_UP_CARDLIMIT_ERROR\"", screens[1]);
-		Assert.Contains("Crystal \"5\"", screens[1]);
-		Assert.Contains("SYS_ERROR_CODE -99", screens[2]);
-		Assert.DoesNotContain("ShopContainer", screens[3]);
+		Assert.Contains("Text \"SHOP_RECOVER_MAX_MP\"", screens[2]);
+		Assert.Contains("Crystal \"9\"", screens[2]);
+		Assert.Contains("SYS_ERROR_CODE -99", screens[3]);
+		Assert.DoesNotContain("ShopContainer", screens[4]);
+	}
+
+	// A player with stamina to fill and one crystal.
+	public class Tired : HostTest
+	{
+		public Tired() : base("tired")
+		{
+		}
+
+		[Fact]
+		public void ShopTabRecoversTheStaminaForACrystal_WithoutOneTheCardUpOffersTheShop()
+		{
+			Phone(Prices);
+			string[] screens = Screens(PlayFromTheWorldMap("tap Shop", "wait 3",
+				"tap Recover", "wait 1", "tap Yes", "wait 2", "screen", "tap OK", "wait 1",
+				"tap CardUp", "wait 1", "tap Yes", "wait 2", "screen", "tap Yes", "wait 3", "screen"));
+
+			Assert.Contains("Text \"STAGE_HEAL_MP\"", screens[0]);
+			Assert.Contains("Stamina \"30/30\"", screens[0]);
+			Assert.Contains("Crystal \"0\"", screens[0]);
+			Assert.Contains("Text \"CARD_LIMIT_UP_CRYSTAL_ERROR\"", screens[1]);
+			Assert.Contains("ShopContainer(Clone)", screens[2]);
+			Assert.Contains("Price \"$0.99\"", screens[2]);
+			Assert.Contains("Price \"$4.99\"", screens[2]);
+		}
 	}
 
 	[Fact]
