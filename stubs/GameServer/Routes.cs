@@ -937,10 +937,27 @@ class Routes
 		return Ok("UserStatus", StatusReply());
 	}
 
+	/// <summary>
+	/// A tournament match's log (/battlelog/pvn, or /battlelog/pvnlose for a match lost): the place and league of the
+	/// data's result of a match finished, else of its lose, whose reward the player keeps with its battle points; a
+	/// match won while the tournament's event is on adds the event's points of its evResult to the event's.
+	/// </summary>
 	JObject PvnLog(Request r)
 	{
-		JObject pvn = new JObject { { "user", guild["result"] }, { "matchUsers", new JArray(guild["opponents"].Select(PvnOpponentResult)) } };
-		pvn["user"]["pvninfo"] = guild["pvn"];
+		bool won = r.Get("questfinished") == "true";
+		JObject user = (JObject)guild[won ? "result" : "lose"].DeepClone();
+		user["pvninfo"] = guild["pvn"];
+		user["reward"] = Earn(user["reward"]);
+		Status()["battlePoint"] = (int)Status()["battlePoint"] + (int)user["reward"]["battlePoint"];
+		JObject pvn = new JObject { { "user", user }, { "matchUsers", new JArray(guild["opponents"].Select(PvnOpponentResult)) } };
+		if (won && guild["evInfo"].Type != JTokenType.Null)
+		{
+			JObject ev = (JObject)guild["evResult"].DeepClone();
+			ev["upOrder"] = (int)guild["evInfo"]["order"] - (int)ev["order"];
+			ev["totalPt"] = guild["evInfo"]["pt"] = (int)guild["evInfo"]["pt"] + (int)ev["getPt"];
+			guild["evInfo"]["order"] = ev["order"];
+			pvn["evResult"] = ev;
+		}
 		return Ok("BattleResult", new JObject {
 			{ "QuestReward", new JObject { { "exp", 0 }, { "money", 0 } } }, { "UserStatus", StatusReply() }, { "Pvn", pvn },
 			{ "LvUp", new JArray() },
@@ -959,6 +976,14 @@ class Routes
 	{
 		JObject reply = Ok("Pvn", guild["pvn"], "UserStatus", StatusReply());
 		reply.Merge(guild["guildMaster"]);
+		// The tournament's event and the event's rewards come only while the data have them.
+		foreach (string key in new[] { "evInfo", "pvnEveReward", "pvnEvntPsnlRwd", "pvnEvntTotalRwd" })
+		{
+			if (guild[key] != null && guild[key].Type != JTokenType.Null)
+			{
+				reply[key] = guild[key];
+			}
+		}
 		return reply;
 	}
 
@@ -972,17 +997,21 @@ class Routes
 			user["leaderCard"] = FriendLeader(friend);
 			users.Add(user);
 		}
-		return Ok("rankUpComment", string.Empty, "matchUsers", users, "UserStatus", StatusReply());
+		return Ok("rankUpComment", guild["rankUpComment"], "matchUsers", users, "UserStatus", StatusReply());
 	}
 
+	/// <summary>The day's ranking (rankType 0) or the event's (1): the places asked for, and the player's own.</summary>
 	JObject PvnRanking(Request r)
 	{
-		return Ok("eventInfo", guild["eventInfo"], "userRank", guild["userRank"], "rankings", guild["ranking"]);
+		JToken ranking = guild[r.Int("rankType") == 1 ? "totalRanking" : "ranking"];
+		return Ok("eventInfo", guild["eventInfo"], "userRank", FindBy(ranking, "userId", (int)Status()["userId"]) ?? guild["userRank"],
+			"rankings", new JArray(ranking.Skip(r.Int("startOrder") - 1).Take(r.Int("numPerPage"))));
 	}
 
 	JObject PvnHistory(Request r)
 	{
-		return Ok("totalRecords", guild["history"].Count(), "history", guild["history"]);
+		int perPage = r.Int("numPerPage");
+		return Ok("totalRecords", guild["history"].Count(), "history", new JArray(guild["history"].Skip((r.Int("pageNo") - 1) * perPage).Take(perPage)));
 	}
 
 	// ---- gacha, presents, serial codes, daily bonuses ----
