@@ -31,7 +31,7 @@ class Routes
 	};
 
 	readonly string key;
-	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop;
+	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop, notifications;
 	readonly Dictionary<string, Func<Request, JObject>> table;
 	bool shortKeys;
 	int lastStepId;
@@ -51,19 +51,20 @@ class Routes
 		guild = Load(dataDir, "guild");
 		bonus = Load(dataDir, "bonus");
 		shop = Load(dataDir, "shop");
+		notifications = Load(dataDir, "notifications");
 		table = new Dictionary<string, Func<Request, JObject>> {
 			// registration and accounts
 			{ "/register/checkregister", CheckRegister },
 			{ "/register/create", CreateUser },
-			{ "/register/creategoogleaccount", r => Ok() },
-			{ "/register/authgoogle", r => Login() },
+			{ "/register/creategoogleaccount", CreateGoogleAccount },
+			{ "/register/authgoogle", AuthGoogleAccount },
 			{ "/register/authgoogleforios", r => Login() },
 			{ "/register/requestnewnhash", r => new JObject { { R, "1" }, { "nHash", key } } },
 			{ "/register/createquizaccount", CreateQuizAccount },
 			{ "/register/authquiz", AuthQuizAccount },
 			{ "/advanced/changepassword", ChangeQuizPassword },
 			{ "/advanced/changesecretquestion", ChangeQuizQuestion },
-			{ "/advanced/setgooglepassword", r => Ok() },
+			{ "/advanced/setgooglepassword", SetGooglePassword },
 			{ "/notification/register", r => Ok() },
 			{ "/client/post", r => Ok() },
 			// the player
@@ -225,6 +226,10 @@ class Routes
 		{
 			reply["QuizUser"] = QuizUser();
 		}
+		else if (player["googleAccount"] != null)
+		{
+			reply["GoogleUser"] = GoogleUser();
+		}
 		return reply;
 	}
 
@@ -273,12 +278,54 @@ class Routes
 		return reply;
 	}
 
+	/// <summary>The password changes only when the current one posted is the kept one.</summary>
 	JObject ChangeQuizPassword(Request r)
 	{
-		if (player["quizAccount"] != null)
+		JToken account = player["quizAccount"];
+		if (account == null || (string)account["password"] != Uri.UnescapeDataString(r.Get("currentPassword") ?? string.Empty))
 		{
-			player["quizAccount"]["password"] = Uri.UnescapeDataString(r.Get("newPassword") ?? string.Empty);
+			return Error(-1, -1);
 		}
+		account["password"] = Uri.UnescapeDataString(r.Get("newPassword") ?? string.Empty);
+		return Ok();
+	}
+
+	JObject GoogleUser()
+	{
+		return new JObject {
+			{ "googleAccount", player["googleAccount"]["account"] }, { "ps", player["googleAccount"]["password"] != null },
+			{ "userId", UserId() }, { "guestId", UserId() },
+		};
+	}
+
+	JObject CreateGoogleAccount(Request r)
+	{
+		player["googleAccount"] = new JObject { { "account", r.Get("account") }, { "accountKey", r.Get("accountKey") } };
+		return Ok();
+	}
+
+	/// <summary>Signs in only with the kept account and its key.</summary>
+	JObject AuthGoogleAccount(Request r)
+	{
+		JToken account = player["googleAccount"];
+		if (account == null || (string)account["account"] != r.Get("account") || (string)account["accountKey"] != r.Get("accountKey"))
+		{
+			return Error(-1, -1);
+		}
+		JObject reply = Login();
+		reply["GoogleUser"] = GoogleUser();
+		return reply;
+	}
+
+	/// <summary>The first password is set as posted; a later one only with the current one.</summary>
+	JObject SetGooglePassword(Request r)
+	{
+		JToken account = player["googleAccount"];
+		if (account == null || (account["password"] != null && (string)account["password"] != Uri.UnescapeDataString(r.Get("currentPassword") ?? string.Empty)))
+		{
+			return Error(-1, -1);
+		}
+		account["password"] = Uri.UnescapeDataString(r.Get("newPassword") ?? string.Empty);
 		return Ok();
 	}
 
@@ -383,6 +430,7 @@ class Routes
 		if (rt.Contains("8"))
 		{
 			reply["UserStatus"] = StatusReply();
+			AddNotifications(r, (JObject)reply["UserStatus"]);
 		}
 		if (rt.Contains("9"))
 		{
@@ -390,6 +438,26 @@ class Routes
 			reply["mainDeckNo"] = player["mainDeckNo"];
 		}
 		return reply;
+	}
+
+	/// <summary>The local notifications that the posted flags (notifRecover, notifGrimore) ask for.</summary>
+	void AddNotifications(Request r, JObject status)
+	{
+		JObject all = (JObject)notifications["LNotif"];
+		JObject sent = new JObject { { "maxId", all["maxId"] } };
+		if (r.Get("notifRecover") == "1")
+		{
+			sent["actFullSub"] = all["actFullSub"];
+			sent["actFullBody"] = all["actFullBody"];
+		}
+		if (r.Get("notifGrimore") == "1")
+		{
+			sent["list"] = all["list"];
+		}
+		if (sent.Count > 1)
+		{
+			status["LNotif"] = sent;
+		}
 	}
 
 	JObject TutorialCards(Request r)
