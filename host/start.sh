@@ -2,8 +2,10 @@
 # The start (see README, "Start"): builds what is out of date, starts the game server stand-in on a free port of
 # 127.0.0.1, and the host pointed at it. The host reads the typed commands from standard input, or from the
 # file given; the game's data folder (its saved settings, so the registered player) is host/bin/Data, or the
-# folder in $DATA. The server stops when the host has quit: its standard input closes.
-#   host/start.sh [COMMANDS_FILE]
+# folder in $DATA. The server stops when the host has quit: its standard input closes. With several files the host
+# starts once for each, in turn, against the same server (what it kept stays for the next start); $DATA may then
+# name a data folder for each start, separated by ':' (a new phone: a folder of its own), the last serving the rest.
+#   host/start.sh [COMMANDS_FILE ...]
 set -e
 cd "$(dirname "$0")/.."
 HOST=host/bin/Debug/net48/Host.exe
@@ -19,6 +21,8 @@ while (echo >"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null; do PORT=$((PORT + 1)); don
 coproc SERVER_PROC { exec mono "$SERVER" "$PORT" src/Resources/Settings/Network.json; }
 read -r LISTENING <&"${SERVER_PROC[0]}"
 echo "$LISTENING" >&2
-mono "$HOST" --data "${DATA:-host/bin/Data}" "http://127.0.0.1:$PORT" "$@"
+IFS=: read -ra FOLDERS <<<"${DATA:-host/bin/Data}"
+if [ $# -eq 0 ]; then mono "$HOST" --data "${FOLDERS[0]}" "http://127.0.0.1:$PORT"; fi
+for ((i = 1; i <= $#; i++)); do mono "$HOST" --data "${FOLDERS[i - 1]:-${FOLDERS[-1]}}" "http://127.0.0.1:$PORT" "${!i}"; done
 exec {SERVER_PROC[1]}>&-
 wait

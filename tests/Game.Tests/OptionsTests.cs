@@ -1,0 +1,36 @@
+using System.IO;
+using Xunit;
+
+// The options (the top menu's Option button), the transfer account (registered from the options, changed, and used
+// to move to a new phone) and the achievements.
+public class OptionsTests : HostTest
+{
+	[Fact]
+	public void OptionsAreKeptInTheSavedSettingsAndTheNotificationSetsThePhonesAlarmAgainAtTheNextStart()
+	{
+		Directory.CreateDirectory(Path.Combine(DataFolder, "Cache"));
+		File.WriteAllText(Path.Combine(DataFolder, "Cache", "card.png"), "cached");
+		string output = PlayFromTheWorldMap(
+			"tap Menu", "wait 1", "tap Achievement", "tap Option", "wait 1",
+			"tap BGM/Off", "tap SE/Off", "tap Attribute/Off", "tap Grimoire/On", "wait 1",
+			"tap CacheClear", "wait 1", "tap Yes", "wait 1", "screen", "tap OK", "wait 1",
+			"back", "wait 1", "screen", "quit");
+
+		Assert.Contains("GooglePlayGameService.showAchievements()", output);
+		Assert.Matches(@"AppHelper\.setNotificationAlarm\(1, 3\d{3}, Grimoire, A grimoire is waiting, grimore\)", output);
+		Assert.Contains("Text \"SYS_CACHE_CLEAR_COMPLETED\"", output);
+		Assert.False(File.Exists(Path.Combine(DataFolder, "Cache", "card.png")));
+		Assert.DoesNotContain("Config(Clone)", LastScreen(output));
+		string saved = File.ReadAllText(Path.Combine(DataFolder, "PlayerPrefs.txt"));
+		Assert.Contains("BGM_ENABLE\t1", saved);
+		Assert.Contains("SE_ENABLE\t1", saved);
+		Assert.Contains("ZOKUSEI_ENABLE\t1", saved);
+
+		// The next start posts the kept flag with the user status and sets the alarm again; turning it off cancels it.
+		output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Option", "wait 1", "tap Grimoire/Off", "quit");
+		string login = output.Substring(0, output.IndexOf("> tap Grimoire/Off"));
+		Assert.Contains("AppHelper.setNotificationAlarm(1, ", login);
+		Assert.DoesNotContain("setNotificationAlarm", output.Substring(login.Length));
+		Assert.Contains("AppHelper.cancelNotificationAlarm(1)", output.Substring(login.Length));
+	}
+}
