@@ -5,7 +5,9 @@
 // no touch, and the mouse stays where it was. While the finger is down (those two frames), Physics.Raycast hits
 // the collider of the object tapped. A touch at a point of the screen (EngineHost.Touch) hits no collider, and
 // may be held: the finger then stays still (phase Stationary, the mouse button down) for the frames of the hold
-// before it ends. Taps made before the earlier one has ended follow it, one at a time. The back key
+// before it ends. A drag is a finger that touches one object, holds still there (Stationary) for the frames of its
+// hold, moves onto another object (Moved) and lifts there (Ended); from the move on, Physics.Raycast hits the other
+// object's collider. Taps made before the earlier one has ended follow it, one at a time. The back key
 // (KeyCode.Escape) is down for the frame after the host presses it.
 using System.Collections.Generic;
 
@@ -41,10 +43,14 @@ namespace UnityEngine
 		{
 			public Collider target;
 			public Vector2 position;
+			// a drag's: the object it ends on, and where that is
+			public Collider dropTarget;
+			public Vector2 dropPosition;
 			public int holdFrames;
 		}
 
 		static readonly Queue<Tap> s_Taps = new Queue<Tap>();
+		static Tap s_Current;
 		static bool s_Touching;
 		static Touch s_Touch;
 		static Collider s_Target;
@@ -92,6 +98,12 @@ namespace UnityEngine
 			s_Taps.Enqueue(new Tap { position = position, holdFrames = holdFrames });
 		}
 
+		// The host's drag from one object's collider to another's, holding still on the first for that many frames.
+		internal static void DragOn(Collider target, Vector2 position, Collider dropTarget, Vector2 dropPosition, int holdFrames)
+		{
+			s_Taps.Enqueue(new Tap { target = target, position = position, dropTarget = dropTarget, dropPosition = dropPosition, holdFrames = holdFrames });
+		}
+
 		internal static void PressBack()
 		{
 			s_BackPressed = true;
@@ -104,13 +116,21 @@ namespace UnityEngine
 			s_BackPressed = false;
 			if (s_Touching && s_Touch.m_Phase != TouchPhase.Ended)
 			{
-				s_Touch.m_Phase = s_HoldFrames-- > 0 ? TouchPhase.Stationary : TouchPhase.Ended;
+				if (s_Touch.m_Phase != TouchPhase.Moved && s_HoldFrames-- > 0) s_Touch.m_Phase = TouchPhase.Stationary;
+				else if (s_Current.dropTarget == null || s_Touch.m_Phase == TouchPhase.Moved) s_Touch.m_Phase = TouchPhase.Ended;
+				else
+				{
+					s_Target = s_Current.dropTarget;
+					s_Touch = new Touch { m_Position = s_Current.dropPosition, m_Phase = TouchPhase.Moved };
+					s_MousePosition = s_Current.dropPosition;
+				}
 				return;
 			}
 			s_Touching = false;
 			s_Target = null;
 			if (s_Taps.Count == 0) return;
 			Tap tap = s_Taps.Dequeue();
+			s_Current = tap;
 			s_Touching = true;
 			s_Target = tap.target;
 			s_HoldFrames = tap.holdFrames;

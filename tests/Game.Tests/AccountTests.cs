@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -11,8 +10,7 @@ public class AccountTests : HostTest
 {
 	const string Accounts = "{\"getGoogleAccounts\": [{\"name\": \"alice@gmail.com\", \"key\": \"k1\"}, {\"name\": \"bob@gmail.com\", \"key\": \"k2\"}]}";
 
-	public AccountTests() : base("player.json", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "player.json"))
-		.Replace("\"birthday\": null", "\"birthday\": { \"date\": \"1990-01-01 00:00:00\" }"))
+	public AccountTests() : base("adult")
 	{
 	}
 

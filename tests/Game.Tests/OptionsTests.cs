@@ -44,7 +44,7 @@ public class OptionsTests : HostTest
 // closes them: only once its error dialog is closed.
 public class OptionsRequestTests : HostTest
 {
-	public OptionsRequestTests() : base("errors.json", "{\"/user/setstopperflag\": -1}")
+	public OptionsRequestTests() : base("stopperrefused")
 	{
 	}
 
