@@ -31,8 +31,11 @@ public class OptionsTests : HostTest
 		Assert.Contains("ZOKUSEI_ENABLE\t1", saved);
 		Assert.Contains("STOPPER_ENABLE\t0", saved);
 
-		// The next start posts the kept flag with the user status and sets the alarm again; turning it off cancels it.
-		output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Option", "wait 1", "tap Grimoire/Off", "quit");
+		// The next start shows the kept settings, posts the kept flag with the user status and sets the alarm again;
+		// turning it off cancels it.
+		output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Option", "wait 1", "screen", "tap Grimoire/Off", "quit");
+		Assert.Contains("BGM\n          On [tap] <btn_on2>\n          Off [tap] <btn_off>", output);
+		Assert.Contains("Grimoire\n          On [tap] <btn_on>\n          Off [tap] <btn_off2>", output);
 		string login = output.Substring(0, output.IndexOf("> tap Grimoire/Off"));
 		Assert.Contains("AppHelper.setNotificationAlarm(1, ", login);
 		Assert.DoesNotContain("setNotificationAlarm", output.Substring(login.Length));
