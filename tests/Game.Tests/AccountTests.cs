@@ -10,7 +10,7 @@ public class AccountTests : HostTest
 {
 	const string Accounts = "{\"getGoogleAccounts\": [{\"name\": \"alice@gmail.com\", \"key\": \"k1\"}, {\"name\": \"bob@gmail.com\", \"key\": \"k2\"}]}";
 
-	public AccountTests() : base("adult")
+	public AccountTests() : base("ageset")
 	{
 	}
 
@@ -24,8 +24,7 @@ public class AccountTests : HostTest
 	void NewPhone()
 	{
 		if (Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
-		Directory.CreateDirectory(DataFolder);
-		File.WriteAllText(Path.Combine(DataFolder, "Phone.json"), Accounts);
+		Phone(Accounts);
 	}
 
 	[Fact]
