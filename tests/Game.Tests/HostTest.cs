@@ -101,6 +101,15 @@ public abstract class HostTest : IDisposable
 		return output.Substring(at);
 	}
 
+	// What each "screen" printed, in order.
+	protected static string[] Screens(string output)
+	{
+		string[] parts = output.Split(new[] { "> screen" }, StringSplitOptions.None);
+		string[] screens = new string[parts.Length - 1];
+		Array.Copy(parts, 1, screens, 0, screens.Length);
+		return screens;
+	}
+
 	// A registered player's commands from the title to the world map: the account offer, the login bonus and the
 	// news closed.
 	protected static readonly string[] ToTheWorldMap = {
