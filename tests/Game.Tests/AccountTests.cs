@@ -94,3 +94,21 @@ public class AccountTests : HostTest
 		Assert.DoesNotContain("PhoneChange", title);
 	}
 }
+
+// A player whose age isn't set: the account asks it first, and a child (under 13) goes straight to the quiz account,
+// which asks the child's id instead of a mail.
+public class ChildAccountTests : HostTest
+{
+	[Fact]
+	public void ChildSetsTheAgeAndIsAskedTheChildsId()
+	{
+		string output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Option", "wait 1", "tap Account", "wait 1", "tap OK", "wait 2",
+			"tap OK", "wait 1", "tap Year", "type 2016", "wait 1", "tap Month", "type 4", "wait 1", "tap Decide", "wait 2",
+			"tap OK", "wait 2", "screen", "quit");
+
+		string input = LastScreen(output);
+		Assert.Contains("AdvancedInputQuiz(Clone)\n            MailHeader \"ADVANCED_INPUT_MIN_5 CHILD_ID\"", input);
+		Assert.DoesNotContain("AdvancedMenu", output);
+		Assert.DoesNotContain("CHILD_LOCK", output);
+	}
+}

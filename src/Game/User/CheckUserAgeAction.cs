@@ -22,7 +22,7 @@ namespace Game.User {
 											if (selectIndex == 0) {
 													onComplete(-1);
 											} else {
-													CheckAge(onComplete,true);
+													CheckAge(onComplete,isChildLock);
 											}
 									});	
 							} else if(resultCode == CheckUserAgeAction.RESULT_YET) {
@@ -46,7 +46,7 @@ namespace Game.User {
 																else{
 																		// After the age is saved successfully, the check
 																		// runs again to pick up the new limit flags.
-																		CheckAge(onComplete, true);
+																		CheckAge(onComplete, isChildLock);
 																		return ;
 																}
 														});
