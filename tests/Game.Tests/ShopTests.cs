@@ -149,4 +149,45 @@ public class ShopTests : HostTest
 			Assert.Contains("Text \"FATAL_ERROR\"", screens[1]);
 		}
 	}
+
+	// The parental lock and the stopper, set from the options, on a player whose age is known.
+	public class Options : HostTest
+	{
+		public Options() : base("ageset")
+		{
+		}
+
+		[Fact]
+		public void TheParentalLockIsSetWithTwoSamePasswordsAndTurnedOffWithTheRightOne()
+		{
+			string[] screens = Screens(PlayFromTheWorldMap("tap Menu", "wait 1", "tap Option", "wait 1",
+				"tap Parental/On", "wait 1", "tap OK", "wait 1", "tap Password", "type 1234", "wait 2", "tap Password2", "type 9999", "wait 2",
+				"tap Decide", "wait 1", "screen", "tap OK", "wait 1",
+				"tap Parental/On", "wait 1", "tap OK", "wait 1", "tap Password", "type 1234", "wait 2", "tap Password2", "type 1234", "wait 2",
+				"tap Decide", "wait 1", "screen", "tap OK", "wait 1",
+				"tap Parental/Off", "wait 1", "tap Password", "type 9999", "wait 2", "tap Decide", "wait 1", "screen", "tap OK", "wait 1",
+				"tap Parental/Off", "wait 1", "tap Password", "type 1234", "wait 2", "tap Decide", "wait 1", "screen"));
+
+			Assert.Contains("Text \"SAFETY_ERROR_PASSWORD\"", screens[0]);
+			Assert.Contains("Text \"SAFETY_ON\"", screens[1]);
+			Assert.Contains("Text \"SAFETY_ERROR_PASSWORD\"", screens[2]);
+			Assert.Contains("Text \"SAFETY_OFF\"", screens[3]);
+		}
+
+		[Fact]
+		public void TheStopperRefusesAPackOverItsLimitAndLetsTheSmallerOneGoToTheStore()
+		{
+			Phone(Prices);
+
+			string output = PlayFromTheWorldMap("tap Menu", "wait 1", "tap Option", "wait 1",
+				"tap Stopper/On", "wait 1", "tap OK", "wait 1", "tap OK", "wait 1", "tap Close", "wait 1",
+				"tap Shop", "wait 3", "tap Buy", "wait 3", "tap image_button2", "wait 2", "screen", "tap OK", "wait 2",
+				"tap image_button1", "wait 2", "screen");
+			string refused = output.Substring(0, output.IndexOf("> tap OK", output.IndexOf("> screen")));
+
+			Assert.Contains("Text \"STOPPER_SHOP_BODY\"", refused);
+			Assert.DoesNotContain("requestPurchase", output.Substring(0, output.IndexOf("> tap image_button1")));
+			Assert.Contains(Store + "Crystal 1,", output);
+		}
+	}
 }
