@@ -72,7 +72,7 @@ public abstract class BattleTest : HostTest
 	{
 		string[] start = { "tap harbor_on", "wait 4", "tap Stage#" + stage, "wait 3", "tap " + quest, "wait 2", "tap Bob", "wait 2",
 			"seed 1", "tap Yes", "genres" };
-		return MenuTests.Screens(Play<Player>("player-token", QuestTests.Commands(ToTheWorldMap, start, commands)));
+		return Screens(Play<Player>("player-token", QuestTests.Commands(ToTheWorldMap, start, commands)));
 	}
 }
 

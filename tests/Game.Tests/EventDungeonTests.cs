@@ -7,7 +7,7 @@ public class EventDungeonTests : HostTest
 	[Fact]
 	public void ADungeonsQuestIsPlayedToItsResult()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap DEBUG ON", "tap Auto Play", "tap harbor_on", "wait 5",
+		string[] screens = Screens(PlayFromTheWorldMap("tap DEBUG ON", "tap Auto Play", "tap harbor_on", "wait 5",
 			"tap EventDungeon", "wait 3", "screen", "tap Moon Tower", "wait 3", "tap Talk", "wait 3", "screen", "tap Back", "wait 3",
 			"tap Weekend Cave", "wait 3", "screen", "tap Cave Depths", "wait 3", "tap Helper#2", "wait 3", "tap Yes", "wait 2", "screen",
 			"tap OK", "wait 1", "tap No", "wait 2", "tap Back", "wait 3", "tap Cave Mouth", "wait 3", "tap Helper", "wait 3", "screen",

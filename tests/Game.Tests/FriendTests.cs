@@ -5,16 +5,6 @@ using Xunit;
 // by mail and apps, the Facebook link and invite.
 public class FriendTests : HostTest
 {
-	// The screens that the "screen" commands printed, in order.
-	internal static string[] Screens(string output)
-	{
-		string[] parts = output.Split(new[] { "> screen" }, StringSplitOptions.None);
-		string[] screens = new string[parts.Length - 1];
-		Array.Copy(parts, 1, screens, 0, screens.Length);
-		return screens;
-	}
-
-	// Writes the phone's answer file.
 	[Fact]
 	public void FollowingFromTheSearchIsKeptAndUndoneFromTheProfile()
 	{

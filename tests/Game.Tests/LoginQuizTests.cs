@@ -7,7 +7,7 @@ public class LoginQuizTests : HostTest
 	[Fact]
 	public void RightAnswerCountsAndTheQuizIsNotOfferedAgain()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap LoginQuiz", "wait 2", "screen", "tap Jupiter", "wait 1", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("tap LoginQuiz", "wait 2", "screen", "tap Jupiter", "wait 1", "screen",
 			"wait 3", "tap Quest", "wait 4", "screen", "quit"));
 
 		Assert.Contains("QuizText \"Which is the largest planet?\"", screens[0]);
@@ -33,7 +33,7 @@ public class LoginQuizTests : HostTest
 	[Fact]
 	public void RewardListShowsTheServersRewards()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap Menu", "wait 1", "tap LoginQuizReward", "wait 2", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("tap Menu", "wait 1", "tap LoginQuizReward", "wait 2", "screen",
 			"tap Complete", "wait 1", "screen", "quit"));
 
 		Assert.Contains("GetCount \"0\"", screens[0]);
@@ -56,7 +56,7 @@ public class NoLoginQuizTests : HostTest
 	[Fact]
 	public void NoQuizIsNoError()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("screen", "tap Menu", "wait 1", "screen", "quit"));
+		string[] screens = Screens(PlayFromTheWorldMap("screen", "tap Menu", "wait 1", "screen", "quit"));
 
 		Assert.Contains("WorldMenu(Clone)", screens[0]);
 		Assert.DoesNotContain("LoginQuiz [tap]", screens[0]);

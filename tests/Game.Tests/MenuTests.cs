@@ -7,15 +7,6 @@ using Object = UnityEngine.Object;
 // The menus, the world map and the own profile, from the start.
 public class MenuTests : HostTest
 {
-	// The screens that the commands' "screen" printed, in order.
-	internal static string[] Screens(string output)
-	{
-		string[] parts = output.Split(new[] { "> screen" }, StringSplitOptions.None);
-		string[] screens = new string[parts.Length - 1];
-		Array.Copy(parts, 1, screens, 0, screens.Length);
-		return screens;
-	}
-
 	// Status opens the own profile from the server; the comment typed is cut to 40 letters, and the server keeps it
 	// for the next open.
 	[Fact]
@@ -83,7 +74,7 @@ public class AreaUnlockTests : HostTest
 	[Fact]
 	public void NewAreaIsUnveiledThenOpen()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("wait 2", "screen", "tap OK", "wait 3", "screen", "quit"));
+		string[] screens = Screens(PlayFromTheWorldMap("wait 2", "screen", "tap OK", "wait 3", "screen", "quit"));
 
 		Assert.Contains("WorldEvent(Clone)", screens[0]);
 		Assert.Contains("Text \"WORLD_EVENT_NEW AREA_01_0\"", screens[0]);
@@ -102,7 +93,7 @@ public class ComingSoonTests : HostTest
 	[Fact]
 	public void ComingSoonShowsOnce()
 	{
-		string[] first = MenuTests.Screens(PlayFromTheWorldMap("screen", "tap BG", "wait 3", "screen", "quit"));
+		string[] first = Screens(PlayFromTheWorldMap("screen", "tap BG", "wait 3", "screen", "quit"));
 		string again = LastScreen(PlayFromTheWorldMap("screen", "quit"));
 
 		Assert.Contains("ComingSoon(Clone)", first[0]);

@@ -19,7 +19,7 @@ public class QuestTests : HostTest
 	[Fact]
 	public void AreaShowsItsStagesAndAStageItsQuestsHelpersAndDecks()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap harbor_on", "wait 4", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("tap harbor_on", "wait 4", "screen",
 			"tap Stage#2", "wait 3", "tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "screen",
 			"back", "wait 1", "back", "wait 1", "back", "wait 2", "screen", "back", "wait 4", "screen", "quit"));
 
@@ -42,7 +42,7 @@ public class QuestTests : HostTest
 	[Fact]
 	public void RetireKeepsTheStaminaSpentAndACrystalFillsItForTheQuestAndItsTreasure()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(Commands(ToTheDeck,
+		string[] screens = Screens(PlayFromTheWorldMap(Commands(ToTheDeck,
 			new[] { "tap Yes", "wait 2", "tap Menu", "wait 1", "tap Yes", "wait 1", "tap Yes", "wait 4", "screen" }, ToTheDeck,
 			new[] { "tap Yes", "wait 1", "screen", "tap Yes", "wait 1", "screen", "tap OK", "wait 7", "screen",
 			"tap 1", "tap 2", "tap 3", "tap 4", "wait 6", "screen", "quit" })));
@@ -67,7 +67,7 @@ public class QuestDeckCostTests : HostTest
 	[Fact]
 	public void DeckPastItsCostIsSentToTheCardScreen()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
+		string[] screens = Screens(PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
 			new[] { "tap Yes", "wait 1", "screen", "tap No", "wait 1", "tap Yes", "wait 1", "tap Yes", "wait 4", "screen", "quit" })));
 
 		Assert.Contains("Text \"STAGE_ERROR_DECK_COST\"", screens[0]);
@@ -86,7 +86,7 @@ public class AreaClearTests : HostTest
 	[Fact]
 	public void BossStageClearedShowsTheAreaClearAndItsCardThenTheWorldMap()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap harbor_on", "wait 5", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("tap harbor_on", "wait 5", "screen",
 			"tap GetCard", "wait 4", "screen", "tap Screen", "wait 5", "screen", "quit"));
 
 		Assert.Contains("Message \"ARCS_01_00\"", screens[0]);

@@ -9,7 +9,7 @@ public class TournamentTests : HostTest
 	[Fact]
 	public void TheMatchIsPlayedFromTheGuildBackToIt()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap DEBUG ON", "tap Auto Play", "tap Tournament", "wait 4", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("tap DEBUG ON", "tap Auto Play", "tap Tournament", "wait 4", "screen",
 			"tap Entry", "wait 4", "screen", "tap Start", "wait 1", "tap Yes", "wait 5", "screen", "tap Next", "wait 30", "screen",
 			"tap Next", "wait 30", "screen", "tap Next", "wait 10", "tap OK", "wait 10", "screen", "tap OK", "wait 5", "screen",
 			"wait 3", "screen", "tap OK", "wait 5", "screen", "quit"));
@@ -57,7 +57,7 @@ public class TournamentTests : HostTest
 	{
 		string output = PlayFromTheWorldMap("tap Tournament", "wait 4", "tap Ranking", "wait 4", "screen", "tap Total", "wait 3", "screen",
 			"tap History", "wait 4", "screen", "tap Back", "wait 4", "screen", "tap Back", "wait 4", "tap Rules", "wait 1", "quit");
-		string[] screens = MenuTests.Screens(output);
+		string[] screens = Screens(output);
 
 		Assert.Contains("Suffix <us_guild_ranking_nd>", screens[0]);
 		Assert.Contains("Point \"300 SYS_RANK_POINT_UNIT\"", screens[0]);
@@ -85,7 +85,7 @@ public class TournamentRewardTests : HostTest
 	[Fact]
 	public void TheEventsRewardsComeInTurn()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap Tournament", "wait 4", "screen", "tap OK", "wait 3", "tap OK",
+		string[] screens = Screens(PlayFromTheWorldMap("tap Tournament", "wait 4", "screen", "tap OK", "wait 3", "tap OK",
 			"wait 3", "screen", "tap OK", "wait 3", "screen", "tap Close", "wait 2", "screen", "quit"));
 
 		Assert.Contains("Rank \"100SYS_RANK_POINT_UNIT\"", screens[0]);
@@ -109,7 +109,7 @@ public class TournamentStaminaTests : HostTest
 	[Fact]
 	public void TheMatchIsRefusedWithoutStamina()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap Tournament", "wait 4", "tap Entry", "wait 4", "tap Start", "wait 1",
+		string[] screens = Screens(PlayFromTheWorldMap("tap Tournament", "wait 4", "tap Entry", "wait 4", "tap Start", "wait 1",
 			"tap Yes", "wait 3", "screen", "tap Yes", "wait 3", "screen", "tap No", "wait 3", "screen", "quit"));
 
 		Assert.Contains("Text \"STAGE_ERROR_MP 0\"", screens[0]);

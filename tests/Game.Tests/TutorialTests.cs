@@ -9,7 +9,7 @@ public class TutorialTests : HostTest
 	[Fact]
 	public void NewPlayerIsLedThroughTheFirstQuestToTheCards()
 	{
-		string[] screens = MenuTests.Screens(Play(null, "wait 3", "tap Next", "wait 4", "tap OK", "tap OK", "wait 2", "tap Talk",
+		string[] screens = Screens(Play(null, "wait 3", "tap Next", "wait 4", "tap OK", "tap OK", "wait 2", "tap Talk",
 			"tap Name", "type Alice", "tap Decide", "tap Check", "tap Decide", "wait 1", "tap BG", "tap Decide", "wait 1", "tap Yes",
 			"wait 3", "screen", "tap Talk", "wait 2", "tap Card", "wait 3", "screen", "tap harbor_on", "wait 5", "screen",
 			"tap Talk", "wait 2", "tap Stage#1", "wait 4", "screen", "tap Slime Hunt", "wait 4", "screen", "tap Talk", "wait 2",
@@ -47,7 +47,7 @@ public class CardTutorialTests : HostTest
 	[Fact]
 	public void CardTutorialLeadsThroughTheDecksAndTheMixBackToTheWorldMap()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("screen", "tap Card", "wait 3", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("screen", "tap Card", "wait 3", "screen",
 			"tap Talk", "wait 2", "tap deck", "wait 3", "tap Talk", "wait 2", "screen", "tap Back", "wait 3", "tap mix", "wait 3",
 			"tap Talk", "wait 2", "screen", "drag Card1 Base", "wait 2", "tap Talk", "wait 2", "drag Card4 Material1", "wait 2",
 			"screen", "tap Talk", "wait 2", "tap Submit", "wait 8", "tap Screen", "wait 3", "screen", "tap Talk", "wait 2",
@@ -77,7 +77,7 @@ public class FriendTutorialTests : HostTest
 	[Fact]
 	public void FriendTutorialLeadsThroughTheSearchAndTheListsBackToTheQuests()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap Friend", "wait 3", "tap Talk", "wait 2", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("tap Friend", "wait 3", "tap Talk", "wait 2", "screen",
 			"tap Search", "wait 3", "tap ByLevel", "wait 3", "screen", "tap Talk", "wait 2", "tap Back", "wait 3", "screen",
 			"tap Following", "wait 3", "tap Talk", "wait 2", "tap Back", "wait 3", "screen", "tap Follower", "wait 3", "screen",
 			"tap Talk", "wait 2", "tap Quest", "wait 4", "screen", "quit"));
@@ -113,7 +113,7 @@ public class EventBossTutorialTests : HostTest
 			"tap Genre1", "wait 4", "tap Answer4", "wait 7", "tap Genre1", "wait 4", "tap Answer3", "wait 7",
 			"tap Genre1", "wait 4", "tap Answer3", "wait 7", "tap Genre1", "wait 4", "tap Answer2", "wait 11", "screen",
 			"tap Talk", "wait 8", "tap OK", "wait 6", "screen", "tap Talk", "wait 3", "screen", "quit");
-		string[] screens = MenuTests.Screens(output);
+		string[] screens = Screens(output);
 
 		Assert.Contains("Message \"event_boss\"", screens[0]);
 		Assert.Contains("Number \"3\"\n            Finger(Clone)", screens[1]);
@@ -138,7 +138,7 @@ public class StoryTalkTests : HostTest
 	[Fact]
 	public void AreaAndQuestPlayTheStoryTalksTheirDataName()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap royal_capital_on", "wait 5", "screen", "tap Talk", "wait 2",
+		string[] screens = Screens(PlayFromTheWorldMap("tap royal_capital_on", "wait 5", "screen", "tap Talk", "wait 2",
 			"tap Stage", "wait 4", "tap Into the Woods", "wait 3", "tap Helper", "wait 3", "seed 1", "tap Yes", "wait 6", "screen",
 			"tap Talk", "wait 8", "tap Genre1", "wait 4", "tap Answer2", "wait 7", "tap Genre1", "wait 4", "tap Answer1", "wait 7",
 			"tap Genre1", "wait 4", "tap Answer4", "wait 11", "screen", "tap Talk", "wait 10", "screen", "quit"));
@@ -162,7 +162,7 @@ public class TournamentTutorialTests : HostTest
 	[Fact]
 	public void TournamentClearLeadsToTheTutorialGachaDraw()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("screen", "tap Tournament", "wait 4", "screen", "tap Talk", "wait 5",
+		string[] screens = Screens(PlayFromTheWorldMap("screen", "tap Tournament", "wait 4", "screen", "tap Talk", "wait 5",
 			"tap CrystalDraw", "wait 3", "screen", "tap Yes", "wait 12", "tap Screen", "wait 4", "screen", "quit"));
 
 		Assert.Contains("Tournament [tap] <btn_tournament_off>\n          Finger(Clone)", screens[0]);
