@@ -20,7 +20,7 @@ public class QuestTests : HostTest
 	[Fact]
 	public void AreaShowsItsStagesAndAStageItsQuestsHelpersAndDecks()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap harbor_on", "wait 4", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("tap harbor_on", "wait 4", "screen",
 			"tap EventDungeon", "wait 2", "screen", "tap Back", "wait 2", "tap Stage#2", "wait 3", "tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "screen",
 			"back", "wait 1", "back", "wait 1", "back", "wait 2", "screen", "back", "wait 4", "screen", "quit"));
 
@@ -44,7 +44,7 @@ public class QuestTests : HostTest
 	[Fact]
 	public void RetireKeepsTheStaminaSpentAndACrystalFillsItForTheQuestAndItsTreasure()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(Commands(ToTheDeck,
+		string[] screens = Screens(PlayFromTheWorldMap(Commands(ToTheDeck,
 			new[] { "tap Yes", "wait 2", "tap Menu", "wait 1", "tap Yes", "wait 1", "tap Yes", "wait 4", "screen" }, ToTheDeck,
 			new[] { "tap Yes", "wait 1", "screen", "tap Yes", "wait 1", "screen", "tap OK", "wait 7", "screen",
 			"tap 1", "tap 2", "tap 3", "tap 4", "wait 6", "screen", "quit" })));
@@ -69,7 +69,7 @@ public class QuestDeckCostTests : HostTest
 	[Fact]
 	public void DeckPastItsCostIsSentToTheCardScreen()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
+		string[] screens = Screens(PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
 			new[] { "tap Yes", "wait 1", "screen", "tap No", "wait 1", "tap Yes", "wait 1", "tap Yes", "wait 4", "screen", "quit" })));
 
 		Assert.Contains("Text \"STAGE_ERROR_DECK_COST\"", screens[0]);
@@ -88,7 +88,7 @@ public class QuestNoCrystalTests : HostTest
 	[Fact]
 	public void NoStaminaAndNoCrystalAreRefused()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
+		string[] screens = Screens(PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
 			new[] { "tap Yes", "wait 1", "screen", "tap Yes", "wait 1", "screen", "quit" })));
 
 		Assert.Contains("Text \"STAGE_ERROR_MP 0\"", screens[0]);
@@ -106,7 +106,7 @@ public class AreaClearTests : HostTest
 	[Fact]
 	public void BossStageClearedShowsTheAreaClearAndItsCardThenTheWorldMap()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap("tap harbor_on", "wait 5", "screen",
+		string[] screens = Screens(PlayFromTheWorldMap("tap harbor_on", "wait 5", "screen",
 			"tap GetCard", "wait 4", "screen", "tap Screen", "wait 5", "screen", "quit"));
 
 		Assert.Contains("Message \"ARCS_01_00\"", screens[0]);
@@ -135,7 +135,7 @@ public class WholeQuestTests : HostTest
 		string output = PlayFromTheWorldMap(QuestTests.Commands(ToTheBossTalk, new[] { "screen", "tap Talk", "wait 90", "screen",
 			"tap OK", "wait 2", "tap OK", "wait 20", "tap OK", "wait 2", "screen", "tap OK", "wait 2", "tap Yes", "wait 2", "screen",
 			"tap OK", "wait 6", "screen", "quit" }));
-		string[] screens = MenuTests.Screens(output);
+		string[] screens = Screens(output);
 
 		Assert.Contains("Message \"The troll blocks the bridge!\"", screens[0]);
 		Assert.Contains("Money \"450\"", screens[1]);
@@ -162,7 +162,7 @@ public class QuestCardLimitTests : HostTest
 	[Fact]
 	public void CardsPastTheLimitAreSentToTheCardScreenFromTheAreaAndTheQuestStart()
 	{
-		string[] screens = MenuTests.Screens(PlayFromTheWorldMap(QuestTests.Commands(WholeQuestTests.ToTheClearPresent,
+		string[] screens = Screens(PlayFromTheWorldMap(QuestTests.Commands(WholeQuestTests.ToTheClearPresent,
 			new[] { "tap OK", "wait 2", "tap No", "wait 6", "screen", "tap No", "wait 2",
 			"tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "tap Yes", "wait 1", "screen",
 			"tap Yes", "wait 4", "screen", "quit" })));
