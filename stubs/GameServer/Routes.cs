@@ -897,10 +897,15 @@ class Routes
 
 	/// <summary>
 	/// The log of a quest. A finished one earns the quest's reward and the treasures of the steps whose quiz was
-	/// answered right (TreasureResult, r 1), which the player keeps, and clears the quest.
+	/// answered right (TreasureResult, r 1), which the player keeps, and clears the quest. A cheat report that the
+	/// client adds (cheat) is told on standard error.
 	/// </summary>
 	JObject BattleLog(Request r)
 	{
+		if (r.Get("cheat") != null)
+		{
+			Console.Error.WriteLine("GameServer: cheat report " + r.Get("cheat"));
+		}
 		JObject quest;
 		questOfStep.TryGetValue(r.Int("stid"), out quest);
 		JObject result = new JObject { { "QuestReward", new JObject { { "exp", 0 }, { "money", 0 } } }, { "LvUp", new JArray() } };

@@ -54,6 +54,18 @@ public class SystemTests : HostTest
 		Assert.DoesNotContain("TitleMain", output);
 	}
 
+	[Fact]
+	public void ADeckChangedInTheMiddleOfAQuestIsReportedWithTheQuestsLog()
+	{
+		PlayFromTheWorldMap("tap DEBUG ON", "wait 1", "tap Auto Play", "wait 1", "tap harbor_on", "wait 4", "tap Stage#2", "wait 3",
+			"tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "seed 1", "tap Yes", "wait 7", "tap 1", "tap 2", "tap 3", "tap 4", "wait 20",
+			"tap SP Skill", "wait 40", "tap Talk", "wait 90", "quit");
+
+		const string report = "GameServer: cheat report flg:4 sst:100:3|100:3|100:3|";
+		for (int i = 0; i < 50 && !ServerLog.Contains(report); i++) Thread.Sleep(100);
+		Assert.Contains(report, ServerLog);
+	}
+
 	public class FatalError : HostTest
 	{
 		public FatalError() : base("fatal")
