@@ -20,7 +20,7 @@
 //   seed NUMBER    starts the engine's random numbers from NUMBER, so what the game draws at random from then on
 //                  (the order of the quizzes, the places of the answers, the damage) is the same at each run
 //   screen         prints what the screen shows
-//   quit           ends the game (OnApplicationQuit)
+//   quit           ends the game (OnApplicationPause, OnApplicationFocus, then OnApplicationQuit)
 // The end of the input is a quit too; the commands of a file are echoed ("> tap Next"). What the engine logs
 // (the exceptions that scripts throw, the engine's messages) goes to standard error, the screen to standard
 // output.

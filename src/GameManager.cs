@@ -3697,6 +3697,18 @@ public class GameManager : EL_Singleton<GameManager> {
 	//	敵キャラ読み込み完了
 	//======================
 	private void DelegateSetBattleEnemyData(int result, int imageSizeType ) {
+		// 敵画像がそろわなければ戦闘は再開できない。リトライは再開をやり直す
+		if (result < 0) {
+			Debug.LogError("Fatal error:" + result);
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+				if (_result == 0) {
+					SetResumeGame(false);
+					ChangeScene(SceneState.FATAL);
+				} else {
+					ChangeScene(SceneState.REBOOT_BATTLE);
+				}
+			});
+		}
 	}
 
 	//PVNユーザーイメージ取得

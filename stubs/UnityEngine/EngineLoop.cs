@@ -72,9 +72,11 @@ namespace UnityEngine
 			Send("OnApplicationFocus", !paused);
 		}
 
-		// The app ends: OnApplicationQuit.
+		// The app ends, as a phone ends it: it goes to the background first (OnApplicationPause(true),
+		// OnApplicationFocus(false)), then OnApplicationQuit.
 		public static void Quit()
 		{
+			Pause(true);
 			Send("OnApplicationQuit", null);
 		}
 
