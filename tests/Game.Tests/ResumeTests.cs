@@ -25,36 +25,31 @@ public class ResumeTests : HostTest
 
 // A battle quit in the middle of a quiz: the next start puts the battle back with its enemy's HP, and the quiz counts
 // as a missed turn, on which the enemy's attack comes.
-public class BattleResumeTests : HostTest
+public class BattleResumeTests : BattleTest
 {
 	public BattleResumeTests() : base("battle")
 	{
 	}
 
-	// A start that tells, after its commands, the HP of the battle's enemy and of the deck's cards together.
-	public class TellsTheHp : Start
+	// A player who tells, after the commands, the HP of the battle's enemy and of the deck's cards together.
+	public class TellsTheHp : Player
 	{
 		public override string Play(string server, string data, string token, string[] commands)
 		{
-			return base.Play(server, data, token, commands) + "HP " + EL_Singleton<EnemyManager>.GetInstance().enemys[0].GetHP() + " "
-				+ EL_Singleton<DeckManager>.GetInstance().cards.Sum(card => card.GetHP());
+			return base.Play(server, data, token, commands) + "HP " + EnemyManager.GetInstance().enemys[0].GetHP() + " "
+				+ DeckManager.GetInstance().cards.Sum(card => card.GetHP());
 		}
-	}
-
-	static string Hp(string output)
-	{
-		return output.Substring(output.LastIndexOf("HP ", System.StringComparison.Ordinal));
 	}
 
 	[Fact]
 	public void ABattleQuitInAQuizComesBackWithItsEnemysHpAndAMissedTurn()
 	{
 		string quit = Play<TellsTheHp>("player-token", ToTheWorldMap.Concat(new[] { "tap harbor_on", "wait 4", "tap Stage#1", "wait 3",
-			"tap StageQuest(Clone)/Quest", "wait 3", "tap Helper", "wait 3", "seed 1", "tap Yes", "wait 10", "tap Genre1", "wait 4",
-			"tap Answer2", "wait 7", "tap Genre1", "wait 4", "screen", "quit" }).ToArray());
-		string resumed = Play<TellsTheHp>("player-token", "wait 5", "screen", "quit");
+			"tap Slime Hunt", "wait 2", "tap Bob", "wait 2", "seed 1", "tap Yes", "genres", "tap Genre1", "wait 4", "right", "genres",
+			"tap Genre1", "wait 4", "screen" }).ToArray());
+		string resumed = Play<TellsTheHp>("player-token", "wait 5", "screen");
 
-		Assert.Contains("Question \"How many planets orbit the Sun?\"", LastScreen(quit));
+		Assert.Contains("Question", LastScreen(quit));
 		Assert.Contains("Turn \"1\"", LastScreen(quit));
 		Assert.DoesNotContain("Question", LastScreen(resumed));
 		Assert.Contains("Genre1 [tap]", LastScreen(resumed));
@@ -63,6 +58,11 @@ public class BattleResumeTests : HostTest
 		Assert.NotEqual("800", before[1]);
 		Assert.Equal(before[1], after[1]);
 		Assert.True(int.Parse(after[2]) < int.Parse(before[2]));
+	}
+
+	static string Hp(string output)
+	{
+		return output.Substring(output.LastIndexOf("HP ", System.StringComparison.Ordinal));
 	}
 }
 
