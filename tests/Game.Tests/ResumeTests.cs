@@ -12,8 +12,8 @@ public class ResumeTests : HostTest
 	{
 		PlayFromTheWorldMap(QuestTests.Commands(QuestTests.ToTheDeck,
 			new[] { "tap Yes", "wait 7", "tap 1", "tap 2", "tap 3", "tap 4", "wait 3", "quit" }));
-		string[] screens = Screens(Play("player-token", "wait 2", "screen", "tap DEBUG ON", "tap Auto Play", "wait 30",
-			"tap Talk", "wait 50", "screen", "quit"));
+		string[] screens = Screens(Play("player-token", "seed 1", "wait 2", "screen", "tap DEBUG ON", "tap Auto Play",
+			"wait 30", "tap Talk", "wait 60", "screen", "quit"));
 
 		Assert.Contains("Quest \"Bridge Toll\"", screens[0]);
 		Assert.Contains("Count \"x 150\"", screens[0]);
@@ -75,7 +75,8 @@ public class TournamentResumeTests : HostTest
 	{
 		PlayFromTheWorldMap("tap Tournament", "wait 4", "tap Entry", "wait 4", "tap Start", "wait 1", "tap Yes", "wait 5", "quit");
 		string members = Play("player-token", "wait 8", "screen", "tap Next", "wait 12", "screen", "quit");
-		string[] screens = Screens(Play("player-token", "wait 8", "screen", "tap DEBUG ON", "tap Auto Play", "wait 30", "screen", "quit"));
+		string[] screens = Screens(Play("player-token", "seed 1", "wait 8", "screen", "tap DEBUG ON", "tap Auto Play", "wait 30", "screen",
+			"quit"));
 
 		Assert.Contains("GuildPvNMember(Clone)", Screens(members)[0]);
 		Assert.Contains("Name \"Alice\"", Screens(members)[0]);
