@@ -32,7 +32,7 @@ class Routes
 	};
 
 	readonly string key;
-	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop, levels;
+	readonly JObject cards, enemies, quizzes, player, world, gacha, friends, guild, bonus, shop, levels, notifications;
 	readonly Dictionary<string, Func<Request, JObject>> table;
 	bool shortKeys;
 	int lastStepId;
@@ -56,20 +56,21 @@ class Routes
 		bonus = Load(dataDir, "bonus");
 		shop = Load(dataDir, "shop");
 		levels = Load(dataDir, "levels");
+		notifications = Load(dataDir, "notifications");
 		players = Load(dataDir, "players");
 		table = new Dictionary<string, Func<Request, JObject>> {
 			// registration and accounts
 			{ "/register/checkregister", CheckRegister },
 			{ "/register/create", CreateUser },
-			{ "/register/creategoogleaccount", r => Ok() },
-			{ "/register/authgoogle", r => Login() },
+			{ "/register/creategoogleaccount", CreateGoogleAccount },
+			{ "/register/authgoogle", AuthGoogleAccount },
 			{ "/register/authgoogleforios", r => Login() },
 			{ "/register/requestnewnhash", r => new JObject { { R, "1" }, { "nHash", key } } },
 			{ "/register/createquizaccount", CreateQuizAccount },
 			{ "/register/authquiz", AuthQuizAccount },
 			{ "/advanced/changepassword", ChangeQuizPassword },
 			{ "/advanced/changesecretquestion", ChangeQuizQuestion },
-			{ "/advanced/setgooglepassword", r => Ok() },
+			{ "/advanced/setgooglepassword", SetGooglePassword },
 			{ "/notification/register", r => Ok() },
 			{ "/client/post", ClientPost },
 			// the player
@@ -250,6 +251,10 @@ class Routes
 		{
 			reply["QuizUser"] = QuizUser();
 		}
+		else if (player["googleAccount"] != null)
+		{
+			reply["GoogleUser"] = GoogleUser();
+		}
 		return reply;
 	}
 
@@ -299,12 +304,54 @@ class Routes
 		return reply;
 	}
 
+	/// <summary>The password changes only when the current one posted is the kept one.</summary>
 	JObject ChangeQuizPassword(Request r)
 	{
-		if (player["quizAccount"] != null)
+		JToken account = player["quizAccount"];
+		if (account == null || (string)account["password"] != Uri.UnescapeDataString(r.Get("currentPassword") ?? string.Empty))
 		{
-			player["quizAccount"]["password"] = Uri.UnescapeDataString(r.Get("newPassword") ?? string.Empty);
+			return Error(-1, -1);
 		}
+		account["password"] = Uri.UnescapeDataString(r.Get("newPassword") ?? string.Empty);
+		return Ok();
+	}
+
+	JObject GoogleUser()
+	{
+		return new JObject {
+			{ "googleAccount", player["googleAccount"]["account"] }, { "ps", player["googleAccount"]["password"] != null },
+			{ "userId", UserId() }, { "guestId", UserId() },
+		};
+	}
+
+	JObject CreateGoogleAccount(Request r)
+	{
+		player["googleAccount"] = new JObject { { "account", r.Get("account") }, { "accountKey", r.Get("accountKey") } };
+		return Ok();
+	}
+
+	/// <summary>Signs in only with the kept account and its key.</summary>
+	JObject AuthGoogleAccount(Request r)
+	{
+		JToken account = player["googleAccount"];
+		if (account == null || (string)account["account"] != r.Get("account") || (string)account["accountKey"] != r.Get("accountKey"))
+		{
+			return Error(-1, -1);
+		}
+		JObject reply = Login();
+		reply["GoogleUser"] = GoogleUser();
+		return reply;
+	}
+
+	/// <summary>The first password is set as posted; a later one only with the current one.</summary>
+	JObject SetGooglePassword(Request r)
+	{
+		JToken account = player["googleAccount"];
+		if (account == null || (account["password"] != null && (string)account["password"] != Uri.UnescapeDataString(r.Get("currentPassword") ?? string.Empty)))
+		{
+			return Error(-1, -1);
+		}
+		account["password"] = Uri.UnescapeDataString(r.Get("newPassword") ?? string.Empty);
 		return Ok();
 	}
 
@@ -481,6 +528,7 @@ class Routes
 		if (rt.Contains("8"))
 		{
 			reply["UserStatus"] = StatusReply();
+			AddNotifications(r, (JObject)reply["UserStatus"]);
 		}
 		if (rt.Contains("9"))
 		{
@@ -488,6 +536,26 @@ class Routes
 			reply["mainDeckNo"] = player["mainDeckNo"];
 		}
 		return reply;
+	}
+
+	/// <summary>The local notifications that the posted flags (notifRecover, notifGrimore) ask for.</summary>
+	void AddNotifications(Request r, JObject status)
+	{
+		JObject all = (JObject)notifications["LNotif"];
+		JObject sent = new JObject { { "maxId", all["maxId"] } };
+		if (r.Get("notifRecover") == "1")
+		{
+			sent["actFullSub"] = all["actFullSub"];
+			sent["actFullBody"] = all["actFullBody"];
+		}
+		if (r.Get("notifGrimore") == "1")
+		{
+			sent["list"] = all["list"];
+		}
+		if (sent.Count > 1)
+		{
+			status["LNotif"] = sent;
+		}
 	}
 
 	/// <summary>An area with the card that clearing it gives, as AreaData reads it.</summary>
