@@ -4,6 +4,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using Xunit;
 
 // Base of the tests that run the program from its start: the host loads the start view and a player plays through
 // its typed commands, against the game server stand-in (its own process, on a free port, stopped by closing its
@@ -53,6 +55,14 @@ public abstract class HostTest : IDisposable
 
 	// What the server has told on its standard error so far.
 	protected string ServerLog { get { lock (m_ServerLog) return m_ServerLog.ToString(); } }
+
+	// That the server has told this on its standard error; its lines are read as they come, so they are waited for
+	// (5 seconds at the most).
+	protected void AssertServerTold(string text)
+	{
+		for (int i = 0; i < 50 && !ServerLog.Contains(text); i++) Thread.Sleep(100);
+		Assert.Contains(text, ServerLog);
+	}
 
 	public void Dispose()
 	{

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using Xunit;
 
 // The system jobs from the start: the soft reset, the web pages and their messages, the version-up, and (with
@@ -62,8 +61,7 @@ public class SystemTests : HostTest
 			"tap SP Skill", "wait 40", "tap Talk", "wait 90", "quit");
 
 		const string report = "GameServer: cheat report flg:4 sst:100:3|100:3|100:3|";
-		for (int i = 0; i < 50 && !ServerLog.Contains(report); i++) Thread.Sleep(100);
-		Assert.Contains(report, ServerLog);
+		AssertServerTold(report);
 	}
 
 	public class FatalError : HostTest
@@ -97,8 +95,7 @@ public class SystemTests : HostTest
 
 			Assert.Contains("SYS_ERROR_CODE -1119", LastScreen(output));
 			const string post = "GameServer: client post {\"agent\":\"\",\"type\":0,\"body\":\"-1119,area_1.jpg\"}";
-			for (int i = 0; i < 50 && !ServerLog.Contains(post); i++) Thread.Sleep(100);
-			Assert.Contains(post, ServerLog);
+			AssertServerTold(post);
 		}
 	}
 
