@@ -2,7 +2,7 @@
 // Replies carry the result code under "result" (and a detail code under "result2"), and the keys each
 // data class of the client reads. Cards, decks and enemies use the short key set when the client's
 // version (ver, dots removed) is 109 or more, as CardData, UserDeckData and EnemyData read them.
-// The data files keep the long names; nothing here applies game rules.
+// The data files keep the long names; nothing here applies game rules but the tournament's places.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -1012,23 +1012,38 @@ class Routes
 	}
 
 	/// <summary>
-	/// A tournament match's log (/battlelog/pvn, or /battlelog/pvnlose for a match lost): the place and league of the
-	/// data's result of a match finished, else of its lose, whose reward the player keeps with its battle points; a
-	/// match won while the tournament's event is on adds the event's points of its evResult to the event's.
+	/// A tournament match's log (/battlelog/pvn, or /battlelog/pvnlose for a match lost): the league of the data's result
+	/// of a match finished, else of its lose, whose reward the player keeps with its battle points. A match finished
+	/// places the player among the opponents by the answers and times posted, as the client's standings do (fewer turns,
+	/// then less time, the player first of equals), and gives that place's reward of the league; a match lost keeps the
+	/// lose's place and reward. A match won while the tournament's event is on adds the event's points of its evResult
+	/// to the event's, and its new place is the player's in the day's ranking.
 	/// </summary>
 	JObject PvnLog(Request r)
 	{
 		bool won = r.Get("questfinished") == "true";
 		JObject user = (JObject)guild[won ? "result" : "lose"].DeepClone();
 		user["pvninfo"] = guild["pvn"];
+		JObject own = new JObject { { "quizResult", r.Get("qr") }, { "quizTime", r.Get("qt") } };
+		List<JToken> standings = (won ? new JToken[] { own } : new JToken[0]).Concat(guild["opponents"])
+			.OrderBy(u => ((string)u["quizResult"]).Split(',', '|').Length)
+			.ThenBy(u => ((string)u["quizTime"]).Split(',', '|').Sum(t => double.Parse(t, System.Globalization.CultureInfo.InvariantCulture))).ToList();
+		if (won)
+		{
+			int place = standings.IndexOf(own);
+			user["rank"] = place + 1;
+			user["reward"] = guild["pvn"]["PvnReward"][place];
+		}
 		user["reward"] = Earn(user["reward"]);
 		Status()["battlePoint"] = (int)Status()["battlePoint"] + (int)user["reward"]["battlePoint"];
-		JObject pvn = new JObject { { "user", user }, { "matchUsers", new JArray(guild["opponents"].Select(PvnOpponentResult)) } };
+		JObject pvn = new JObject { { "user", user }, { "matchUsers", new JArray(guild["opponents"].Select(o => PvnOpponentResult(o, standings.IndexOf(o) + 1))) } };
 		if (won && guild["evInfo"].Type != JTokenType.Null)
 		{
 			JObject ev = (JObject)guild["evResult"].DeepClone();
-			ev["upOrder"] = (int)guild["evInfo"]["order"] - (int)ev["order"];
 			ev["totalPt"] = guild["evInfo"]["pt"] = (int)guild["evInfo"]["pt"] + (int)ev["getPt"];
+			guild["evInfo"]["pvnEvntPsnlInfo"]["total"] = (int)guild["evInfo"]["pvnEvntPsnlInfo"]["total"] + (int)ev["getPt"];
+			ev["order"] = FindBy(PvnEventRanking(0), "userId", (int)Status()["userId"])["rankOrder"];
+			ev["upOrder"] = (int)guild["evInfo"]["order"] - (int)ev["order"];
 			guild["evInfo"]["order"] = ev["order"];
 			pvn["evResult"] = ev;
 		}
@@ -1038,11 +1053,12 @@ class Routes
 		});
 	}
 
-	JObject PvnOpponentResult(JToken opponent)
+	/// <summary>An opponent's result: its place in the match's standings.</summary>
+	JObject PvnOpponentResult(JToken opponent, int place)
 	{
 		return new JObject {
 			{ "id", opponent["id"] }, { "pvnRank", opponent["pvnRank"] }, { "userId", opponent["userId"] },
-			{ "quizResult", string.Empty }, { "quizTime", string.Empty }, { "qScore", 0 }, { "tScore", 0 }, { "rank", opponent["id"] },
+			{ "quizResult", string.Empty }, { "quizTime", string.Empty }, { "qScore", 0 }, { "tScore", 0 }, { "rank", place },
 		};
 	}
 
@@ -1077,9 +1093,27 @@ class Routes
 	/// <summary>The day's ranking (rankType 0) or the event's (1): the places asked for, and the player's own.</summary>
 	JObject PvnRanking(Request r)
 	{
-		JToken ranking = guild[r.Int("rankType") == 1 ? "totalRanking" : "ranking"];
-		return Ok("eventInfo", guild["eventInfo"], "userRank", FindBy(ranking, "userId", (int)Status()["userId"]) ?? guild["userRank"],
+		JArray ranking = PvnEventRanking(r.Int("rankType"));
+		return Ok("eventInfo", guild["eventInfo"], "userRank", FindBy(ranking, "userId", (int)Status()["userId"]),
 			"rankings", new JArray(ranking.Skip(r.Int("startOrder") - 1).Take(r.Int("numPerPage"))));
+	}
+
+	/// <summary>
+	/// The day's ranking (rankType 0) or the event's (1) with the player's row (or userRank) at the event's points the
+	/// server keeps, evInfo's pt of the day or its pvnEvntPsnlInfo's total, and the places counted by points.
+	/// </summary>
+	JArray PvnEventRanking(int rankType)
+	{
+		JToken ranking = guild[rankType == 1 ? "totalRanking" : "ranking"];
+		int userId = (int)Status()["userId"];
+		JToken own = (FindBy(ranking, "userId", userId) ?? guild["userRank"]).DeepClone();
+		own["pvnEventPoint"] = rankType == 1 ? guild["evInfo"]["pvnEvntPsnlInfo"]["total"] : guild["evInfo"]["pt"];
+		JArray places = new JArray(ranking.Where(u => (int)u["userId"] != userId).Concat(new[] { own }).OrderByDescending(u => (int)u["pvnEventPoint"]));
+		for (int i = 0; i < places.Count; i++)
+		{
+			places[i]["rankOrder"] = i + 1;
+		}
+		return places;
 	}
 
 	JObject PvnHistory(Request r)

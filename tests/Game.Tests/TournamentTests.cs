@@ -34,11 +34,11 @@ public class TournamentTests : HostTest
 		Assert.Contains("Reward \"SYS_CRYSTAL_UNION 3\"", screens[5]);
 		Assert.Contains("Value \"50\"", screens[6]);
 		Assert.Contains("Value \"250\"", screens[6]);
-		Assert.Contains("Suffix \"st\"", screens[6]);
+		Assert.Contains("Suffix \"nd\"", screens[6]);
 		Assert.Contains("Rest \"26:29:", screens[6]);
 		Assert.NotEqual(Rest(screens[6]), Rest(screens[7]));
 		Assert.Contains("Point \"250\"", screens[8]);
-		Assert.Contains("GuildEventNumber(Clone) <number_1>", screens[8]);
+		Assert.Contains("GuildEventNumber(Clone) <number_2>", screens[8]);
 		Assert.Contains("Crystal \"13\"", screens[8]);
 		Assert.Contains("Stamina \"25/30\"", screens[8]);
 	}
@@ -72,6 +72,31 @@ public class TournamentTests : HostTest
 		Assert.Contains("GuildEventRanking(Clone)", screens[3]);
 		Assert.Contains("WebView: http://127.0.0.1:", output);
 		Assert.Contains("/help/list?", output);
+	}
+}
+
+// A rival faster than the player (one answer a battle): the match's place is second, with the league's second reward;
+// the event's points won pass the day's first, so the event's place and the day's ranking show the player first.
+public class TournamentPlaceTests : HostTest
+{
+	public TournamentPlaceTests() : base("fastrival")
+	{
+	}
+
+	[Fact]
+	public void ThePlacesFollowTheStandingsAndThePoints()
+	{
+		string[] screens = Screens(PlayFromTheWorldMap("tap DEBUG ON", "tap Auto Play", "tap Tournament", "wait 4", "tap Entry",
+			"wait 4", "tap Start", "wait 1", "tap Yes", "wait 5", "tap Next", "wait 30", "tap Next", "wait 30", "tap Next", "wait 10",
+			"tap OK", "wait 10", "screen", "tap OK", "wait 5", "screen", "tap OK", "wait 5", "tap Ranking", "wait 4", "screen", "quit"));
+
+		Assert.Contains("Order <logo_juni02>", screens[0]);
+		Assert.Contains("PointUp \"20\"", screens[0]);
+		Assert.Contains("Reward \"SYS_MONEY_UNION 500\"", screens[0]);
+		Assert.Contains("Suffix \"st\"", screens[1]);
+		Assert.Contains("Suffix <us_guild_ranking_st>", screens[2]);
+		Assert.Contains("Point \"250 SYS_RANK_POINT_UNIT\"", screens[2]);
+		Assert.Contains("Point \"220 SYS_RANK_POINT_UNIT\"", screens[2]);
 	}
 }
 
