@@ -2,7 +2,7 @@
 // Replies carry the result code under "result" (and a detail code under "result2"), and the keys each
 // data class of the client reads. Cards, decks and enemies use the short key set when the client's
 // version (ver, dots removed) is 109 or more, as CardData, UserDeckData and EnemyData read them.
-// The data files keep the long names; nothing here applies game rules.
+// The data files keep the long names.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -509,6 +509,11 @@ class Routes
 			reply["Area"] = new JArray(world["areas"].Where(a => worldId == 0 || (int)a["worldId"] == worldId).Select(AreaOf));
 			reply["dungeon"] = world["dungeons"];
 			reply["banner"] = world["banners"];
+			// An area just opened is shown so once.
+			foreach (JObject shown in world["areas"].Where(a => (int)a["state"] == 1 && (worldId == 0 || (int)a["worldId"] == worldId)))
+			{
+				shown["state"] = 2;
+			}
 		}
 		if (rt.Contains("6"))
 		{
@@ -711,8 +716,8 @@ class Routes
 
 	/// <summary>Mixes the posted materials into the base: the fee that the mix screen shows is paid, the base gains the
 	/// experience the screen shows (a material of the base's attribute gives its final_attributeExp, others their
-	/// final_compoExp), and rises a level each time its experience reaches nextExp (the span of its level again on
-	/// the next one), up to its maxLv.</summary>
+	/// final_compoExp), and rises a level, with that level's attack and HP, each time its experience reaches nextExp
+	/// (the span of its level again on the next one), up to its maxLv.</summary>
 	JObject CardCompo(Request r)
 	{
 		List<int> materials = r.Ids("usercardid");
@@ -731,7 +736,10 @@ class Routes
 		JArray levelUps = new JArray();
 		while (level < (int)card["maxLv"] && exp >= next && span > 0)
 		{
-			levelUps.Add(new JObject { { "lv", ++level }, { "exp", next }, { "hp", card["health"] }, { "attack", card["attack"] } });
+			level++;
+			owned["attack"] = Grown(card, "Attack", level);
+			owned["health"] = Grown(card, "Health", level);
+			levelUps.Add(new JObject { { "lv", level }, { "exp", next }, { "hp", owned["health"] }, { "attack", owned["attack"] } });
 			owned["nowLvExp"] = next;
 			next += span;
 		}
@@ -741,6 +749,14 @@ class Routes
 		RemoveCards(materials);
 		card = OwnedCard(owned);
 		return Ok("money", Status()["money"], "CardCompo", new JArray(card), "UserCard", new JArray(card.DeepClone()), "LvUp", levelUps);
+	}
+
+	/// <summary>A card's attack or HP ("Attack", "Health") at a level: from its minimum at level 1 to its maximum at its
+	/// maxLv, in a straight line.</summary>
+	static int Grown(JObject card, string value, int level)
+	{
+		int min = (int)card["min" + value];
+		return min + ((int)card["max" + value] - min) * (level - 1) / ((int)card["maxLv"] - 1);
 	}
 
 	/// <summary>Evolves the base with the posted materials: its evolution fee is paid, and it becomes its next card at level 1.</summary>
@@ -857,6 +873,12 @@ class Routes
 		{
 			return Error(-1, -1);
 		}
+		// The deck it is played with (the posted one, else the main deck) may cost up to the player's cost (-2 past it).
+		int deckNo = r.Int("deck") > 0 ? r.Int("deck") : (int)player["mainDeckNo"];
+		if (player["decks"][deckNo - 1].Sum(id => (int)CardOf(Owned((int)id))["cost"]) > (int)Status()["costMax"])
+		{
+			return Error(-2, -2);
+		}
 		JArray steps = new JArray();
 		foreach (JObject step in quest["steps"])
 		{
@@ -873,11 +895,7 @@ class Routes
 			steps.Add(sent);
 		}
 		// The deck the quest is played with becomes the main deck, as the client takes it.
-		if (r.Int("deck") > 0)
-		{
-			player["mainDeckNo"] = r.Int("deck");
-		}
-		int deckNo = (int)player["mainDeckNo"];
+		player["mainDeckNo"] = deckNo;
 		Status()["action"] = (int)Status()["action"] - required;
 		questOfStep[++lastStepId] = (JObject)quest;
 		JObject reply = Ok("stid", lastStepId, "QuestStep", steps, "UserDeck", Deck(deckNo), "Quiz", quizzes["quizzes"],
@@ -1160,6 +1178,11 @@ class Routes
 				card["present"] = 1;
 			}
 			given.Add(card);
+		}
+		// The tutorial's draw (GACHA_ID.TUTORIAL) moves the player on to the event boss's tutorial (EVENT_BOSS).
+		if (gachaId == 0)
+		{
+			Status()["tutorialStep"] = 30;
 		}
 		if (retry)
 		{
