@@ -1,6 +1,6 @@
 // Stand-in of the game's server: a console program that answers the client's HTTP routes on 127.0.0.1.
-// It keeps no game rules. Its data are the JSON files in data/; what the client posts that a job shows
-// back (a name, a deck, cards sold or mixed, a present taken, a follow …) is kept in memory for the run.
+// Its data are the JSON files in data/; what the client posts that a job shows back (a name, a deck, cards
+// sold or mixed, a present taken, a follow …) and what it gives the player are kept in memory for the run.
 //
 //   GameServer.exe PORT SETTINGS_JSON [DATA_DIR]
 //
