@@ -2,7 +2,7 @@
 // Replies carry the result code under "result" (and a detail code under "result2"), and the keys each
 // data class of the client reads. Cards, decks and enemies use the short key set when the client's
 // version (ver, dots removed) is 109 or more, as CardData, UserDeckData and EnemyData read them.
-// The data files keep the long names; nothing here applies game rules.
+// The data files keep the long names; the results sent are computed from what was posted and what is kept.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -1263,7 +1263,8 @@ class Routes
 		return Ok();
 	}
 
-	/// <summary>The login stamp is given on the run's first ask; later asks answer stamp 0 (nothing today).</summary>
+	/// <summary>The login stamp is given on the run's first ask, today's presents put in the present box (type 1 money,
+	/// 2 crystals, 3 friend points, 4 the card); later asks answer stamp 0 (nothing today).</summary>
 	JObject StampGet(Request r)
 	{
 		JObject stamp = (JObject)bonus["stamp"];
@@ -1272,6 +1273,23 @@ class Routes
 			return Ok("stampOrder", 0);
 		}
 		bonus["stampGiven"] = true;
+		string[] kinds = { null, "money", "crystal", "friendPoint", "cardMaster" };
+		foreach (JToken p in stamp["presents"])
+		{
+			for (int type = 1; type < kinds.Length; type++)
+			{
+				if ((int?)p[kinds[type]] > 0)
+				{
+					JObject present = new JObject { { "id", player["presents"].Select(g => (int)g["id"]).DefaultIfEmpty(0).Max() + 1 },
+						{ "text", stamp["presentText"] }, { "type", type }, { "typeValue", type == 4 ? "1" : (string)p[kinds[type]] } };
+					if (type == 4)
+					{
+						present["card"] = p["cardMaster"];
+					}
+					((JArray)player["presents"]).Add(present);
+				}
+			}
+		}
 		return Ok("stampOrder", stamp["stampOrder"], "stampDay", stamp["stampDay"], "stampGoAround", stamp["goAround"],
 			"stampPresent", new JArray(stamp["presents"].Select(p => {
 				JObject sent = (JObject)p.DeepClone();
@@ -1295,20 +1313,29 @@ class Routes
 		return Ok("loginQuiz", quiz);
 	}
 
-	/// <summary>Keeps the answer: the quiz counts as answered, and a right answer adds to the total.</summary>
+	/// <summary>Keeps the answer: the quiz counts as answered, and gives its correctReward or its missReward. A right
+	/// answer adds to the total, and gives the rewards of the list whose correctCnt the total reaches.</summary>
 	JObject LoginQuizResult(Request r)
 	{
 		bonus["loginQuizAnswered"] = true;
-		if ((r.Get("correct") ?? string.Empty).ToLowerInvariant() == "true")
+		bool correct = (r.Get("correct") ?? string.Empty).ToLowerInvariant() == "true";
+		Give(bonus["loginQuiz"][correct ? "correctReward" : "missReward"]);
+		if (correct)
 		{
 			bonus["correctAnswerTotal"] = (int)bonus["correctAnswerTotal"] + 1;
+			foreach (JToken won in bonus["loginQuizRewards"].Where(w => (int)w["correctCnt"] == (int)bonus["correctAnswerTotal"]))
+			{
+				Give(new JObject { { "crystal", won["rewardCrystalCnt"] }, { "friendPoint", won["rewardFriendPt"] }, { "money", won["rewardGoldPt"] },
+					{ "card", (int)won["cardId"] > 0 ? new JArray((int)won["cardId"]) : new JArray() } });
+			}
 		}
 		JObject reply = Ok("state", 2);
 		reply["loginQuizResult"] = new JObject { { "correctAnswerTotal", bonus["correctAnswerTotal"] } };
 		return reply;
 	}
 
-	/// <summary>The rewards for counts of right answers, each with its card (cardId), or null for none.</summary>
+	/// <summary>The rewards for counts of right answers, each with its card (cardId), or null for none, and won
+	/// (rewardStatus 1) once the total of right answers reaches its correctCnt.</summary>
 	JObject LoginQuizRewards(Request r)
 	{
 		JArray rewards = new JArray();
@@ -1317,9 +1344,17 @@ class Routes
 			JObject sent = (JObject)reward.DeepClone();
 			int cardId = (int?)reward["cardId"] ?? 0;
 			sent["rewardCard"] = cardId > 0 ? (JToken)Keys(Master(cardId)) : JValue.CreateNull();
+			sent["rewardStatus"] = (int)bonus["correctAnswerTotal"] >= (int)reward["correctCnt"] ? 1 : 0;
 			rewards.Add(sent);
 		}
 		return Ok("loginQuizRewards", rewards, "correctAnswerTotal", bonus["correctAnswerTotal"]);
+	}
+
+	/// <summary>The player keeps a reward as Earn gives it, and its friend points (friendPoint).</summary>
+	void Give(JToken reward)
+	{
+		Earn(reward);
+		Status()["friendPoint"] = (int)Status()["friendPoint"] + ((int?)reward["friendPoint"] ?? 0);
 	}
 
 	// ---- friends ----
@@ -1480,7 +1515,7 @@ class Routes
 		return Ok("UserStatus", StatusReply(), "FriendTopData", FriendTop());
 	}
 
-	/// <summary>Cheers the listed friends: each is marked as cheered, and the points of the cheer are told.</summary>
+	/// <summary>Cheers the listed friends: each is marked as cheered, and the points of the cheer are given and told.</summary>
 	JObject Greeting(Request r)
 	{
 		int cheered = 0;
@@ -1493,6 +1528,7 @@ class Routes
 				cheered++;
 			}
 		}
+		Give(new JObject { { "friendPoint", cheered * (int)friends["cheerPoint"] } });
 		return Ok("pointTotal", cheered * (int)friends["cheerPoint"]);
 	}
 

@@ -46,6 +46,28 @@ public class LoginQuizTests : HostTest
 	}
 }
 
+// Two right answers so far: the third reaches the first reward's count, so the list shows it won, and the player
+// gets its crystal with the quiz's own.
+public class LoginQuizCountRewardTests : HostTest
+{
+	public LoginQuizCountRewardTests() : base("quizrewards")
+	{
+	}
+
+	[Fact]
+	public void TheRewardWhoseCountIsReachedIsWonAndGiven()
+	{
+		string[] screens = Screens(PlayFromTheWorldMap("tap LoginQuiz", "wait 2", "tap Jupiter", "wait 4", "tap Quest", "wait 4",
+			"tap Menu", "wait 1", "tap LoginQuizReward", "wait 2", "screen", "tap Complete", "wait 1", "screen", "quit"));
+
+		Assert.Contains("Crystal \"12\"", screens[0]);
+		Assert.Contains("GetCount \"3\"", screens[0]);
+		Assert.DoesNotContain("Answer 3 login quizzes right", screens[0]);
+		Assert.Contains("RewardMain \"Answer 3 login quizzes right\"", screens[1]);
+		Assert.DoesNotContain("Answer 10 login quizzes right", screens[1]);
+	}
+}
+
 // With no quiz today the server answers -3, which is no error: the quiz and its rewards are not offered.
 public class NoLoginQuizTests : HostTest
 {

@@ -15,14 +15,14 @@ public class PresentBoxTests : HostTest
 		Assert.Contains("Title \"Thunder Cat\"", screens[0]);
 		Assert.Contains("Number \"1/1\"", screens[0]);
 		Assert.DoesNotContain("Thunder Cat", screens[1]);
-		Assert.Contains("Text \"PRESENT_GET 1\"", screens[2]);
+		Assert.Contains("Text \"PRESENT_GET 2\"", screens[2]);
 		Assert.DoesNotContain("PresentList", screens[3]);
-		Assert.Contains("Crystal \"15\"", screens[3]);
+		Assert.Contains("Crystal \"16\"", screens[3]);
 	}
 }
 
-// A box of thirteen presents on two pages, in a full card box (5 cards) with crystals near their most (12):
-// the card and the crystals stay in the box, each result with its message.
+// A box of thirteen presents and the login bonus's on two pages, in a full card box (5 cards) with crystals near their
+// most (12): the card and the five crystals stay in the box, each result with its message.
 public class PresentBoxFullTests : HostTest
 {
 	public PresentBoxFullTests() : base("presentpages") { }
@@ -44,7 +44,7 @@ public class PresentBoxFullTests : HostTest
 		Assert.Contains("Number \"2/2\"", screens[2]);
 		Assert.Contains("Title \"Thunder Cat\"", screens[2]);
 		Assert.Contains("Text \"PRESENT_ERROR_CARD\"", screens[3]);
-		Assert.Contains("Text \"PRESENT_ERROR_MULTI 1\"", screens[4]);
+		Assert.Contains("Text \"PRESENT_ERROR_MULTI 2\"", screens[4]);
 		Assert.Contains("Text \"PRESENT_ERROR_ALL\"", screens[5]);
 		Assert.Contains("Text \"PRESENT_GET 10\"", screens[6]);
 		Assert.Contains("Number \"1/1\"", screens[7]);

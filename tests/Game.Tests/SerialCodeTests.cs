@@ -16,7 +16,7 @@ public class SerialCodeTests : HostTest
 		Assert.Contains("Title \"Launch code\"", screens[0]);
 		Assert.Contains("Text \"SERIAL_CODE_ERROR_INVALID\"", screens[1]);
 		Assert.Contains("Text \"SERIAL_CODE_SUCCESS 0\"", screens[2]);
-		Assert.Contains("Number \"3\"", screens[3]);
+		Assert.Contains("Number \"4\"", screens[3]);
 		Assert.Contains("Text \"SERIAL_CODE_ERROR_ALREADY\"", screens[4]);
 	}
 }
