@@ -954,11 +954,12 @@ class Routes
 		return Ok("BattleResult", result);
 	}
 
-	/// <summary>The player keeps a reward's money, crystals, experience and cards; the reward as the client reads it.</summary>
+	/// <summary>The player keeps a reward's money, crystals, friend points, experience and cards; the reward as the client
+	/// reads it.</summary>
 	JObject Earn(JToken reward)
 	{
 		JObject earned = (JObject)reward.DeepClone();
-		foreach (string kind in new[] { "money", "crystal", "exp" })
+		foreach (string kind in new[] { "money", "crystal", "friendPoint", "exp" })
 		{
 			string field = kind == "exp" ? "experience" : kind;
 			Status()[field] = (int)Status()[field] + ((int?)reward[kind] ?? 0);
@@ -1320,7 +1321,8 @@ class Routes
 		return Ok();
 	}
 
-	/// <summary>The login stamp is given on the run's first ask; later asks answer stamp 0 (nothing today).</summary>
+	/// <summary>The login stamp is given on the run's first ask, today's presents put in the present box (type 1 money,
+	/// 2 crystals, 3 friend points, 4 the card); later asks answer stamp 0 (nothing today).</summary>
 	JObject StampGet(Request r)
 	{
 		JObject stamp = (JObject)bonus["stamp"];
@@ -1329,6 +1331,23 @@ class Routes
 			return Ok("stampOrder", 0);
 		}
 		bonus["stampGiven"] = true;
+		string[] kinds = { null, "money", "crystal", "friendPoint", "cardMaster" };
+		foreach (JToken p in stamp["presents"])
+		{
+			for (int type = 1; type < kinds.Length; type++)
+			{
+				if ((int?)p[kinds[type]] > 0)
+				{
+					JObject present = new JObject { { "id", player["presents"].Select(g => (int)g["id"]).DefaultIfEmpty(0).Max() + 1 },
+						{ "text", stamp["presentText"] }, { "type", type }, { "typeValue", type == 4 ? "1" : (string)p[kinds[type]] } };
+					if (type == 4)
+					{
+						present["card"] = p["cardMaster"];
+					}
+					((JArray)player["presents"]).Add(present);
+				}
+			}
+		}
 		return Ok("stampOrder", stamp["stampOrder"], "stampDay", stamp["stampDay"], "stampGoAround", stamp["goAround"],
 			"stampPresent", new JArray(stamp["presents"].Select(p => {
 				JObject sent = (JObject)p.DeepClone();
@@ -1352,20 +1371,29 @@ class Routes
 		return Ok("loginQuiz", quiz);
 	}
 
-	/// <summary>Keeps the answer: the quiz counts as answered, and a right answer adds to the total.</summary>
+	/// <summary>Keeps the answer: the quiz counts as answered, and gives its correctReward or its missReward. A right
+	/// answer adds to the total, and gives the rewards of the list whose correctCnt the total reaches.</summary>
 	JObject LoginQuizResult(Request r)
 	{
 		bonus["loginQuizAnswered"] = true;
-		if ((r.Get("correct") ?? string.Empty).ToLowerInvariant() == "true")
+		bool correct = (r.Get("correct") ?? string.Empty).ToLowerInvariant() == "true";
+		Earn(bonus["loginQuiz"][correct ? "correctReward" : "missReward"]);
+		if (correct)
 		{
 			bonus["correctAnswerTotal"] = (int)bonus["correctAnswerTotal"] + 1;
+			foreach (JToken won in bonus["loginQuizRewards"].Where(w => (int)w["correctCnt"] == (int)bonus["correctAnswerTotal"]))
+			{
+				Earn(new JObject { { "crystal", won["rewardCrystalCnt"] }, { "friendPoint", won["rewardFriendPt"] }, { "money", won["rewardGoldPt"] },
+					{ "card", (int)won["cardId"] > 0 ? new JArray((int)won["cardId"]) : new JArray() } });
+			}
 		}
 		JObject reply = Ok("state", 2);
 		reply["loginQuizResult"] = new JObject { { "correctAnswerTotal", bonus["correctAnswerTotal"] } };
 		return reply;
 	}
 
-	/// <summary>The rewards for counts of right answers, each with its card (cardId), or null for none.</summary>
+	/// <summary>The rewards for counts of right answers, each with its card (cardId), or null for none, and won
+	/// (rewardStatus 1) once the total of right answers reaches its correctCnt.</summary>
 	JObject LoginQuizRewards(Request r)
 	{
 		JArray rewards = new JArray();
@@ -1374,6 +1402,7 @@ class Routes
 			JObject sent = (JObject)reward.DeepClone();
 			int cardId = (int?)reward["cardId"] ?? 0;
 			sent["rewardCard"] = cardId > 0 ? (JToken)Keys(Master(cardId)) : JValue.CreateNull();
+			sent["rewardStatus"] = (int)bonus["correctAnswerTotal"] >= (int)reward["correctCnt"] ? 1 : 0;
 			rewards.Add(sent);
 		}
 		return Ok("loginQuizRewards", rewards, "correctAnswerTotal", bonus["correctAnswerTotal"]);
@@ -1537,7 +1566,7 @@ class Routes
 		return Ok("UserStatus", StatusReply(), "FriendTopData", FriendTop());
 	}
 
-	/// <summary>Cheers the listed friends: each is marked as cheered, and the points of the cheer are told.</summary>
+	/// <summary>Cheers the listed friends: each is marked as cheered, and the points of the cheer are given and told.</summary>
 	JObject Greeting(Request r)
 	{
 		int cheered = 0;
@@ -1550,6 +1579,7 @@ class Routes
 				cheered++;
 			}
 		}
+		Earn(new JObject { { "friendPoint", cheered * (int)friends["cheerPoint"] } });
 		return Ok("pointTotal", cheered * (int)friends["cheerPoint"]);
 	}
 
