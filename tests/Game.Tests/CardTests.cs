@@ -104,6 +104,19 @@ public class CardTests : HostTest
 	}
 
 	[Fact]
+	public void DetailOfTheEvolvedCardOfRarityFiveShowsTheFavouriteAndTheShareButtons()
+	{
+		string output = PlayFromTheWorldMap(ToTheCards(
+			"tap evol", "wait 3", "tap Talk", "wait 1", "drag Card1 Base", "wait 1", "tap Submit", "wait 1", "tap Yes", "wait 4",
+			"tap Screen", "wait 2", "tap Card1", "wait 3", "screen", "quit"));
+
+		string detail = LastScreen(output);
+		Assert.Contains("Name \"Flame Lord\"", detail);
+		Assert.Contains("Favorite [tap] <card_detail_evolution_favbtn_off>", detail);
+		Assert.Contains("Twitter [tap]", detail);
+	}
+
+	[Fact]
 	public void SaleOfTwoCardsAfterTheRareConfirmRaisesTheMoneyAndAFavouriteIsNotSold()
 	{
 		string output = PlayFromTheWorldMap(ToTheCards(
