@@ -163,9 +163,9 @@ public class QuestCardLimitTests : HostTest
 	public void CardsPastTheLimitAreSentToTheCardScreenFromTheAreaAndTheQuestStart()
 	{
 		string[] screens = Screens(PlayFromTheWorldMap(QuestTests.Commands(WholeQuestTests.ToTheClearPresent,
-			new[] { "tap OK", "wait 2", "tap No", "wait 6", "screen", "tap No", "wait 2",
+			new[] { "tap OK", "wait 2", "tap No", "wait 6", "screen", "tap WindowNoHeader/No", "wait 2",
 			"tap Bridge Toll", "wait 2", "tap Bob", "wait 2", "tap Yes", "wait 1", "screen",
-			"tap Yes", "wait 4", "screen", "quit" })));
+			"tap WindowNoHeader/Yes", "wait 4", "screen", "quit" })));
 
 		Assert.Contains("Text \"STAGE_ERROR_CARD_NUM\"", screens[0]);
 		Assert.Contains("Area(Clone)", screens[0]);
