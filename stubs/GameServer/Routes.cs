@@ -1149,6 +1149,8 @@ class Routes
 	JObject pendingDraw;
 	int retryIds;
 	const int PresentsPerPage = 10;
+	// What a present of type 1, 2 or 3 adds to (4 is a card).
+	static readonly string[] PresentCounters = { null, "money", "crystal", "friendPoint" };
 
 	JObject GachaList(Request r)
 	{
@@ -1207,8 +1209,7 @@ class Routes
 			}
 			else
 			{
-				int presentId = player["presents"].Select(p => (int)p["id"]).DefaultIfEmpty(0).Max() + 1;
-				((JArray)player["presents"]).Add(new JObject { { "id", presentId }, { "text", (string)chosen["name"] }, { "type", 4 }, { "typeValue", "1" }, { "card", cardId } });
+				AddPresent(new JObject { { "text", (string)chosen["name"] }, { "type", 4 }, { "typeValue", "1" }, { "card", cardId } });
 				card = Keys(CardOf(NewCard(0, cardId)));
 				card["present"] = 1;
 			}
@@ -1254,7 +1255,6 @@ class Routes
 	/// A card finds no room in a full card box (status 2), crystals none past crystalMax (status 3): those stay.</summary>
 	JObject PresentAccept(Request r)
 	{
-		string[] counters = { null, "money", "crystal", "friendPoint" };
 		JArray states = new JArray();
 		foreach (int id in r.Ids("presentid"))
 		{
@@ -1278,9 +1278,9 @@ class Routes
 			{
 				AddCard((int)present["card"]);
 			}
-			else if (type > 0 && type < counters.Length)
+			else if (type > 0 && type < PresentCounters.Length)
 			{
-				Status()[counters[type]] = (int)Status()[counters[type]] + value;
+				Status()[PresentCounters[type]] = (int)Status()[PresentCounters[type]] + value;
 			}
 			if (status == 1)
 			{
@@ -1315,10 +1315,15 @@ class Routes
 			return new JObject { { R, -3 } };
 		}
 		serial["used"] = true;
-		JObject present = (JObject)serial["present"].DeepClone();
+		AddPresent((JObject)serial["present"].DeepClone());
+		return Ok();
+	}
+
+	/// <summary>Puts a present in the box, under the next id.</summary>
+	void AddPresent(JObject present)
+	{
 		present["id"] = player["presents"].Select(p => (int)p["id"]).DefaultIfEmpty(0).Max() + 1;
 		((JArray)player["presents"]).Add(present);
-		return Ok();
 	}
 
 	/// <summary>The login stamp is given on the run's first ask, today's presents put in the present box (type 1 money,
@@ -1331,21 +1336,18 @@ class Routes
 			return Ok("stampOrder", 0);
 		}
 		bonus["stampGiven"] = true;
-		string[] kinds = { null, "money", "crystal", "friendPoint", "cardMaster" };
 		foreach (JToken p in stamp["presents"])
 		{
-			for (int type = 1; type < kinds.Length; type++)
+			for (int type = 1; type < PresentCounters.Length; type++)
 			{
-				if ((int?)p[kinds[type]] > 0)
+				if ((int?)p[PresentCounters[type]] > 0)
 				{
-					JObject present = new JObject { { "id", player["presents"].Select(g => (int)g["id"]).DefaultIfEmpty(0).Max() + 1 },
-						{ "text", stamp["presentText"] }, { "type", type }, { "typeValue", type == 4 ? "1" : (string)p[kinds[type]] } };
-					if (type == 4)
-					{
-						present["card"] = p["cardMaster"];
-					}
-					((JArray)player["presents"]).Add(present);
+					AddPresent(new JObject { { "text", stamp["presentText"] }, { "type", type }, { "typeValue", (string)p[PresentCounters[type]] } });
 				}
+			}
+			if ((int?)p["cardMaster"] > 0)
+			{
+				AddPresent(new JObject { { "text", stamp["presentText"] }, { "type", 4 }, { "typeValue", "1" }, { "card", p["cardMaster"] } });
 			}
 		}
 		return Ok("stampOrder", stamp["stampOrder"], "stampDay", stamp["stampDay"], "stampGoAround", stamp["goAround"],
@@ -1579,8 +1581,9 @@ class Routes
 				cheered++;
 			}
 		}
-		Earn(new JObject { { "friendPoint", cheered * (int)friends["cheerPoint"] } });
-		return Ok("pointTotal", cheered * (int)friends["cheerPoint"]);
+		int points = cheered * (int)friends["cheerPoint"];
+		Earn(new JObject { { "friendPoint", points } });
+		return Ok("pointTotal", points);
 	}
 
 	/// <summary>Who the player may write to: the users the player follows, a page of them.</summary>
