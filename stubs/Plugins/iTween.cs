@@ -125,9 +125,14 @@ public class iTween : MonoBehaviour
 		if (m_loop == LoopType.pingPong) m_reverse = !m_reverse;
 	}
 
-	// Takes the start values from the object as it is now, and the end values from the arguments.
+	// Ends the running tweens of the same kind and method on the object (not value tweens), where they
+	// are and without their oncomplete; then takes the start values from the object as it is now, and the
+	// end values from the arguments.
 	void Begin()
 	{
+		foreach (iTween tween in gameObject.GetComponents<iTween>()) {
+			if (tween != this && tween.m_running && !tween.m_done && m_type != "value" && tween.m_type == m_type && tween.m_method == m_method) tween.Dispose();
+		}
 		m_running = true;
 		switch (m_type) {
 		case "move":

@@ -110,8 +110,7 @@ public class EventBossTutorialTests : HostTest
 			"tap Genre1", "wait 4", "tap Genre1", "wait 4", "tap Answer1", "wait 7", "tap Answer1", "wait 7", "screen",
 			"tap Talk", "wait 3", "tap Genre1", "wait 4", "tap Answer4", "wait 7", "tap Genre1", "wait 4", "tap Answer3", "wait 7",
 			"tap Genre1", "wait 4", "tap Answer4", "wait 7", "tap Genre1", "wait 4", "tap Answer1", "wait 7",
-			"tap Genre1", "wait 4", "tap Answer4", "wait 7", "tap Genre1", "wait 4", "tap Answer3", "wait 7",
-			"tap Genre1", "wait 4", "tap Answer3", "wait 7", "tap Genre1", "wait 4", "tap Answer2", "wait 11", "screen",
+			"tap Genre1", "wait 4", "tap Answer2", "wait 7", "tap Genre1", "wait 4", "tap Answer2", "wait 11", "screen",
 			"tap Talk", "wait 8", "tap OK", "wait 6", "screen", "tap Talk", "wait 3", "screen", "quit");
 		string[] screens = Screens(output);
 
