@@ -88,6 +88,18 @@ public class CardTests : HostTest
 	}
 
 	[Fact]
+	public void MixRaisesALevelOneCardByItsMasterCardsExperienceOfLevelTwo()
+	{
+		string output = PlayFromTheWorldMap(ToTheCards(
+			"tap mix", "wait 3", "drag Card2 Base", "wait 1", "drag Card3 Base", "wait 1", "tap Submit", "wait 7",
+			"tap Screen", "wait 2", "screen", "quit"));
+
+		string mixed = LastScreen(output);
+		Assert.Contains("HP \"600\"", mixed);
+		Assert.Contains("Param \"CARD_LV6\"", mixed);
+	}
+
+	[Fact]
 	public void EvolutionTurnsTheBaseAtItsHighestLevelIntoItsNextCard()
 	{
 		string output = PlayFromTheWorldMap(ToTheCards(
@@ -112,6 +124,7 @@ public class CardTests : HostTest
 
 		string detail = LastScreen(output);
 		Assert.Contains("Name \"Flame Lord\"", detail);
+		Assert.Contains("LvBottom \"CARD_LV_NEXT200\"", detail);
 		Assert.Contains("Favorite [tap] <card_detail_evolution_favbtn_off>", detail);
 		Assert.Contains("Twitter [tap]", detail);
 	}
