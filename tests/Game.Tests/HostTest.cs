@@ -95,10 +95,15 @@ public abstract class HostTest : IDisposable
 		return Play<Start>(token, commands);
 	}
 
+	// The runner's own domain makes the starts' domains through the first one, by remoting, and in Mono two made or
+	// unloaded at once can throw: so they are made and unloaded one at a time, and played side by side.
+	static readonly object s_Domains = new object();
+
 	// A start played by a Start of the test's own (a player who reads the screen before each move).
 	protected string Play<T>(string token, params string[] commands) where T : Start
 	{
-		AppDomain domain = AppDomain.CreateDomain("start", null, AppDomain.CurrentDomain.BaseDirectory, null, false);
+		AppDomain domain;
+		lock (s_Domains) domain = AppDomain.CreateDomain("start", null, AppDomain.CurrentDomain.BaseDirectory, null, false);
 		try
 		{
 			Start start = (Start)domain.CreateInstanceAndUnwrap(typeof(T).Assembly.FullName, typeof(T).FullName);
@@ -106,7 +111,7 @@ public abstract class HostTest : IDisposable
 		}
 		finally
 		{
-			AppDomain.Unload(domain);
+			lock (s_Domains) AppDomain.Unload(domain);
 		}
 	}
 
