@@ -74,7 +74,7 @@ public abstract class AbstractData {
 			} else {
 				string buf = getJsonStrField(jsonObject, name);
 				if (buf != null && buf != string.Empty) {
-					return float.Parse(buf);
+					return float.Parse(buf, CultureInfo.InvariantCulture);
 				}
 			}
 		}

@@ -69,7 +69,7 @@ public class PvnPlayer : MonoBehaviour {
 				float ftmp = 0.0f;
 				// An unparsable time becomes 0, which makes this rival answer at the very start of
 				// that turn.
-				if (float.TryParse(timeArray[j], out ftmp))
+				if (float.TryParse(timeArray[j], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out ftmp))
 				{
 					aTime[i, j] = ftmp;
 				}

@@ -149,10 +149,10 @@ public class UserDeckData : CardData
 		awakeSkillLevel = getJsonIntField(jsonObject, AWAKESKILLLEVEL);
 		
 		if (jsonObject.HasField( CardData.COMPOCOSTRATIO )) {
-			compoCostRatio = (float) Convert.ToDouble(getJsonStrField(jsonObject, CardData.COMPOCOSTRATIO));
+			compoCostRatio = (float) Convert.ToDouble(getJsonStrField(jsonObject, CardData.COMPOCOSTRATIO), System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if (jsonObject.HasField(CONPOEXPRATIO)) {
-			compoExpRatio = (float) Convert.ToDouble(getJsonStrField(jsonObject, CONPOEXPRATIO));
+			compoExpRatio = (float) Convert.ToDouble(getJsonStrField(jsonObject, CONPOEXPRATIO), System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
 		
