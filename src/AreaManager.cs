@@ -801,7 +801,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 		HelperData[] Helpers = GameManager.GetInstance().GetHelpers();
 		// Textures are handed out in the same order the missing ones were requested; the loop
 		// stops once every returned texture is used.
-		for(int i=0 ; i < Helpers.Length ; i++) {
+		for(int i=0 ; textureArray != null && count < textureArray.Length && i < Helpers.Length ; i++) {
 			if (Helpers[i].leaderCard.smallTexture == null) {
 				Helpers[i].leaderCard.smallTexture = textureArray[count];
 				++count;
