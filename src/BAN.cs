@@ -101,13 +101,13 @@ public class BAN : MonoBehaviour
 		string mailTo = text_mailto.Text;
 
 		// 件名
-		string subject = string.Format(GameString.GetString("SYS_BAN_MAIL_SUBJECT"), AbstractNetworkAction.userId);
+		string subject = System.Uri.EscapeDataString(string.Format(GameString.GetString("SYS_BAN_MAIL_SUBJECT"), AbstractNetworkAction.userId));
 		string body = string.Empty;
 		string version = string.Empty;
 
-		// Only the user agent is escaped; the other body fields go into the URL as they are.
+		// The user agent, player name and date are escaped before going into the URL.
 		userAgent = System.Uri.EscapeDataString(userAgent);
-		body = string.Format(GameString.GetString("SYS_BAN_MAIL_BODY"), playerStatus.UserName, playerStatus.Level, nowTime, playerStatus.GetAdvancedUserAccount(true), userAgent);
+		body = string.Format(GameString.GetString("SYS_BAN_MAIL_BODY"), System.Uri.EscapeDataString(playerStatus.UserName ?? string.Empty), playerStatus.Level, System.Uri.EscapeDataString(nowTime.ToString()), playerStatus.GetAdvancedUserAccount(true), userAgent);
 		version = GameString.GetString("SYS_APP_VERSION") + appVersion;
 
 		// 「mailto:」から始める事でメールAppにパラメータを渡し、起動させる

@@ -186,19 +186,19 @@ public class Utils
     public static void OpenMailerLoginPasswordForget(string nickname, string level, string mail, string secretAnswer)
     {
         string to = GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_ADDRESS");
-        string subject = GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_SUBJECT");
-        string body = string.Format(GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_BODY"), nickname +" , Lv"+level, mail, secretAnswer, NetworkNative.getDefaultUserAgent());
+        string subject = System.Uri.EscapeDataString(GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_SUBJECT"));
+        string body = string.Format(GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_BODY"), System.Uri.EscapeDataString(nickname +" , Lv"+level), System.Uri.EscapeDataString(mail), System.Uri.EscapeDataString(secretAnswer), System.Uri.EscapeDataString(NetworkNative.getDefaultUserAgent()));
         string footMsg = GameString.GetString("SYS_APP_VERSION") + NetworkNative.getNativeVersionName();
-        // The mail text is inserted without URL encoding, so characters such as '&' or '#' in the
-        // fields can break the mailto link.
+        // The subject and the fields are URL-encoded, so characters such as '&' or '#' in them keep
+        // the mailto link whole.
         Application.OpenURL("mailto:" + to + "?subject="+subject+"&body="  + "%0D%0A%0D%0A" + body+ "%0D%0A" + footMsg);
     }
     
     public static void OpenMailerLoginPasswordForgetGoogleAccount(string nickname, string level)
     {
         string to = GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_ADDRESS");
-        string subject = GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_SUBJECT_GOOGLE");
-        string body = string.Format(GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_BODY_GOOGLE"), nickname +" , Lv"+level , NetworkNative.getDefaultUserAgent() );
+        string subject = System.Uri.EscapeDataString(GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_SUBJECT_GOOGLE"));
+        string body = string.Format(GameString.GetString("ADVANCED_LOGIN_PASSWORD_FORGET_MAIL_BODY_GOOGLE"), System.Uri.EscapeDataString(nickname +" , Lv"+level) , System.Uri.EscapeDataString(NetworkNative.getDefaultUserAgent()) );
         string footMsg = GameString.GetString("SYS_APP_VERSION") + NetworkNative.getNativeVersionName();
         Application.OpenURL("mailto:" + to + "?subject="+subject+"&body="  + "%0D%0A%0D%0A" + body+ "%0D%0A" + footMsg);
     }
