@@ -144,7 +144,8 @@ public class Ball : MonoBehaviour
         // behind the next.
         for (int i = lineVertexNum - 2; i > 0; --i)
         { posOld[i] = posOld[i - 1]; }
-        posOld[0] = ball.transform.position;
+        if (lineVertexNum > 1)
+        { posOld[0] = ball.transform.position; }
     }
     public bool isEnd;
 	private void OnComplete()
