@@ -704,9 +704,9 @@ public partial class Card :  Character {
 			break;
 		}
 
-		// When the type matches no case, labelPath stays empty and the as-cast may yield null, so
-		// the block below is guarded.
-		ASLabelObj = Instantiate(Resources.Load(labelPath)) as GameObject;
+		// When the type matches no case, labelPath stays empty and no label is created; the
+		// as-cast may also yield null, so the block below is guarded.
+		ASLabelObj = string.IsNullOrEmpty(labelPath) ? null : Instantiate(Resources.Load(labelPath)) as GameObject;
 		if (ASLabelObj)
 		{
 			ASLabelObj.transform.parent = CardBody.transform;

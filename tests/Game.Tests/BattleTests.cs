@@ -151,3 +151,21 @@ public class TutorialBattleTests : BattleTest
 		Assert.DoesNotContain("Dialog(Clone)", screens[1]);
 	}
 }
+
+public class GuardSkillBattleTests : BattleTest
+{
+	public GuardSkillBattleTests() : base("guardskill")
+	{
+	}
+
+	// A right answer invokes the cards' Guard answer skill, which has no label to show: the battle goes on to the
+	// genres with no exception on the screen.
+	[Fact]
+	public void AGuardAnswerSkillShowsNoLabelAndTheBattleGoesOn()
+	{
+		string[] screens = PlayBattle(1, "Slime Hunt", "tap Genre1", "wait 4", "right", "genres", "screen");
+
+		Assert.Contains("Genre1 [tap]", screens[0]);
+		Assert.DoesNotContain("Exception", screens[0]);
+	}
+}
