@@ -703,7 +703,8 @@ public partial class Card
 					Ball ball = lines[i];
 					if( ball.IsEnd ) {
 						lines.Remove( ball );
-						Object.Destroy( ball );
+						Object.Destroy( ball.line.gameObject );
+						Object.Destroy( ball.gameObject );
 					} else {
 						i++;
 					}
