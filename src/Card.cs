@@ -393,6 +393,7 @@ public partial class Card : Character
 				// 死んでる人たちでいい。
 				foreach(Enemy enemy in enemys)
 				{
+					if(enemy == null) continue;
 					targets.Add(enemy);
 				}
 				// なにこれ。不幸。返れ。
@@ -427,7 +428,7 @@ public partial class Card : Character
 				targets[i].contractDamage += overhead;
 			}
 			SetAllAttackEffect(positions, time, damages, param.attr);
-			state = State.Lines;
+			if(targets.Count > 0) state = State.Lines;
 		}
 		else
 		{
