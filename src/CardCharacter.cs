@@ -93,6 +93,7 @@ public partial class Card : Character
     /// スペシャルスキルのターン数を保存しておくよ
     /// </summary>
     private int specialSkillTurnBackup = 0;
+    private bool specialSkillTurnBackedUp = false;
     #region バフ管理
     public List<Buff> buffs = new List<Buff>();
     private int iconIndex = -1; // 何番目のバフを表示するか
@@ -224,7 +225,7 @@ public partial class Card : Character
             int b = (int)(specialSkillTurnBackup ^ 0xFFFFFFFFL);
             // A difference means currentSPTurn changed while the app was out of focus. The cheat
             // flag is set and the card is added to the mismatch log.
-            if (b != check)
+            if (specialSkillTurnBackedUp && b != check)
             {
                 Debug.LogError(string.Format("{0}:special skill turn Mismatch!!! {1}:{2}", name, check, specialSkillTurnBackup));
                 EL_Singleton<GameManager>.GetInstance().cheatPattern |= GameManager.CheatPattern.SpecialSkillTurnFocusChangeParamMismatch;
@@ -242,6 +243,7 @@ public partial class Card : Character
             // The count is saved complemented on focus loss. With no param it saves the complement
             // of 0, which is -1, so a card without data still compares equal on return.
             specialSkillTurnBackup = (int)((param != null ? ((int)param.currentSPTurn) : 0) ^ 0xFFFFFFFFL);
+            specialSkillTurnBackedUp = true;
         }
     }
 
