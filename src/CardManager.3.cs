@@ -190,10 +190,10 @@ public partial class CardManager : EL_Singleton<CardManager>
 							// overwriting the slot, so the last match in list order wins.
 							EvolSet [i] = j;
 							EvolSetCardID[i] = m_cardInfoList[j].id;
-							// The material card's evolParam becomes slot number i. This is the
-							// same 1-based value the base card uses (1), so evolParam 1 is set
-							// both on the base and on the material in slot 1.
-							m_cardInfoList [j].evolParam = 1 + (i - 1);
+							// The material card's evolParam becomes slot number i plus 1. The
+							// base card uses 1, so each material's evolParam - 1 is its own
+							// slot i in EvolSet.
+							m_cardInfoList [j].evolParam = 1 + i;
 							
 							// This flag is only ever set to true here; this method never clears
 							// it.
