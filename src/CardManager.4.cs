@@ -478,6 +478,8 @@ public partial class CardManager : EL_Singleton<CardManager> {
         // requested again, and the big image is not requested.
         if (result < 1) {
             IS_CARDSTATUSVIEW = false;
+            // 戻るキー有効化
+            m_isBackEnable = true;
         }
         else {
             IS_CARDSTATUSVIEW = true;
@@ -492,6 +494,8 @@ public partial class CardManager : EL_Singleton<CardManager> {
     private void OnImagesByPathCompleteBigImage(int result, Texture2D[] textureArray) {
         if (result < 1) {
             IS_CARDSTATUSVIEW = false;
+            // 戻るキー有効化
+            m_isBackEnable = true;
         }
         else {
             IS_CARDSTATUSVIEW = true;
