@@ -223,12 +223,12 @@ public partial class CardManager : EL_Singleton<CardManager>
                 useDeckList.Add(m_deckSet[i].cardID);
                 // setCount only advances for filled slots, so m_newDeckImage lines up with the
                 // compacted ID order that is sent to the server, not with the deck slot positions.
-                this.m_newDeckImage[setCount].id = m_cardInfoList[ m_deckSet[i].listNo ].id;
+                this.m_newDeckImage[setCount].id = m_cardInfoList[ getCardInfoIdx(m_deckSet[i].cardID) ].id;
                 
                 //送信済ならスモールカードイメージは更新しない
                 if( !isSubmit )
                 {
-                    this.m_newDeckImage[setCount].smallTex = m_cardInfoList[ m_deckSet[i].listNo ].smallTex;
+                    this.m_newDeckImage[setCount].smallTex = m_cardInfoList[ getCardInfoIdx(m_deckSet[i].cardID) ].smallTex;
                 }
                 setCount++;
             }
