@@ -394,9 +394,9 @@ public class CardsMov3DUI_MIX : MonoBehaviour {
                 Debug.Log("=========================LevelUpCountMax " + LevelUpCountMax + " =========================");
                 int      Bebase      = (beforeNextEXP - beforeNowLvEXP);
                 int      Belimit     = (beforeEXP - beforeNowLvEXP);
-                // This recomputes the same start fraction as Open. Here it runs even when the span
-                // or the progress is zero.
-                int      Bedump       = perCulc(Belimit,Bebase);
+                // This recomputes the same start fraction as Open. A zero span gives a start of 0,
+                // as in Open.
+                int      Bedump       = (Bebase != 0) ? perCulc(Belimit,Bebase) : 0;
                 StartScale    = ((float)Bedump * 0.01f);
                 iTweenHPAction(beforeHP, AfterHP);
                 iTweenATKAction(beforeATK, AfterATK);
