@@ -252,6 +252,7 @@ public class ConfigManager : EL_Singleton<ConfigManager>
 
 	private void OnButton_STOPPEROFF(EX2D_Button button)
 	{
+		if(IsRequest) return;
 		if(IsBackButtonPress) return;
 		Debug.Log ("OnButton_STOPPEROFF");
 
