@@ -48,7 +48,7 @@ public class DebugMenuGraphics : DebugMenuBase {
 			select_tex_id = GUILayout.SelectionGrid(select_tex_id, texture_name_list.ToArray(), 1);
 		GUILayout.EndScrollView();
 
-		if(select_tex_id != -1)
+		if(select_tex_id != -1 && select_tex_id < textures.Length)
 		{
 			// Shares scrollListPos with the list above, so both scroll views move together.
 			scrollListPos = GUILayout.BeginScrollView(scrollListPos, GUILayout.Width(320), GUILayout.Height(150));
