@@ -48,6 +48,8 @@ public class DefenceUI : MonoBehaviour
 
     private bool m_btnBlock;
 
+    private List<float> m_logBaseY;
+
     /// <summary>
     /// Must run before any button handler. It closes the menu, unblocks buttons and hides and
     /// clears every log row.
@@ -256,12 +258,20 @@ public class DefenceUI : MonoBehaviour
         }
 
         // Each row is shifted by the summed y scale of the rows before it. The offset adds to the
-        // current position, so repeated calls keep moving the rows.
+        // row's original position, so repeated calls keep the same layout.
         float candPosY = 0.0f;
 
+        if(m_logBaseY == null) {
+            m_logBaseY = new List<float>();
+            foreach(var log in m_logList) {
+                m_logBaseY.Add(log.gameObject.transform.localPosition.y);
+            }
+        }
+
+        int idx = 0;
         foreach(var log in m_logList) {
             var pos = log.gameObject.transform.localPosition;
-            log.gameObject.transform.localPosition = new Vector3(pos.x, pos.y + candPosY, pos.z);
+            log.gameObject.transform.localPosition = new Vector3(pos.x, m_logBaseY[idx++] + candPosY, pos.z);
             candPosY += log.gameObject.transform.localScale.y;
         }
     }
