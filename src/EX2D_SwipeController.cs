@@ -216,9 +216,10 @@ public class EX2D_SwipeController : EL_Singleton<EX2D_SwipeController> {
 
 		is_moved = true;
 		
-		// Delta is scaled by frame time, so the same finger speed gives similar power at different
-		// frame rates.
-		pos_diff[pos_diff_index] = (pos - pos_move) * Time.deltaTime;
+		// Delta is the per-frame move scaled by the frame time at the game's 30 fps (GameManager's
+		// Application.targetFrameRate), not by the frame time itself: the coast also steps once per
+		// frame, so the same finger speed gives the same coast speed at any frame rate.
+		pos_diff[pos_diff_index] = (pos - pos_move) / 30.0f;
 		if (++pos_diff_index >= pos_diff.Length) {
 			pos_diff_index = 0;
 		}
