@@ -19,11 +19,11 @@ public class EditCardWindowBase : MonoBehaviour
     }
 	
 	/// <summary>
-	/// SetupCommonUI also builds the inventory, so this path creates the inventory twice.
+	/// SetupCommonUI also builds the inventory, so this path does not build it again.
 	/// </summary>
 	protected void SetUp(){
         SetupCommonUI ();
-        SetupCommonInventory();
+        if (m_inventory == null) SetupCommonInventory();
 	}
     
 	protected void SetupCommonUI(){
