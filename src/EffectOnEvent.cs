@@ -32,8 +32,8 @@ public class EffectOnEvent : MonoBehaviour
 		if (m_hasParent == true)
 		{
 			anim.transform.parent        = this.gameObject.transform;
-			// Sets the world-space distance from the parent as localPosition.
-			anim.transform.localPosition = m_effectPosition[m_posNo].transform.position - anim.transform.parent.position;
+			// Places the effect at the marker's world position, in the parent's local space.
+			anim.transform.localPosition = anim.transform.parent.InverseTransformPoint(m_effectPosition[m_posNo].transform.position);
 			// A parented effect takes the parent's layer, so the same camera draws it. An
 			// unparented one uses m_layerName.
 			anim.gameObject.layer        = anim.transform.parent.gameObject.layer;
@@ -62,7 +62,7 @@ public class EffectOnEvent : MonoBehaviour
 		if (m_hasParent == true)
 		{
 			anim.transform.parent = this.gameObject.transform;
-			anim.transform.localPosition = m_effectPosition[m_posNo].transform.position - anim.transform.parent.position;
+			anim.transform.localPosition = anim.transform.parent.InverseTransformPoint(m_effectPosition[m_posNo].transform.position);
 			anim.gameObject.layer = anim.transform.parent.gameObject.layer;
 		}
 		else

@@ -38,7 +38,7 @@ namespace UnityEngine
 		public Vector3 position
 		{
 			get { return (object)m_parent == null ? m_localPosition : m_parent.rotation * Vector3.Scale(m_parent.lossyScale, m_localPosition) + m_parent.position; }
-			set { m_localPosition = (object)m_parent == null ? value : Divide(Quaternion.Inverse(m_parent.rotation) * (value - m_parent.position), m_parent.lossyScale); }
+			set { m_localPosition = (object)m_parent == null ? value : m_parent.InverseTransformPoint(value); }
 		}
 
 		public Quaternion rotation
@@ -56,6 +56,9 @@ namespace UnityEngine
 		{
 			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
 		}
+
+		// a world point in this object's local space
+		public Vector3 InverseTransformPoint(Vector3 worldPosition) { return Divide(Quaternion.Inverse(rotation) * (worldPosition - position), lossyScale); }
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
