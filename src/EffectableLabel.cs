@@ -43,6 +43,7 @@ public class EffectableLabel : MonoBehaviour
             case Effect.ALERT:
                 // Green and blue go 0.9 to 0 and back every 0.5 s, so the text swings between near
                 // white and pure red.
+                iTween.Stop(gameObject);
                 iTween.ValueTo(gameObject, iTween.Hash("from", 0.9f, "to", 0f, "time", 0.5f, "onupdate", "UpdateFontColor", "looptype", iTween.LoopType.pingPong));
                 break;
         }
