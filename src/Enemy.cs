@@ -492,7 +492,7 @@ public class Enemy : Character {
 				_actionList[0].Update();
 				
 				if (_actionList[0].IsEnd()) {
-					_actionList.Clear();
+					_actionList.RemoveAt(0);
 					
 					if (_actionList.Count == 0) {
 						state = State.Idle;
@@ -883,7 +883,7 @@ public class Enemy : Character {
 		this.contractDamage -= damage;
 		if( this.contractDamage < 0 ) this.contractDamage = 0;
 
-		if (this.param.currentHp < 0) {
+		if (this.param.currentHp <= 0) {
 			this.param.currentHp = 0;
 			// On TowerMinus1F the HP floor is 1, so that boss cannot die. At 1 HP its turn counter
 			// is forced to 0 and it always uses the all-target attack.
