@@ -428,7 +428,7 @@ public class EnemyAI {
 		while (reader.Peek () > -1) {
 			string line = reader.ReadLine();
 			string[] words = line.Split(',');
-			if (words[0] == "//") {
+			if (line.StartsWith("//", StringComparison.Ordinal)) {
 				continue;
 			}
 			if (words[0] == "end") {
