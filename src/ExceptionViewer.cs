@@ -22,8 +22,8 @@ public class ExceptionViewer : MonoBehaviour
 	
 	public void OnGUI() {
 		
-		// The overlay is drawn only while more than one entry is stored.
-		if (Errors.Count > 1) {
+		// The overlay is drawn only while at least one entry is stored.
+		if (Errors.Count > 0) {
 			string errorString = string.Empty;
 			
 			foreach(string error in Errors) {

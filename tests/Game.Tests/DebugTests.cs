@@ -86,13 +86,13 @@ public class DebugTests : HostTest
 		}
 
 		[Fact]
-		public void TheExceptionViewerListsTheExceptionsFromTheSecondOnUntilCleared()
+		public void TheExceptionViewerListsTheExceptionsFromTheFirstOnUntilCleared()
 		{
 			new GameObject("ExceptionViewer").AddComponent<ExceptionViewer>();
 			GameObject broken = new GameObject("Broken");
 			broken.AddComponent<Throwing>();
 			EngineLoop.Step();
-			Assert.DoesNotContain("Clear", EngineHost.ScreenText());
+			Assert.Contains("Clear", EngineHost.ScreenText());
 			EngineLoop.Step();
 			Assert.Contains("OnGUI text: InvalidOperationException: broken", EngineHost.ScreenText());
 			UnityEngine.Object.Destroy(broken);

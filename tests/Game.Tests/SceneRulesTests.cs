@@ -150,7 +150,7 @@ public class SceneRulesTests : EngineTest
 	}
 
 	// A script that throws in Update is logged as an exception and the frames go on: the exception viewer, which
-	// registered for the log in its Awake, shows the errors once there are two.
+	// registered for the log in its Awake, shows the errors from the first on.
 	[Fact]
 	public void AScriptsExceptionReachesTheExceptionViewerAndTheFramesGoOn()
 	{
@@ -159,7 +159,7 @@ public class SceneRulesTests : EngineTest
 		try
 		{
 			EngineLoop.Step();
-			Assert.DoesNotContain("NullReferenceException", EngineHost.ScreenText());
+			Assert.Contains("NullReferenceException", EngineHost.ScreenText());
 			EngineLoop.Step();
 			Assert.Contains("NullReferenceException", EngineHost.ScreenText());
 		}
