@@ -68,7 +68,7 @@ public class Finger : MonoBehaviour {
 				obj_finger.scale = _scale;
 
 				Quaternion _angle = obj_finger.gameObject.transform.localRotation;
-				_angle.z = -90.0f;
+				_angle = Quaternion.Euler( _angle.eulerAngles.x, _angle.eulerAngles.y, -90.0f );
 				obj_finger.gameObject.transform.localRotation = _angle;
 			}
 			break;
@@ -80,7 +80,7 @@ public class Finger : MonoBehaviour {
 				obj_finger.scale = _scale;
 
 				Quaternion _angle = obj_finger.gameObject.transform.localRotation;
-				_angle.z = 90.0f;
+				_angle = Quaternion.Euler( _angle.eulerAngles.x, _angle.eulerAngles.y, 90.0f );
 				obj_finger.gameObject.transform.localRotation = _angle;
 			}
 			break;
