@@ -546,8 +546,8 @@ public class FriendManager : EL_Singleton<FriendManager>
 		// メッセージ取得処理完了
 		state = STATE.NONE;
 
-		// -1 is an empty result here. The page is still stored, and a null list would fail at the
-		// Count check below.
+		// -1 is an empty result here. The page is still stored, and a null list becomes an empty
+		// ArrayList.
 		if( result == ERROR_USER_NOT_FOUND ) {
 			// ユーザが見つからなかった
 		} else if( result < 0 ) {
@@ -562,7 +562,7 @@ public class FriendManager : EL_Singleton<FriendManager>
 		} 
 
 		message_info.page_max = Mathf.Max( 1, pageMax );
-		message_info.data_list = friendMessageDataList;
+		message_info.data_list = ( friendMessageDataList != null ) ? friendMessageDataList:( new ArrayList() );
 		message_info.page_now = page_temp;
 		
 		// 画像パスの取得
