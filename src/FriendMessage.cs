@@ -294,6 +294,7 @@ public class FriendMessage : MonoBehaviour {
 		FriendManager.GetInstance().SetDetailFriendTexture( leader_chara_texture );
 		FriendManager.GetInstance().RequestListMessage( 1, delegate( int result ) {
 			if( result < 0 ) {
+				ChangeState( STATE.MAIN );
 				DialogManager.GetInstance().InvokeNetworkErrorDialog( 1 , result, null );
 			} else {
 				FriendManager.GetInstance().ChangeScene( FriendManager.SCENE.MESSAGE_VIEW, false );

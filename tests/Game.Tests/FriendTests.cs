@@ -183,4 +183,25 @@ public class FriendTests : HostTest
 			Assert.Contains("Message \"Welcome! Good luck with the quests.\"", screens[2]);
 		}
 	}
+
+	// The server fails the list of a friend's messages (data/messagesrefused): the error is shown, and the message menu
+	// goes on.
+	public class MessagesRefused : HostTest
+	{
+		public MessagesRefused() : base("messagesrefused")
+		{
+		}
+
+		[Fact]
+		public void AFailedMessageListLeavesTheMessageMenuUsable()
+		{
+			string[] screens = Screens(PlayFromTheWorldMap(
+				"tap Friend", "wait 3", "tap Message", "wait 3", "tap BG", "wait 3", "screen", "tap OK", "wait 1",
+				"tap MessageAll", "wait 1", "screen"));
+
+			Assert.Contains("Header \"NETWORK_ERROR_H\"", screens[0]);
+			Assert.Contains("FriendMessage(Clone)", screens[1]);
+			Assert.Contains("Send [tap]", screens[1]);
+		}
+	}
 }
