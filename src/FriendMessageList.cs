@@ -81,7 +81,7 @@ public class FriendMessageList : MonoBehaviour {
 		
 		// ニューマーク
 		if( icon_new != null ) {
-			icon_new.SetActive( false );
+			icon_new.SetActive( isDispNew );
 		}
 	}
 	public void UpdateHeight() {
