@@ -95,7 +95,8 @@ public class GachaCardReplace : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		Utils.DestroyTexture(ref this.texture_card);
+		// The texture is borrowed from the shared array; only the reference is dropped.
+		this.texture_card = null;
 	}
 
 	public void AddHeightBG(float size)
