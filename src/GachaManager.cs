@@ -316,7 +316,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 		{
 			sMessage = string.Format( GameString.GetString( "GACHA_CONF_FP" ) , m_gacha10LenNormalMate , playersStatus.FriendPoint.ToString("#,0"));
 		}
-		else if( Is10LenGacha(  exec_gacha_id ) )
+		else if( Is10LenGacha(  exec_gacha_id ) && !IsEvent10LenGacha( exec_gacha_id ) )
 		{
 			sMessage = string.Format( GameString.GetString( "GACHA_CONF_CRYSTAL" ) , m_gacha10LenCrystal , playersStatus.Crystal.ToString("#,0"));
 		}
@@ -374,7 +374,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 		{
 			cost = m_gachaRareCrystal;
 		}
-		else if( Is10LenGacha( exec_gacha_id ) )
+		else if( Is10LenGacha( exec_gacha_id ) && !IsEvent10LenGacha( exec_gacha_id ) )
 		{
 			cost = m_gacha10LenCrystal;
 		}
@@ -576,8 +576,9 @@ public class GachaManager : EL_Singleton<GachaManager>
 
 		if( onPlayCompleteDelegate != null )
 		{
-			onPlayCompleteDelegate( result );
+			OnPlayCompleteDelegate handler = onPlayCompleteDelegate;
 			onPlayCompleteDelegate = null;
+			handler( result );
 		}
 	}
 
@@ -807,8 +808,8 @@ public class GachaManager : EL_Singleton<GachaManager>
 		return false;
 	}
 	/// <summary>
-	/// This includes the event ten-card IDs, so IsEvent10LenGacha checks that follow Is10LenGacha
-	/// in else-if chains never match.
+	/// This includes the event ten-card IDs, so else-if chains that test this before
+	/// IsEvent10LenGacha must exclude event IDs for the event check to match.
 	/// </summary>
 	public bool Is10LenGacha( Consts.GACHA_ID gachaId )
 	{
