@@ -375,6 +375,9 @@ public class GachaResult : MonoBehaviour {
 	}
 
 	private void OnGetCard_us(EX2D_Button button) {
+		if (state != STATE.MAIN) {
+			return;
+		}
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
 			2, 
@@ -387,6 +390,7 @@ public class GachaResult : MonoBehaviour {
 					int gachaId = (int)EL_Singleton<GachaManager>.GetInstance().GetExecGachaId();
 					// Accepting the draw is reported to the server. Success leaves through
 					// OnBackButton, and state must be MAIN for that to act.
+					state = STATE.PLAY;
 					NetworkRequestManager.GetInstance().requestGachaRetryDone( gachaId, OnGachaRetryDoneComplete );
 				}
 			});
@@ -394,6 +398,7 @@ public class GachaResult : MonoBehaviour {
 
 	private void OnGachaRetryDoneComplete( int result ) {
 		if( 0 < result ) {
+			state = STATE.MAIN;
 			OnBackButton(null);
 		} else {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, 
@@ -402,6 +407,8 @@ public class GachaResult : MonoBehaviour {
 				if( _result == 1 ) {
 					int gachaId = (int)EL_Singleton<GachaManager>.GetInstance().GetExecGachaId();
 					NetworkRequestManager.GetInstance().requestGachaRetryDone( gachaId, OnGachaRetryDoneComplete );
+				} else {
+					state = STATE.MAIN;
 				}
 			});
 		}
