@@ -232,8 +232,8 @@ public class GachaResult_10Card : MonoBehaviour {
 
 		if(m_isLock) return;
 		
-		// The lock is set before the texture request and is only released when the status view
-		// closes.
+		// The lock is set before the texture request and is released when the status view
+		// closes or the texture load fails.
 		m_isLock = true;
 		
 		// カードIDを元にカードを表示
@@ -268,8 +268,9 @@ public class GachaResult_10Card : MonoBehaviour {
 	}
 	
 	private void loadStatusTextureComplete(int result, Texture2D[] texList){
-		// On a load failure no view opens, and m_isLock stays set.
+		// On a load failure no view opens, and m_isLock is cleared.
 		if( result < 0 ){
+			m_isLock = false;
 		}else{
 			bootStatusView(m_statusCardData, texList);
 		}
