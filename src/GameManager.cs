@@ -1620,7 +1620,7 @@ public class GameManager : EL_Singleton<GameManager> {
 					}
 				} else {
 					// A GCM message payload of "Gacha" or "Friend" opens that screen directly. Any
-					// other non-empty payload changes no scene here.
+					// other non-empty payload goes to the title screen.
 					var openedGCM = NetworkNative.GetMessageFromGCM();
 					if (openedGCM != string.Empty) {
 						switch (openedGCM) {
@@ -1631,6 +1631,7 @@ public class GameManager : EL_Singleton<GameManager> {
 							ChangeScene(SceneState.FRIEND_MAIN);
 							break;
 						default:
+							ChangeScene(SceneState.TITLE_MAIN);
 							break;
 						}
 					} else {

@@ -54,6 +54,16 @@ public class SystemTests : HostTest
 	}
 
 	[Fact]
+	public void APushMessageOfAnotherKindGoesToTheTitle()
+	{
+		Phone("{\"getMessageFromGCM\": \"Present\"}");
+
+		string output = Play("player-token", "wait 5", "screen", "quit");
+
+		Assert.Contains("TitleMain(Clone)", output);
+	}
+
+	[Fact]
 	public void ADeckChangedInTheMiddleOfAQuestIsReportedWithTheQuestsLog()
 	{
 		PlayFromTheWorldMap("tap DEBUG ON", "wait 1", "tap Auto Play", "wait 1", "tap harbor_on", "wait 4", "tap Stage#2", "wait 3",
