@@ -36,9 +36,9 @@ public class GetTutorialChoosingCardsAction : AbstractNetworkAction {
 
         // ユーザデータのパース
         ArrayList userCardDatas = new ArrayList();
-        // Cards are parsed only for a positive code; zero and negative codes both hand on an empty
+        // Cards are parsed for zero and positive codes; negative codes hand on an empty
         // list, never null.
-        if (resultData > 0) {
+        if (resultData >= 0) {
             userCardDatas = JsonManager.parseJson("UserCard", jsonObject);
         }
 
