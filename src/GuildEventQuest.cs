@@ -190,7 +190,7 @@ public class GuildEventQuest : MonoBehaviour
             // Reparenting alone would lose that offset.
             var offset = m_questList.transform.localPosition;
             m_questList.transform.parent = m_questCol.transform;
-            m_questList.transform.localPosition += offset;
+            m_questList.transform.localPosition = offset;
             m_questList.Initialize();
         }
 
