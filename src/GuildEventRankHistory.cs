@@ -230,7 +230,7 @@ public class GuildEventRankHistory : MonoBehaviour
 		m_delegateObjMoveComplete = _delegate;
 		// With no rows there is nothing to animate, so completion fires at once so the touch block
 		// can still be released.
-		if (m_historyData.Count <= 0)
+		if (count <= 0)
 		{
 			objectMoveComplete();
 			return;
