@@ -85,8 +85,8 @@ public class ImageCache{
 
     public static void DeleteImageCacheAtPath(string imgName)
     {
-        // Prepends /private/ to the cache path, unlike every other method here.
-        string path = "/private/" + IMAGECACHE_PATH + "/" + imgName;
+        // Uses the same cache path as every other method here.
+        string path = IMAGECACHE_PATH + "/" + imgName;
         Debug.Log("Delete File:" + path);
         File.Delete(path);
     }
