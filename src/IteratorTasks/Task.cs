@@ -193,8 +193,9 @@ namespace IteratorTasks
 		{
 			get
 			{
-				// When LastTask is not a Task<U>, including when it is null, default(U) is
-				// returned rather than an exception being thrown.
+				// A recorded error is thrown. Otherwise, when LastTask is not a Task<U>, including
+				// when it is null, default(U) is returned.
+				if (Error != null) throw Error;
 				var tUTask = _inner.LastTask as Task<U>;
 				if (tUTask != null)
 					return tUTask.Result;
