@@ -21,14 +21,26 @@ namespace IteratorTasks
 		public static IEnumerator Concat(Func<IEnumerator> e1, Func<IEnumerator> e2)
 		{
 			var x1 = e1();
-			while (x1.MoveNext())
-				yield return x1.Current;
-			Dispose(x1);
+			try
+			{
+				while (x1.MoveNext())
+					yield return x1.Current;
+			}
+			finally
+			{
+				Dispose(x1);
+			}
 
 			var x2 = e2();
-			while (x2.MoveNext())
-				yield return x2.Current;
-			Dispose(x2);
+			try
+			{
+				while (x2.MoveNext())
+					yield return x2.Current;
+			}
+			finally
+			{
+				Dispose(x2);
+			}
 		}
 
 		public static void Dispose(object obj)
