@@ -74,10 +74,14 @@ public class ListFollowingCandidateAction : AbstractNetworkAction
         // レスポンスコードの取得
         int resultData = (int)jsonObject.GetField(RESULTDATA).n;
 
-        // The error path always goes to the level receiver, even for name search.
+        // The error path goes to the receiver that matches the request type.
         if(resultData < 0) {
             // エラー時
-            NetworkRequestManager.GetInstance().recieveFriendCandidateByLevelList(resultData, 0, new ArrayList());
+            if(requestType == REQUESTTYPE_LEVEL) {
+                NetworkRequestManager.GetInstance().recieveFriendCandidateByLevelList(resultData, 0, new ArrayList());
+            }else {
+                NetworkRequestManager.GetInstance().recieveFriendCandidateByNameList(resultData, 0, new ArrayList());
+            }
             return;
         }
 

@@ -204,4 +204,23 @@ public class FriendTests : HostTest
 			Assert.Contains("Send [tap]", screens[1]);
 		}
 	}
+
+	// The server fails the search by name (data/namesearchrefused): the menus go on.
+	public class NameSearchRefused : HostTest
+	{
+		public NameSearchRefused() : base("namesearchrefused")
+		{
+		}
+
+		[Fact]
+		public void AFailedSearchByNameLeavesTheMenusUsable()
+		{
+			string output = PlayFromTheWorldMap(
+				"tap Friend", "wait 3", "tap Search", "wait 2", "tap ByName", "tap TextField/Name", "type bo", "tap TextField/Search",
+				"wait 3", "tap Menu", "wait 1", "screen");
+
+			Assert.DoesNotContain("Mask", LastScreen(output));
+			Assert.Contains("Option [tap]", LastScreen(output));
+		}
+	}
 }
