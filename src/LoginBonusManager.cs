@@ -182,9 +182,9 @@ public class LoginBonusManager : EL_Singleton<LoginBonusManager>
 
 	private void SetItem()
 	{
-		// Fixed to 9 slots, which matches the 0..9 range LoginBonusDays displays; the loop indexes
-		// item_point with the same i.
-		LoginItems = new GameObject[9];
+		// One slot per day in the item list data; the loop indexes
+		// item_point with the same i, and days past the last item point get no item.
+		LoginItems = new GameObject[m_itemListDataList.Count];
 		System.Collections.ArrayList sd = m_presentDataList;
 		Debug.Log("=================================");
 		for(int i = 0 ; i < sd.Count ; i++){
@@ -197,7 +197,7 @@ public class LoginBonusManager : EL_Singleton<LoginBonusManager>
 		}
 		Debug.Log("=================================");
 		System.Collections.ArrayList il = m_itemListDataList;
-		for(int i = 0; i < il.Count ; i++){
+		for(int i = 0; i < il.Count && i < item_point.Count ; i++){
 			Debug.Log("j:"+i);
 			StampItemListData sl = (StampItemListData)il[i];
 			stampList = sl.getStampPresentDataArrayList();

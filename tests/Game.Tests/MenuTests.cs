@@ -64,6 +64,25 @@ public class MenuTests : HostTest
 	}
 }
 
+// A login stamp card of ten days: the login bonus ends, and the world map follows.
+public class TenDayLoginBonusTests : HostTest
+{
+	public TenDayLoginBonusTests() : base("tendaybonus")
+	{
+	}
+
+	[Fact]
+	public void TheLoginBonusOfTenDaysEndsOnTheWorldMap()
+	{
+		string output = Play("player-token", "wait 4", "tap Close", "wait 1", "tap Next", "wait 4", "screen",
+			"tap Screen", "wait 1", "tap OK", "wait 1", "tap Close", "wait 4", "screen", "quit");
+		string[] screens = Screens(output);
+
+		Assert.Contains("LoginBonusCtrl(Clone)", screens[0]);
+		Assert.Contains("WorldMenu(Clone)", screens[1]);
+	}
+}
+
 // The server's areas say that the second one has just opened: the world map unveils it, then offers it.
 public class AreaUnlockTests : HostTest
 {
