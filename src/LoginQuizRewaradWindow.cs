@@ -421,10 +421,14 @@ public class LoginQuizRewaradWindow : MonoBehaviour {
 	{
 		if( result < 0 )
 		{
-			// The button lock stays set if the retry is cancelled here, unlike the icon load.
+			// Cancelling the retry unlocks the buttons, as with the icon load.
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, (_result) => {
 				if ( _result == 1 ) {
 					loadCardImage();
+				}
+				else
+				{
+					m_isButtonLock = false;
 				}
 			});
 		}
@@ -437,7 +441,7 @@ public class LoginQuizRewaradWindow : MonoBehaviour {
 	// CardStatusView閉じた
 	private void OnCardStatusViewCloseComplete(int result)
 	{
-		// The lock set on tap is released only here, after the view closes.
+		// Once the view opened, the lock set on tap is released here, after the view closes.
 		Destroy(m_statusObj);
 		m_isButtonLock = false;
 	}
