@@ -137,10 +137,11 @@ public class LoginQuizWizController : MonoBehaviour
 
 	private void OnCompleteTrans()
 	{
-		if (m_onCompleteTrans != null) {
-			m_onCompleteTrans();
-		}
-		// Cleared after the call so the callback fires once per move.
+		System.Action onComplete = m_onCompleteTrans;
+		// Cleared before the call so the callback fires once per move.
 		m_onCompleteTrans = null;
+		if (onComplete != null) {
+			onComplete();
+		}
 	}
 }
