@@ -26,6 +26,7 @@ public class NekoAnimationController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		if(EL_Singleton<NekoManager>.GetInstance().IsModeNeko()) {
+			StopCoroutine("selectNextAnim");
 			NekoAnimation(NEKO_ANIM_TYPE.LOOP_1);		
 		}
 	}
@@ -96,7 +97,9 @@ public class NekoAnimationController : MonoBehaviour {
 	
 	protected void OnEnable()
 	{
-		
-		NekoAnimation(NEKO_ANIM_TYPE.LOOP_1);
+		StopCoroutine("selectNextAnim");
+		if(EL_Singleton<NekoManager>.GetInstance().IsModeNeko()) {
+			NekoAnimation(NEKO_ANIM_TYPE.LOOP_1);
+		}
 	}
 }
