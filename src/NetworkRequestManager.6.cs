@@ -212,13 +212,14 @@ public partial class NetworkRequestManager {
 		}
 		requestImageStatus = 0;
 
-		// Each slot matches one position in imageDataList. createImageRequest may return null, and
+		// Created tasks fill the slots in order. createImageRequest may return null, and
 		// that entry is then skipped.
 		var taskArray = new IteratorTasks.Task[imageDataList.Count];
 
 		int index = 0;
 		int retrievedCount = 0;
 		int exception = 0;
+		int taskCount = 0;
 
 		for(int i = 0; i < imageDataList.Count; i++)
 		{
@@ -275,7 +276,7 @@ public partial class NetworkRequestManager {
 
 				// The retry closure reads reqRetryCnt after the check has incremented it through
 				// ref, so the recursive call carries the raised count.
-				int resultFromCheckImageRecieveResult = checkImageRecieveResult(ref index, ref retrievedCount, imageDataList.Count, ref requestImageStatus, ref imageRequestDelegate, ref reqRetryCnt, exception, () => {
+				int resultFromCheckImageRecieveResult = checkImageRecieveResult(ref index, ref retrievedCount, taskCount, ref requestImageStatus, ref imageRequestDelegate, ref reqRetryCnt, exception, () => {
 					requestImageData(imageDataList, imageSizeType, createImageRequest, setImage, recieveImage, imageRequestDelegate, reqRetryCnt);
 				});
 
@@ -320,9 +321,10 @@ public partial class NetworkRequestManager {
 				}
 			});
 			
-			taskArray[i] = imageTask;
+			taskArray[taskCount++] = imageTask;
 		}
 
+		Array.Resize(ref taskArray, taskCount);
 		if (taskArray.Length > 0) {
 			requestImageStatus = 1;
 			gameObject.StartCoroutine(IteratorTasks.Task.WhenAll(taskArray));
@@ -769,9 +771,10 @@ public partial class NetworkRequestManager {
 		
 		//リトライ
 		if(m_imageFailTaskList.Count > 0 && !m_isImageLoadCancel && !cancelRequestGUIDs.Contains(guid)) {
-			// If the caller passed a nonzero retry count, failed tasks run again with no dialog.
+			// While retries from the caller's count remain, failed tasks run again with no dialog.
 			// Otherwise the user chooses between return and retry.
 			if(m_imageRetryCount > 0) {
+				m_imageRetryCount--;
 				retryLoadImage();
 			} else {
 				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
