@@ -442,6 +442,13 @@ public partial class NetworkRequestManager
 			if (textureNameList[i] != null && !(textureNameList[i] == string.Empty))
 			{
 				RequestImageAction requestImageAct = createImageRequest(i, path, textureNameList);
+				if (requestImageAct == null)
+				{
+					// No request was made: the entry counts as done, so the batch is still judged.
+					dungeonTextureCount.index++;
+					dungeonTextureCount.retrievedCount++;
+					continue;
+				}
 				requestImageAct.index = i;
 				Task t = new Task<WWW>(((AbstractNetworkAction)requestImageAct).WaitForNetworkConnection).OnComplete(delegate(Task<WWW> w)
 				{
@@ -682,6 +689,7 @@ public partial class NetworkRequestManager
 		{
 			m_delegateDefenceMain(result, data);
 		}
+		requestDefenceMainDataStatus = 2;
 	}
 
 	public void DisposeDefenceMain()
@@ -701,6 +709,7 @@ public partial class NetworkRequestManager
 		{
 			m_delegateDefenceRanking(result);
 		}
+		requestDefenceRankingDataStatus = 2;
 	}
 
 	public void requestDefenceMember(Action<int> _act)
@@ -716,5 +725,6 @@ public partial class NetworkRequestManager
 		{
 			m_delegateDefenceMember(result);
 		}
+		requestDefenceMemberDataStatus = 2;
 	}
 }
