@@ -88,8 +88,10 @@ public class PagerButtonContainer : MonoBehaviour
 			this.sortButton.Commit();
 		}else{
 			sortButtonEx2dButton.ButtonEnable = true;
+			this.sortText.enabled = true;
 			this.sortText.color = Color.white;
 			this.sortText.Commit();
+			this.sortButton.enabled = true;
 			this.sortButton.color = Color.white;
 			this.sortButton.Commit();
 
