@@ -102,6 +102,7 @@ public class PhoneChangeInputGoogle : MonoBehaviour
 		{
 			// Sends the chosen account's name and key together with this device's id. The reply
 			// arrives in OnAuthGoogleAccount.
+			ChangeState( STATE.REQ );
 			string uniqueDeviceId = NetworkNative.getUniqueDeviceId();
 			NetworkRequestManager.GetInstance().authGoogleAccount(
 				m_GoogleAccounts[ m_GoogleAccountSelect.SelectedIndex ].name,
