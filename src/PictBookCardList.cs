@@ -838,6 +838,12 @@ public class PictBookCardList : IPictBookScene
 
     private void loadStatusTextureComplete(int result, Texture2D[] texList)
     {
+        if (result < 0 || texList == null || texList.Length < (int)CardImage.MAX)
+        {
+            m_buttonLock = false;
+            return;
+        }
+
         m_viewTexture = texList;
         viewCardStatus( m_viewCardID, texList );
     }
