@@ -70,12 +70,13 @@ public class PictBookManager : EL_Singleton<PictBookManager> {
             case STATE.CHANGE_SCENE:
                 // The state changes before the fade-out starts so this branch runs only once per
                 // scene change.
-                m_state = STATE.CHANGE_SCENE_EXEC;
+                m_state = STATE.IDLE;
 
                 EL_Singleton<FaderManager>.GetInstance().FadeOut_Master(() =>
                     {
                         bootScene(m_nextScene);
                         m_sceneClass.preLoad();
+                        m_state = STATE.CHANGE_SCENE_EXEC;
                     }
                 );
                 break;
@@ -84,6 +85,7 @@ public class PictBookManager : EL_Singleton<PictBookManager> {
                 // Polled every frame; fade-in starts once the scene reports its load is done.
                 if (!m_sceneClass.isLoading())
                 {
+                    m_state = STATE.IDLE;
                     EL_Singleton<FaderManager>.GetInstance().FadeIn_Master(() =>
                     {
                         m_sceneClass.onFadeInComplete();
