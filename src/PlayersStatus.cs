@@ -1355,8 +1355,8 @@ public class PlayersStatus : EL_Singleton<PlayersStatus> {
 		}
 
 		EL_Singleton<GameManager>.GetInstance().currentHelpUserStatusJSONObject = new JSONObject(Game.SaveData.GetString(HELPER_USER_STATUS, string.Empty));
-		// Parsing the helper's status depends on currentHelpUserStatusData already being non-null.
-		if( EL_Singleton<GameManager>.GetInstance().currentHelpUserStatusData != null ){
+		// The helper's status is parsed from the loaded JSON whenever that JSON is non-null.
+		if( EL_Singleton<GameManager>.GetInstance().currentHelpUserStatusJSONObject != null ){
 			UserStatusData tmpHelpUserStatus = new UserStatusData();
 			tmpHelpUserStatus.json2User( EL_Singleton<GameManager>.GetInstance().currentHelpUserStatusJSONObject );
 			EL_Singleton<GameManager>.GetInstance().currentHelpUserStatusData = tmpHelpUserStatus;
