@@ -19,9 +19,9 @@ public class PresentAcceptAction : AbstractNetworkAction {
         int resultData = (int)jsonResult.GetField(RESULTDATA).n;
         ArrayList userStatuslist = new ArrayList();
         
-        // Only a strictly positive result parses states; zero falls to the secondary-code branch
-        // like a failure.
-        if (resultData > 0)
+        // A non-negative result parses states; a negative one falls to the secondary-code branch
+        // as a failure.
+        if (resultData >= 0)
         {
             userStatuslist = JsonManager.parseJson("State", jsonResult);
         }
