@@ -58,6 +58,9 @@ namespace Quiz
 		{
 			if (data != null)
 			{
+				for ( int i = data.answer.Length ; i < kAnswerNum ; ++i ) {
+					answerTexts[i] = string.Empty;
+				}
 				// More than eight answers would overflow answerTexts and throw.
 				for ( int i = 0 ; i < data.answer.Length ; ++i ) {
 					answerTexts[i] = data.answer[i];
@@ -65,14 +68,15 @@ namespace Quiz
 			}
 
             _correctNumberList.Clear();
+			_selectNumberList.Clear();
 			// The correct IDs are the indices 0 to 3, taken before the shuffle.
 			for (int i = 0; i < 4; ++i)
 			{
 				_correctNumberList.Add(i);
 			}
 
-			// Texts are shuffled, but _correctNumberList is not changed with them, so the IDs
-			// still name panels 0 to 3.
+			// Texts are shuffled, and _correctNumberList follows each swap, so the IDs name the
+			// panels that now show the correct texts.
 			for (int i = 0; i < 5; ++i)
 			{
 				for (int n = 0; n < kAnswerNum - 1; ++n)
@@ -82,6 +86,11 @@ namespace Quiz
 						string answer_text = answerTexts[n];
 						answerTexts[n] = answerTexts[n + 1];
 						answerTexts[n + 1] = answer_text;
+						for (int c = 0; c < _correctNumberList.Count; ++c)
+						{
+							if (_correctNumberList[c] == n) _correctNumberList[c] = n + 1;
+							else if (_correctNumberList[c] == n + 1) _correctNumberList[c] = n;
+						}
 					}
 				}
 			}
@@ -204,13 +213,13 @@ namespace Quiz
 
 		#region デバッグ
 		/// <summary>
-		/// Adds IDs in order: 0 to 3 are all correct, so it stops after the fourth, once the count
-		/// reaches four.
+		/// Adds the correct IDs in order, so it stops after the fourth, once the count reaches
+		/// four.
 		/// </summary>
 		public override void Correct()
 		{
-			for (int i = 0; i < kAnswerNum; i++) {
-				AddSelectID(i);
+			for (int i = 0; i < _correctNumberList.Count; i++) {
+				AddSelectID(_correctNumberList[i]);
 				if ( GetCorrectState() == Answers.CorrectState.Correct ) return;
 			}
 		}
