@@ -619,9 +619,9 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		case State.GenreEntry:
 			bool finishedEntry = true;
 
-			// Entry counts as finished as soon as no panel reports its button enabled.
+			// Entry counts as finished once every panel reports its button enabled.
 			foreach( GameObject panel in genrePanel ){
-				if( panel.GetComponent<EX2D_Button>().ButtonEnable ){
+				if( !panel.GetComponent<EX2D_Button>().ButtonEnable ){
 					finishedEntry = false;
 					break;
 				}
