@@ -537,7 +537,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		for ( int i = 0; i < card.Length; i++ ) {
 			// Each card starts its animation 0.2 s after the previous one. The following wait
 			// lasts card count times 0.2 s, so it ends when the last card has started.
-			card[i].SetAnim ( i * CARD_RAG );
+			if ( card[i] != null ) card[i].SetAnim ( i * CARD_RAG );
 		}
 
 		iTween.ValueTo ( gameObject, iTween.Hash (
@@ -622,7 +622,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		case STATE_COUNT_CARD:
 			for ( int i = 0; i < card.Length; i++ ) {
 				// On skip, every card is set to its final look before the button slides in.
-				card[i].SetFix ();
+				if ( card[i] != null ) card[i].SetFix ();
 			}
 			iTween.Stop ( gameObject );
 			OnCardCountComplete ();
