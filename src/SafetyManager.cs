@@ -105,6 +105,15 @@ public class SafetyManager : EL_Singleton<SafetyManager>
 		// field is passed through unchecked here.
 		if (pass_text != string.Empty && pass_text.Length == 4 && _new_password.Length == 4) {
 			NetworkRequestManager.GetInstance ().requestSetParentPassword (pass_text, pass_text_2, _new_password, 1, SetParentPassword_CompleteDelegate);
+		} else {
+			string title   = GameString.GetString( "SAFETY_TITLE" );
+			string message = GameString.GetString( "SAFETY_ERROR_PASSWORD" );
+			GameObject.Instantiate(Resources.Load("Prefabs/System/Dialog"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1,title, message );
+			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( (result) => {
+				onConfirmCompleteDelegate_PassLengthError( result );
+			} );
+			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 		}
 	}
 
