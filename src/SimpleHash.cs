@@ -29,7 +29,7 @@ class SimpleHash
 		MemoryStream ms = new MemoryStream(decArray);
 		var cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read);
 		cs.Read(retArray,0,retArray.Length);
-		return System.Text.Encoding.UTF8.GetString(retArray);
+		return System.Text.Encoding.UTF8.GetString(retArray).TrimEnd('\0');
 	}
 	
 	/**
@@ -51,7 +51,7 @@ class SimpleHash
 		MemoryStream ms = new MemoryStream(decArray);
 		var cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read);
 		cs.Read(retArray, 0, retArray.Length);
-		return System.Text.Encoding.UTF8.GetString(retArray);
+		return System.Text.Encoding.UTF8.GetString(retArray).TrimEnd('\0');
 	}
 	
 	/**
