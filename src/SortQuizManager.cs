@@ -272,6 +272,11 @@ public class SortQuizManager : EL_Singleton<SortQuizManager>
 			// menu cannot be used to pause it.
 			if ( state_bk == STATE_QUIZ ) {
 				quizTime();
+				if ( state != STATE_MENU ) {
+					Destroy( retireMenu );
+					retireMenu = null;
+					break;
+				}
 			}
 			int resultRetire = retireMenu.GetComponent<RetireMenu>().CheckResult();
 			if( resultRetire == 1 ) {
