@@ -46,7 +46,7 @@ public class StageClearEvent : MonoBehaviour
 		if(isAutoOpen)
 		{
 			// Automatic open uses stage 0, no texture array and 1 crystal; npc_texture is null
-			// here but Open reads its first element.
+			// here, so Open keeps the current character texture.
 			Open(0, null, 1);
 		}
 	}
@@ -90,7 +90,8 @@ public class StageClearEvent : MonoBehaviour
 		text_bogy_l.Commit();
 		
 		//テクスチャのセット
-		obj_chara.renderer.material.mainTexture = npc_texture[0];
+		if (npc_texture != null)
+			obj_chara.renderer.material.mainTexture = npc_texture[0];
 		
 		//表示のためのフェードアウト
 		EL_Singleton<FaderManager>.GetInstance().FadeOut_MaskingMenu(OnFadeOutComplete);
