@@ -49,6 +49,7 @@ public class StageManager : EL_Singleton<StageManager>
     public float quest_line_height = 87.5f;
 
     private int current_quest_index;
+    private int current_quest_list_index;
     private QuestData current_quest_data;
     private OnCloseStageCompleteDelegate onCloseStageCompleteDelegate;
 	private int	   selectedHelperUserId = -1;
@@ -198,8 +199,13 @@ public class StageManager : EL_Singleton<StageManager>
         }
 
         ArrayList questList = GameManager.GetInstance().GetQuestDataList();
-        current_quest_index = _index;
-        current_quest_data = (QuestData)questList[current_quest_index];
+        current_quest_list_index = _index;
+        current_quest_data = (QuestData)questList[_index];
+        current_quest_index = 0;
+        for ( int i = 0; i < _index; i++ )
+        {
+            if ( ((QuestData)questList[i]).state != 0 ) current_quest_index++;
+        }
 
         // The state changes before the animation starts, which also blocks further taps while the
         // rows move.
@@ -488,7 +494,7 @@ public class StageManager : EL_Singleton<StageManager>
     {
         if ( onCloseStageCompleteDelegate != null )
         {
-            // The owner gets -1 for a cancel; a started quest gets current_quest_index, which is
+            // The owner gets -1 for a cancel; a started quest gets current_quest_list_index, which is
             // zero or more.
             onCloseStageCompleteDelegate( -1 ); //キャンセルの時は-1を渡す
         }
@@ -721,7 +727,7 @@ public class StageManager : EL_Singleton<StageManager>
             {
                 // A value of zero or more tells the owner that a quest is starting, as opposed to
                 // the -1 sent on cancel.
-                onCloseStageCompleteDelegate( current_quest_index );
+                onCloseStageCompleteDelegate( current_quest_list_index );
             }
         }
     }

@@ -96,6 +96,26 @@ public class QuestNoCrystalTests : HostTest
 	}
 }
 
+// A stage whose first quest is still locked (lockedquest): only the open quest is listed, and a tap on it opens the
+// helpers.
+public class LockedQuestTests : HostTest
+{
+	public LockedQuestTests() : base("lockedquest")
+	{
+	}
+
+	[Fact]
+	public void TheOpenQuestAfterALockedOneOpensTheHelpers()
+	{
+		string[] screens = Screens(PlayFromTheWorldMap("tap harbor_on", "wait 4", "tap Stage#2", "wait 3", "screen",
+			"tap Bridge Toll", "wait 2", "screen", "quit"));
+
+		Assert.DoesNotContain("The Bridge\"", screens[0]);
+		Assert.Contains("Quest [tap] \"Bridge Toll\"", screens[0]);
+		Assert.Contains("Helper [tap] \"Bob\"", screens[1]);
+	}
+}
+
 // The boss stage just cleared (areaclear): the area tells its lines, shows its reward card and goes to the world map.
 public class AreaClearTests : HostTest
 {
