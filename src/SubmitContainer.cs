@@ -100,9 +100,10 @@ public class SubmitContainer : MonoBehaviour
 		if(EL_Singleton<CardManager>.GetInstance().isTouchLocked()){
 			return;
 		}
-		// Pressing sends status 1 whatever getSubmitStatus returns, and skips the guards in
-		// OnSubmit.
-		EL_Singleton<CardManager>.GetInstance().OnSubmitButton(false, 1);	
+		// Pressing sends the current submit status and uses the same guards as OnSubmit.
+		if(!(EL_Singleton<CardManager>.GetInstance().getIsRendaSafe()) && !(EL_Singleton<CardManager>.GetInstance().getIsCardStatusView())){
+			EL_Singleton<CardManager>.GetInstance().OnSubmitButton(false, getSubmitStatus());
+		}
 	}
 	
 }
