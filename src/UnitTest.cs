@@ -642,13 +642,13 @@ public class UnitTest{
     }
 
     /// <summary>
-    /// Both lists must be non-empty, because element 0 of each is logged before the loops; an empty
-    /// list throws ArgumentOutOfRangeException.
+    /// The type of element 0 of each list is logged before the loops, but only when that list is
+    /// non-empty.
     /// </summary>
     public static void delegateFunc(int result , ArrayList arrayList , ArrayList dungeonList) {
         Debug.Log("delegateFunc: " + arrayList.Count);
         dataList = arrayList;
-        Debug.Log("****** " + arrayList[0].GetType() +"****** ====>");
+        if (arrayList.Count > 0) Debug.Log("****** " + arrayList[0].GetType() +"****** ====>");
         for (int i = 0; i < arrayList.Count; i++) {
             if (arrayList[i].GetType() == typeof(AreaData)) {
                 ((AreaData)arrayList[i]).printAreaData();
@@ -657,7 +657,7 @@ public class UnitTest{
             } 
         }
         Debug.Log("************ <====");
-        Debug.Log("****** " + dungeonList[0].GetType() +"****** ====>");
+        if (dungeonList.Count > 0) Debug.Log("****** " + dungeonList[0].GetType() +"****** ====>");
         for (int i = 0; i < dungeonList.Count; i++) {
             if (dungeonList[i].GetType() == typeof(DungeonData)) {
                 ((DungeonData)dungeonList[i]).printData();
