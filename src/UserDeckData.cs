@@ -214,8 +214,8 @@ public class UserDeckData : CardData
 		json.AddField(AWAKESKILLLEVEL, awakeSkillLevel);
 		json.AddField(CardData.COMPOCOSTRATIO, compoCostRatio);
 		json.AddField(CONPOEXPRATIO, compoExpRatio);
-		// Writes health, not currentHp, under currentHp, so a reloaded card starts at full health.
-		json.AddField("currentHp", health);
+		// Writes the remaining health under currentHp, so a reloaded card keeps its current health.
+		json.AddField("currentHp", currentHp);
 		json.AddField("currentSPTurn", currentSPTurn);
 		json.AddField("specialSkillUsageCount", specialSkillUsageCount);
 		json.AddField(FINALCOMPOEXP, final_compoExp);
