@@ -57,7 +57,7 @@ public class WorldArea : MonoBehaviour {
 			break;
 		case Consts.PROGRESS.JUST_CLEARD:
 			isEnable = true;
-			Utils.DeactivateChildren(sprite_fukidashi.gameObject,false);
+			Utils.DeactivateChildren(sprite_fukidashi.gameObject,true);
 			Utils.DeactivateChildren(sprite_state.gameObject,false);
 			break;
 		case Consts.PROGRESS.CLEARD:
