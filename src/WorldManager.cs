@@ -109,8 +109,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
                 {
                     m_State = STATE.INIT;
                 });
-                // The shared list is passed as is and is never cleared here, so later SetAreaData
-                // calls append to it.
+                // The shared list is passed as is; each SetAreaData call replaces it with a new list.
                 this.scene_object.GetComponent<WorldEvent>().SetEventDataList(this.event_area_data_list );
                 break;
             case STATE.COMING_SOON:
@@ -142,6 +141,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
             return;
         }
 		
+		this.m_ComingSoonTextureName = string.Empty;
 		for( int i=0; i<areaDataList.Count; i++ )
 		{
 			AreaData area_data = areaDataList[ i ] as AreaData;
@@ -195,6 +195,7 @@ public class WorldManager : EL_Singleton<WorldManager> {
 
         // 新規開放のエリアリストを作る
 		// 1章は最初からデフォルト開放のため除く
+        this.event_area_data_list = new ArrayList();
         for (int i = 1; i < this.areaDataList.Count; i++)
         {
             // This loop and the achievement loop cast directly, so unlike the first loop a null or
