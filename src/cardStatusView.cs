@@ -850,12 +850,10 @@ public class cardStatusView : MonoBehaviour
 			            "time",0.25f,
 			            "easeType",iTween.EaseType.easeOutQuad
 			            ));
-			// Only non-rarity-9 cards restore the viewport here, matching the reset done for them.
-			if(m_Info.rarity != 9){
-				iTween.ValueTo(this.gameObject, iTween.Hash(
-					"from", -0.34f, "to", -0.0f, "time", 0.25f,
-					"onupdate", "OnUpdateMahoujinCameraViewport", "easeType", iTween.EaseType.easeOutQuad));
-			}
+			// Every rarity restores the viewport here, matching the shift done in CharaInit.
+			iTween.ValueTo(this.gameObject, iTween.Hash(
+				"from", -0.34f, "to", -0.0f, "time", 0.25f,
+				"onupdate", "OnUpdateMahoujinCameraViewport", "easeType", iTween.EaseType.easeOutQuad));
 		}
 	}
 	
@@ -1261,7 +1259,7 @@ public class cardStatusView : MonoBehaviour
 			text_Skill_1.transform.localScale = new Vector3(260, text_Skill_1.transform.localScale.y, 1);
 		}
 		if(260 < text_Skill_2.TextWidthPixels){
-			text_Skill_1.transform.localScale = new Vector3(260, text_Skill_2.transform.localScale.y, 1);
+			text_Skill_2.transform.localScale = new Vector3(260, text_Skill_2.transform.localScale.y, 1);
 		}
 	}
 
