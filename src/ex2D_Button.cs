@@ -286,6 +286,10 @@ public class EX2D_Button : MonoBehaviour
 			MeshRenderer _mr = _child.GetComponent<MeshRenderer>();
 			if(_mr != null)
 			{
+				if(_mr.materials[0].shader != null && _mr.materials[0].shader.name == "Mobile/Particles/Additive")
+				{
+					continue;
+				}
 				if(_child.GetComponent<exSpriteFont>())
 				{
 					_mr.materials[0].shader = Shader.Find("ex2D/Alpha Blended Font");
