@@ -130,11 +130,11 @@ public class Lift : MonoBehaviour {
 
 		//終点での動く値を求める、計算方法は単純移動の時と同じ
 		m_endAdd = GetAddForce(m_normalSpeed, dist2, MOVE_END_TIME);
-		// This is the cruise duration. An axis with zero movement gives NaN or infinity, and Max
+		// This is the cruise duration. An axis with zero movement counts as zero, and Max
 		// picks the other axis. A rail of equal start and end is not handled.
 		m_startTime = Mathf.Max(
-			 dist1.x / m_normalSpeed.x, 
-			 dist1.y / m_normalSpeed.y
+			 m_normalSpeed.x == 0.0f ? 0.0f : dist1.x / m_normalSpeed.x, 
+			 m_normalSpeed.y == 0.0f ? 0.0f : dist1.y / m_normalSpeed.y
 		);
 	}
 
