@@ -9,7 +9,7 @@ public partial class Card
     {
         public BuffType type;
         public int turn;
-        public int valueType = (int)1;
+        public int valueType = 1;
         public int attr;
         public int value;
         public UnityEngine.GameObject icon;

@@ -267,8 +267,8 @@ public partial class CardManager : EL_Singleton<CardManager>
 			DropBoxcards_back[i].transform.parent = DropBoxContainerObj.transform;
 			// Slots sit five to a row, 85 units apart, starting at (-170, 112). Slot 7, for
 			// example, lands at x = -170 + 2*85 = 0 and y = 112 - 85 = 27.
-			DropBoxcards_back[i].transform.localPosition = new Vector3((float)-170.0f+(float)x*(float)85.0f, (float)+112.0f - (float)y*(float)85.0f, LAYER_1);//置かれるカードの初期位置にカード
-			DropBoxcards_back[i].transform.localScale = new Vector3((float)1.0f,(float)1.0f,(float)1.0f);
+			DropBoxcards_back[i].transform.localPosition = new Vector3(-170.0f+(float)x*85.0f, +112.0f - (float)y*85.0f, LAYER_1);//置かれるカードの初期位置にカード
+			DropBoxcards_back[i].transform.localScale = new Vector3(1.0f,1.0f,1.0f);
 			DropBoxcards_back[i].gameObject.name = "Cards_Card_N";
 
 			x=x+1;//5枚超えの制御（強制努力)
@@ -297,8 +297,8 @@ public partial class CardManager : EL_Singleton<CardManager>
 			{
 				DropBoxcards[i] = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Card/Cards_Card_sell"));
 				DropBoxcards[i].transform.parent = DropBoxContainerObj.transform;
-				DropBoxcards[i].transform.localPosition = new Vector3((float)-170.0f+(float)x*(float)85.0f, (float)+112.0f - (float)y*(float)85.0f, LAYER_2);//置かれるカードの初期位置にカード
-				DropBoxcards[i].transform.localScale = new Vector3((float)1.0f,(float)1.0f,(float)1.0f);
+				DropBoxcards[i].transform.localPosition = new Vector3(-170.0f+(float)x*85.0f, +112.0f - (float)y*85.0f, LAYER_2);//置かれるカードの初期位置にカード
+				DropBoxcards[i].transform.localScale = new Vector3(1.0f,1.0f,1.0f);
 
 				cardsNumber = SellSet[i];
 

@@ -151,7 +151,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour {
                 gaugeIn.GetComponentInChildren<exSpriteBorder>().scale = new Vector2(StartScale, 1f);
                 gaugeIn.GetComponentInChildren<exSpriteBorder>().Commit();
             } else {
-                StartScale = (float)0f;
+                StartScale = 0f;
                 gaugeIn.GetComponentInChildren<exSpriteBorder>().scale = new Vector2(StartScale, 1f);
                 gaugeIn.GetComponentInChildren<exSpriteBorder>().Commit();
             }
@@ -366,7 +366,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour {
                     // partial tween keeps the shortened time from the level-up chain.
                     GaugeTime = 0.5f;
                 } else {
-                    LastScale = (float)0f;
+                    LastScale = 0f;
                 }
                 Debug.Log("LastScale      : "+LastScale);
             } else {
@@ -497,7 +497,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour {
                 LastScale = ((float)Gousei_Nowdump * 0.01f);
                 GaugeTime = 0.5f;
             } else {
-                LastScale = (float)0f;
+                LastScale = 0f;
             }
             if (AfterLV >= 10){
                 font0.SetFrame("3DUIFONT_Animation",(int)(AfterLV / 10));

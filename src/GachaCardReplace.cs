@@ -220,7 +220,7 @@ public class GachaCardReplace : MonoBehaviour
 		
 		// Random.Range with int bounds excludes the maximum, so only the three real transition
 		// types are picked.
-		type = (TYPE)UnityEngine.Random.Range( (int)0,(int)TYPE.MAX);
+		type = (TYPE)UnityEngine.Random.Range( 0,(int)TYPE.MAX);
 		CardReplaceDelay();
 	}
 

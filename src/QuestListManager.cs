@@ -291,7 +291,7 @@ public class QuestListManager : MonoBehaviour {
 		// Scroll limit in swipe-root units: five rows fit without scrolling, and beyond that each
 		// extra row adds 87.5 plus half a row of margin. With 8 entries, max = 3 * 87.5 + 43.75 =
 		// 306.25; with 5 or fewer it is 0 and the list cannot move.
-		m_swipeMax = (( ( questNum - 5 ) > 0 ) ? ( questNum - 5 ) * LIST_HEIGHT + (float)LIST_HEIGHT / 2.0f : (float)0.0f );
+		m_swipeMax = (( ( questNum - 5 ) > 0 ) ? ( questNum - 5 ) * LIST_HEIGHT + (float)LIST_HEIGHT / 2.0f : 0.0f );
 
 		m_swipeListCtrl = new QuestListCtrl( m_swipeRoot, m_swipeMin, m_swipeMax );
 

@@ -1560,7 +1560,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 		{
 			// Tweens from 0 to angle over 1.5 s and drives the named update and complete callbacks
 			// on this object.
-			iTween.ValueTo(gameObject, iTween.Hash( "from", (float)(0.0f), "to", (float)(angle), "time", 1.5f, "delay", delay, "onupdate", updateFunctionName, "oncomplete", completeFunctionName, "easetype", easeType ));
+			iTween.ValueTo(gameObject, iTween.Hash( "from", 0.0f, "to", angle, "time", 1.5f, "delay", delay, "onupdate", updateFunctionName, "oncomplete", completeFunctionName, "easetype", easeType ));
 		}
 	}
 
