@@ -428,7 +428,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
                 {
 
                     GameObject dialogObjCardError = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-                    DialogManager.GetInstance().SetDialogInfo(2, null, GameString.GetString("STAGE_ERROR_CARD_NUM"));
+                    DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_ERROR_CARD_NUM"));
                     DialogManager.GetInstance().SetAutoDestroy(true);
                     DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) =>
                     {
@@ -681,7 +681,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 	/// </summary>
 	private void OnEventCardMenuConfirm(TalkManager manager) {
 		GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        DialogManager.GetInstance().SetDialogInfo(2, null, GameString.GetString("TUTORIAL_CARD_CONF"));
+        DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("TUTORIAL_CARD_CONF"));
         DialogManager.GetInstance().SetAutoDestroy(true);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 			tutorial_result = result;
@@ -691,7 +691,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 
 	private void OnEventFriendMenuConfirm(TalkManager manager) {
 		GameObject obj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        DialogManager.GetInstance().SetDialogInfo(2, null, GameString.GetString("TUTORIAL_FRIEND_CONF"));
+        DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("TUTORIAL_FRIEND_CONF"));
         DialogManager.GetInstance().SetAutoDestroy(true);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 			tutorial_result = result;
@@ -737,7 +737,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 		// On a network error, a dialog result of 0 closes as cancelled; any other result retries
 		// the same request.
 		if (result < 0) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					OnCloseStageComplete(-1);
 				}
@@ -859,7 +859,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 	
 	private void OnRequestListEventComplete(int result, List<DungeonData> dungeonDataList) {
 		if (result < 0) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					OnEventQuestCloseComplete(-1);
 				}
@@ -930,7 +930,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 	
 	private void OnListEventDungeonDelegate(int result, ArrayList questDataEventDungeonList) {
 		if (result < 0) {
-			DialogManager.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					OnEventQuestCloseComplete(-1);
 				}
@@ -982,7 +982,7 @@ public class AreaManager : EL_Singleton<AreaManager> {
 				// リクエストが失敗した場合エラーダイアログを表示
 				if(_talkImg.Split('|').Length != textureArray.Length)
 				{
-					DialogManager.GetInstance().InvokeNetworkErrorDialog(1, result, (int _result) => {
+					DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, (int _result) => {
 						ShowPrologue(_talkText, _talkImg, _needFadeOut, _callback);
 					});
 				}

@@ -96,7 +96,7 @@ public class CardListHeader : MonoBehaviour {
         // The dialog prefab is created before DialogManager is set up, and SetAutoDestroy means
         // this screen never removes the dialog itself.
         Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 2 ,title ,body);
+        EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO ,title ,body);
         EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( (result)=>onConfirmCompleteDelegate_BackAndDeckChange(result) );
         EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
     }

@@ -201,7 +201,7 @@ public partial class CardManager : EL_Singleton<CardManager>
                 string dialogBody = GameString.GetString("CARD_DECK_DIALOG_WARNING_COSTOVER");
                 
                 UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, dialogTitle, dialogBody);
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, dialogTitle, dialogBody);
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(new System.Action<int>(onCardWorningDelegate_OK));
 
@@ -273,7 +273,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 
         if(result < 0){
             Debug.LogError( "Fatal error:" + result );
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, _result =>{
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, _result =>{
                 if(_result == 0)
                 {
                     //アプリ終了
@@ -320,7 +320,7 @@ public partial class CardManager : EL_Singleton<CardManager>
         Debug.Log (" === DelegateUserDeckChangeError === ");
         Debug.LogError( "Fatal error:" + state );
 
-        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, state, _result=>{
+        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, _result=>{
             if(_result == 0)
             {
                 //アプリ終了
@@ -354,7 +354,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 
         if(result < 0){
                         
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, _result =>{
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, _result =>{
                 if(_result == 0)
                 {
                     //アプリ終了
@@ -406,7 +406,7 @@ public partial class CardManager : EL_Singleton<CardManager>
         Debug.Log (" === DelegateUserDeckChangeError2 === ");
         Debug.LogError( "Fatal error:" + state );
         
-        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, state, _result=>{
+        EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, _result=>{
             if(_result == 0)
             {
                 //アプリ終了
@@ -555,7 +555,7 @@ public partial class CardManager : EL_Singleton<CardManager>
             string dialogBody = GameString.GetString("CARD_EVOL_DIALOG_BODY");
             
             UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
-            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, dialogTitle, dialogBody);
+            EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, dialogTitle, dialogBody);
             EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(new System.Action<int>(onEvolConfirm));
 
@@ -580,7 +580,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 
             if (dialogBody != string.Empty) {
                 UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, dialogTitle, dialogBody);
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, dialogTitle, dialogBody);
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
                 EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(new System.Action<int>(onEvolErrorConfirm));
 

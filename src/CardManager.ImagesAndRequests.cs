@@ -493,7 +493,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	private void DelegateMixError(int state)
 	{
 		UnityEngine.Debug.LogError("error:" + state);
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, state, delegate(int _result)
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, delegate(int _result)
 		{
 			if (_result == 0)
 			{
@@ -541,7 +541,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 		UnityEngine.Debug.Log(result);
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -572,7 +572,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 		{
 			// In every error dialog here, a result of 0 leads to the fatal scene and any other
 			// answer retries the same request.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -716,7 +716,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -738,7 +738,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -767,7 +767,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	private void DelegateEvolError(int state)
 	{
 		UnityEngine.Debug.LogError("Fatal error:" + state);
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, state, delegate(int _result)
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, delegate(int _result)
 		{
 			if (_result == 0)
 			{
@@ -804,7 +804,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 		UnityEngine.Debug.Log("RESULT:" + result);
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{
@@ -830,7 +830,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 	private void DelegateSellError(int state)
 	{
 		UnityEngine.Debug.LogError("Fatal error:" + state);
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, state, delegate(int _result)
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, delegate(int _result)
 		{
 			if (_result == 0)
 			{

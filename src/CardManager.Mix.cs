@@ -510,7 +510,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 				string title = GameString.GetString("CARD_MIX_DIALOG_TITLE");
 				string content = GameString.GetString("CARD_MIX_DIALOG_WARNING_MAXLV");
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, content);
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, content);
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onCardWorningDelegate_OK);
 			}
@@ -807,7 +807,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					string title = GameString.GetString("CARD_MIX_DIALOG_TITLE");
 					string content = GameString.GetString("CARD_MIX_DIALOG_NOMONEY_BODY");
 					UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, content);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, content);
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onCardWorningDelegate_OK);
 				}
@@ -838,7 +838,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					string title2 = GameString.GetString("CARD_MIX_DIALOG_TITLE");
 					string content2 = GameString.GetString("CARD_MIX_DIALOG_WARNING_RARE");
 					UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, title2, content2);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title2, content2);
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onCardWorningMixRareOver);
 				}

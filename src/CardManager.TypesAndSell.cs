@@ -755,7 +755,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					string message = GameString.GetString("CARD_SELL_DIALOG_WARNING_RARE");
 						
 					GameObject.Instantiate(UnityEngine.Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, msgTitle, message);
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, msgTitle, message);
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					// The sale continues only from the dialog's close callback.
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onCardWorningSellRareOver);

@@ -330,7 +330,7 @@ public class CardMenu : MonoBehaviour {
 			// The current crystal count is formatted into the confirmation text.
 			String body = String.Format(GameString.GetString("CARD_LIMIT_UP_DIALOG_BODY"),EL_Singleton<PlayersStatus>.GetInstance().Crystal);
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, title, body);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title, body);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnCardLimitUpDialogComplete);
 		}
@@ -402,7 +402,7 @@ public class CardMenu : MonoBehaviour {
 			String title = GameString.GetString("CARD_LIMIT_UP_DIALOG_TITLE");
 			String body = GameString.GetString("CARD_LIMIT_UP_SUCCESS");
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, body);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, body);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onConfirmCompleteDelegate_OK);
 
@@ -415,7 +415,7 @@ public class CardMenu : MonoBehaviour {
 			String title = GameString.GetString("CARD_LIMIT_UP_DIALOG_TITLE");
 			String body = GameString.GetString("CARD_LIMIT_UP_CRYSTAL_ERROR");
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, title, body);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title, body);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onConfirmCompleteDelegate_CrystalYESNO);
 
@@ -425,7 +425,7 @@ public class CardMenu : MonoBehaviour {
 			String title = GameString.GetString("CARD_LIMIT_UP_DIALOG_TITLE");
 			String body = GameString.GetString("CARD_LIMIT_UP_CARDLIMIT_ERROR");
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, title, body);
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, body);
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(onConfirmCompleteDelegate_OK);
 		}else{

@@ -445,7 +445,7 @@ public class CardsMov3DUI_MIX : MonoBehaviour {
                 // The dialog shows how many awake-skill levels were gained, for example 2 when
                 // going from level 1 to 3.
                 int diff = newAwakeSkillLevel - oldAwakeSkillLevel;
-                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, GameString.GetString("CARD_AWAKE_DIALOG_TITLE"), string.Format(GameString.GetString("CARD_AWAKE_DIALOG_DESCRIPTION"), diff));
+                EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, GameString.GetString("CARD_AWAKE_DIALOG_TITLE"), string.Format(GameString.GetString("CARD_AWAKE_DIALOG_DESCRIPTION"), diff));
                 EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
             }
             Debug.Log("LevelUpCountNow:"+LevelUpCountNow);

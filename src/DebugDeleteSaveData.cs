@@ -18,7 +18,7 @@ public class DebugDeleteSaveData : MonoBehaviour {
 	private void OnDeleteSaveData()
 	{
 		GameObject obj_dialog = Instantiate( Resources.Load("Prefabs/System/Dialog") ) as GameObject;
-		DialogManager.GetInstance().SetDialogInfo(2,null,"Delete SaveData?");
+		DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO,null,"Delete SaveData?");
 		DialogManager.GetInstance().SetAutoDestroy(true);
 		// Only result 1 deletes the data; any other result leaves it untouched.
 		DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) =>

@@ -214,7 +214,7 @@ public class EvolCardWindow : EditCardWindowBase
         string title = GameString.GetString("CARD_EVOL_DIALOG_TITLE");
         string body = GameString.GetString("CARD_EVOL_DIALOG_BODY");
         Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        DialogManager.GetInstance().SetDialogInfo(2, title, body);
+        DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, title, body);
         DialogManager.GetInstance().SetAutoDestroy(true);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate(onCloseComplete);
     }
@@ -237,7 +237,7 @@ public class EvolCardWindow : EditCardWindowBase
         }
         string title = GameString.GetString("CARD_EVOL_DIALOG_TITLE");
         Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-        DialogManager.GetInstance().SetDialogInfo(1, title, body);
+        DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, body);
         DialogManager.GetInstance().SetAutoDestroy(true);
         DialogManager.GetInstance().SetOnCloseCompleteDelegate(delegate (int r)
         {

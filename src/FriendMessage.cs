@@ -189,7 +189,7 @@ public class FriendMessage : MonoBehaviour {
 		Instantiate( Resources.Load("Prefabs/System/Dialog") );
 		// The close callback receives the choice; 1 means send, any other value returns to the
 		// input panel with the text kept.
-		DialogManager.GetInstance().SetDialogInfo( 2 , null, GameString.GetString("FRIEND_MESSAGE_CONF") );
+		DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO , null, GameString.GetString("FRIEND_MESSAGE_CONF") );
 		DialogManager.GetInstance().SetAutoDestroy( true );
 		DialogManager.GetInstance().SetOnCloseCompleteDelegate( this.OnCollectiveMessageConfirmComplete );
 
@@ -238,19 +238,19 @@ public class FriendMessage : MonoBehaviour {
 		if( result == -21000 ) {
 			// 禁止単語
 			Instantiate( Resources.Load("Prefabs/System/Dialog") );
-			DialogManager.GetInstance().SetDialogInfo( 1 , null, GameString.GetString("SYS_NG_WORD") );
+			DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , null, GameString.GetString("SYS_NG_WORD") );
 			DialogManager.GetInstance().SetAutoDestroy( true );
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( this.OnCollectiveMessageEndComplete );
 		} else if( result < 0 ) {
 			// ダイアログの作成
 			Instantiate( Resources.Load("Prefabs/System/Dialog") );
-			DialogManager.GetInstance().SetDialogInfo( 1 , null, GameString.GetString("FRIEND_MESSAGE_ERROR"  ) );
+			DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , null, GameString.GetString("FRIEND_MESSAGE_ERROR"  ) );
 			DialogManager.GetInstance().SetAutoDestroy( true );
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( this.OnCollectiveMessageEndComplete );
 		} else {
 			// ダイアログの作成
 			Instantiate( Resources.Load("Prefabs/System/Dialog") );
-			DialogManager.GetInstance().SetDialogInfo( 1 , null, GameString.GetString("FRIEND_MESSAGE_SUCCESS") );
+			DialogManager.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , null, GameString.GetString("FRIEND_MESSAGE_SUCCESS") );
 			DialogManager.GetInstance().SetAutoDestroy( true );
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate( this.OnCollectiveMessageEndComplete );
 			
@@ -295,7 +295,7 @@ public class FriendMessage : MonoBehaviour {
 		FriendManager.GetInstance().RequestListMessage( 1, delegate( int result ) {
 			if( result < 0 ) {
 				ChangeState( STATE.MAIN );
-				DialogManager.GetInstance().InvokeNetworkErrorDialog( 1 , result, null );
+				DialogManager.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK , result, null );
 			} else {
 				FriendManager.GetInstance().ChangeScene( FriendManager.SCENE.MESSAGE_VIEW, false );
 			}
@@ -313,7 +313,7 @@ public class FriendMessage : MonoBehaviour {
 		FriendManager.GetInstance().SearchMessageSendFriend( FriendManager.GetInstance().GetFriendInfo().page_now -1, delegate ( int result ) {
 			ChangeState( STATE.MAIN );
 			if( result < 0 ) {
-				DialogManager.GetInstance().InvokeNetworkErrorDialog( 1 , result, null );
+				DialogManager.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK , result, null );
 			} else {
 				BuildPage();
 			}
@@ -328,7 +328,7 @@ public class FriendMessage : MonoBehaviour {
 		FriendManager.GetInstance().SearchMessageSendFriend( FriendManager.GetInstance().GetFriendInfo().page_now +1, delegate ( int result ) {
 			ChangeState( STATE.MAIN );
 			if( result < 0 ) {
-				DialogManager.GetInstance().InvokeNetworkErrorDialog( 1 , result, null );
+				DialogManager.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK , result, null );
 			} else {
 				BuildPage();
 			}
@@ -353,7 +353,7 @@ public class FriendMessage : MonoBehaviour {
 				FriendManager.GetInstance().SearchMessageSendFriend( _no, ( int result ) => {
 					state = STATE.MAIN;
 					if( result < 0 ) {
-						DialogManager.GetInstance().InvokeNetworkErrorDialog( 1, result, null );
+						DialogManager.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK, result, null );
 					} else {
 						BuildPage();
 					}

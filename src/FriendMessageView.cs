@@ -177,7 +177,7 @@ public class FriendMessageView : MonoBehaviour
 		//ダイアログ
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		//「このメッセージを送信しますか？」
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("FRIEND_MESSAGE_CONF"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("FRIEND_MESSAGE_CONF"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnMessageConfirmComplete);
 	}
@@ -209,7 +209,7 @@ public class FriendMessageView : MonoBehaviour
 			//ダイアログ
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			//「禁止ワードが含まれています。」
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("SYS_NG_WORD"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("SYS_NG_WORD"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnMessageEndComplete);
 			return;
@@ -221,7 +221,7 @@ public class FriendMessageView : MonoBehaviour
 			//ダイアログ
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			//「メッセージの送信に失敗しました。」
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("FRIEND_MESSAGE_ERROR"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_MESSAGE_ERROR"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnMessageEndComplete);
 		}else
@@ -229,7 +229,7 @@ public class FriendMessageView : MonoBehaviour
 			//ダイアログ
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
 			//「メッセージを送信しました。」
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("FRIEND_MESSAGE_SUCCESS"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FRIEND_MESSAGE_SUCCESS"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(OnMessageEndComplete);
 		
@@ -243,7 +243,7 @@ public class FriendMessageView : MonoBehaviour
 			ChangeState(STATE.NONE);
 			if (_result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, _result, (__result) =>
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, _result, (__result) =>
 						{
 							EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
 						});
@@ -267,7 +267,7 @@ public class FriendMessageView : MonoBehaviour
 			ChangeState(STATE.NONE);
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result,null);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result,null);
 			}
 			else
 			{
@@ -285,7 +285,7 @@ public class FriendMessageView : MonoBehaviour
 			ChangeState(STATE.NONE);
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, null);
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, null);
 			}
 			else
 			{

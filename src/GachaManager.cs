@@ -447,7 +447,7 @@ public class GachaManager : EL_Singleton<GachaManager>
 		else if( result < 0 )
 		{
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 
-				1 ,
+				DialogManager.TYPE_OK ,
 				result ,
 				delegate(int _result){
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);

@@ -78,7 +78,7 @@ public class GachaMenu : MonoBehaviour
 			// ダイアログを表示
 			GameObject dialogPrefab = Resources.Load( "Prefabs/System/Dialog" ) as GameObject;
 			GameObject dialog = Instantiate( dialogPrefab ) as GameObject;
-			EL_Singleton< DialogManager >.GetInstance().SetDialogInfo( 1, null, GameString.GetString( "TO_INVOKE_RESULT" ) );
+			EL_Singleton< DialogManager >.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "TO_INVOKE_RESULT" ) );
 			EL_Singleton< DialogManager >.GetInstance().SetAutoDestroy( true );
 			EL_Singleton< DialogManager >.GetInstance().SetOnCloseCompleteDelegate(
 				delegate( int result ) {
@@ -104,7 +104,7 @@ public class GachaMenu : MonoBehaviour
 
 			GameObject dialogPrefab  = Resources.Load( "Prefabs/System/Dialog" ) as GameObject;
 			GameObject dialog        = Instantiate( dialogPrefab ) as GameObject;
-			EL_Singleton< DialogManager >.GetInstance().SetDialogInfo( 1, null, GameString.GetString( "GACHA_OMIT" ) );
+			EL_Singleton< DialogManager >.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "GACHA_OMIT" ) );
 			EL_Singleton< DialogManager >.GetInstance().SetAutoDestroy( true );
 			EL_Singleton< DialogManager >.GetInstance().SetOnCloseCompleteDelegate(
 				delegate( int result ) {

@@ -208,7 +208,7 @@ public class GachaResult : MonoBehaviour {
 			//表示する前にプレゼントフラグをFALSEにして2回以上ダイアログが出ないようにしておく
 			data.present = false;
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("GACHA_WARNING_CARD_NUM"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("GACHA_WARNING_CARD_NUM"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 				// Re-runs the check after the dialog closes, so a tutorial result still starts
@@ -234,7 +234,7 @@ public class GachaResult : MonoBehaviour {
 
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-			2, 
+			DialogManager.TYPE_YESNO, 
 			null, 
 			GameString.GetString("GACHA_RETRY"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -260,7 +260,7 @@ public class GachaResult : MonoBehaviour {
 			CheckRegisterAction.ResetRetryGacha_us();
 			gachaMng.ChangeScene(GachaManager.SCENE.EVENT, false);
 		} else {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, 
 			                                                                   (int _result) => {
 				if( _result == 1 ) {
 					gachaMng.Play( gachaMng.GetExecGachaId(), gachaMng.GetExecGachaToken(), false, false, OnRetryExeComplete_us, true );
@@ -352,7 +352,7 @@ public class GachaResult : MonoBehaviour {
 		string skillText = (data.cardData.answerSkillData == null) ? GameString.GetString("GACHA_SKILL_NONE") : data.cardData.answerSkillData.text;
 		
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, skillName, skillText);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, skillName, skillText);
 	}
 	
 	/**
@@ -371,7 +371,7 @@ public class GachaResult : MonoBehaviour {
 			string.Format(GameString.GetString("CARD_SKILL_DESCRIPTION"), scrollDescription, timing) : scrollDescription;
 		
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, skillName, fullText);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, skillName, fullText);
 	}
 
 	private void OnGetCard_us(EX2D_Button button) {
@@ -380,7 +380,7 @@ public class GachaResult : MonoBehaviour {
 		}
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-			2, 
+			DialogManager.TYPE_YESNO, 
 			null, 
 			GameString.GetString("GACHA_ACCEPT"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -401,7 +401,7 @@ public class GachaResult : MonoBehaviour {
 			state = STATE.MAIN;
 			OnBackButton(null);
 		} else {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, 
 			                                                                   (int _result) => {
 				// Choice 1 resends the accept request. Any other choice stays on this screen.
 				if( _result == 1 ) {

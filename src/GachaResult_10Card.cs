@@ -104,7 +104,7 @@ public class GachaResult_10Card : MonoBehaviour {
 		//プレゼントフラグがONのものが一枚でもあれば警告ダイアログ出す
 		if(present){
 			Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("GACHA_WARNING_CARD_NUM"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("GACHA_WARNING_CARD_NUM"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		}
 
@@ -196,7 +196,7 @@ public class GachaResult_10Card : MonoBehaviour {
 		
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-			2, 
+			DialogManager.TYPE_YESNO, 
 			null, 
 			GameString.GetString("GACHA_RETRY"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -216,7 +216,7 @@ public class GachaResult_10Card : MonoBehaviour {
 			CheckRegisterAction.ResetRetryGacha_us();
 			gachaMng.ChangeScene(GachaManager.SCENE.EVENT, false);
 		} else {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, 
 			                                                                   (int _result) => {
 				if( _result == 1 ) {
 					gachaMng.Play( gachaMng.GetExecGachaId(), gachaMng.GetExecGachaToken(), false, false, OnRetryExeComplete_us, true );
@@ -369,7 +369,7 @@ public class GachaResult_10Card : MonoBehaviour {
 	private void OnGetCard_us(EX2D_Button button) {
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(
-			2, 
+			DialogManager.TYPE_YESNO, 
 			null, 
 			GameString.GetString("GACHA_ACCEPT"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
@@ -386,7 +386,7 @@ public class GachaResult_10Card : MonoBehaviour {
 		if( 0 < result ) {
 			OnBackButton();
 		} else {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, 
 			                                                                   (int _result) => {
 				if( _result == 1 ) {
 					int gachaId = (int)EL_Singleton<GachaManager>.GetInstance().GetExecGachaId();

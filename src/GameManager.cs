@@ -502,7 +502,7 @@ public class GameManager : EL_Singleton<GameManager> {
 				// Only result 2 counts as success. Any other result shows a network error dialog,
 				// and closing it retries the whole download.
 				if( result != 2 ) {
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 1, result, (int _result) => {
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK, result, (int _result) => {
 						DownloadUserDeckSmallTextures( _callback );
 					});
 					return ;
@@ -551,7 +551,7 @@ public class GameManager : EL_Singleton<GameManager> {
 					// dialog whose close retries the whole load.
 					if ( textureArray == null || textureArray.Length != requestCardTexturePaths.Count )
 					{
-						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 1, result, (int _result) => {
+						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK, result, (int _result) => {
 							LoadUserDeckSmallTexturesOfLeaderCards(_callback);
 						});
 						return ;
@@ -614,7 +614,7 @@ public class GameManager : EL_Singleton<GameManager> {
 			new NetworkRequestManager.RecievedAllTextures( (int result, Texture2D[] textureArray) => {
 					if ( textureArray == null || textureArray.Length != requestCardTexturePaths.Count )
 					{
-						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 1, result, (int _result) => {
+						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK, result, (int _result) => {
 							LoadAllUserDeckSmallTextures(_callback);
 						});
 						return ;
@@ -2203,7 +2203,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		}
 		
 		var dialog = Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("FATAL_ERROR"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("FATAL_ERROR"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result) => {
 			ChangeScene(GameManager.SceneState.TITLE_MAIN);
@@ -2588,7 +2588,7 @@ public class GameManager : EL_Singleton<GameManager> {
 				//遷移防止
 				SetGotoOutGame( true );
 				
-				EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog( 1, (int)error,
+				EL_Singleton<DialogManager>.GetInstance().InvokeCommonErrorDialog( DialogManager.TYPE_OK, (int)error,
 					(int ret) => {
 						EL_Singleton<GameManager>.GetInstance().ChangeScene(SceneState.FATAL);
 					}
@@ -2672,7 +2672,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if (result < 0 ||
 			info.guildMasterData == null || info.pvnData == null) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -2770,7 +2770,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if (result < 0 ||
 			list == null || list.Count <= 0) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -2813,7 +2813,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void DelegateWorldUserStatus(int result) {
 		if (result < 0) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -2835,7 +2835,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if (result < 0 ||
 			list == null || list.Count <= 0) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -2914,7 +2914,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	{
 		if (result < 0) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -2949,7 +2949,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void DelegateCardUserStatusDataComplete(int _result)
 	{
 		if( _result < 0 ) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, _result, (int _result_dialog) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, _result, (int _result_dialog) => {
 				if (_result_dialog == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -2968,7 +2968,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void DelegateResultComplete()
 	{
 		if ( questReward == null ) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 1, -1112,
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK, -1112,
 				(int _result_dialog) => {
 					switch( GetQuestMode() ){
 					case GameManager.QUEST_MODE.PVN:
@@ -2994,7 +2994,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if (result < 0 ||
 			list == null || list.Count <= 0) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -3165,7 +3165,7 @@ public class GameManager : EL_Singleton<GameManager> {
 			{
 				if( (null == textureArray) || (1 != textureArray.Length) )
 				{
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, (int _result) => {
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, (int _result) => {
 						RequestGachaDiscountIconTexture(gachaDataIndex);
 					});
 				}
@@ -3186,7 +3186,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if (result < 0 ||
 			_friendTotalNumData == null ) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -3203,7 +3203,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if (result < 0 ||
 			info.guildMasterData == null || info.pvnData == null) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -3258,7 +3258,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	public void loadGuildBannerImageComplete(int result, Texture2D[] texList){
 		if (result < 0) {
 			Debug.LogError("Load guild menu image error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(SceneState.FATAL);
 				} else {
@@ -3296,7 +3296,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	public void loadGuildMenuImgComplete(int result, Texture2D[] textureArray ){
 		if (result < 0) {
 			Debug.LogError("Load guild menu image error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(SceneState.FATAL);
 				} else {
@@ -3324,7 +3324,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	public void loadPvnEventPresentImgComplete(int result, Texture2D[] textureArray ){
 		if (result < 0) {
 			Debug.LogError("Load PvnEventPresent banner image error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(SceneState.FATAL);
 				} else {
@@ -3359,7 +3359,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if( result < 0 ) {
 			
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -3478,7 +3478,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void DelegatePresentUserStatus(int result) {
 		if (result < 0) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -3500,7 +3500,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if( result < 0 ) {
 			
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					ChangeScene(SceneState.FATAL);
 				} else {
@@ -3542,7 +3542,7 @@ public class GameManager : EL_Singleton<GameManager> {
 			state = State.CHANGE_SCENE;
 		} else {
 			Debug.LogError("Fatal error:" + status);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, status,
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, status,
 				(int _result) => {
 					if( _result == 0 ) {
 						ChangeScene( GameManager.SceneState.FATAL );
@@ -3562,7 +3562,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void DelegateQuestResult( int result, RewardData _qReward, RewardData _sReward, RewardData _aReward, RewardData _tReward, UserStatusData _user, ArrayList levelDataList )
 	{
 		if( result < 0 ) {
-			OpenNetworkErrorDialog(1, result);
+			OpenNetworkErrorDialog(DialogManager.TYPE_OK, result);
 			return ;
 		}
 
@@ -3599,7 +3599,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	}
 	private void DelegatePvnQuestResult(int result, RewardData _data, UserStatusData _usd, PvnUserResultData _purd, ArrayList _PvnMatchUserResultData, ArrayList _levelDataList, PvnEvResultData _pvnEvResultData){
 		if (result < 0) {
-			OpenNetworkErrorDialog(1, result);
+			OpenNetworkErrorDialog(DialogManager.TYPE_OK, result);
 			return;
 		}
 		EL_Singleton<PlayersStatus>.GetInstance().SetDisableResume();
@@ -3636,7 +3636,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	/// </summary>
 	private void DelegatePvnLoseResult(int result, UserStatusData _usd, PvnUserResultData _purd, ArrayList _levelDataList, PvnEvResultData _pvnEvResultData ){
 		if (result < 0) {
-			OpenNetworkErrorDialog(1, result);
+			OpenNetworkErrorDialog(DialogManager.TYPE_OK, result);
 			return;
 		}
 		EL_Singleton<PlayersStatus>.GetInstance().SetDisableResume();
@@ -3701,7 +3701,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		// 敵画像がそろわなければ戦闘は再開できない。リトライは再開をやり直す
 		if (result < 0) {
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					SetResumeGame(false);
 					ChangeScene(SceneState.FATAL);
@@ -3716,7 +3716,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void OnPvnImagesByPathComplete(int result, Texture2D[] textureArray )
 	{
 		if (result < 0) {
-			OpenNetworkErrorDialog(1, result);
+			OpenNetworkErrorDialog(DialogManager.TYPE_OK, result);
 			return;
 		}
 		SetPvnMatchUserTexture(textureArray);
@@ -3725,7 +3725,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void OnResultImagesByPathComplete(int result, Texture2D[] textureArray )
 	{
 		if (result < 0) {
-			OpenNetworkErrorDialog(1, result);
+			OpenNetworkErrorDialog(DialogManager.TYPE_OK, result);
 			return;
 		}
 		SetResultCardTextures(textureArray);
@@ -3739,7 +3739,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void OnPvnEvResultImageByPathComplete(int result, Texture2D[] textureArray )
 	{
 		if (result < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, (int _result) => {
 				requestLoadPvnEvLogoImage();
 			});
 			return;
@@ -3798,7 +3798,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		Debug.Log("imageDelegateDungeon: " + result);
 		if (result < 0) {
 			Debug.LogError("Fatal error:");
-			OpenNetworkErrorDialog(1, result);
+			OpenNetworkErrorDialog(DialogManager.TYPE_OK, result);
 			return;
 		}
 		RequestDeckImg();
@@ -3832,7 +3832,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		Debug.Log("imageBigDelegate: " + result);
 		if (result < 0) {
 			Debug.LogError("Fatal error:");
-			OpenNetworkErrorDialog(1, result);
+			OpenNetworkErrorDialog(DialogManager.TYPE_OK, result);
 			return;
 		}
 		networkMode = QUEST_CONNECT.TEX_SMALL;
@@ -3842,7 +3842,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		Debug.Log("imageSmallDelegate: " + result);
 		if (result < 0) {
 			Debug.LogError("Fatal error:");
-			OpenNetworkErrorDialog(1, result);
+			OpenNetworkErrorDialog(DialogManager.TYPE_OK, result);
 			return;
 		}
 		tmpRequestDeckImgList = null;
@@ -3854,7 +3854,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void OnCheckRegisterRebootQuestComplete(int _status, int _userId, AdvancedUserData _advancedUserData)
 	{
 		if (_status < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, _status, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, _status, (int _result) => {
 				if (_result == 0) {
 					SetResumeGame(false);
 					ChangeScene(SceneState.FATAL);
@@ -3907,7 +3907,7 @@ public class GameManager : EL_Singleton<GameManager> {
 		if (result < 0 || mainDeckNo < 0 || decks == null || decks.Length <= 0)
 		{
 			Debug.LogError("Fatal error:" + result + " mainDeckNo:" + mainDeckNo + " decks:" + (decks == null));
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) => {
 				if (_result == 0) {
 					SetResumeGame(false);
 					ChangeScene(SceneState.FATAL);
@@ -3932,7 +3932,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void OnCheckRegisterComplete_RebootBattle(int _status, int _userId, AdvancedUserData _advancedUserData)
 	{
 		if (_status < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, _status, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, _status, (int _result) => {
 				if (_result == 0) {
 					SetResumeGame(false);
 					ChangeScene(SceneState.FATAL);
@@ -4001,7 +4001,7 @@ public class GameManager : EL_Singleton<GameManager> {
 	private void OnCheckRegisterRebootPvNComplete(int _status, int _userId, AdvancedUserData _advancedUserData)
 	{
 		if (_status < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, _status, (int _result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, _status, (int _result) => {
 				if (_result == 0) {
 					SetResumeGame(false);
 					ChangeScene(SceneState.FATAL);

@@ -280,7 +280,7 @@ public class GuildPvN : MonoBehaviour {
 		
 		if (ret != Game.Error.Code.NONE) {
 			// A device-check failure always ends in the FATAL scene; there is no retry.
-			EL_Singleton< DialogManager >.GetInstance().InvokeCommonErrorDialog( 1, (int)ret, ( int ret_state ) => {
+			EL_Singleton< DialogManager >.GetInstance().InvokeCommonErrorDialog( DialogManager.TYPE_OK, (int)ret, ( int ret_state ) => {
 				EL_Singleton< GameManager >.GetInstance().ChangeScene( GameManager.SceneState.FATAL );
 			});
 			return ;
@@ -321,7 +321,7 @@ public class GuildPvN : MonoBehaviour {
 		}
 		else if( resultu < 0 ) {
 			Debug.LogError("Fatal error:" + resultu);
-			EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog( 2, resultu, ( int _result ) => {
+			EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, resultu, ( int _result ) => {
 				if (_result == (int)DialogManager.RESULT_NO) {
 					OnQuestConfirmComplete();
 				}
@@ -386,7 +386,7 @@ public class GuildPvN : MonoBehaviour {
 		else if( result < 0 ) {
 			//	エラー終了
 			Debug.LogError("Fatal error:" + result);
-			EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog( 2, result, ( int _result ) => {
+			EL_Singleton< DialogManager >.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, ( int _result ) => {
 				if (_result == (int)DialogManager.RESULT_NO) {
 					OnQuestConfirmComplete();
 				}

@@ -105,7 +105,7 @@ public class GuildMenu : MonoBehaviour
 		{
 			ChangeState(STATE.INVALID_TUTORIAL_STEP);
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("TOURNAMENT_OMIT"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("TOURNAMENT_OMIT"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 			{
@@ -269,7 +269,7 @@ public class GuildMenu : MonoBehaviour
 			if (isFromStage && playersStatus.UserNowCard > playersStatus.UserMaxCard)
 			{
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog"));
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("STAGE_ERROR_CARD_NUM"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("STAGE_ERROR_CARD_NUM"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 				{
@@ -412,7 +412,7 @@ public class GuildMenu : MonoBehaviour
 		if( 0 > result )
 		{
 			Debug.LogError( "Fatal error:" + result );
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, (int _result)=>{
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, (int _result)=>{
 				if ( _result == 0 )
 				{
 					ChangeState( STATE.MAIN );

@@ -142,7 +142,7 @@ public class InputServerURL : MonoBehaviour {
 
 			// エラー
 			GameObject obj_dialog = Instantiate( Resources.Load("Prefabs/System/Dialog") ) as GameObject;
-			DialogManager.GetInstance().SetDialogInfo(1, null,"app server string is null or empty");
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null,"app server string is null or empty");
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) =>
 			{
@@ -156,7 +156,7 @@ public class InputServerURL : MonoBehaviour {
 			
 			// エラー
 			GameObject obj_dialog = Instantiate( Resources.Load("Prefabs/System/Dialog") ) as GameObject;
-			DialogManager.GetInstance().SetDialogInfo(1, null,"graphic server string is null or empty");
+			DialogManager.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null,"graphic server string is null or empty");
 			DialogManager.GetInstance().SetAutoDestroy(true);
 			DialogManager.GetInstance().SetOnCloseCompleteDelegate((int result) =>
 			{

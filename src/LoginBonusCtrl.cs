@@ -92,7 +92,7 @@ public class LoginBonusCtrl : MonoBehaviour {
 		if( isErr ){
 			// Whatever the dialog returns, the same stamp request is sent again, so errors loop
 			// until a non-error result arrives.
-			DialogManager.GetInstance ().InvokeNetworkErrorDialog ( 1, result, (int _result) => {
+			DialogManager.GetInstance ().InvokeNetworkErrorDialog ( DialogManager.TYPE_OK, result, (int _result) => {
 				requestLoginStamp();
 			});
 		}else{
@@ -210,7 +210,7 @@ public class LoginBonusCtrl : MonoBehaviour {
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
 
 		DialogManager.GetInstance().SetDialogInfo( 
-		                                          1, 
+		                                          DialogManager.TYPE_OK, 
 		                                          GameString.GetString("LOGINBONUS_TITLE"),
 		                                          GameString.GetString("LOGINBONUS_BODY") );
 

@@ -73,7 +73,7 @@ public class LoginQuizController : EL_Singleton<LoginQuizController>
 		NetworkRequestManager.GetInstance().requestLoginQuizResultData((int result, LoginQuizResultData resultData) => {
 			if (result < 0)
 			{
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, (_result) => {
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, (_result) => {
 					SendResult(isCorrect);
 				});
 				return;

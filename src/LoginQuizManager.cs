@@ -59,7 +59,7 @@ public class LoginQuizManager : MonoBehaviour {
 		if( isNetWorkError) {
 			// Retrying re-enters the same mode, so a verify-only run never opens the quiz screen
 			// after a retry.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 1, result, (_result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK, result, (_result) => {
 				if( m_verifyOnly) {
 					this.Verify( m_onExit);
 				}

@@ -275,7 +275,7 @@ public class LoginQuizRewaradWindow : MonoBehaviour {
 	private void loadRewardIconComplete(int result, Texture2D[] texList)
 	{
 		if (result < 0) {
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, (_result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, (_result) => {
 				if ( _result == 1 ) {
 					// Retries with the stored page and action; cancelling just unlocks, leaving
 					// the current page as it is.
@@ -422,7 +422,7 @@ public class LoginQuizRewaradWindow : MonoBehaviour {
 		if( result < 0 )
 		{
 			// Cancelling the retry unlocks the buttons, as with the icon load.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2, result, (_result) => {
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO, result, (_result) => {
 				if ( _result == 1 ) {
 					loadCardImage();
 				}

@@ -66,7 +66,7 @@ public class LoginQuizRewardManager : EL_Singleton<LoginQuizRewardManager>
 		if (result < 0) {
 			//ネットワークエラー表示
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(
-				2, 
+				DialogManager.TYPE_YESNO, 
 				result, 
 				delegate(int _result)
 				{
@@ -160,7 +160,7 @@ public class LoginQuizRewardManager : EL_Singleton<LoginQuizRewardManager>
 		{
 			//ネットワークエラー表示
 			DialogManager.GetInstance().InvokeNetworkErrorDialog(
-				2, 
+				DialogManager.TYPE_YESNO, 
 				result, 
 				delegate(int _result)
 				{

@@ -208,7 +208,7 @@ public class MixCardScene : EL_Singleton<MixCardScene>
 
 	private void OnMixDataError(int result)
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int r)
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int r)
 		{
 			if (r == 0)
 			{
@@ -274,7 +274,7 @@ public class MixCardScene : EL_Singleton<MixCardScene>
 	{
 		if (result < 0)
 		{
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, delegate(int _result)
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, delegate(int _result)
 			{
 				if (_result == 0)
 				{

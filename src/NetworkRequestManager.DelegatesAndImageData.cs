@@ -149,7 +149,7 @@ public partial class NetworkRequestManager
 				{
 					// The cache error shows a type 1 dialog. On close the caller still receives
 					// status 2, the same value success sends.
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, -1121, delegate
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, -1121, delegate
 					{
 						requestImageStatus = 2;
 						imageRequestDelegate(requestImageStatus);
@@ -163,7 +163,7 @@ public partial class NetworkRequestManager
 						// "code,imageName".
 						EL_Singleton<AsyncManager>.GetInstance().PostSubData(AsyncManager.PostType.IMAGE_ERROR, num2.ToString() + "," + requestImageAct.imgName);
 					}
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, num2, delegate(int _result)
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, num2, delegate(int _result)
 					{
 						// Dialog result 0 abandons play by going to the FATAL scene. Any other
 						// result restarts the whole request with the current retry count.
@@ -539,7 +539,7 @@ public partial class NetworkRequestManager
 			// The counter is reset before the dialog, so a retry chosen by the player gets a fresh
 			// run of automatic attempts.
 			reqRetryCnt = 0;
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, -1113, delegate
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, -1113, delegate
 			{
 				onRetry();
 			});

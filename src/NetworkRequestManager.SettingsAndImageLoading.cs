@@ -287,7 +287,7 @@ public partial class NetworkRequestManager {
 		            if (resultFromCheckImageRecieveResult == -1121) {
 
 						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-							1,
+							DialogManager.TYPE_OK,
 							-1121,
 							_result => {
 								requestImageStatus = 2;
@@ -306,7 +306,7 @@ public partial class NetworkRequestManager {
 
 						//「重要」Return/Retryを検討するDialog
 						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-							2,
+							DialogManager.TYPE_YESNO,
 							resultFromCheckImageRecieveResult,
 							_result => {
 								// A result of 0 means return, which switches to the FATAL scene.
@@ -471,7 +471,7 @@ public partial class NetworkRequestManager {
 		            if (resultFromCheckAndResult == -1121) {
 
 						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-							1,
+							DialogManager.TYPE_OK,
 							resultFromCheckAndResult,
 							_result => {
 								requestImageStatus = 2;
@@ -486,7 +486,7 @@ public partial class NetworkRequestManager {
 
 						//「重要」Return/Retryを検討するDialog
 						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-							2,
+							DialogManager.TYPE_YESNO,
 							resultFromCheckAndResult,
 							_result => {
 								if (_result == 0) {
@@ -589,7 +589,7 @@ public partial class NetworkRequestManager {
 					if (errorCode == -1121) {
 
 						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-							1,
+							DialogManager.TYPE_OK,
 							errorCode,
 							_result => {
 							requestImageStatus = 2;
@@ -607,7 +607,7 @@ public partial class NetworkRequestManager {
 						
 						//「重要」Return/Retryを検討するDialog
 						EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-							2,
+							DialogManager.TYPE_YESNO,
 							errorCode,
 							_result => {
 								if (_result == 0) {
@@ -778,7 +778,7 @@ public partial class NetworkRequestManager {
 				retryLoadImage();
 			} else {
 				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-					2,
+					DialogManager.TYPE_YESNO,
 					-1118,
 					_result => {
 						if (_result == 0) {
@@ -790,7 +790,7 @@ public partial class NetworkRequestManager {
 			}
 		} else if(m_isImageCacheError) {
 			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(
-				1,
+				DialogManager.TYPE_OK,
 				-1121,
 				_result => {
 					requestImageStatus = 2;

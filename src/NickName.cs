@@ -94,7 +94,7 @@ public class NickName : MonoBehaviour {
 			ChangeState( STATE.DIALOG );
 
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, null, GameString.GetString("TUTORIAL_NAME_ERROR"));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, null, GameString.GetString("TUTORIAL_NAME_ERROR"));
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int result)=>{
 				ChangeState( STATE.MAIN );

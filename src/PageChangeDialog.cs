@@ -45,7 +45,7 @@ public class PageChangeDialog : MonoBehaviour {
 		// this dialog open, so no result is reported.
 		if(curPage < m_data.pageMin || curPage > m_data.pageMax) {
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1, null, GameString.GetString((curPage > m_data.pageMax ? "PRESENT_PAGE_OVER" : "PRESENT_PAGE_UNDER")) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString((curPage > m_data.pageMax ? "PRESENT_PAGE_OVER" : "PRESENT_PAGE_UNDER")) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( delegate( int _result ) { 
 			});

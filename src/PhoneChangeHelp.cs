@@ -239,7 +239,7 @@ public class PhoneChangeHelp : MonoBehaviour
 			
 			// A single-button error dialog. Once it closes, the form returns to MAIN and its
 			// buttons work again.
-			dialogManager.SetDialogInfo( 1, null, GameString.GetString( "ADVANCED_LOGIN_PASSWORD_FORGET_ERROR" ) );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "ADVANCED_LOGIN_PASSWORD_FORGET_ERROR" ) );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate ( ( int result ) => { ChangeState( STATE.MAIN ); } );
 		}

@@ -94,7 +94,7 @@ public class PhoneChangeInputGoogle : MonoBehaviour
 			string text = Utils.MakeAccountEmptyErrorText_us(true);
 			DialogManager dialogManager = EL_Singleton< DialogManager >.GetInstance();
 			
-			dialogManager.SetDialogInfo( 1, null, text );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, text );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate ( ( int result ) => { ChangeState( STATE.MAIN ); } );
 		}
@@ -121,7 +121,7 @@ public class PhoneChangeInputGoogle : MonoBehaviour
 			
 			DialogManager dialogManager = EL_Singleton< DialogManager >.GetInstance();
 			
-			dialogManager.SetDialogInfo( 1, null, GameString.GetString( "ADVANCED_LOGIN_ERROR" ) );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "ADVANCED_LOGIN_ERROR" ) );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate ( ( int _result ) => { ChangeState( STATE.MAIN ); } );
 		}
@@ -135,7 +135,7 @@ public class PhoneChangeInputGoogle : MonoBehaviour
 			
 			DialogManager dialogManager = EL_Singleton< DialogManager >.GetInstance();
 			
-			dialogManager.SetDialogInfo( 1, null, GameString.GetString( "ADVANCED_LOGIN_OK" ) );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "ADVANCED_LOGIN_OK" ) );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate ( ( int _result ) => { Close( RESULT.COMPLETE ); } );
 		}

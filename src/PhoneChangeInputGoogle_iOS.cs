@@ -138,7 +138,7 @@ public class PhoneChangeInputGoogle_iOS : MonoBehaviour
 			
 			DialogManager dialogManager = EL_Singleton< DialogManager >.GetInstance();
 			
-			dialogManager.SetDialogInfo( 1, null, text );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, text );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate ( ( int result ) => { ChangeState( STATE.MAIN ); } );
 		}
@@ -149,7 +149,7 @@ public class PhoneChangeInputGoogle_iOS : MonoBehaviour
 			
 			DialogManager dialogManager = EL_Singleton< DialogManager >.GetInstance();
 			
-			dialogManager.SetDialogInfo( 1, null, GameString.GetString( "ADVANCED_ERROR_PASSWORD" ) );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "ADVANCED_ERROR_PASSWORD" ) );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate ( ( int result ) => { ChangeState( STATE.MAIN ); } );
 		}
@@ -171,7 +171,7 @@ public class PhoneChangeInputGoogle_iOS : MonoBehaviour
 			
 			DialogManager dialogManager = EL_Singleton< DialogManager >.GetInstance();
 			
-			dialogManager.SetDialogInfo( 1, null, GameString.GetString( "ADVANCED_LOGIN_ERROR" ) );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "ADVANCED_LOGIN_ERROR" ) );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate ( ( int _result ) => { ChangeState( STATE.MAIN ); } );
 		}
@@ -185,7 +185,7 @@ public class PhoneChangeInputGoogle_iOS : MonoBehaviour
 			
 			DialogManager dialogManager = EL_Singleton< DialogManager >.GetInstance();
 			
-			dialogManager.SetDialogInfo( 1, null, GameString.GetString( "ADVANCED_LOGIN_OK" ) );
+			dialogManager.SetDialogInfo( DialogManager.TYPE_OK, null, GameString.GetString( "ADVANCED_LOGIN_OK" ) );
 			dialogManager.SetAutoDestroy( true );
 			dialogManager.SetOnCloseCompleteDelegate ( ( int _result ) => { Close( RESULT.COMPLETE ); } );
 		}

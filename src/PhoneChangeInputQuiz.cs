@@ -141,7 +141,7 @@ public class PhoneChangeInputQuiz : MonoBehaviour
 			ChangeState( STATE.DIALOG );
 
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK
 										 , null
 										 , GameString.GetString( "ADVANCED_ERROR_MAIL" )
 										 );
@@ -158,7 +158,7 @@ public class PhoneChangeInputQuiz : MonoBehaviour
 			ChangeState( STATE.DIALOG );
 
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK
 										 , null
 										 , GameString.GetString( "ADVANCED_ERROR_PASSWORD" )
 										 );
@@ -184,7 +184,7 @@ public class PhoneChangeInputQuiz : MonoBehaviour
 		if( result < 0 )
 		{
 			Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK
 										 , null
 										 , GameString.GetString( "ADVANCED_LOGIN_ERROR" )
 										 );
@@ -202,7 +202,7 @@ public class PhoneChangeInputQuiz : MonoBehaviour
 		EL_Singleton<PlayersStatus>.GetInstance().SetAdvancedUserInfo( advancedUserData );
 
 		Instantiate( Resources.Load( "Prefabs/System/Dialog" ) );
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK
 									 , null
 									 , GameString.GetString( "ADVANCED_LOGIN_OK" )
 									 );

@@ -265,7 +265,7 @@ public class PresentMenu : MonoBehaviour {
 				case RESULT.ERROR_CRYSTAL:
 					EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel);
 					Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1,null,GameString.GetString("PRESENT_ERROR_CRYSTAL"));
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK,null,GameString.GetString("PRESENT_ERROR_CRYSTAL"));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) => {
 						OnPresentGetComplete();
@@ -275,7 +275,7 @@ public class PresentMenu : MonoBehaviour {
 				case RESULT.ERROR_MULTI:
 					EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel);
 					Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1,null,string.Format(GameString.GetString("PRESENT_ERROR_MULTI"),_accept_num));
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK,null,string.Format(GameString.GetString("PRESENT_ERROR_MULTI"),_accept_num));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) => {
 						OnPresentGetComplete();
@@ -285,7 +285,7 @@ public class PresentMenu : MonoBehaviour {
 				case RESULT.ERROR_ALL:
 					EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Cancel);
 					Instantiate(Resources.Load("Prefabs/System/Dialog"));
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1,null,GameString.GetString("PRESENT_ERROR_ALL"));
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK,null,GameString.GetString("PRESENT_ERROR_ALL"));
 					EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 					EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) => {
 						OnPresentGetComplete();
@@ -296,7 +296,7 @@ public class PresentMenu : MonoBehaviour {
 					// Single accepts that fully succeed show no dialog, only the sound.
 					if(type == TYPE.COLLECTIVE) {
 						Instantiate(Resources.Load("Prefabs/System/Dialog"));
-						EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1,null,string.Format(GameString.GetString("PRESENT_GET"),_accept_num));
+						EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK,null,string.Format(GameString.GetString("PRESENT_GET"),_accept_num));
 						EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 						EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate((int _result) => {
 							OnPresentGetComplete();

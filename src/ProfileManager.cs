@@ -184,7 +184,7 @@ public class ProfileManager : EL_Singleton<ProfileManager>
 				// 失敗したらコメントはそのまま
 				if (result < 0)
 				{
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, (_result) => {
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, (_result) => {
 						m_commentButton.ButtonEnable = true;
 					});
 					return;

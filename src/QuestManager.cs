@@ -2294,7 +2294,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 	
 	private void OpenNetworkErrorDialog(int result)
 	{
-		DialogManager.GetInstance().InvokeNetworkErrorDialog(1, result, DelegateCloseNetworkErrorDialog);
+		DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, DelegateCloseNetworkErrorDialog);
 	}
 	
 	private void DelegateCloseNetworkErrorDialog( int _result )
@@ -2395,7 +2395,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 				// closing it retries the whole load.
 				if(imgList.Split(new char[]{'|'}).Length != textureArray.Length)
 				{
-					DialogManager.GetInstance().InvokeNetworkErrorDialog(1, result, _result=>ShowPrologue(scriptText, imgList, onCloseComplete));
+					DialogManager.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, _result=>ShowPrologue(scriptText, imgList, onCloseComplete));
 				}
 				else
 				{

@@ -2108,7 +2108,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		bool worked = false;
 		if( isSpSkillAvailable )
 		{
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 2 , sSkillCard.param.spSkillData.name , string.Format( GameString.GetString("SPECIAL_SKILL_USE") , sSkillCard.param.spSkillData.text ));
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_YESNO , sSkillCard.param.spSkillData.name , string.Format( GameString.GetString("SPECIAL_SKILL_USE") , sSkillCard.param.spSkillData.text ));
 			worked = true;
 		}
 		else
@@ -2117,27 +2117,27 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			{
 			case SkillData.Type.ChangeAttribute:
 			case SkillData.Type.ShufflePanel:
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_GENRE") );
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_GENRE") );
 				worked = true;
 				break;
 			case SkillData.Type.Answer:
 				if(wasInvalidAnswer == true){
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_QUIZ_ANSWER") );
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_QUIZ_ANSWER") );
 				}else{
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_QUIZ") );
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_QUIZ") );
 				}
 				worked = true;
 				break;
 			case SkillData.Type.Slowly:
 				if(EL_Singleton<EnemyManager>.GetInstance().IsValidSlowly()){
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_SLOWLY_TARGET_ONE") );
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_SLOWLY_TARGET_ONE") );
 				}else{
-					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_SLOWLY") );
+					EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_SLOWLY") );
 				}
 				worked = true;
 				break;
 			case SkillData.Type.Resurrection:
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_RESURRECTION") );
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , sSkillCard.param.spSkillData.name , GameString.GetString("SPECIAL_SKILL_DISABLE_RESURRECTION") );
 				worked = true;
 				break;
 			}
@@ -2168,7 +2168,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			DelegateClosedSSkillInfoDialog( _result );
 		});
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , sSkillCard.param.spSkillData.name , sSkillCard.param.spSkillData.text + "\n\n" + string.Format( GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM") , requireAnswerNum ));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , sSkillCard.param.spSkillData.name , sSkillCard.param.spSkillData.text + "\n\n" + string.Format( GameString.GetString("SPECIAL_SKILL_DISABLE_ANSWER_NUM") , requireAnswerNum ));
 	}
 
 	public void CallStunSSDialog(int turn){
@@ -2182,7 +2182,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			DelegateClosedSSkillInfoDialog( _result );
 		});
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , GameString.GetString("BATTLE_STUN_TITLE") , string.Format(GameString.GetString("BATTLE_SKILL_STUN_TITLE"), turn ) );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , GameString.GetString("BATTLE_STUN_TITLE") , string.Format(GameString.GetString("BATTLE_SKILL_STUN_TITLE"), turn ) );
 	}
 
 	public void CallInvalidConditionSSDialog(Card card){
@@ -2199,7 +2199,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 			DelegateClosedSSkillInfoDialog( _result );
 		});
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy( true );
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , card.param.spSkillData.name , message );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , card.param.spSkillData.name , message );
 	}
 
 	private string GetInvalidConditionDescription(SkillData skill){
@@ -2620,7 +2620,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		if(state != State.GenreSelect ) return;
 		state_backup = state;
 		state = State.Shuffle;
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2 , -1117 , delegate ( int _result ) {
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO , -1117 , delegate ( int _result ) {
 			OnClosedShuffleDialog(_result);
 		});
 	}
@@ -2706,13 +2706,13 @@ public class QuizManager : EL_Singleton<QuizManager> {
 	private CONNECT_MODE connectMode;
 
 	private void	OpenNetworkErrorDialog( int result ){
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 1 , result , delegate ( int _result ) {	
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_OK , result , delegate ( int _result ) {	
 			DelegateCloseNetworkErrorDialog(_result);
 		});
 	}
 
 	private void	OpenNetworkErrorDialogYesNo( int result ){
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2 , result , delegate ( int _result ) {	
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO , result , delegate ( int _result ) {	
 			DelegateCloseNetworkErrorDialog(_result);
 		});
 	}
@@ -2780,7 +2780,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 	public void RequestGoodGenreQuizData( System.Action callback ){
 		NetworkRequestManager.GoodGenreQuizDelegate networkCallback = delegate(int _result, System.Collections.ArrayList _list) {
 			if( _result < 0 ){
-				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( 2 , _result , delegate( int __result ) {
+				EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog( DialogManager.TYPE_YESNO , _result , delegate( int __result ) {
 					if( __result == 0 ){
 						EL_Singleton<GameManager>.GetInstance().ChangeScene( GameManager.SceneState.FATAL );
 					}else{
@@ -2940,7 +2940,7 @@ public class QuizManager : EL_Singleton<QuizManager> {
 		
 		string attrText = Utils.AttributeToText( enemy.param.attr );
 		string message = string.Format(GameString.GetString ("ENEMY_INFO_FORMAT"), enemy.param.breedName, attrText);
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( 1 , enemy.param.name,message );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo( DialogManager.TYPE_OK , enemy.param.name,message );
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Decide, -1);
 	}
 

@@ -492,7 +492,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		}
 		
 		Instantiate ( Resources.Load ( "Prefabs/System/Dialog" ) );
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( 1, null, iMessage );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( DialogManager.TYPE_OK, null, iMessage );
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy ( true );
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate (
 			( int result ) => {
@@ -695,7 +695,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 	private void SetupClearPresentDialog(){
 		GameObject dialogObj = (GameObject)Instantiate( Resources.Load ( "Prefabs/System/Dialog" ) );
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo (
-			1,
+			DialogManager.TYPE_OK,
 			questTitle.Text,
 			String.Format( GameString.GetString ( "QUEST_CLEAR_PRESENT" ), _clearNumForPresent )
 		);
@@ -721,7 +721,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 	private void SetupClearPresentDialog_Pvn_us(){
 		GameObject dialogObj = (GameObject)Instantiate( Resources.Load ( "Prefabs/System/Dialog" ) );
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo (
-			1,
+			DialogManager.TYPE_OK,
 			questTitle.Text,
 			String.Format( GameString.GetString ( "PVN_EV_PRESENT_SCORE" ))
 		);
@@ -772,7 +772,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		}
 
 		Instantiate ( Resources.Load ( "Prefabs/System/Dialog" ) );
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( 2, string.Empty, string.Format ( GameString.GetString ( "HELPER_FOLLOW" ), EL_Singleton<GameManager>.GetInstance().currentHelpUserStatusData.name ) );
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( DialogManager.TYPE_YESNO, string.Empty, string.Format ( GameString.GetString ( "HELPER_FOLLOW" ), EL_Singleton<GameManager>.GetInstance().currentHelpUserStatusData.name ) );
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy ( true );
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 			( int result ) => {
@@ -825,7 +825,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		// Each known error code shows its own message and then leaves the result screen.
 		if ( status == -1 ) {
 			Instantiate ( Resources.Load ( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( 1, null, GameString.GetString ( "FRIEND_FOLLOW_ERROR_NUM" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( DialogManager.TYPE_OK, null, GameString.GetString ( "FRIEND_FOLLOW_ERROR_NUM" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy ( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 				( int _result ) => {
@@ -834,7 +834,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		}
 		else if ( status == -2 ) {
 			Instantiate ( Resources.Load ( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( 1, null, GameString.GetString ( "FRIEND_FOLLOW_ERROR_OVER" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( DialogManager.TYPE_OK, null, GameString.GetString ( "FRIEND_FOLLOW_ERROR_OVER" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy ( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 				( int _result ) => {
@@ -843,7 +843,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		}
 		else if ( status == -101 ) {
 			Instantiate ( Resources.Load ( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( 1, null, GameString.GetString ( "FRIEND_BAN" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( DialogManager.TYPE_OK, null, GameString.GetString ( "FRIEND_BAN" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy ( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 				( int _result ) => {
@@ -852,7 +852,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		}
 		else if ( status == -3 || status == -4 ) {
 			Instantiate ( Resources.Load ( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( 1, null, GameString.GetString ( "FRIEND_FOLLOW_ERROR" ) );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( DialogManager.TYPE_OK, null, GameString.GetString ( "FRIEND_FOLLOW_ERROR" ) );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy ( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 				( int _result ) => {
@@ -861,7 +861,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		}
 		else if ( status < 0 ) {
 			Debug.LogError ( "Fatal error:" + status );
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog ( 2, status, 
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog ( DialogManager.TYPE_YESNO, status, 
 				( int _result ) => {
 					if ( _result == 0 ) {
 						OnQuestResultClosed ();
@@ -878,7 +878,7 @@ public class ResultManager : EL_Singleton<ResultManager>
 		} else {
 			string message = string.Format ( GameString.GetString ( "FRIEND_FOLLOW_SUCCESS" ), EL_Singleton<GameManager>.GetInstance().currentHelpUserStatusData.name );
 			Instantiate ( Resources.Load ( "Prefabs/System/Dialog" ) );
-			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( 1, null, message );
+			EL_Singleton<DialogManager>.GetInstance().SetDialogInfo ( DialogManager.TYPE_OK, null, message );
 			EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy ( true );
 			EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(
 				( int _result ) => {

@@ -27,7 +27,7 @@ public class RetireMenu : MonoBehaviour
 		var obj		= (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
 		obj.transform.localPosition = new Vector3(0.0f,0.0f,-510.0f);
 		obj.transform.parent = EL_Singleton<GameManager>.GetInstance().GuiManager.transform;
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2,GameString.GetString("RETIRE_MENU_HEAD"),GameString.GetString("RETIRE_MENU_STR1"));
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO,GameString.GetString("RETIRE_MENU_HEAD"),GameString.GetString("RETIRE_MENU_STR1"));
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(DelegateCloseDialog);
 
@@ -54,7 +54,7 @@ public class RetireMenu : MonoBehaviour
 				var obj		= (GameObject)Instantiate(Resources.Load("Prefabs/System/Dialog"));
 				obj.transform.localPosition = new Vector3(0.0f,0.0f,-510.0f);
 				obj.transform.parent = EL_Singleton<GameManager>.GetInstance().GuiManager.transform;
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2,GameString.GetString("RETIRE_MENU_HEAD"),GameString.GetString("RETIRE_MENU_STR2"));
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO,GameString.GetString("RETIRE_MENU_HEAD"),GameString.GetString("RETIRE_MENU_STR2"));
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(DelegateCloseDialog);
 				state++;

@@ -107,7 +107,7 @@ public class SellCardScene : EL_Singleton<SellCardScene> {
 		if (result < 0) {
 			// A dialog result of 0 gives up and goes to FATAL. Any other result retries the status
 			// request, with no limit.
-			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, result, (int _result) =>
+			EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, result, (int _result) =>
 			{
 				if (_result == 0) {
 					EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);
@@ -124,7 +124,7 @@ public class SellCardScene : EL_Singleton<SellCardScene> {
 
 	private void OnErrorSell (int state)
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(2, state, (int _result) =>
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, state, (int _result) =>
 		{
 			if (_result == 0) {
 				EL_Singleton<GameManager>.GetInstance().ChangeScene(GameManager.SceneState.FATAL);

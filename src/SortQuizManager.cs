@@ -616,7 +616,7 @@ public class SortQuizManager : EL_Singleton<SortQuizManager>
 
 	void OpenNetworkErrorDialog(int result)
 	{
-		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result, DelegateCloseNetworkErrorDialog);
+		EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result, DelegateCloseNetworkErrorDialog);
 	}
 	
 	/// <summary>

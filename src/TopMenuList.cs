@@ -327,7 +327,7 @@ public class TopMenuList : MonoBehaviour
         if (result < 0)
         {
             Debug.LogError("Fatal error:" + result);
-            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(1, result,
+            EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_OK, result,
                 (int _result) =>
                 {      // ネットワークエラーの場合に呼び出されるデリゲート
                     SetButtonEnable(true);

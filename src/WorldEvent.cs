@@ -144,7 +144,7 @@ public class WorldEvent : MonoBehaviour
 			string title = GameString.GetString("WORLD_EVENT_TITLE");
 
 			DialogManager dialog_manager = EL_Singleton<DialogManager>.GetInstance();
-			dialog_manager.SetDialogInfo(1, title, message);
+			dialog_manager.SetDialogInfo(DialogManager.TYPE_OK, title, message);
 			dialog_manager.SetOnCloseCompleteDelegate(OnEvantOldAreaDialogCloseComplete);
 			dialog_manager.SetAutoDestroy(true);
 		}
@@ -166,7 +166,7 @@ public class WorldEvent : MonoBehaviour
 		string title = GameString.GetString("WORLD_EVENT_TITLE");
 
 		DialogManager dialog_manager = EL_Singleton<DialogManager>.GetInstance();
-		dialog_manager.SetDialogInfo(1, title, message);
+		dialog_manager.SetDialogInfo(DialogManager.TYPE_OK, title, message);
 		// The close result is ignored here; any close moves on to the next event.
 		dialog_manager.SetOnCloseCompleteDelegate((int result) => {OnEvantComplete();});
 		dialog_manager.SetAutoDestroy(true);

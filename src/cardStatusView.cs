@@ -1310,7 +1310,7 @@ public class cardStatusView : MonoBehaviour
 	{
 
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, close_conf_text);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, close_conf_text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result) {
 			// Only result 1 from the confirm dialog closes the view, passing 1 on to the caller.
@@ -1628,7 +1628,7 @@ public class cardStatusView : MonoBehaviour
 	private void OnPressedAnswerSkill(EX2D_Button button)
 	{
 		Instantiate(Resources.Load("Prefabs/System/Dialog"));
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, m_Info.skill_1, m_Info.skill_1_detail);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, m_Info.skill_1, m_Info.skill_1_detail);
 	}
 
 	private void OnPressedSpecialSkill(EX2D_Button button)
@@ -1638,7 +1638,7 @@ public class cardStatusView : MonoBehaviour
 		string detail = m_Info.skill_2_timing > 0 ? 
 			string.Format(GameString.GetString("CARD_SKILL_DESCRIPTION"), m_Info.skill_2_detail, m_Info.skill_2_timing) : 
 				m_Info.skill_2_detail;
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, m_Info.skill_2, detail);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, m_Info.skill_2, detail);
 	}
 
 	private void OnPressedExp(EX2D_Button button)
@@ -1653,7 +1653,7 @@ public class cardStatusView : MonoBehaviour
 		                                      m_Info.exp_now.ToString("#,0"),
 		                                      isLvMax ? MAX_LEVEL_EXP_VIEW : m_Info.exp_next.ToString("#,0"));
 		
-		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(1, Utils.CutCardName(m_Info.name), expDescription);
+		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, Utils.CutCardName(m_Info.name), expDescription);
 	}
 
 	bool hpToggle = false;

@@ -453,7 +453,7 @@ namespace Game.World
 			public override void exec(GameObject parent)
 			{
 				UnityEngine.Object.Instantiate(Resources.Load("Prefabs/System/Dialog") );
-				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(2, null, GameString.GetString("SYS_NEW_VERSION") );
+				EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_YESNO, null, GameString.GetString("SYS_NEW_VERSION") );
 				EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 				EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate( result =>
 				                                                                     {
