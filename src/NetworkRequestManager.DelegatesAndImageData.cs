@@ -80,7 +80,7 @@ public partial class NetworkRequestManager
 
 	private bool requestImageData(object imgContainingData, CreateCommonImageRequest createImageRequest, SetCommonImage setImage, ImageRequestDelegate imageRequestDelegate, int reqRetryCnt = 0)
 	{
-		Debug.Log((object)"Network Request : requestImageData2()");
+		Debug.Log("Network Request : requestImageData2()");
 		// Status moves from 0 while the request is built to 1 once the coroutine starts, and to 2
 		// when the result is delivered.
 		requestImageStatus = 0;
@@ -94,12 +94,12 @@ public partial class NetworkRequestManager
 		requestImageAct.index = 0;
 		int retrievedCount = 0;
 		int exception = 0;
-		Task c = new Task<WWW>(((AbstractNetworkAction)requestImageAct).WaitForNetworkConnection).OnComplete(delegate(Task<WWW> w)
+		Task c = new Task<WWW>(requestImageAct.WaitForNetworkConnection).OnComplete(delegate(Task<WWW> w)
 		{
-			if (requestImageAct != null && requestImageAct.imgTexture == null || (object)w.Error != null)
+			if (requestImageAct != null && requestImageAct.imgTexture == null || w.Error != null)
 			{
-				Debug.Log((object)("requestImageData, could not find image [" + requestImageAct.imgName + "], will retry request."));
-				if ((object)w.Error != null)
+				Debug.Log("requestImageData, could not find image [" + requestImageAct.imgName + "], will retry request.");
+				if (w.Error != null)
 				{
 					requestImageStatus = ExceptionHandler(w.Error);
 					exception = GetImageExceptionFromPrio(exception, requestImageStatus);
@@ -117,7 +117,7 @@ public partial class NetworkRequestManager
 				// is below 2 and the error is either none or the cache error (-1121).
 				if (requestImageAct.retryCount < 2 && requestImageAct.imgTexture != null && (exception == 0 || exception == -1121))
 				{
-					Debug.Log((object)("requestImageData, could not find image [" + requestImageAct.imgName + "], error retry count: " + requestImageAct.retryCount));
+					Debug.Log("requestImageData, could not find image [" + requestImageAct.imgName + "], error retry count: " + requestImageAct.retryCount);
 					setImage(imgContainingData, requestImageAct.imgTexture);
 					if (requestImageAct.imgTexture != null)
 					{
@@ -126,7 +126,7 @@ public partial class NetworkRequestManager
 				}
 				else
 				{
-					Debug.LogError((object)("requestImageData, cound not find image [" + requestImageAct.imgName + "] after retrying. retry count: " + requestImageAct.retryCount));
+					Debug.LogError("requestImageData, cound not find image [" + requestImageAct.imgName + "] after retrying. retry count: " + requestImageAct.retryCount);
 				}
 			}
 			else
@@ -180,7 +180,7 @@ public partial class NetworkRequestManager
 			}
 		});
 		requestImageStatus = 1;
-		gameObject.StartCoroutine((IEnumerator)c);
+		gameObject.StartCoroutine(c);
 		return true;
 	}
 
@@ -195,7 +195,7 @@ public partial class NetworkRequestManager
 		bool flag = retrievedCount != 1 || exception != 0;
 		if (flag)
 		{
-			Debug.LogWarning((object)("requestImageData*****************************************************************reqRetryCnt: " + reqRetryCnt));
+			Debug.LogWarning("requestImageData*****************************************************************reqRetryCnt: " + reqRetryCnt);
 			// reqRetryCnt 0 and 1 each trigger another attempt, so a request gets at most 3
 			// automatic attempts before an error code is returned.
 			if (reqRetryCnt < 2)
@@ -226,7 +226,7 @@ public partial class NetworkRequestManager
 
 	public bool requestDungeonImageData(QuestData currentQuestData, CreateDungeonImageRequest createImageRequest, ImageRequestDelegate imageRequestDelegate, int reqRetryCnt = 0)
 	{
-		Debug.Log((object)"Network Request : requestDungeonImageData()");
+		Debug.Log("Network Request : requestDungeonImageData()");
 		// Battle and dungeon textures share one DungeonTextureCount, so completion is judged
 		// across both lists together. With 3 battle and 2 dungeon textures, totalTextureNum is 5
 		// and the result is reported only on the fifth finished download.
@@ -260,7 +260,7 @@ public partial class NetworkRequestManager
 		{
 			// Only failures are handled in this callback. A successful response reaches the caller
 			// through recieveSendSerialList.
-			if ((object)t.Error != null)
+			if (t.Error != null)
 			{
 				requestSendSerialListStatus = ExceptionHandler(t.Error);
 				if (requestSerialListDelegate != null)
@@ -273,7 +273,7 @@ public partial class NetworkRequestManager
 			}
 		});
 		requestSendSerialListStatus = 1;
-		gameObject.StartCoroutine((IEnumerator)t2);
+		gameObject.StartCoroutine(t2);
 	}
 
 	public void recieveSendSerialList(int result, List<SerialData> serialList)
@@ -300,7 +300,7 @@ public partial class NetworkRequestManager
 		action.request2Server();
 		Task t2 = new Task<WWW>(action.WaitForNetworkConnection).OnComplete(delegate(Task<WWW> t)
 		{
-			if ((object)t.Error != null)
+			if (t.Error != null)
 			{
 				requestSendInputSerialStatus = ExceptionHandler(t.Error);
 				if (requestInputSerialDelegate != null)
@@ -311,7 +311,7 @@ public partial class NetworkRequestManager
 			}
 		});
 		requestSendInputSerialStatus = 1;
-		gameObject.StartCoroutine((IEnumerator)t2);
+		gameObject.StartCoroutine(t2);
 	}
 
 	public void recieveInputSerial(int result)
@@ -337,7 +337,7 @@ public partial class NetworkRequestManager
 		pvnEventRankingAction.request2Server();
 		Task t2 = new Task<WWW>(pvnEventRankingAction.WaitForNetworkConnection).OnComplete(delegate(Task<WWW> t)
 		{
-			if ((object)t.Error != null)
+			if (t.Error != null)
 			{
 				requestPvnEventRankingStatus = ExceptionHandler(t.Error);
 				if (requestPvnEventRankingDelegate != null)
@@ -350,7 +350,7 @@ public partial class NetworkRequestManager
 			}
 		});
 		requestPvnEventRankingStatus = 1;
-		gameObject.StartCoroutine((IEnumerator)t2);
+		gameObject.StartCoroutine(t2);
 	}
 
 	public void receivePvnEventRanking(int result, PvnEventRankInfoData eventInfo, PvnEventRankData userRank, List<PvnEventRankData> rankList)
@@ -374,7 +374,7 @@ public partial class NetworkRequestManager
 		pvnEventHistoryAction.request2Server();
 		Task t2 = new Task<WWW>(pvnEventHistoryAction.WaitForNetworkConnection).OnComplete(delegate(Task<WWW> t)
 		{
-			if ((object)t.Error != null)
+			if (t.Error != null)
 			{
 				requestPvnEventHistoryStatus = ExceptionHandler(t.Error);
 				if (requestPvnEventHistoryDelegate != null)
@@ -386,7 +386,7 @@ public partial class NetworkRequestManager
 			}
 		});
 		requestPvnEventHistoryStatus = 1;
-		gameObject.StartCoroutine((IEnumerator)t2);
+		gameObject.StartCoroutine(t2);
 	}
 
 	public void receivePvnEventHistory(int result, int totalRecords, List<PvnEventHistoryData> historyList)
@@ -413,7 +413,7 @@ public partial class NetworkRequestManager
 			onCompleteHandle(checkUserAgeAction.Result, checkUserAgeAction.Community, checkUserAgeAction.Charge, checkUserAgeAction.ToAge);
 			m_ActionList.Remove(checkUserAgeAction);
 		});
-		gameObject.StartCoroutine((IEnumerator)t);
+		gameObject.StartCoroutine(t);
 	}
 
 	public void RequestSetUserAge(int year, int month, Action<int> onCompleteHandle)
@@ -426,7 +426,7 @@ public partial class NetworkRequestManager
 			onCompleteHandle(setUserAgeAction.Result);
 			m_ActionList.Remove(setUserAgeAction);
 		});
-		gameObject.StartCoroutine((IEnumerator)t);
+		gameObject.StartCoroutine(t);
 	}
 
 	private ArrayList createDungeonImageRequestList(QuestData currentQuestData, string[] textureNameList, string path, int totalTextureNum, CreateDungeonImageRequest createImageRequest, ImageRequestDelegate imageRequestDelegate, DungeonTextureCount dungeonTextureCount, int reqRetryCnt = 0)
@@ -450,23 +450,23 @@ public partial class NetworkRequestManager
 					continue;
 				}
 				requestImageAct.index = i;
-				Task t = new Task<WWW>(((AbstractNetworkAction)requestImageAct).WaitForNetworkConnection).OnComplete(delegate(Task<WWW> w)
+				Task t = new Task<WWW>(requestImageAct.WaitForNetworkConnection).OnComplete(delegate(Task<WWW> w)
 				{
-					if (requestImageAct != null && requestImageAct.imgTexture == null || (object)w.Error != null)
+					if (requestImageAct != null && requestImageAct.imgTexture == null || w.Error != null)
 					{
-						Debug.Log((object)("createDungeonImageRequestList, could not find image [" + requestImageAct.imgName + "], will retry request."));
-						if ((object)w.Error != null)
+						Debug.Log("createDungeonImageRequestList, could not find image [" + requestImageAct.imgName + "], will retry request.");
+						if (w.Error != null)
 						{
 							requestDungeonTextureListStatus = ExceptionHandler(w.Error);
 						}
 						if (requestImageAct.retryCount < 2 && requestImageAct.imgTexture != null)
 						{
-							Debug.Log((object)("createDungeonImageRequestList, could not find image [" + requestImageAct.imgName + "], error retry count: " + requestImageAct.retryCount));
+							Debug.Log("createDungeonImageRequestList, could not find image [" + requestImageAct.imgName + "], error retry count: " + requestImageAct.retryCount);
 							saveDungeonTextures(ref dungeonTextureCount, ref requestImageAct, ref currentQuestData, ref path);
 						}
 						else
 						{
-							Debug.LogError((object)("createDungeonImageRequestList, cound not find image [" + requestImageAct.imgName + "] after retrying. retry count: " + requestImageAct.retryCount));
+							Debug.LogError("createDungeonImageRequestList, cound not find image [" + requestImageAct.imgName + "] after retrying. retry count: " + requestImageAct.retryCount);
 							// Once retries are used up, the dummy texture fills the slot. The slot
 							// is then not null and still adds to retrievedCount.
 							requestImageAct.imgTexture = RequestImageAction.getDummyTexture();
@@ -529,7 +529,7 @@ public partial class NetworkRequestManager
 		bool flag = dungeonTextureCount.retrievedCount != totalTextureNum;
 		if (flag)
 		{
-			Debug.Log((object)("checkAndSendResultDungeon*****************************************************************reqRetryCnt: " + reqRetryCnt));
+			Debug.Log("checkAndSendResultDungeon*****************************************************************reqRetryCnt: " + reqRetryCnt);
 			if (reqRetryCnt < 2)
 			{
 				reqRetryCnt++;
@@ -589,7 +589,7 @@ public partial class NetworkRequestManager
 	/// </summary>
 	public int ExceptionHandler(IteratorTasks.AggregateException aggregateException)
 	{
-		Debug.Log((object)(aggregateException.Message + ", " + aggregateException.StackTrace + ", ROOT ERROR: " + aggregateException.GetBaseException().Message + ", ROOT STACK: " + aggregateException.GetBaseException().StackTrace + ", SOURCE: " + aggregateException.Source));
+		Debug.Log(aggregateException.Message + ", " + aggregateException.StackTrace + ", ROOT ERROR: " + aggregateException.GetBaseException().Message + ", ROOT STACK: " + aggregateException.GetBaseException().StackTrace + ", SOURCE: " + aggregateException.Source);
 		IEnumerator enumerator = aggregateException.Exceptions.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
@@ -599,11 +599,11 @@ public partial class NetworkRequestManager
 			// Cache misses are logged as warnings instead of errors.
 			if (type == typeof(CacheException))
 			{
-				Debug.LogWarning((object)text);
+				Debug.LogWarning(text);
 			}
 			else
 			{
-				Debug.LogError((object)text);
+				Debug.LogError(text);
 			}
 			if ((object)type == typeof(MaintenanceException))
 			{
@@ -641,7 +641,7 @@ public partial class NetworkRequestManager
 				return NETWORKREQUESTSTATUS_CHECKSUMERROR_EXCEPTION;
 			}
 			// Unrecognised exception types are logged, and the loop goes on to the next one.
-			Debug.Log((object)("IteratorTasks.AggregateException: " + aggregateException));
+			Debug.Log("IteratorTasks.AggregateException: " + aggregateException);
 		}
 		return NETWORKREQUESTSTATUS_SYSTEMERROR;
 	}
@@ -653,20 +653,20 @@ public partial class NetworkRequestManager
 		// value.
 		if (imageAction.retryCount < 2)
 		{
-			Task t2 = new Task<WWW>(((AbstractNetworkAction)imageAction).WaitForNetworkConnection).OnComplete(delegate(Task<WWW> t)
+			Task t2 = new Task<WWW>(imageAction.WaitForNetworkConnection).OnComplete(delegate(Task<WWW> t)
 			{
-				if ((object)t.Error != null)
+				if (t.Error != null)
 				{
-					Debug.LogError((object)("Error on retryImage: [" + imageAction.imgName + "], retrycount: " + imageAction.retryCount));
+					Debug.LogError("Error on retryImage: [" + imageAction.imgName + "], retrycount: " + imageAction.retryCount);
 					retryImage(imageAction);
 				}
 			});
 			imageAction.retryCount++;
-			gameObject.StartCoroutine((IEnumerator)t2);
+			gameObject.StartCoroutine(t2);
 		}
 		else
 		{
-			Debug.LogError((object)("Error on retryImage: No more retryCount. requesting image: [" + imageAction.imgName + "] failed."));
+			Debug.LogError("Error on retryImage: No more retryCount. requesting image: [" + imageAction.imgName + "] failed.");
 		}
 	}
 

@@ -711,7 +711,7 @@ public partial class NetworkRequestManager {
 		// starts. If the task finished with an error during its first step, the handler would
 		// write an error code first and this line would not overwrite it.
 		registerUserStatus = NETWORKREQUESTSTATUS_DOING;
-		gameObject.StartCoroutine((IEnumerator)task);
+		gameObject.StartCoroutine(task);
 	}
 
 	/// <summary>
@@ -755,7 +755,7 @@ public partial class NetworkRequestManager {
 			}
 		});
 		checkRegisteredStatus = NETWORKREQUESTSTATUS_DOING;
-		gameObject.StartCoroutine((IEnumerator)task);
+		gameObject.StartCoroutine(task);
 	}
 
 	/// <summary>
@@ -797,7 +797,7 @@ public partial class NetworkRequestManager {
 			}
 		});
 		createQuizAccountStatus = NETWORKREQUESTSTATUS_DOING;
-		gameObject.StartCoroutine((IEnumerator)task);
+		gameObject.StartCoroutine(task);
 	}
 
 	/// <summary>
@@ -835,7 +835,7 @@ public partial class NetworkRequestManager {
 			}
 		});
 		authQuizAccountStatus = NETWORKREQUESTSTATUS_DOING;
-		gameObject.StartCoroutine((IEnumerator)task);
+		gameObject.StartCoroutine(task);
 	}
 
 	/// <summary>
@@ -877,7 +877,7 @@ public partial class NetworkRequestManager {
 			}
 		});
 		changeQuizAccountStatus = NETWORKREQUESTSTATUS_DOING;
-		gameObject.StartCoroutine((IEnumerator)task);
+		gameObject.StartCoroutine(task);
 	}
 
 	/// <summary>
@@ -917,7 +917,7 @@ public partial class NetworkRequestManager {
 			}
 		});
 		changeQuizAccountStatus = NETWORKREQUESTSTATUS_DOING;
-		gameObject.StartCoroutine((IEnumerator)task);
+		gameObject.StartCoroutine(task);
 	}
 
 	/// <summary>
@@ -944,7 +944,7 @@ public partial class NetworkRequestManager {
 			}
 		});
 		createQuizAccountStatus = NETWORKREQUESTSTATUS_DOING;
-		gameObject.StartCoroutine((IEnumerator)task);
+		gameObject.StartCoroutine(task);
 	}
 
 	/// <summary>
@@ -974,7 +974,7 @@ public partial class NetworkRequestManager {
 		});
 		// Here the coroutine starts before DOING is set. Any status written during the coroutine's
 		// first step is replaced by DOING.
-		gameObject.StartCoroutine((IEnumerator)task);
+		gameObject.StartCoroutine(task);
 		authQuizAccountStatus = NETWORKREQUESTSTATUS_DOING;
 	}
 	
