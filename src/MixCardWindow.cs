@@ -575,7 +575,7 @@ public class MixCardWindow : EditCardWindowBase
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
-		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
+		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
 			BlockTouch(false);
 		});
@@ -590,7 +590,7 @@ public class MixCardWindow : EditCardWindowBase
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
-		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
+		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
 			BlockTouch(false);
 		});
@@ -605,7 +605,7 @@ public class MixCardWindow : EditCardWindowBase
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
-		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
+		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
 			BlockTouch(false);
 		});
@@ -620,7 +620,7 @@ public class MixCardWindow : EditCardWindowBase
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
-		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
+		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
 			BlockTouch(false);
 		});
@@ -635,7 +635,7 @@ public class MixCardWindow : EditCardWindowBase
 		EL_Singleton<DialogManager>.GetInstance().SetDialogInfo(DialogManager.TYPE_OK, title, text);
 		EL_Singleton<DialogManager>.GetInstance().SetAutoDestroy(true);
 		BlockTouch(true);
-		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int obj2)
+		EL_Singleton<DialogManager>.GetInstance().SetOnCloseCompleteDelegate(delegate(int result)
 		{
 			BlockTouch(false);
 		});

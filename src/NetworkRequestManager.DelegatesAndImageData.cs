@@ -139,13 +139,13 @@ public partial class NetworkRequestManager
 			}
 			// Returns 0 when the image arrived or when another attempt has already been scheduled.
 			// Any other value is the error code for the dialogs below.
-			int num2 = setImageResult(ref retrievedCount, ref requestImageStatus, ref imageRequestDelegate, ref reqRetryCnt, exception, delegate
+			int errorCode = setImageResult(ref retrievedCount, ref requestImageStatus, ref imageRequestDelegate, ref reqRetryCnt, exception, delegate
 			{
 				requestImageData(imgContainingData, createImageRequest, setImage, imageRequestDelegate, reqRetryCnt);
 			});
-			if (num2 != 0)
+			if (errorCode != 0)
 			{
-				if (num2 == -1121)
+				if (errorCode == -1121)
 				{
 					// The cache error shows a type 1 dialog. On close the caller still receives
 					// status 2, the same value success sends.
@@ -157,13 +157,13 @@ public partial class NetworkRequestManager
 				}
 				else
 				{
-					if (num2 == -1119 || num2 == -1120)
+					if (errorCode == -1119 || errorCode == -1120)
 					{
 						// Dummy-image and missing-name errors are also reported to AsyncManager as
 						// "code,imageName".
-						EL_Singleton<AsyncManager>.GetInstance().PostSubData(AsyncManager.PostType.IMAGE_ERROR, num2.ToString() + "," + requestImageAct.imgName);
+						EL_Singleton<AsyncManager>.GetInstance().PostSubData(AsyncManager.PostType.IMAGE_ERROR, errorCode.ToString() + "," + requestImageAct.imgName);
 					}
-					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, num2, delegate(int _result)
+					EL_Singleton<DialogManager>.GetInstance().InvokeNetworkErrorDialog(DialogManager.TYPE_YESNO, errorCode, delegate(int _result)
 					{
 						// Dialog result 0 abandons play by going to the FATAL scene. Any other
 						// result restarts the whole request with the current retry count.
@@ -207,7 +207,7 @@ public partial class NetworkRequestManager
 			// The counter is reset before the error code is returned, so a retry started from the
 			// error dialog begins again at 0.
 			reqRetryCnt = 0;
-			int num = -1116;
+			int errorCode = -1116;
 			if (exception == -1121)
 			{
 				return exception;
@@ -215,9 +215,9 @@ public partial class NetworkRequestManager
 			// Only these codes pass through unchanged. Every other failure is reported as -1116.
 			if (exception == -1119 || exception == NETWORKREQUESTSTATUS_TIMEOUT || exception == -1120)
 			{
-				num = exception;
+				errorCode = exception;
 			}
-			return num;
+			return errorCode;
 		}
 		requestImageStatus = 2;
 		imageRequestDelegate(requestImageStatus);
@@ -232,14 +232,14 @@ public partial class NetworkRequestManager
 		// and the result is reported only on the fifth finished download.
 		int totalTextureNum = currentQuestData.bTexNum + currentQuestData.dTexNum;
 		DungeonTextureCount dungeonTextureCount = new DungeonTextureCount();
-		ArrayList arrayList = createDungeonImageRequestList(currentQuestData, currentQuestData.b_texture, "battle", totalTextureNum, createImageRequest, imageRequestDelegate, dungeonTextureCount, reqRetryCnt);
-		ArrayList arrayList2 = createDungeonImageRequestList(currentQuestData, currentQuestData.d_texture, "dungeon", totalTextureNum, createImageRequest, imageRequestDelegate, dungeonTextureCount, reqRetryCnt);
-		ArrayList arrayList3 = new ArrayList();
-		arrayList3.AddRange(arrayList);
-		arrayList3.AddRange(arrayList2);
-		if (arrayList3.Count > 0)
+		ArrayList battleTasks = createDungeonImageRequestList(currentQuestData, currentQuestData.b_texture, "battle", totalTextureNum, createImageRequest, imageRequestDelegate, dungeonTextureCount, reqRetryCnt);
+		ArrayList dungeonTasks = createDungeonImageRequestList(currentQuestData, currentQuestData.d_texture, "dungeon", totalTextureNum, createImageRequest, imageRequestDelegate, dungeonTextureCount, reqRetryCnt);
+		ArrayList tasks = new ArrayList();
+		tasks.AddRange(battleTasks);
+		tasks.AddRange(dungeonTasks);
+		if (tasks.Count > 0)
 		{
-			gameObject.StartCoroutine(Task.WhenAll((Task[])arrayList3.ToArray(typeof(Task))));
+			gameObject.StartCoroutine(Task.WhenAll((Task[])tasks.ToArray(typeof(Task))));
 			return true;
 		}
 		// False means neither list produced a request, so no coroutine was started and
@@ -517,9 +517,9 @@ public partial class NetworkRequestManager
 		DungeonTextureCount obj = dungeonTextureCount;
 		// index counts finished downloads, whether they succeeded or not. Until it reaches
 		// totalTextureNum this callback only records the outcome and returns.
-		int num = obj.index + 1;
-		obj.index = num;
-		if (num < totalTextureNum)
+		int finishedCount = obj.index + 1;
+		obj.index = finishedCount;
+		if (finishedCount < totalTextureNum)
 		{
 			return;
 		}
