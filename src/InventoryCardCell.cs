@@ -188,8 +188,7 @@ public class InventoryCardCell : CardCellBase
 			this.InitializeCover();
 			return;
 		}
-		bool flag = cardCellBase.TryReceive(this.CurrentInfo);
-		if (!flag)
+		if (!cardCellBase.TryReceive(this.CurrentInfo))
 		{
 			this.InitializeCover();
 		}

@@ -192,8 +192,7 @@ public partial class NetworkRequestManager
 		{
 			requestImageStatus = NETWORKREQUESTSTATUS_IMAGENOTFOUNDERROR;
 		}
-		bool flag = retrievedCount != 1 || exception != 0;
-		if (flag)
+		if (retrievedCount != 1 || exception != 0)
 		{
 			Debug.LogWarning("requestImageData*****************************************************************reqRetryCnt: " + reqRetryCnt);
 			// reqRetryCnt 0 and 1 each trigger another attempt, so a request gets at most 3
@@ -514,11 +513,10 @@ public partial class NetworkRequestManager
 		{
 			requestDungeonTextureListStatus = NETWORKREQUESTSTATUS_IMAGENOTFOUNDERROR;
 		}
-		DungeonTextureCount obj = dungeonTextureCount;
 		// index counts finished downloads, whether they succeeded or not. Until it reaches
 		// totalTextureNum this callback only records the outcome and returns.
-		int finishedCount = obj.index + 1;
-		obj.index = finishedCount;
+		int finishedCount = dungeonTextureCount.index + 1;
+		dungeonTextureCount.index = finishedCount;
 		if (finishedCount < totalTextureNum)
 		{
 			return;
@@ -526,8 +524,7 @@ public partial class NetworkRequestManager
 		// Any missing texture fails the whole set. The set is requested again up to 2 more times,
 		// so there are at most 3 automatic attempts; after that a -1113 dialog offers a manual
 		// retry.
-		bool flag = dungeonTextureCount.retrievedCount != totalTextureNum;
-		if (flag)
+		if (dungeonTextureCount.retrievedCount != totalTextureNum)
 		{
 			Debug.Log("checkAndSendResultDungeon*****************************************************************reqRetryCnt: " + reqRetryCnt);
 			if (reqRetryCnt < 2)
