@@ -15,11 +15,11 @@ public partial class CardManager : EL_Singleton<CardManager>
 	{
 		this.m_middleLoadType = CardManager.MiddleImageLoadType.LOAD_DECK;
 		// Holds cardIDs whose middle texture must be kept.
-		ArrayList arrayList = new ArrayList();
+		ArrayList keepCardIdList = new ArrayList();
 		// Holds cardIDs of deck cards that still lack a middle texture.
-		ArrayList arrayList2 = new ArrayList();
+		ArrayList missingCardIdList = new ArrayList();
 		// Holds UserCardData entries to request, at most one per cardID.
-		ArrayList arrayList3 = new ArrayList();
+		ArrayList requestCardList = new ArrayList();
 		if (this.m_cardInfoList != null)
 		{
 			for (int i = 0; i < this.m_cardInfoList.Length; i++)
@@ -33,7 +33,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					{
 						if (this.m_cardInfoList[i].middleTex != null)
 						{
-							arrayList.Add(this.m_cardInfoList[i].cardID);
+							keepCardIdList.Add(this.m_cardInfoList[i].cardID);
 						}
 					}
 					else
@@ -43,20 +43,20 @@ public partial class CardManager : EL_Singleton<CardManager>
 				}
 				else if (this.m_cardInfoList[i].middleTex == null)
 				{
-					bool flag = false;
-					for (int j = 0; j < arrayList2.Count; j++)
+					bool alreadyListed = false;
+					for (int j = 0; j < missingCardIdList.Count; j++)
 					{
-						if (this.m_cardInfoList[i].cardID == (int)arrayList2[j])
+						if (this.m_cardInfoList[i].cardID == (int)missingCardIdList[j])
 						{
-							flag = true;
+							alreadyListed = true;
 							break;
 						}
 					}
-					if (flag)
+					if (alreadyListed)
 					{
 						continue;
 					}
-					arrayList2.Add(this.m_cardInfoList[i].cardID);
+					missingCardIdList.Add(this.m_cardInfoList[i].cardID);
 				}
 				else
 				{
@@ -66,7 +66,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					{
 						if (this.m_deckSet[k].cardID == this.m_cardInfoList[i].id)
 						{
-							arrayList.Add(this.m_cardInfoList[i].cardID);
+							keepCardIdList.Add(this.m_cardInfoList[i].cardID);
 							break;
 						}
 					}
@@ -81,16 +81,16 @@ public partial class CardManager : EL_Singleton<CardManager>
 			{
 				if (userCardData.middle2Texture != null)
 				{
-					bool flag2 = false;
-					for (int l = 0; l < arrayList.Count; l++)
+					bool keepTexture = false;
+					for (int l = 0; l < keepCardIdList.Count; l++)
 					{
-						if (userCardData.cardId == (int)arrayList[l])
+						if (userCardData.cardId == (int)keepCardIdList[l])
 						{
-							flag2 = true;
+							keepTexture = true;
 							break;
 						}
 					}
-					if (flag2)
+					if (keepTexture)
 					{
 						continue;
 					}
@@ -99,44 +99,44 @@ public partial class CardManager : EL_Singleton<CardManager>
 			}
 			else if (userCardData.middle2Texture == null)
 			{
-				bool flag3 = false;
-				for (int m = 0; m < arrayList3.Count; m++)
+				bool alreadyQueued = false;
+				for (int m = 0; m < requestCardList.Count; m++)
 				{
-					if (userCardData.cardId == ((UserCardData)arrayList3[m]).cardId)
+					if (userCardData.cardId == ((UserCardData)requestCardList[m]).cardId)
 					{
-						flag3 = true;
+						alreadyQueued = true;
 						break;
 					}
 				}
-				if (flag3)
+				if (alreadyQueued)
 				{
 					continue;
 				}
-				arrayList3.Add(userCardData);
+				requestCardList.Add(userCardData);
 			}
 		}
 		// Adds one user card entry for each missing deck cardID not already queued, so that cards
 		// only found through m_cardInfoList are requested as well.
-		for (int n = 0; n < arrayList2.Count; n++)
+		for (int n = 0; n < missingCardIdList.Count; n++)
 		{
-			bool flag4 = false;
-			for (int num = 0; num < arrayList3.Count; num++)
+			bool idAlreadyQueued = false;
+			for (int requestIndex = 0; requestIndex < requestCardList.Count; requestIndex++)
 			{
-				if ((int)arrayList2[n] == ((UserCardData)arrayList3[num]).cardId)
+				if ((int)missingCardIdList[n] == ((UserCardData)requestCardList[requestIndex]).cardId)
 				{
-					flag4 = true;
+					idAlreadyQueued = true;
 					break;
 				}
 			}
-			if (flag4)
+			if (idAlreadyQueued)
 			{
 				continue;
 			}
 			foreach (UserCardData userCardData2 in this.userCardList)
 			{
-				if (userCardData2.cardId == (int)arrayList2[n])
+				if (userCardData2.cardId == (int)missingCardIdList[n])
 				{
-					arrayList3.Add(userCardData2);
+					requestCardList.Add(userCardData2);
 					break;
 				}
 			}
@@ -144,11 +144,11 @@ public partial class CardManager : EL_Singleton<CardManager>
 		// Runs after every reference is dropped, so the textures nulled above are actually
 		// released before new ones load.
 		Resources.UnloadUnusedAssets();
-		if (arrayList3.Count > 0)
+		if (requestCardList.Count > 0)
 		{
 			// Records this method so that a failed image request can rerun the same load type.
 			this.m_retryLoadMiddleImage = new Action(this.loadMiddleImageDeck);
-			NetworkRequestManager.GetInstance().requestUserCardImage(arrayList3, 3, new NetworkRequestManager.ImageRequestDelegate(this.imageDelegate_M2));
+			NetworkRequestManager.GetInstance().requestUserCardImage(requestCardList, 3, new NetworkRequestManager.ImageRequestDelegate(this.imageDelegate_M2));
 		}
 		else
 		{
@@ -311,24 +311,24 @@ public partial class CardManager : EL_Singleton<CardManager>
 	/// </summary>
 	private void setMiddleImageToCardDataList()
 	{
-		int num = 0;
-		int num2 = 0;
-		ArrayList arrayList = new ArrayList();
+		int lastTextureIndex = 0;
+		int textureCount = 0;
+		ArrayList pushedCardIdList = new ArrayList();
 		for (int i = 0; i < this.userCardList.Count; i++)
 		{
 			UserCardData userCardData = (UserCardData)this.userCardList[i];
 			if (userCardData.middle2Texture != null)
 			{
-				bool flag = false;
-				for (int j = 0; j < arrayList.Count; j++)
+				bool alreadyPushed = false;
+				for (int j = 0; j < pushedCardIdList.Count; j++)
 				{
-					if ((int)arrayList[j] == userCardData.cardId)
+					if ((int)pushedCardIdList[j] == userCardData.cardId)
 					{
-						flag = true;
+						alreadyPushed = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!alreadyPushed)
 				{
 					for (int k = 0; k < this.m_cardInfoList.Length; k++)
 					{
@@ -339,28 +339,28 @@ public partial class CardManager : EL_Singleton<CardManager>
 					}
 					// Keeps the index of the last user card that had a texture. With several
 					// textures the mix cache takes the last one, which is why a warning is logged.
-					num = i;
-					num2++;
-					arrayList.Add(userCardData.cardId);
+					lastTextureIndex = i;
+					textureCount++;
+					pushedCardIdList.Add(userCardData.cardId);
 				}
 			}
 		}
 		if (this.m_middleLoadType == CardManager.MiddleImageLoadType.LOAD_MIX)
 		{
-			if (num2 > 1)
+			if (textureCount > 1)
 			{
-				UnityEngine.Debug.LogWarning("Middle Texture Num : " + num2);
+				UnityEngine.Debug.LogWarning("Middle Texture Num : " + textureCount);
 			}
-			// When no user card has a texture, num stays 0 and the first user card is cached. That
+			// When no user card has a texture, lastTextureIndex stays 0 and the first user card is cached. That
 			// entry's texture can be null.
-			this.m_mixBaseTexture.cardID = ((UserCardData)this.userCardList[num]).cardId;
-			this.m_mixBaseTexture.tex = ((UserCardData)this.userCardList[num]).middle2Texture;
+			this.m_mixBaseTexture.cardID = ((UserCardData)this.userCardList[lastTextureIndex]).cardId;
+			this.m_mixBaseTexture.tex = ((UserCardData)this.userCardList[lastTextureIndex]).middle2Texture;
 		}
 		else if (this.m_middleLoadType == CardManager.MiddleImageLoadType.LOAD_EVOL)
 		{
-			if (num2 > 1)
+			if (textureCount > 1)
 			{
-				UnityEngine.Debug.LogWarning("Middle Texture Num : " + num2);
+				UnityEngine.Debug.LogWarning("Middle Texture Num : " + textureCount);
 			}
 			// The evolve cache is looked up by the selected card's id, not by the last texture
 			// found. getUserCardIdx returns 0 when no card matches.

@@ -112,11 +112,11 @@ public partial class CardManager : EL_Singleton<CardManager>
 
 	private void MixParamSet()
 	{
-		int num = MixSet[0];
+		int baseIndex = MixSet[0];
 		MixBase_CardID = MixSetCardID[0];
 		// The count includes the base card, so it is the material count plus 1.
 		dump_mix_before_count = GetMixSubCount() + 1;
-		beforeMixCardsMiddleName_dump[0] = m_cardInfoList[num].imageNameMiddle;
+		beforeMixCardsMiddleName_dump[0] = m_cardInfoList[baseIndex].imageNameMiddle;
 		for (int i = 0; i < 9; i++)
 		{
 			CardsRaceDump[i] = GetCardsRace(MixSet[i]);
@@ -124,49 +124,49 @@ public partial class CardManager : EL_Singleton<CardManager>
 		}
 		// Index order is HP, attack, level, total exp, exp in level, next exp, max level. The
 		// getters unbox each entry as int, so the stored fields must be int.
-		ArrayList arrayList = new ArrayList();
-		arrayList.Add(m_cardInfoList[num].nowHp);
-		arrayList.Add(m_cardInfoList[num].attack);
-		arrayList.Add(m_cardInfoList[num].nowLv);
-		arrayList.Add(m_cardInfoList[num].totalExp);
-		arrayList.Add(m_cardInfoList[num].nowExp);
-		arrayList.Add(m_cardInfoList[num].nextExp);
-		arrayList.Add(m_cardInfoList[num].maxLv);
-		BeforeMixCardData = arrayList;
-		float num2 = 0f;
+		ArrayList beforeMixData = new ArrayList();
+		beforeMixData.Add(m_cardInfoList[baseIndex].nowHp);
+		beforeMixData.Add(m_cardInfoList[baseIndex].attack);
+		beforeMixData.Add(m_cardInfoList[baseIndex].nowLv);
+		beforeMixData.Add(m_cardInfoList[baseIndex].totalExp);
+		beforeMixData.Add(m_cardInfoList[baseIndex].nowExp);
+		beforeMixData.Add(m_cardInfoList[baseIndex].nextExp);
+		beforeMixData.Add(m_cardInfoList[baseIndex].maxLv);
+		BeforeMixCardData = beforeMixData;
+		float totalExp = 0f;
 		mix_sozai_total_exp = 0;
-		ArrayList arrayList2 = new ArrayList();
+		ArrayList cardIdList = new ArrayList();
 		for (int j = 1; j <= GetMixSubCount(); j++)
 		{
 			Debug.Log("mix-id:" + MixSetCardID[j]);
 			beforeMixCardsMiddleName_dump[j] = m_cardInfoList[MixSet[j]].imageNameMiddle;
-			arrayList2.Add(MixSetCardID[j]);
+			cardIdList.Add(MixSetCardID[j]);
 			// A material whose type matches the base card gives its attribute-bonus experience;
 			// any other material gives its plain experience.
 			if (GetCardsTypes(MixSet[j]) == GetCardsTypes(MixSet[0]))
 			{
-				num2 += m_cardInfoList[MixSet[j]].finalAttrCompoExp;
+				totalExp += m_cardInfoList[MixSet[j]].finalAttrCompoExp;
 			}
             else
 			{
-				num2 += m_cardInfoList[MixSet[j]].finalCompoExp;
+				totalExp += m_cardInfoList[MixSet[j]].finalCompoExp;
 			}
             Debug.Log("|");
             Debug.Log("|");
-            Debug.Log("mixtotalExp : " + num2.ToString());
+            Debug.Log("mixtotalExp : " + totalExp.ToString());
             Debug.Log("|");
 			Debug.Log("|");
 		}
 		// The float sum is rounded up only once, at the end. For example, 10.4 + 20.3 = 30.7
 		// becomes 31, not 10 + 20.
-		mix_sozai_total_exp = Mathf.CeilToInt(num2);
+		mix_sozai_total_exp = Mathf.CeilToInt(totalExp);
 		Debug.Log("CardsNextEXPs  : " + m_cardInfoList[MixSet[0]].nextExp.ToString());
 		Debug.Log("CardsTotalEXPs : " + m_cardInfoList[MixSet[0]].totalExp.ToString());
 		Debug.Log("CardsNowLvExp  : " + m_cardInfoList[MixSet[0]].nowExp.ToString());
 		Debug.Log("NextLv." + (m_cardInfoList[MixSet[0]].nextExp - m_cardInfoList[MixSet[0]].nowExp - (m_cardInfoList[MixSet[0]].totalExp - m_cardInfoList[MixSet[0]].nowExp)).ToString());
 		Debug.Log("Finish." + (mix_sozai_total_exp + m_cardInfoList[MixSet[0]].totalExp).ToString());
-		Debug.Log("datacount:" + arrayList2.Count.ToString());
-		MixSozaiList_CardID = arrayList2;
+		Debug.Log("datacount:" + cardIdList.Count.ToString());
+		MixSozaiList_CardID = cardIdList;
 		subcount_dump = GetMixSubCount();
 	}
 
@@ -242,10 +242,10 @@ public partial class CardManager : EL_Singleton<CardManager>
 			submitStatusReset();
 		}
 		SortMixReSet();
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
-		int num4 = 1;
+		int nameNumber = 0;
+		int nameOffset = 0;
+		int column = 0;
+		int row = 1;
 		DropBoxcards_back = new GameObject[9];
 		for (int i = 0; i < 9; i++)
 		{
@@ -256,7 +256,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 				// Material slots use columns 1..4, because the base used column 0 and the counter
 				// wraps back to 1. The x positions are -67, 18, 103 and 188; rows 1 and 2 sit at y
 				// 110 and 25.
-				DropBoxcards_back[i].transform.localPosition = new Vector3(-152f + (float)num3 * 85f, 195f + (float)num4 * -85f, 200f);
+				DropBoxcards_back[i].transform.localPosition = new Vector3(-152f + (float)column * 85f, 195f + (float)row * -85f, 200f);
 				DropBoxcards_back[i].transform.localScale = new Vector3(1f, 1f, 1f);
 				DropBoxcards_back[i].gameObject.name = "Cards_Card_N";
 			}
@@ -269,34 +269,34 @@ public partial class CardManager : EL_Singleton<CardManager>
 				DropBoxcards_back[i].gameObject.name = "Cards_Card_LN";
 				m_deckCardDropBoxPos = DropBoxcards_back[i].transform.position;
 			}
-			num3++;
-			if (num3 == 5)
+			column++;
+			if (column == 5)
 			{
-				num3 = 1;
-				num4++;
+				column = 1;
+				row++;
 			}
 		}
-		num3 = 0;
-		num4 = 1;
+		column = 0;
+		row = 1;
 		DropBoxcards = new GameObject[9];
 		for (int j = 0; j < 9; j++)
 		{
-			num = 0;
-			num2 = 0;
+			nameNumber = 0;
+			nameOffset = 0;
 			if (j != 0)
 			{
 				if (MixSet[j] != 0)
 				{
 					DropBoxcards[j] = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Card/Cards_Card_sell")) as GameObject;
 					DropBoxcards[j].transform.parent = DropBoxContainerObj.transform;
-					num2 = 20000;
-					DropBoxcards[j].transform.localPosition = new Vector3(-152f + (float)num3 * 85f, 195f + (float)num4 * -85f, 100f);
+					nameOffset = 20000;
+					DropBoxcards[j].transform.localPosition = new Vector3(-152f + (float)column * 85f, 195f + (float)row * -85f, 100f);
 					DropBoxcards[j].transform.localScale = new Vector3(1f, 1f, 1f);
 					// Drop box objects are named with an offset: 20000 + list index for materials
 					// and 10000 + list index for the base. Removal and MixParamPurge depend on
 					// this.
-					num = MixSet[j] + num2;
-					string name = num.ToString("D");
+					nameNumber = MixSet[j] + nameOffset;
+					string name = nameNumber.ToString("D");
 					DropBoxcards[j].gameObject.name = name;
 				}
 			}
@@ -305,11 +305,11 @@ public partial class CardManager : EL_Singleton<CardManager>
 				MIX_MODE = 1;
 				DropBoxcards[j] = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Card/Cards_Card_L1")) as GameObject;
 				DropBoxcards[j].transform.parent = DropBoxContainerObj.transform;
-				num2 = 10000;
+				nameOffset = 10000;
 				DropBoxcards[j].transform.localPosition = new Vector3(-175.5f, 90f, 100f);
 				DropBoxcards[j].transform.localScale = new Vector3(1f, 1f, 1f);
-				num = MixSet[j] + num2;
-				string name2 = num.ToString("D");
+				nameNumber = MixSet[j] + nameOffset;
+				string name2 = nameNumber.ToString("D");
 				DropBoxcards[j].gameObject.name = name2;
 			}
             else
@@ -322,11 +322,11 @@ public partial class CardManager : EL_Singleton<CardManager>
 				dropbox_parts[0].transform.parent = DropBoxContainerObj.transform;
 				dropbox_parts[0].transform.localPosition = new Vector3(0f, 80f, -100f);
 			}
-			num3++;
-			if (num3 == 5)
+			column++;
+			if (column == 5)
 			{
-				num3 = 1;
-				num4++;
+				column = 1;
+				row++;
 			}
 		}
 		CreateDropBoxHeader(InType.DboxHeaderMix, DropBoxContainerObj);
@@ -473,24 +473,24 @@ public partial class CardManager : EL_Singleton<CardManager>
 		Debug.Log("|----DropBoxMixCardSet-----|");
 		Debug.Log("|--------------------------|");
 		string s = in_name;
-		int num = int.Parse(s);
-		Debug.Log("c_num:" + num);
-		int num2 = 0;
+		int cardIndex = int.Parse(s);
+		Debug.Log("c_num:" + cardIndex);
+		int replacedIndex = 0;
 		if (MIX_MODE != 0)
 		{
 			int mixSubCount = GetMixSubCount();
-			int num3 = mixSubCount + 1;
+			int newSlot = mixSubCount + 1;
 			if (mixSubCount < 8)
 			{
-				if (MixSubSetCheck(num) == 0)
+				if (MixSubSetCheck(cardIndex) == 0)
 				{
-					num2 = MixSet[num3];
+					replacedIndex = MixSet[newSlot];
 					// mixParam encodes the role: 1 marks the base, and k + 1 marks the material in
 					// slot k. A new material always goes to slot count + 1.
-					m_cardInfoList[num].mixParam = num3 + 1;
-					MixSet[num3] = num;
-					MixSetCardID[num3] = m_cardInfoList[num].id;
-					m_cardInfoList[num2].mixParam = 0;
+					m_cardInfoList[cardIndex].mixParam = newSlot + 1;
+					MixSet[newSlot] = cardIndex;
+					MixSetCardID[newSlot] = m_cardInfoList[cardIndex].id;
+					m_cardInfoList[replacedIndex].mixParam = 0;
 					MixParamSet();
 					DropBoxMixInit();
 					CardList_Init(false);
@@ -503,9 +503,9 @@ public partial class CardManager : EL_Singleton<CardManager>
 				}
 			}
 		}
-        else if (getCardsMixParam(num) < 2)
+        else if (getCardsMixParam(cardIndex) < 2)
 		{
-			if (getCardsLVs(num) >= getCardsMaxLVs(num))
+			if (getCardsLVs(cardIndex) >= getCardsMaxLVs(cardIndex))
 			{
 				string title = GameString.GetString("CARD_MIX_DIALOG_TITLE");
 				string content = GameString.GetString("CARD_MIX_DIALOG_WARNING_MAXLV");
@@ -516,19 +516,19 @@ public partial class CardManager : EL_Singleton<CardManager>
 			}
             else
 			{
-				num2 = MixSet[0];
-				m_cardInfoList[num2].mixParam = 0;
-				m_cardInfoList[num].mixParam = 1;
-				MixSet[0] = num;
-				MixSetCardID[0] = m_cardInfoList[num].id;
+				replacedIndex = MixSet[0];
+				m_cardInfoList[replacedIndex].mixParam = 0;
+				m_cardInfoList[cardIndex].mixParam = 1;
+				MixSet[0] = cardIndex;
+				MixSetCardID[0] = m_cardInfoList[cardIndex].id;
 				// Base cost is (30 + card cost) × (level × 2) × the base card's cost ratio,
 				// rounded up. For example, cost 10, level 5 and ratio 1.5 give 40 × 10 × 1.5 =
 				// 600.
-				mix_base_cost = (int)Mathf.Ceil((30f + (float)m_cardInfoList[num].cost) * (float)(m_cardInfoList[num].nowLv * 2) * GetMixCostRarityRatio(num));
+				mix_base_cost = (int)Mathf.Ceil((30f + (float)m_cardInfoList[cardIndex].cost) * (float)(m_cardInfoList[cardIndex].nowLv * 2) * GetMixCostRarityRatio(cardIndex));
 				// The base card's image loads asynchronously. The screen is rebuilt in
 				// setMixBaseCard once loading completes.
 				m_loadImageDelegate = setMixBaseCard;
-				loadImageMix(m_cardInfoList[num].cardID);
+				loadImageMix(m_cardInfoList[cardIndex].cardID);
 			}
 		}
 	}
@@ -596,27 +596,27 @@ public partial class CardManager : EL_Singleton<CardManager>
 		// Names above 20000 are materials, and names in (10000, 20000] are the base.
 		if (int.Parse(s) > 20000)
 		{
-			bool flag = true;
-			int num = MixParamPurge(int.Parse(s));
-			int num2 = 0;
+			bool playTween = true;
+			int removedIndex = MixParamPurge(int.Parse(s));
+			int lastSlot = 0;
 			int mixSubCount = GetMixSubCount();
-			int num3 = mixSubCount + 1;
-			Debug.Log("mixsub_cards_count:" + num3);
+			int slotCount = mixSubCount + 1;
+			Debug.Log("mixsub_cards_count:" + slotCount);
 			dropbox_remove_pos = 0;
-			Debug.Log("remove_num:" + num);
+			Debug.Log("remove_num:" + removedIndex);
 			// Finds the slot holding the removed card. Materials always fill slots 1..count with
-			// no gaps, so num2 ends up as the last filled slot.
-			for (int i = 1; i < num3; i++)
+			// no gaps, so lastSlot ends up as the last filled slot.
+			for (int i = 1; i < slotCount; i++)
 			{
-				if (MixSet[i] == num)
+				if (MixSet[i] == removedIndex)
 				{
 					dropbox_remove_pos = i;
 				}
-				num2 = i;
+				lastSlot = i;
 			}
-			dropbox_pos_before = new Vector3[num3];
-			dropbox_pos_after = new Vector3[num3];
-			for (int j = 1; j < num3; j++)
+			dropbox_pos_before = new Vector3[slotCount];
+			dropbox_pos_after = new Vector3[slotCount];
+			for (int j = 1; j < slotCount; j++)
 			{
 				Debug.Log("i:" + j);
 				dropbox_pos_before[j] = DropBoxcards[j].transform.position;
@@ -638,7 +638,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 					// coroutine below rebuilds the box after the same 0.3 s instead.
 					if (cardsIndexFromInfoListNo < 0)
 					{
-						flag = false;
+						playTween = false;
 						break;
 					}
 					DropBoxcards[j].transform.position = new Vector3(DropBoxcards[j].transform.position.x, DropBoxcards[j].transform.position.y, cards[cardsIndexFromInfoListNo].transform.position.z - 100f);
@@ -646,19 +646,19 @@ public partial class CardManager : EL_Singleton<CardManager>
 					dropbox_pos_after[j] = vector;
 				}
 			}
-			ArrayList arrayList = new ArrayList();
+			ArrayList cardIdList = new ArrayList();
 			// Shifts later slots one step left so materials stay contiguous. mixParam of each
 			// moved card is reset to slot + 1 to match its new slot.
 			for (int k = 1; k <= 8; k++)
 			{
 				int in_id = MixSet[k];
-				if (k < num3)
+				if (k < slotCount)
 				{
 					if (k == dropbox_remove_pos)
 					{
-						if (num3 > 1)
+						if (slotCount > 1)
 						{
-							if (k == num2)
+							if (k == lastSlot)
 							{
 								Debug.Log("A");
 								m_cardInfoList[in_id].mixParam = 0;
@@ -672,7 +672,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 								MixSet[k] = MixSet[k + 1];
 								MixSetCardID[k] = MixSetCardID[k + 1];
 								m_cardInfoList[MixSet[k]].mixParam = k + 1;
-								arrayList.Add(MixSetCardID[k]);
+								cardIdList.Add(MixSetCardID[k]);
 								Debug.Log("MixSetCardID " + k + " :" + MixSetCardID[k]);
 							}
 						}
@@ -686,11 +686,11 @@ public partial class CardManager : EL_Singleton<CardManager>
 					}
                     else if (k < dropbox_remove_pos)
 					{
-                        arrayList.Add(MixSetCardID[k]);
+                        cardIdList.Add(MixSetCardID[k]);
 					}
                     else if (k > dropbox_remove_pos)
 					{
-                        if (k == num2)
+                        if (k == lastSlot)
 						{
 							Debug.Log("E");
 							MixSet[k] = 0;
@@ -702,7 +702,7 @@ public partial class CardManager : EL_Singleton<CardManager>
 							MixSet[k] = MixSet[k + 1];
 							MixSetCardID[k] = MixSetCardID[k + 1];
 							m_cardInfoList[MixSet[k]].mixParam = k + 1;
-							arrayList.Add(MixSetCardID[k]);
+							cardIdList.Add(MixSetCardID[k]);
 							Debug.Log("MixSetCardID " + k + " :" + MixSetCardID[k]);
 						}
 					}
@@ -715,24 +715,24 @@ public partial class CardManager : EL_Singleton<CardManager>
 					MixSetCardID[k] = 0;
 				}
 			}
-			MixSozaiList_CardID = arrayList;
+			MixSozaiList_CardID = cardIdList;
 			for (int l = 1; l <= 8; l++)
 			{
 				Debug.Log("MixSet[" + l + "]:" + MixSet[l]);
 			}
-			if (flag)
+			if (playTween)
 			{
-				for (int m = 1; m < num3; m++)
+				for (int m = 1; m < slotCount; m++)
 				{
 					// Only the tween of the last slot carries the completion handler, which
 					// rebuilds the drop box once the slide has finished.
-					if (m != num2)
+					if (m != lastSlot)
 					{
 						CardManager_iTweenDropBoxCardReMove_1(DropBoxcards[m], dropbox_pos_after[m].y, dropbox_pos_after[m].x, 0.3f);
 					}
                     else
 					{
-						CardManager_iTweenDropBoxCardReMove_2(DropBoxcards[m], dropbox_pos_after[m].y, dropbox_pos_after[m].x, 0.3f, "CardMixCardRemove_CompleteHandler", num);
+						CardManager_iTweenDropBoxCardReMove_2(DropBoxcards[m], dropbox_pos_after[m].y, dropbox_pos_after[m].x, 0.3f, "CardMixCardRemove_CompleteHandler", removedIndex);
 					}
 				}
 			}
@@ -745,10 +745,10 @@ public partial class CardManager : EL_Singleton<CardManager>
 		}
         else if (int.Parse(s) > 10000 && int.Parse(s) <= 20000)
 		{
-			int num4 = 0;
-			num4 = MixSet[0];
+			int baseIndex = 0;
+			baseIndex = MixSet[0];
 			MixSet[0] = 0;
-			m_cardInfoList[num4].mixParam = 0;
+			m_cardInfoList[baseIndex].mixParam = 0;
 			MixSetCardID[0] = 0;
 			MixParamSet();
 			DropBoxMixInit();
