@@ -121,20 +121,20 @@ public class PictBookCardList : IPictBookScene
         {
             for (int x = 0; x < ICON_WIDTH; x++)
             {
-                GameObject obj = (GameObject)Instantiate(Resources.Load("Prefabs/PictBook/PictBookCardIcon"));
-                GameObject obj2 = (GameObject)Instantiate(Resources.Load("Prefabs/PictBook/PictBookCardIcon"));
+                GameObject leftIcon = (GameObject)Instantiate(Resources.Load("Prefabs/PictBook/PictBookCardIcon"));
+                GameObject rightIcon = (GameObject)Instantiate(Resources.Load("Prefabs/PictBook/PictBookCardIcon"));
 
-                obj.transform.parent = m_iconCtrlLeft.transform;
-                obj.transform.localPosition = new Vector3(ICON_OFFSET_X * x, ICON_OFFSET_Y * y, -1.0f);
-                obj.transform.localScale = Vector3.one;
+                leftIcon.transform.parent = m_iconCtrlLeft.transform;
+                leftIcon.transform.localPosition = new Vector3(ICON_OFFSET_X * x, ICON_OFFSET_Y * y, -1.0f);
+                leftIcon.transform.localScale = Vector3.one;
 
-                obj2.transform.parent = m_iconCtrlRight.transform;
-                obj2.transform.localPosition = new Vector3(ICON_OFFSET_X * x, ICON_OFFSET_Y * y, -1.0f);
-                obj2.transform.localScale = Vector3.one;
+                rightIcon.transform.parent = m_iconCtrlRight.transform;
+                rightIcon.transform.localPosition = new Vector3(ICON_OFFSET_X * x, ICON_OFFSET_Y * y, -1.0f);
+                rightIcon.transform.localScale = Vector3.one;
 
                 // リストに追加
-                m_leftIconObj.Add(obj);
-                m_rightIconObj.Add(obj2);
+                m_leftIconObj.Add(leftIcon);
+                m_rightIconObj.Add(rightIcon);
             }
         }
 
