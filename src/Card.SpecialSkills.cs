@@ -703,7 +703,6 @@ public partial class Card
 					Ball ball = lines[i];
 					if( ball.IsEnd ) {
 						lines.Remove( ball );
-						Object.Destroy( ball.line.gameObject );
 						Object.Destroy( ball.gameObject );
 					} else {
 						i++;
