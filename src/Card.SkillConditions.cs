@@ -459,12 +459,11 @@ public partial class Card
         ratio = 0f;
         value = 0;
 
-        // Every valid awakened skill is checked here, whatever its type, as long as its param2
-        // mask matches.
+        // Only the Guard skills count, each when its param2 mask matches.
         foreach (var data in Utils.GetValidAwakeSkills(param))
         {
             int targetAttrs = data.param2;
-            if (((1 << enemyAttr) & targetAttrs) != 0)
+            if (data.type == (int)SkillData.AwakeType.Guard && ((1 << enemyAttr) & targetAttrs) != 0)
             {
                 if (data.paramType == 2) // 実数値(固定値)
                 {

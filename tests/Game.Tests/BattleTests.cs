@@ -168,4 +168,15 @@ public class GuardSkillBattleTests : BattleTest
 		Assert.Contains("Genre1 [tap]", screens[0]);
 		Assert.DoesNotContain("Exception", screens[0]);
 	}
+
+	// The cards' awakened Guard takes 10% off the slime's hit; their Guts, whose survival chance is in the same
+	// field as the Guard's attributes, takes nothing off.
+	[Fact]
+	public void AnAwakenedGuardTakesOnlyItsOwnRatioOffTheEnemysHit()
+	{
+		string[] screens = PlayBattle(1, "Slime Hunt", "tap Genre1", "wait 4", "wrong", "genres", "tap Genre1", "wait 4", "wrong",
+			"wait 3.5", "screen");
+
+		Assert.Contains("DamageFont(Clone) \"22\"", screens[0]);
+	}
 }
