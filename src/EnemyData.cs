@@ -45,12 +45,10 @@ public class EnemyData : CardData {
     }
 
     public void json2Card(JSONObject jsonObject) {
-        // id is read before the short-key switch, so the first parse may still use the long ID
-        // key.
-        id = getJsonIntField(jsonObject, CardData.ID);
         if (isShortJsonVersion()) {
             changeVariableNameForEnemyData();
         }
+        id = getJsonIntField(jsonObject, CardData.ID);
         json2CardData(jsonObject);
 
         level = getJsonIntField(jsonObject, LEVEL);
