@@ -972,10 +972,8 @@ public partial class NetworkRequestManager {
 				}
 			}
 		});
-		// Here the coroutine starts before DOING is set. Any status written during the coroutine's
-		// first step is replaced by DOING.
-		gameObject.StartCoroutine(task);
 		authQuizAccountStatus = NETWORKREQUESTSTATUS_DOING;
+		gameObject.StartCoroutine(task);
 	}
 	
 }
